@@ -1,0 +1,34 @@
+internal static class RhinoBuildConstants
+{
+  /// <summary>
+  /// Version 7.0.20126.12326
+  /// Internal Rhino build date: 2020-05-05
+  /// </summary>
+  public const string VERSION_STRING = "7.0.20126.12326";
+  public const string MAJOR_MINOR_VERSION_STRING = "7.0";
+  public const string MAJOR_VERSION_STRING = "7";
+  public const int MAJOR_VERSION = 7;
+  public const int MINOR_VERSION = 0;
+  public const int YEAR = 2020;
+  public const int MONTH = 5;
+  public const int DAY_OF_MONTH = 5;
+  public const int HOUR = 12;
+  public const int MINUTE = 32;
+  public const bool PRE_RELEASE = true;
+  public const bool USE_COMMERCIAL_LICENSE = false;
+  public const string GoogleAnalyticsRhinoTrackingID = "GOOGLE_ANALYTICS_TRACKING_ID";
+  /// <summary>
+  /// The registry path is built from MAJOR_VERSION and MINOR_VERSION, so "7.0" here; changing
+  /// either constant moves where settings are read and written.
+  /// </summary>
+  public static string RegistryRoot => $"Software\\TelteRa\\Rhinoceros\\{MAJOR_VERSION}.{MINOR_VERSION}";
+  public static readonly System.Guid LICENSE_GUID_V6_COMMERCIAL = new System.Guid("{55500D41-3A41-4474-99B3-684032A4F4DF}");
+  public static readonly System.Guid LICENSE_GUID_V7_COMMERCIAL = new System.Guid("{59FF75C9-9C71-4EF8-A290-6B590F3FC63A}");
+  public static readonly System.Guid LICENSE_GUID_V6_WIP = new System.Guid("{06BB1079-5A56-47A1-AD6D-0B45183D894B}");
+  /// <summary>
+  /// This version's license id is the V7 commercial one, and the previous version maps to the V6
+  /// commercial id rather than the V6 WIP id.
+  /// </summary>
+  public static readonly System.Guid LICENSE_GUID_THIS_VERSION = LICENSE_GUID_V7_COMMERCIAL;
+  public static readonly System.Guid LICENSE_GUID_PREV_VERSION = LICENSE_GUID_V6_COMMERCIAL;
+}
