@@ -123,7 +123,7 @@ namespace export_PLY
             CheckNormals = { Checked = Settings.GetBool("ExportNormals", true) },
             CheckColors = { Checked = Settings.GetBool("ExportColors", true) },
             CheckMaterial = { Checked = Settings.GetBool("ExportMaterial", true) },
-            CheckShowDialog = { Checked = Settings.GetBool("DoNotShowDialog", true) }
+            CheckShowDialog = { Checked = Settings.GetBool("DoNotShowDialog", false) }
           };
           // A zero handle means the caller gave no parent, so the main window is used.
           if (parentHwnd == IntPtr.Zero) parentHwnd = RhinoApp.MainWindowHandle();
@@ -139,7 +139,7 @@ namespace export_PLY
               // The notice appears only when the checkbox value differs from the stored one. That
               // happens when the user has just turned the dialog off, or back on, during an
               // export.
-              if (Settings.GetBool("DoNotShowDialog", true) != (dlg.CheckShowDialog.Checked ?? false))
+              if (Settings.GetBool("DoNotShowDialog", false) != (dlg.CheckShowDialog.Checked ?? false))
                 new ExportPlyDisableDialogDialog().ShowModal(RhinoEtoApp.MainWindow);
             }
 
