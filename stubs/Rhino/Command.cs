@@ -20,7 +20,7 @@ namespace Rhino.Commands
     Scripted = 1
   }
 
-  public abstract class Command
+  public abstract partial class Command
   {
     PersistentSettings m_settings;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Rhino
 {
-  public class PersistentSettings
+  public partial class PersistentSettings
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 

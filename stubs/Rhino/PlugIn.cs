@@ -19,7 +19,7 @@ namespace Rhino.PlugIns
     Success = 1
   }
 
-  public abstract class PlugIn
+  public abstract partial class PlugIn
   {
     PersistentSettings m_settings;
 

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace Rhino
 {
-  public static class RhinoApp
+  public static partial class RhinoApp
   {
     static RhinoApp()
     {

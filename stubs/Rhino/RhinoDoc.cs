@@ -8,7 +8,7 @@ using Rhino.Geometry;
 
 namespace Rhino
 {
-  public class RhinoDoc
+  public partial class RhinoDoc
   {
     static RhinoDoc g_active;
     public static RhinoDoc ActiveDoc => g_active ?? (g_active = new RhinoDoc());
@@ -36,13 +36,13 @@ namespace Rhino.DocObjects
     AnyObject = 0xFFFFFFFF
   }
 
-  public class ObjectAttributes
+  public partial class ObjectAttributes
   {
     public string Name { get; set; }
     public ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
   }
 
-  public class RhinoObject
+  public partial class RhinoObject
   {
     internal RhinoObject(RhinoDoc doc, GeometryBase geometry, ObjectAttributes attributes)
     {
@@ -72,7 +72,7 @@ namespace Rhino.DocObjects
 
 namespace Rhino.DocObjects.Tables
 {
-  public class ObjectTable : IEnumerable<RhinoObject>
+  public partial class ObjectTable : IEnumerable<RhinoObject>
   {
     readonly RhinoDoc m_doc;
     readonly List<RhinoObject> m_objects = new List<RhinoObject>();

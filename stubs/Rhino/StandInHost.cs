@@ -12,7 +12,7 @@ using Rhino.PlugIns;
 
 namespace Rhino.Runtime
 {
-  public static class StandInHost
+  public static partial class StandInHost
   {
     static readonly List<Command> g_commands = new List<Command>();
     static readonly List<PlugIn> g_plugins = new List<PlugIn>();

@@ -7,7 +7,7 @@ using System.Drawing;
 
 namespace Rhino.Geometry
 {
-  public abstract class GeometryBase
+  public abstract partial class GeometryBase
   {
     public abstract DocObjects.ObjectType ObjectType { get; }
     public abstract GeometryBase Duplicate();
@@ -27,7 +27,7 @@ namespace Rhino.Geometry
     public bool IsQuad => C != D;
   }
 
-  public class Mesh : GeometryBase
+  public partial class Mesh : GeometryBase
   {
     public Mesh()
     {

@@ -89,7 +89,7 @@ namespace Rhino.Input.Custom
     internal string[] List;
   }
 
-  public abstract class GetBaseClass : IDisposable
+  public abstract partial class GetBaseClass : IDisposable
   {
     readonly List<CommandLineOption> m_options = new List<CommandLineOption>();
     CommandLineOption m_option;
