@@ -11,7 +11,7 @@ using System.Runtime.Remoting.Proxies;
 
 namespace Rhino.Runtime
 {
-  public class EtoPlatform : Eto.Platform
+  public partial class EtoPlatform : Eto.Platform
   {
     static bool g_initialized;
 
@@ -42,6 +42,7 @@ namespace Rhino.Runtime
     {
       // Controls start enabled and visible, as on a real platform.
       readonly Dictionary<string, object> m_values = new Dictionary<string, object> { { "Enabled", true }, { "Visible", true } };
+      internal Dictionary<string, object> Values => m_values;
 
       public HandlerProxy(Type type) : base(type) { }
 
@@ -60,6 +61,8 @@ namespace Rhino.Runtime
           result = value;
         else if (name == "ShowModal" || name == "ShowModalAsync")
           ModalShowing?.Invoke(m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null);
+        else
+          Answer(name, call, m_values, ref result);
         if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
           result = Activator.CreateInstance(method.ReturnType);
         if (name == "ShowModalAsync")

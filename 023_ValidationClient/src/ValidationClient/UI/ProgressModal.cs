@@ -5,7 +5,7 @@ using ValidationClient.Text;
 
 namespace ValidationClient.UI
 {
-  public class ProgressModal : AutoSizingDialog<bool>
+  public partial class ProgressModal : AutoSizingDialog<bool>
   {
     public Label MessageLabel { get; set; }
     public TextArea URLLabel { get; set; }

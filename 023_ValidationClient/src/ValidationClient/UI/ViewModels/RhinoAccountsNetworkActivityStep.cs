@@ -1,5 +1,5 @@
 using Eto.Forms;
-using TelteRa.Network.AsyncHttpServer;
+using static TelteRa.Network.AsyncHttpServer;
 using Rhino;
 using Rhino.UI;
 using RhinoCerveza.Validation;
