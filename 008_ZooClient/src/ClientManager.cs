@@ -724,7 +724,7 @@ namespace ZooClient
                 {
                   uiModel.License = reloaded;
                 }
-                if (uiModel.License.Header.BuildType.Equals(ZooCommon.LicenseBuildType.Trial) && uiModel.License.Data.LicenseExpires())
+                if (uiModel.License.Header.BuildType.Equals(Rhino.PlugIns.LicenseBuildType.Trial) && uiModel.License.Data.LicenseExpires())
                 {
                   ClientLicenseErrorData clientLicenseErrorData = new ClientLicenseErrorData();
                   if (uiModel.License.Data.IsLicenseExpired())
@@ -798,11 +798,11 @@ namespace ZooClient
                 ClientLicenseError err = ClientLicenseError.LicenseOk;
                 if (err == ClientLicenseError.LicenseOk)
                 {
-                  Rhino.PlugIns.LicenseData licenseData = null;
+                  Rhino.PlugIns.LicenseData checkOutLicenseData = null;
                   ValidateResult vr = ValidateResult.Good;
                   try
                   {
-                    vr = zooClientParameters.VerifyLicenseKey(uiModel.License.Data.ProductLicense, null, DateTime.MinValue, uiModel.License.IsLicenseValidationGracePeriodExpired(Time.NtpDateTimeNow()), out licenseData);
+                    vr = zooClientParameters.VerifyLicenseKey(uiModel.License.Data.ProductLicense, null, DateTime.MinValue, uiModel.License.IsLicenseValidationGracePeriodExpired(Time.NtpDateTimeNow()), out checkOutLicenseData);
                   }
                   catch
                   {
@@ -815,7 +815,7 @@ namespace ZooClient
                   else
                   {
                     // Make sure the seat count is up to date... ie override from a time when this computer was LoanedOutToYou
-                    uiModel.License.CopyPluginLicenseData(licenseData, zooClientParameters);
+                    uiModel.License.CopyPluginLicenseData(checkOutLicenseData, zooClientParameters);
                     m_license_table.ReplaceLicense(uiModel.License);
                   }
                 }
@@ -900,7 +900,7 @@ namespace ZooClient
                   var dlgResult = Eto.Forms.MessageBox.Show(uiModel.ParentWindow, s1, Eto.Forms.MessageBoxButtons.YesNo, Eto.Forms.MessageBoxType.Warning, Eto.Forms.MessageBoxDefaultButton.Default);
                   if (dlgResult == Eto.Forms.DialogResult.Yes)
                   {
-                    uiModel.Result = ValidationClient.UI.Models.LicenseUiModelResult.ZooServerNameSelected;
+                    uiModel.Result = ValidationClient.UI.Models.LicenseUiModelResult.ZooManualDetect;
                     uiModel.ZooServerName = serviceHost;
                     return false;
                   }
@@ -941,7 +941,7 @@ namespace ZooClient
               }
               if (result != ValidateResult.Good)
               {
-                if (result == ValidateResult.Bad)
+                if (result == ValidateResult.Invalid)
                 {
                   string s1 = String.Format(Localization.LocalizeString("The {0} license returned by the Zoo server \"{1}\" is invalid.", 44),
                     zooClientParameters.ProductTitle, zooAddr);
@@ -1057,15 +1057,15 @@ namespace ZooClient
           LicenseUiModelResult result = uiModel.Result;
           switch (result)
           {
-            case LicenseUiModelResult.ForceNetworkSelected:
-            case LicenseUiModelResult.ZooServerNameSelected:
+            case LicenseUiModelResult.ZooAutoDetect:
+            case LicenseUiModelResult.ZooManualDetect:
               if (!AskUserForLicense(uiModel))
               {
                 return false;
               }
               break;
 
-            case LicenseUiModelResult.CloudZooSelected:
+            case LicenseUiModelResult.CloudZoo:
               if (!ChangeAndSaveLicense(uiModel, false))
               {
                 return false;
@@ -1237,19 +1237,19 @@ namespace ZooClient
 
           switch (uiModel.Result)
           {
-            case LicenseUiModelResult.MoreLicensesSelected:
+            case LicenseUiModelResult.Standalone:
               uiModel.License.NodeType = LicenseNodeType.Standalone;
               RunLicenseValidationProcess(uiModel);
               break;
-            case LicenseUiModelResult.UnchangedLicenseSelected:
+            case LicenseUiModelResult.StandaloneRemoveValidation:
               uiModel.License = new ZooLicense(oldLicense);
               uiModel.License.Data.ValidationCode = ""; // Fore new validation code
               break;
-            case LicenseUiModelResult.CloudZooSelected:
+            case LicenseUiModelResult.CloudZoo:
               uiModel.License.NodeType = LicenseNodeType.LoanedOutToYou;
               break;
-            case LicenseUiModelResult.ZooServerNameSelected:
-            case LicenseUiModelResult.ForceNetworkSelected:
+            case LicenseUiModelResult.ZooManualDetect:
+            case LicenseUiModelResult.ZooAutoDetect:
               uiModel.License.NodeType = LicenseNodeType.NetworkSeat;
               break;
             default:
@@ -1350,7 +1350,7 @@ namespace ZooClient
         if (!RhinoApp.IsRunningHeadless)
         {
           // To support http browser authentication methods, we use a modal with information about the state of the requests 
-          progressModal = new ProgressModal(Localization.LocalizeString("Please Wait...", 6), showCancel: true);
+          progressModal = new ProgressModal(Localization.LocalizeString("Please Wait...", 6), true);
 
           // Events associated with the Copy To Clipboard button
           progressModal.BrowserDidntOpenButton.Click += (object sender, EventArgs e) =>
@@ -1997,7 +1997,7 @@ namespace ZooClient
         license.Header.PluginId = ClientManager.AssemblyGuid();
         license.Header.LicenseId = Guid.NewGuid();
         license.Header.ProductId = productId;
-        license.Header.BuildType = (ZooCommon.LicenseBuildType)productBuildType;
+        license.Header.BuildType = (Rhino.PlugIns.LicenseBuildType)productBuildType;
         license.Header.LicenseInstance = 0; // Client, not LoanedOutToYou
       }
 

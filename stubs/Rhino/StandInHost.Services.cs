@@ -14,7 +14,8 @@ namespace Rhino.Runtime
       var path = Path.Combine(Path.GetDirectoryName(typeof(StandInHost).Assembly.Location), fileName);
       if (!File.Exists(path))
         return null;
-      var type = Assembly.LoadFrom(path).GetExportedTypes().FirstOrDefault(t => !t.IsAbstract && typeof(T).IsAssignableFrom(t));
+      var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == Path.GetFileNameWithoutExtension(fileName)) ?? Assembly.LoadFrom(path);
+      var type = assembly.GetExportedTypes().FirstOrDefault(t => !t.IsAbstract && typeof(T).IsAssignableFrom(t));
       return type == null ? null : (T)Activator.CreateInstance(type);
     }
   }

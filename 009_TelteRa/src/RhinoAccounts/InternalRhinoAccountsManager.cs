@@ -35,10 +35,10 @@ namespace TelteRa.RhinoAccounts
         static readonly object _actionLock = new object();
         static MethodBase _action;
         static SecretKey _secretKey;
-        public const string RhinoAccountsAuthEndpoint = "https://accounts.example/oauth2/auth";
-        public const string RhinoAccountsTokenEndpoint = "https://accounts.example/oauth2/token";
-        public const string RhinoAccountsUserInfoEndpoint = "https://accounts.example/oauth2/userinfo";
-        public const string RhinoAccountsRevokeEndpoint = "https://accounts.example/oauth2/revoke";
+        public static string RhinoAccountsAuthEndpoint => ServerSettings.Address("https://accounts.example") + "/oauth2/auth";
+        public static string RhinoAccountsTokenEndpoint => ServerSettings.Address("https://accounts.example") + "/oauth2/token";
+        public static string RhinoAccountsUserInfoEndpoint => ServerSettings.Address("https://accounts.example") + "/oauth2/userinfo";
+        public static string RhinoAccountsRevokeEndpoint => ServerSettings.Address("https://accounts.example") + "/oauth2/revoke";
 
         /// <summary>
         /// Falls back to the roaming application data folder when Rhino settings cannot be reached,
@@ -119,7 +119,7 @@ namespace TelteRa.RhinoAccounts
         {
             // Process.Start runs on a worker thread so the caller is not held up while the shell
             // opens the browser.
-            Task.Run(() => { Process.Start(resource); });
+            Task.Run(() => { TelteRa.Utilities.OpenResourceWithSystem(resource); });
         }
 
         static string _ToQueryString(NameValueCollection nvc)

@@ -4,7 +4,7 @@ using Rhino.PlugIns;
 
 namespace ZooCommon
 {
-    static class ExtensionMethods
+    static partial class ExtensionMethods
     {
         /// <summary>
         /// Copies only the four flags mapped here; any other capability bits are dropped.

@@ -77,7 +77,7 @@ namespace ZooCommon
                 return;
             
             var client = Http.GetProxyAwareHttpClient(10);
-            const string url = "https://api.vendor.example/license/invalidate";
+            string url = TelteRa.Network.ServerSettings.Address("https://api.vendor.example") + "/license/invalidate";
             var content = new System.Net.Http.StringContent(DictionaryToHttpPost(new System.Collections.Generic.Dictionary<string, string> {{"CDKey", licenseKey}, {"ValidationCode", validationCode}}), System.Text.Encoding.UTF8, "application/x-www-form-urlencoded");
             client.DefaultRequestHeaders.Add("x-response-format", "application/json");
             // Blocks until the response arrives; the response body is never read.

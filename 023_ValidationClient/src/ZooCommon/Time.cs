@@ -59,7 +59,7 @@ namespace ZooCommon
             // The first byte of the 48-byte request packet must be set for the server to answer.
             ntpData[0] = 0x1b;
 
-            var address = Dns.GetHostEntry("pool.ntp.org").AddressList[0];
+            var address = Dns.GetHostEntry(ZooClientSettings.NtpServerName()).AddressList[0];
             var ipEndPoint = new IPEndPoint(address, 123);
             var socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
                              {

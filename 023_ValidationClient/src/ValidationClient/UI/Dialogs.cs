@@ -155,7 +155,7 @@ namespace ValidationClient.UI
     public static void ShowBuyLicenseUi(Guid productId)
     {
       // The product GUID is appended straight onto the license URL, with no separator added.
-      System.Diagnostics.Process.Start(String.Format("{0}{1}",ZooClientSettings.LicenseUrl(), productId));
+      TelteRa.Utilities.OpenResourceWithSystem(String.Format("{0}{1}",ZooClientSettings.LicenseUrl(), productId));
     }
     public static bool ShowRhinoExpiredMessage(Rhino.Runtime.Mode mode, Control parentWindow, ref int result)
     {

@@ -42,16 +42,16 @@ namespace ValidationClient.UI.ViewModels
 			using (var httpclient = Proxy.CreateHttpClient())
 			{
 				int timeout = 10;
-				if (Proxy.RequestIsProxied("https://api.teltera.com"))
+				if (Proxy.RequestIsProxied(ServerSettings.Address("https://api.teltera.com")))
 					timeout = 45;
 
 				httpclient.Timeout = new System.TimeSpan(0, 0, timeout);
 				// All four probes start before any is awaited, so they run at the same time and
 				// the total wait is about one timeout, not four.
-				var google_ping = IsServerReachable("http://www.google.com", httpclient);
-				var baidu_ping = IsServerReachable("http://www.baidu.com", httpclient);
-				var api_https_ping = IsServerReachable("https://api.teltera.com/ping", httpclient);
-				var api_http_ping = IsServerReachable("http://api.teltera.com/ping", httpclient);
+				var google_ping = IsServerReachable(ServerSettings.Address("http://www.google.com"), httpclient);
+				var baidu_ping = IsServerReachable(ServerSettings.Address("http://www.baidu.com"), httpclient);
+				var api_https_ping = IsServerReachable(ServerSettings.Address("https://api.teltera.com") + "/ping", httpclient);
+				var api_http_ping = IsServerReachable(ServerSettings.Address("http://api.teltera.com") + "/ping", httpclient);
 
 				bool google_available = await google_ping;
 				bool baidu_available = await baidu_ping;
@@ -63,11 +63,11 @@ namespace ValidationClient.UI.ViewModels
 				// answered.
 				if (api_https_available)
 				{
-					return "https://api.teltera.com";
+					return ServerSettings.Address("https://api.teltera.com");
 				}
 				else if (api_http_available)
 				{
-					return "http://api.teltera.com";
+					return ServerSettings.Address("http://api.teltera.com");
 				}
 
 				if (google_available)

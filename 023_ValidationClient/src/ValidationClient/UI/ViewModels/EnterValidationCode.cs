@@ -42,7 +42,7 @@ namespace ValidationClient.UI.ViewModels
         UiModel.License.Data.ValidationCode,
         UiModel.License.Data.ValidationCodeInstallDate,
         onlineValidationRequired,
-        out licenseData) == ValidateResult.Success)
+        out licenseData) == ValidateResult.Good)
       {
         Controller.Push(new CompleteStep(UiModel));
         return true;

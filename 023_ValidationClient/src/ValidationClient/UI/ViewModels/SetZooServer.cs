@@ -3,6 +3,7 @@ using Eto.Forms;
 using Rhino.UI;
 using ValidationClient.UI.Models;
 using ValidationClient.UI.Views;
+using ZooCommon;
 
 namespace ValidationClient.UI.ViewModels
 {

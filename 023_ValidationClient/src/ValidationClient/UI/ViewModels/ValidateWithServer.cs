@@ -196,7 +196,7 @@ namespace ValidationClient.UI.ViewModels
 								UiModel.ExitCode = ValidationStatus.InvalidResponse;
 								Controller.Push(new ErrorStep(UiModel, errorMsg, null, 700, ErrorStep.DefaultSupportContact));
 							}
-							else if (vr == ValidateResult.Ok)
+							else if (vr == ValidateResult.Good)
 							{
 								UiModel.Result = LicenseUiModelResult.Standalone;
 								Controller.Push(new CompleteStep(UiModel));
@@ -246,7 +246,7 @@ namespace ValidationClient.UI.ViewModels
 							case HttpStatusCode.ProxyAuthenticationRequired:
 								return new ServerNotFoundStep(UiModel);
 							case HttpStatusCode.InternalServerError:
-								return new ErrorStep(UiModel, Localization.LocalizeString("We're sorry, our validation server isn't working properly right now.\r\n\r\nPlease try again tomorrow.\r\n\r\nIf you continue to experience errors validating, please contact Rhino Support at http://www.vendor.example/support", 47), UiModel.InitialErrorMessage, 500);
+								return new ErrorStep(UiModel, Localization.LocalizeString("We're sorry, our validation server isn't working properly right now.\r\n\r\nPlease try again tomorrow.\r\n\r\nIf you continue to experience errors validating, please contact Rhino Support at http://www.vendor.example/support", 47), UiModel.InitialErrorMessage, 500, ErrorStep.DefaultSupportContact);
 						}
 						if (string.IsNullOrWhiteSpace(UiModel.InitialErrorMessage))
 						{

@@ -55,7 +55,7 @@ namespace ValidationClient.UI.ViewModels
             UiModel.Result = LicenseUiModelResult.CloudZoo;
             UiModel.SkipLoginPrompt = true;
             UiModel.License = new ZooLicense();
-            UiModel.License.NodeType = LicenseNodeType.CloudZoo;
+            UiModel.License.NodeType = LicenseNodeType.LoanedOutToYou;
             Controller.Close();
         }
 

@@ -140,7 +140,7 @@ namespace ValidationClient.UI.Views
     {
       // The store URL carries the license GUID; the wizard stays open because no key has been
       // entered yet.
-      System.Diagnostics.Process.Start("http://store.example/licenses/buy/" + m_step.UiModel.ZooClientParameters.LicenseGuid);
+      TelteRa.Utilities.OpenResourceWithSystem(ZooClientSettings.LicenseUrl() + m_step.UiModel.ZooClientParameters.LicenseGuid);
       // User didn't enter a valid license key, set result code to Undefined so the code knows we didn't succeed.
       m_step.UiModel.Result = LicenseUiModelResult.Undefined;
     }
