@@ -1291,6 +1291,8 @@ namespace ZooClient
         {
           return false/* failed */;
         }
+        // As in GetLicense: a licence that was not retrieved is not kept in the table.
+        m_license_table.Remove(uiModel.License);
       } // for...
 
       return false;

@@ -1,6 +1,7 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): Application.Invoke and AsyncInvoke run the
-// action at once on the calling thread (there is no UI thread), a message box is printed and answered through
-// MessageBoxShowing, and Close is recorded so a test can wait, as a user would, until the code closes a modal.
+// action at once on the calling thread (there is no UI thread), a control's font starts as the system font, a
+// fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and answered
+// through MessageBoxShowing, and Close is recorded so a test can wait, as a user would, until the code closes a modal.
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
@@ -17,6 +18,8 @@ namespace Rhino.Runtime
 
     static bool Answer(string name, IMethodCallMessage call, Dictionary<string, object> values, ref object result)
     {
+      if (values.TryGetValue("StandIn.Mask", out var m) || (name == "Create" && call.MethodBase.DeclaringType == typeof(FixedMaskedTextProvider.IHandler)))
+        return Mask(name, call, values, (System.ComponentModel.MaskedTextProvider)m, ref result);
       switch (name)
       {
         case "Invoke":
@@ -28,8 +31,40 @@ namespace Rhino.Runtime
           var buttons = values.TryGetValue("Buttons", out var b) ? (MessageBoxButtons)b : MessageBoxButtons.OK;
           result = MessageBoxShowing?.Invoke(text as string, buttons) ?? DialogResult.None;
           return true;
+        case "get_Font" when !values.ContainsKey("Font") && ((System.Reflection.MethodInfo)call.MethodBase).ReturnType == typeof(Eto.Drawing.Font):
+          // A control's font starts as the system font, as on a real platform.
+          values["Font"] = result = new Eto.Drawing.Font(Eto.Drawing.SystemFont.Default);
+          return true;
         case "Close":
           Closed(values).Set();
+          return true;
+      }
+      return false;
+    }
+
+    /// <summary>A fixed mask provider does its work with the framework's own MaskedTextProvider.</summary>
+    static bool Mask(string name, IMethodCallMessage call, Dictionary<string, object> values, System.ComponentModel.MaskedTextProvider mask, ref object result)
+    {
+      switch (name)
+      {
+        case "Create":
+          values["StandIn.Mask"] = new System.ComponentModel.MaskedTextProvider((string)call.Args[0], (System.Globalization.CultureInfo)call.Args[1] ?? System.Globalization.CultureInfo.CurrentCulture,
+            (bool)call.Args[2], '_', '\0', (bool)call.Args[3]);
+          return true;
+        case "set_Text":
+          mask.Set((string)call.Args[0] ?? "");
+          return true;
+        case "get_Text":
+          result = mask.ToString(false, true);
+          return true;
+        case "get_DisplayText":
+          result = mask.ToDisplayString();
+          return true;
+        case "get_MaskCompleted":
+          result = mask.MaskCompleted;
+          return true;
+        case "get_IsEmpty":
+          result = mask.AssignedEditPositionCount == 0;
           return true;
       }
       return false;

@@ -47,7 +47,7 @@ namespace Rhino.Runtime
       public HandlerProxy(Type type) : base(type) { }
 
       public string TypeName { get => GetProxiedType().FullName; set { } }
-      public bool CanCastTo(Type fromType, object o) => fromType.IsInterface;
+      public bool CanCastTo(Type fromType, object o) => fromType.IsInterface && fromType.IsAssignableFrom(GetProxiedType());
 
       public override IMessage Invoke(IMessage msg)
       {
@@ -55,14 +55,13 @@ namespace Rhino.Runtime
         var method = (System.Reflection.MethodInfo)call.MethodBase;
         var name = method.Name;
         object result = null;
-        if (name.StartsWith("set_") && call.ArgCount > 0)
+        if (Answer(name, call, m_values, ref result)) { }
+        else if (name.StartsWith("set_") && call.ArgCount > 0)
           m_values[name.Substring(4) + Index(call, 1)] = call.Args[call.ArgCount - 1];
         else if (name.StartsWith("get_") && m_values.TryGetValue(name.Substring(4) + Index(call, 0), out var value))
           result = value;
         else if (name == "ShowModal" || name == "ShowModalAsync")
           ModalShowing?.Invoke(m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null);
-        else
-          Answer(name, call, m_values, ref result);
         if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
           result = Activator.CreateInstance(method.ReturnType);
         if (name == "ShowModalAsync")

@@ -494,9 +494,8 @@ namespace TelteRa.Network
                   ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                   Trace.WriteLine("Before SendHttpRequestAsync");
                   HttpResponseMessage result = await proxyDelegatingHandler.SendHttpRequestAsync(request, cancellationToken);
-                  // This path does not check retryCount or a null proxy, so repeated 407 responses
-                  // keep prompting while the user keeps supplying credentials.
-                  if ((result.StatusCode == HttpStatusCode.ProxyAuthenticationRequired))
+                  // A 407 prompts again only while retries are left, and only when a proxy is in use.
+                  if ((result.StatusCode == HttpStatusCode.ProxyAuthenticationRequired) && proxy != null && retryCount > 0)
                   {
                     Trace.WriteLine("Before trying to get credentials (A)");
                     credentials = await _TryGetProxyCredentialsAsync(cancellationToken, proxyUri, true, credentials);
