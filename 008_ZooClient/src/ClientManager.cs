@@ -728,7 +728,10 @@ namespace ZooClient
                 {
                   ClientLicenseErrorData clientLicenseErrorData = new ClientLicenseErrorData();
                   if (uiModel.License.Data.IsLicenseExpired())
+                  {
                     ValidationClient.UI.Dialogs.ShowExpiringLicenseForm(uiModel, uiModel.ParentWindow);
+                    clientLicenseErrorData.Error = ClientLicenseError.LicenseExpired;
+                  }
                   else
                   {
                     int nDaysToLicenseExpire = 0;

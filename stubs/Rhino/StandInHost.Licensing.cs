@@ -32,7 +32,10 @@ namespace Rhino.Runtime
     }
 
     /// <summary>What the host hands its licence client when it asks for its own licence.</summary>
-    public static ZooClientParameters HostLicenseParameters => new ZooClientParameters(RhinoApp.CurrentRhinoId, HostLicenseId, "Host", (int)LicenseBuildType.Release,
+    public static ZooClientParameters HostLicenseParameters => LicenseParameters(HostLicenseId, "Host", LicenseBuildType.Release);
+
+    /// <summary>What the host hands its licence client for a licence of its own kind (id, title, build type).</summary>
+    public static ZooClientParameters LicenseParameters(Guid licenseId, string title, LicenseBuildType buildType) => new ZooClientParameters(RhinoApp.CurrentRhinoId, licenseId, title, (int)buildType,
       HostKeyMask, typeof(StandInHost).Assembly.Location, null,
       LicenseCapabilities.SupportsStandalone | LicenseCapabilities.CanBeSpecified | LicenseCapabilities.CanBePurchased |
       LicenseCapabilities.SupportsZooPerUser | LicenseCapabilities.SupportsRhinoAccounts,
@@ -50,6 +53,23 @@ namespace Rhino.Runtime
       var licensed = client.GetLicense(HostLicenseParameters);
       RhinoApp.WriteLine(licensed ? "The host is licensed." : "The host has no licence.");
       return licensed;
+    }
+
+    /// <summary>The host's ValidateLicense command: online validation of its stored licence through the licence client.</summary>
+    class ValidateLicenseCommand : Commands.Command
+    {
+      public override string EnglishName => "ValidateLicense";
+      protected override Commands.Result RunCommand(RhinoDoc doc, Commands.RunMode mode)
+      {
+        if (ZooClient == null)
+        {
+          RhinoApp.WriteLine("No licence client beside the host.");
+          return Commands.Result.Failure;
+        }
+        var validated = ZooClient.ValidateLicense(HostLicenseParameters);
+        RhinoApp.WriteLine(validated ? "The host's licence is validated." : "The host's licence was not validated.");
+        return validated ? Commands.Result.Success : Commands.Result.Failure;
+      }
     }
 
     static ValidateResult VerifyHostKey(string licenseKey, string validationCode, DateTime validationCodeInstallDate, bool gracePeriodExpired, out LicenseData licenseData)

@@ -25,6 +25,7 @@ namespace Rhino.Runtime
       g_started = true;
       EtoPlatform.Initialize();
       g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand() });
+      g_commands.Add(new ValidateLicenseCommand());
     }
 
     public static IReadOnlyList<PlugIn> PlugIns => g_plugins;

@@ -51,6 +51,8 @@ namespace ZooClient.Tests
 
     public static void Next(Window w) => ((Button)w.GetType().GetProperty("NextButton").GetValue(w)).PerformClick();
 
+    public static string Title(Window w) => w.DataContext?.GetType().GetProperty("Title")?.GetValue(w.DataContext) as string;
+
     public static string Page(Window w) => w.DataContext?.GetType().Name ?? w.GetType().Name;
 
     public static void WaitFor(Window w, string page, int seconds = 30)
