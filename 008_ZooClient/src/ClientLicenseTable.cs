@@ -38,11 +38,15 @@ namespace ZooClient
       }
     }
 
-    /// <summary>The licence of the product and build type (a lease, which has no build type, matches any).</summary>
+    /// <summary>
+    /// The licence of the product and build type; a licence whose build type is not known yet (a lease, or a seat not
+    /// yet loaned by the Zoo server) matches any.
+    /// </summary>
     public ZooLicense FindLicense(Guid productId, int buildType)
     {
       lock (m_licenses)
-        return m_licenses.FirstOrDefault(l => l.Header.ProductId == productId && (l.IsCloudZoo() || (int)l.Header.BuildType == buildType));
+        return m_licenses.FirstOrDefault(l => l.Header.ProductId == productId &&
+          (l.IsCloudZoo() || l.Header.BuildType == Rhino.PlugIns.LicenseBuildType.Unsupported || (int)l.Header.BuildType == buildType));
     }
 
     public ZooLicense FindLicenseByProductId(Guid productId)

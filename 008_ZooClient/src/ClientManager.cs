@@ -1292,6 +1292,7 @@ namespace ZooClient
         }
         catch (GetLicenseCanceledException)
         {
+          m_license_table.Remove(uiModel.License);
           return false/* failed */;
         }
         // As in GetLicense: a licence that was not retrieved is not kept in the table.
