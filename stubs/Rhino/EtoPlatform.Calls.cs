@@ -1,6 +1,6 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): Application.Invoke and AsyncInvoke run the
-// action at once on the calling thread (there is no UI thread), a control's font starts as the system font, a
-// fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and answered
+// action at once on the calling thread (there is no UI thread), a control's font starts as the system font, a window is on
+// one screen, a fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and answered
 // through MessageBoxShowing, and Close is recorded so a test can wait, as a user would, until the code closes a modal.
 using System;
 using System.Collections.Generic;
@@ -34,6 +34,10 @@ namespace Rhino.Runtime
         case "get_Font" when !values.ContainsKey("Font") && ((System.Reflection.MethodInfo)call.MethodBase).ReturnType == typeof(Eto.Drawing.Font):
           // A control's font starts as the system font, as on a real platform.
           values["Font"] = result = new Eto.Drawing.Font(Eto.Drawing.SystemFont.Default);
+          return true;
+        case "get_Screen" when !values.ContainsKey("Screen") && ((System.Reflection.MethodInfo)call.MethodBase).ReturnType == typeof(Screen):
+          // A window is on the one (undrawn) screen.
+          values["Screen"] = result = new Screen((Screen.IHandler)new HandlerProxy(typeof(Screen.IHandler)).GetTransparentProxy());
           return true;
         case "Close":
           Closed(values).Set();

@@ -94,9 +94,9 @@ namespace TelteRa.RhinoAccounts
 
             RegionInfo regionInfo = null;
 
-            // Neutral cultures have no region, so only the language part is sent, as "en" rather
-            // than "en-US".
-            if (!cultureInfo.IsNeutralCulture)
+            // Neutral cultures (and the invariant culture) have no region, so only the language part
+            // is sent, as "en" rather than "en-US".
+            if (!cultureInfo.IsNeutralCulture && !cultureInfo.Equals(CultureInfo.InvariantCulture))
                 regionInfo = new RegionInfo(cultureInfo.LCID);
 
             string cultureName = regionInfo?.TwoLetterISORegionName?.ToUpper();
