@@ -35,7 +35,8 @@ namespace Rhino.Runtime
       if (g_initialized) return;
       g_initialized = true;
       Eto.Platform.Initialize(new EtoPlatform());
-      new Eto.Forms.Application();
+      // There is no UI thread: Invoke runs the action on the calling thread (EtoPlatform.Calls.cs).
+      new Eto.Forms.Application().UIThreadCheckMode = Eto.Forms.UIThreadCheckMode.None;
     }
 
     class HandlerProxy : RealProxy, IRemotingTypeInfo

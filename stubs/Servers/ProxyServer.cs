@@ -13,6 +13,7 @@ namespace StandIn.Servers
   {
     readonly TcpListener m_listener;
     readonly string m_expected;
+    readonly ConcurrentBag<TcpClient> m_clients = new ConcurrentBag<TcpClient>();
 
     public ProxyServer(string userName, string password, int port = 0)
     {
@@ -36,11 +37,23 @@ namespace StandIn.Servers
         TcpClient client;
         try { client = m_listener.AcceptTcpClient(); }
         catch (Exception) { return; }
+        m_clients.Add(client);
         new Thread(() => Handle(client)) { IsBackground = true }.Start();
       }
     }
 
     void Handle(TcpClient client)
+    {
+      try
+      {
+        Answer(client);
+      }
+      catch (Exception e) when (e is System.IO.IOException || e is ObjectDisposedException)
+      {
+      }
+    }
+
+    void Answer(TcpClient client)
     {
       using (client)
       using (var stream = client.GetStream())
@@ -68,6 +81,12 @@ namespace StandIn.Servers
       }
     }
 
-    public void Dispose() => m_listener.Stop();
+    /// <summary>Stops listening and closes the connections clients keep open.</summary>
+    public void Dispose()
+    {
+      m_listener.Stop();
+      foreach (var client in m_clients)
+        client.Close();
+    }
   }
 }

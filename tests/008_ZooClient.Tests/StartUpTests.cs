@@ -33,7 +33,7 @@ namespace ZooClient.Tests
           Ui.WaitFor(w, "OfferRhinoAccount");
           Ui.Click(w, "Use Only on This Computer");
         }
-        else if (Ui.Page(w) == "EnterEmail" || Ui.Page(w) == "ConnectToServer")
+        else if (Ui.Page(w) != "SelectLicense")
         {
           if (Ui.Page(w) == "EnterEmail")
           {
@@ -64,6 +64,6 @@ namespace ZooClient.Tests
     static Rhino.PlugIns.LicenseStatus RhinoAppLicence() => LicenseUtils.GetOneLicenseStatus(StandInHost.HostLicenseId);
 
     static IEnumerable<ZooLicense> LicenceFiles() =>
-      Directory.Exists(ZooClientSettings.LicenseFolder()) ? Directory.GetFiles(ZooClientSettings.LicenseFolder()).Select(ZooLicense.Read) : Enumerable.Empty<ZooLicense>();
+      Directory.Exists(ZooClientSettings.LicenseFolder()) ? Directory.GetFiles(ZooClientSettings.LicenseFolder(), "*.lic").Select(ZooLicense.Read) : Enumerable.Empty<ZooLicense>();
   }
 }

@@ -35,8 +35,14 @@ namespace ZooClient.Tests
     {
       var box = Soon(() => Controls(w).OfType<TextControl>().Where(c => c is TextBox || c is TextArea).ElementAtOrDefault(index))
         ?? throw new InvalidOperationException("No text box " + index + " on " + Page(w));
-      box.Text = text;
-      typeof(TextControl).GetMethod("OnTextChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+      Type(box, text);
+    }
+
+    /// <summary>Types into a text box or password box: sets the text and raises its TextChanged, as typing does.</summary>
+    public static void Type(Control box, string text)
+    {
+      box.GetType().GetProperty("Text").SetValue(box, text);
+      box.GetType().GetMethod("OnTextChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
     }
 
     /// <summary>A page shown from another thread may still be building: look again for a few seconds.</summary>
