@@ -30,6 +30,9 @@ static class Program
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
     }
+    // As the host does at start: with its licence client beside it, it asks for its own licence.
+    if (StandInHost.ZooClient != null)
+      StandInHost.GetLicense();
     RhinoApp.CommandLineInput = Console.In;
     string line;
     while ((line = Console.ReadLine()) != null)

@@ -28,7 +28,7 @@ namespace ZooClient.Tests
         {
           keyEntered = true;
           Ui.Click(w, "Enter your license key");
-          Ui.Type(w, 0, "ABCDE-12345-FGHIJ-67890");
+          Ui.Type(w, 0, "abcde12345fghij67890");
           Ui.Next(w);
           Ui.WaitFor(w, "OfferRhinoAccount");
           Ui.Click(w, "Use Only on This Computer");
@@ -59,6 +59,13 @@ namespace ZooClient.Tests
       Assert.Contains("POST /license/validate", m_fixture.Server.Requests);
       Assert.Null(RhinoAppLicence());
       Assert.All(LicenceFiles(), l => Assert.True(string.IsNullOrEmpty(l.Data.ValidationCode)));
+
+      // The key is kept as the mask wrote it, awaiting validation, with 15 days to validate it online.
+      var pending = LicenceFixture.Stored(StandInHost.HostLicenseId, Rhino.PlugIns.LicenseBuildType.Release);
+      Assert.Equal("ABCDE-12345-FGHIJ-67890", pending.Data.ProductLicense);
+      Assert.InRange((pending.Data.OnlineValidationRequiredBefore - System.DateTime.Now).TotalDays, 14.9, 15.0);
+      Assert.False(pending.IsLicenseValidationGracePeriodExpired(System.DateTime.Now.AddDays(14)));
+      Assert.True(pending.IsLicenseValidationGracePeriodExpired(System.DateTime.Now.AddDays(16)));
     }
 
     static Rhino.PlugIns.LicenseStatus RhinoAppLicence() => LicenseUtils.GetOneLicenseStatus(StandInHost.HostLicenseId);
