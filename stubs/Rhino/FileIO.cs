@@ -1,4 +1,4 @@
-// Stand-in for the host's file I/O types (Rhino.FileIO): file type lists, read/write options, and the PLY writer the
+// Stand-in for the host's file I/O types: file type lists and read/write options (Rhino.PlugIns), and the PLY writer the
 // host provides to plug-ins, which writes real PLY files.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.PlugIns;
 
-namespace Rhino.FileIO
+namespace Rhino.PlugIns
 {
   public class FileTypeList
   {
@@ -20,6 +20,11 @@ namespace Rhino.FileIO
     public int AddFileType(string description, string extension, bool showOptionsButtonInFileDialog)
     {
       Types.Add((description, new[] { extension }, showOptionsButtonInFileDialog));
+      return Types.Count - 1;
+    }
+    public int AddFileType(string description, string extension1, string extension2, bool showOptionsButtonInFileDialog)
+    {
+      Types.Add((description, new[] { extension1, extension2 }, showOptionsButtonInFileDialog));
       return Types.Count - 1;
     }
     public int AddFileType(string description, IEnumerable<string> extensions)
@@ -42,7 +47,10 @@ namespace Rhino.FileIO
     public bool BatchMode { get; set; }
     public bool ImportMode { get; set; }
   }
+}
 
+namespace Rhino.FileIO
+{
   public class FilePlyWriteOptions
   {
     public FilePlyWriteOptions(FileWriteOptions options) { WriteOptions = options; }

@@ -4,7 +4,7 @@ using System;
 
 namespace Rhino.UI
 {
-  public static class Localization
+  public static partial class Localization
   {
     public static string LocalizeString(string english, int contextId) => english;
   }

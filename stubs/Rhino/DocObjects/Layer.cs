@@ -1,0 +1,9 @@
+// Stand-in for the host's layer (Rhino.DocObjects.Layer).
+namespace Rhino.DocObjects
+{
+  public class Layer
+  {
+    public string Name { get; set; }
+    public int Index { get; internal set; }
+  }
+}

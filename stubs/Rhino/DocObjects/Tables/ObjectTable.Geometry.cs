@@ -1,0 +1,24 @@
+// Stand-in for the host's object table (Rhino.DocObjects.Tables.ObjectTable): adding curves and other geometry, which
+// the table keeps as copies.
+using System;
+using System.Collections.Generic;
+using Rhino.Geometry;
+
+namespace Rhino.DocObjects.Tables
+{
+  public partial class ObjectTable
+  {
+    public Guid Add(GeometryBase geometry, ObjectAttributes attributes)
+    {
+      if (geometry is Mesh mesh)
+        return AddMesh(mesh, attributes);
+      return Add(new RhinoObject(m_doc, geometry.Duplicate(), attributes?.Duplicate()));
+    }
+
+    public Guid AddCurve(Curve curve) => AddCurve(curve, null);
+    public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
+
+    public Guid AddPolyline(IEnumerable<Point3d> points) => AddPolyline(points, null);
+    public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes) => Add(new PolylineCurve(points), attributes);
+  }
+}
