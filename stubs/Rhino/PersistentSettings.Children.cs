@@ -5,19 +5,23 @@ namespace Rhino
 {
   public partial class PersistentSettings
   {
-    readonly Dictionary<string, PersistentSettings> m_children = new Dictionary<string, PersistentSettings>();
-
-    public string GetString(string key, string defaultValue) => Get(key, defaultValue);
-    public void SetString(string key, string value) => m_values[key] = value;
+    public string GetString(string key, string defaultValue) => Get(key, typeof(string), out var s) ? s : defaultValue;
+    public void SetString(string key, string value) => Set(key, typeof(string), value);
 
     public PersistentSettings AddChild(string key)
     {
-      lock (m_children)
+      lock (Children)
       {
-        if (!m_children.TryGetValue(key, out var child))
-          m_children[key] = child = new PersistentSettings();
+        if (!Children.TryGetValue(key, out var child))
+          Children[key] = child = new PersistentSettings(Parent, this, key);
         return child;
       }
+    }
+
+    public void DeleteChild(string key)
+    {
+      lock (Children) Children.Remove(key);
+      Service?.DeleteChild(this, key);
     }
   }
 }

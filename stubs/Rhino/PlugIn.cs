@@ -23,7 +23,7 @@ namespace Rhino.PlugIns
   {
     PersistentSettings m_settings;
 
-    public PersistentSettings Settings => m_settings ?? (m_settings = new PersistentSettings());
+    public PersistentSettings Settings => m_settings ?? (m_settings = new PersistentSettings(Id));
     public string Name => GetType().Assembly.GetName().Name;
     public Guid Id => GetType().Assembly.ManifestModule.ModuleVersionId;
 

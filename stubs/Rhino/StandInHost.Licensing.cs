@@ -17,7 +17,7 @@ namespace Rhino.Runtime
     public static Guid HostLicenseId { get; } = new Guid("6f0c1e52-93d8-4b7a-a41e-2c5b8d7e9f13");
     public const string HostKeyMask = ">AAAAA-AAAAA-AAAAA-AAAAA";
 
-    /// <summary>The licence client from ZooClient.dll beside the host, or null when there is none.</summary>
+    /// <summary>The licence client from ZooClient.dll beside the host (as the Mac host: from its platform's locator), or null.</summary>
     public static IZooClientUtilities ZooClient
     {
       get
@@ -25,7 +25,7 @@ namespace Rhino.Runtime
         if (!g_zoo_client_looked_for)
         {
           g_zoo_client_looked_for = true;
-          g_zoo_client = CreateFromAssemblyBeside<IZooClientUtilities>("ZooClient.dll");
+          g_zoo_client = ActAsMac ? HostUtils.GetPlatformService<IZooClientUtilities>() : CreateFromAssemblyBeside<IZooClientUtilities>("ZooClient.dll");
         }
         return g_zoo_client;
       }

@@ -23,7 +23,7 @@ namespace Rhino.Runtime
     {
       if (g_started) return;
       g_started = true;
-      EtoPlatform.Initialize();
+      if (ActAsMac) HostUtils.StartMacPlatform(); else EtoPlatform.Initialize();
       g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand() });
     }
 

@@ -29,8 +29,8 @@ namespace Rhino.UI.Runtime
 {
   public abstract class PlatformServiceProvider
   {
-    /// <summary>The host's platform services; the stand-in host has none, so callers take their fallbacks.</summary>
-    public static PlatformServiceProvider Service => null;
+    /// <summary>The host's platform services, set by the platform's start; without one, callers take their fallbacks.</summary>
+    public static PlatformServiceProvider Service { get; set; }
     public abstract Eto.Forms.Window GetEtoWindow(IntPtr windowHandle);
   }
 }

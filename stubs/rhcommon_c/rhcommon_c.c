@@ -80,3 +80,13 @@ print_info_array *RhinoPrintExportDialog_Show2(const uint16_t *title, bool expor
   pages->count = VIEW_COUNT;
   return pages;
 }
+
+/* The Mac platform layer's hook for the render-content UI holder: the native side keeps the managed function that
+ * makes a section holder, and would call it when a content editor needs one (nothing here does). */
+typedef void *(*create_ui_holder_proc)(void *parent);
+static create_ui_holder_proc g_create_ui_holder;
+
+void RHC_Rdk_UiHolder_SetPlatformCallbacks(create_ui_holder_proc createFromCpp)
+{
+  g_create_ui_holder = createFromCpp;
+}

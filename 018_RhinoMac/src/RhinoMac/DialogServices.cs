@@ -3,7 +3,7 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.Display;
 using Rhino.UI;
-using Rhino.UI.Dialogs;
+using static Rhino.UI.Dialogs;
 using Color = Eto.Drawing.Color;
 
 namespace RhinoMac

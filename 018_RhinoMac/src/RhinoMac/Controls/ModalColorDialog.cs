@@ -53,7 +53,7 @@ namespace RhinoMac.Controls
       return result;
     }
     
-    public override DialogResult ShowDialog(Window parent)
+    public override DialogResult ShowDialog(Eto.Forms.Window parent)
     {
       bool success = false;
       var assembly = GetType().Assembly;

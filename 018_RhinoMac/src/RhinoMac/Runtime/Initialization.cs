@@ -1,5 +1,4 @@
 using AppKit;
-using CoreText;
 using Eto;
 using Foundation;
 using Mindscape.Raygun4Net;

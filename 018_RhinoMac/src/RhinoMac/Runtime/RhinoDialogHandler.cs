@@ -95,7 +95,7 @@ namespace RhinoMac.Runtime
     {
       public uint DocumentSerialNumber { get; private set; }
 
-      public RhinoModalEventArgs(uint doc_serial_number, Window window, NSWindow nativeWindow, bool isModal = false, bool isSheet = false) :
+      public RhinoModalEventArgs(uint doc_serial_number, Eto.Forms.Window window, NSWindow nativeWindow, bool isModal = false, bool isSheet = false) :
         base(window, nativeWindow, isModal, isSheet)
       {
         DocumentSerialNumber = doc_serial_number;

@@ -1067,7 +1067,7 @@ namespace RhinoMac.Runtime
       try
       {
         preferences = RhinoUserDefaults;
-        var plistPath = KeyPrefixFromPlugInId(persistentSettings.Parent.PlugInId, KeyPrefixTypeFromSettings(persistentSettings), out _) + key;
+        var plistPath = PlistKeyFromPersistentSettings(persistentSettings).TrimEnd('.') + "." + key;
         preferences.RemoveObject(plistPath);
         preferences.Synchronize();
       }
