@@ -748,7 +748,7 @@ namespace Import_SVG
       int i, count = list.Count;
       for (i = 0; i < count; i++)
       {
-        var attribs = GetStackedSvgAttributes(list[i].Attributes);
+        var attribs = ReadSvgAttributes(list[i].Attributes);
         var list2 = ReadNode(list[i]);
         if (null != list2 && 0 < list2.Count && !String.IsNullOrEmpty(attribs.Id))
         {
@@ -1304,9 +1304,9 @@ namespace Import_SVG
                 onc.Points[0] = last_end_ctrl_point;
 
                 // The first control point is the reflection of the previous second control point,
-                // 2·P − C. For example, with P=(10,0) and C=(8,2) it becomes (12,-2). When no
-                // previous control point exists it falls back to the current point.
-                if (Point3d.Unset != last_start_ctrl_point)
+                // 2·P − C, when the previous command was C or S. For example, with P=(10,0) and
+                // C=(8,2) it becomes (12,-2). Otherwise it is the current point.
+                if (Point3d.Unset != last_start_ctrl_point && (0 < i || (0 < idx && 0 <= "CcSs".IndexOf(command_list[idx - 1].Command))))
                   onc.Points[1] = (Point3d)(2.0 * last_end_ctrl_point - last_start_ctrl_point);
                 else
                   onc.Points[1] = last_end_ctrl_point;
@@ -1390,16 +1390,19 @@ namespace Import_SVG
             case 't': // smooth quadratic curveto
             {
               int num_values = command_list[idx].Values.Count;
-              // T needs a previous control point to reflect. Unlike S, it does nothing when there
-              // is none.
-              if (!(Point3d.Unset != last_end_ctrl_point) || !(Point3d.Unset != last_start_ctrl_point) || 2 > num_values)
+              // As for S, the control point is the reflection of the previous one when the
+              // previous command was Q or T, and otherwise the current point.
+              if (!(Point3d.Unset != last_end_ctrl_point) || 2 > num_values)
                 break;
 
               for (int i = 0; i < num_values - 1; i += 2)
               {
                 var onc = new NurbsCurve(3, false, 3, 3);
                 onc.Points[0] = last_end_ctrl_point;
-                onc.Points[1] = (Point3d)(2.0 * last_end_ctrl_point - last_start_ctrl_point);
+                if (0 < i || (0 < idx && 0 <= "QqTt".IndexOf(command_list[idx - 1].Command)))
+                  onc.Points[1] = (Point3d)(2.0 * last_end_ctrl_point - last_start_ctrl_point);
+                else
+                  onc.Points[1] = last_end_ctrl_point;
 
                 var pt = new Point3d(command_list[idx].Values[i], -command_list[idx].Values[i + 1], 0);
                 if ('t' == (command_list[idx]).Command)
@@ -1587,8 +1590,8 @@ namespace Import_SVG
     // convert string to Color
     private Color ConvertColor(string str)
     {
-      // Accepts #rrggbb, #rgb and colour names. In the short form each digit is multiplied by 16,
-      // so #f00 gives 240 for red rather than 255. Hex digits that fail to parse become 0, and
+      // Accepts #rrggbb, #rgb and colour names. In the short form each digit is doubled, so #f00
+      // gives 255 for red. Hex digits that fail to parse become 0, and
       // "none", null or empty give black.
       if (!String.IsNullOrEmpty(str))
       {
@@ -1604,7 +1607,7 @@ namespace Import_SVG
           Int32.TryParse(str.Substring(1, 1), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out int r);
           Int32.TryParse(str.Substring(2, 1), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out int g);
           Int32.TryParse(str.Substring(3, 1), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out int b);
-          return Color.FromArgb(r * 16, g * 16, b * 16);
+          return Color.FromArgb(r * 17, g * 17, b * 17);
         }
         else if (0 != String.Compare("none", str, StringComparison.OrdinalIgnoreCase))
         {
@@ -2019,6 +2022,8 @@ namespace Import_SVG
       var attribs = new SvgAttributes();
       if (null == xmlAttribs || 0 >= xmlAttribs.Count)
         return attribs;
+      if (String.IsNullOrEmpty(nodeType))
+        nodeType = xmlAttribs[0].OwnerElement?.Name;
 
       int i, count = xmlAttribs.Count;
       for (i = 0; i < count; i++)
@@ -2160,13 +2165,13 @@ namespace Import_SVG
         else if (0.0 >= ry)
           ry = rx;
 
-        // The corner radius is capped at twice the width or height. This is a looser limit than
-        // half the side, so large radii can make the straight edges overlap.
-        if (attribs.Width * 2.0 < rx)
-          rx = attribs.Width * 2.0;
+        // The corner radius is capped at half the width or height, so the straight edges never
+        // overlap.
+        if (attribs.Width / 2.0 < rx)
+          rx = attribs.Width / 2.0;
 
-        if (attribs.Height * 2.0 < ry)
-          ry = attribs.Height * 2.0;
+        if (attribs.Height / 2.0 < ry)
+          ry = attribs.Height / 2.0;
 
         Rhino.Geometry.Point3d end_pt, start_pt = new Rhino.Geometry.Point3d(attribs.X + rx,
           -attribs.Y, 0);
@@ -2263,7 +2268,7 @@ namespace Import_SVG
         delimiters[0] = ':';
         string[] osubstrs = substrs[i].Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
         if (2 == osubstrs.Length)
-          SetSvgAttribute(ref attribs, osubstrs[0], osubstrs[1]);
+          SetSvgAttribute(ref attribs, osubstrs[0].Trim(), osubstrs[1].Trim());
       }
 
       return attribs;
@@ -2278,7 +2283,7 @@ namespace Import_SVG
 
       string full_style = nl[0].InnerText;
       char[] delimiters = { '\n', '\t' };
-      string[] styles = full_style.Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
+      string[] styles = full_style.Replace('\n', ' ').Replace('\t', ' ').Replace("}", "}\n").Split(delimiters, StringSplitOptions.RemoveEmptyEntries);
       count = styles.Length;
       for (i = 0; i < count; i++)
       {
@@ -2286,9 +2291,9 @@ namespace Import_SVG
         int close_idx = styles[i].IndexOf('}');
         if (0 <= open_idx && 0 <= close_idx && open_idx <= close_idx)
         {
-          // Each rule is expected on one line as "selector { declarations }". A duplicate selector
-          // makes Dictionary.Add throw.
-          m_style_list.Add(styles[i].Substring(0, open_idx++).Trim(),ReadSvgAttributesFromStyle(styles[i].Substring(open_idx, close_idx - open_idx).Trim()));
+          // Each rule ends at its '}' as "selector { declarations }". A selector given again
+          // replaces the earlier rule.
+          m_style_list[styles[i].Substring(0, open_idx++).Trim()] = ReadSvgAttributesFromStyle(styles[i].Substring(open_idx, close_idx - open_idx).Trim());
         }
       }
       return true;
@@ -2369,8 +2374,8 @@ namespace Import_SVG
       string style_name = !String.IsNullOrEmpty(attribs.FontFamily) ? String.Format("{0}_{1}", attribs.FontFamily, attribs.FontSize) : String.Format("Arial_{0}", attribs.FontSize);
 
       var align = TextHorizontalAlignment.Left;
-      // An anchor that contains "left" keeps left alignment. SVG's "start" and "end" match neither
-      // branch and also fall back to left.
+      // An anchor that contains "left" keeps left alignment. SVG's "end" aligns right like "right";
+      // "start" matches neither branch and falls back to left.
       if (!String.IsNullOrEmpty(attribs.TextAnchor) && 0 > attribs.TextAnchor.IndexOf("left", StringComparison.OrdinalIgnoreCase))
       {
         if (0 <= attribs.TextAnchor.IndexOf("middle", StringComparison.OrdinalIgnoreCase))
@@ -2378,7 +2383,7 @@ namespace Import_SVG
           style_name = String.Format(style_name + "_middle");
           align = TextHorizontalAlignment.Center;
         }
-        else if (0 <= attribs.TextAnchor.IndexOf("right", StringComparison.OrdinalIgnoreCase))
+        else if (0 <= attribs.TextAnchor.IndexOf("right", StringComparison.OrdinalIgnoreCase) || 0 <= attribs.TextAnchor.IndexOf("end", StringComparison.OrdinalIgnoreCase))
         {
           style_name = String.Format(style_name + "_right");
           align = TextHorizontalAlignment.Right;
@@ -2489,8 +2494,8 @@ namespace Import_SVG
     }
 
     /// <summary>
-    /// Places an instance of a block from defs. The x and y offset is not negated, unlike every
-    /// other coordinate here. A width or height of 0 means no scaling in that direction.
+    /// Places an instance of a block from defs. The y offset is negated like every other y here.
+    /// A width or height of 0 means no scaling in that direction.
     /// </summary>
     protected List<SvgRhinoObject> Read_use_Node(XmlNode node)
     {
@@ -2503,7 +2508,7 @@ namespace Import_SVG
         var def = m_rhino_doc.InstanceDefinitions.Find(attribs.Xlink.Substring(1));
         if (null != def)
         {
-          var translate_xform = Rhino.Geometry.Transform.Translation(attribs.X, attribs.Y, 0);
+          var translate_xform = Rhino.Geometry.Transform.Translation(attribs.X, -attribs.Y, 0);
           var scale_xform =
             Rhino.Geometry.Transform.Scale(Rhino.Geometry.Plane.WorldXY,
               (0 == attribs.Width) ? 1.0 : attribs.Width, (0 == attribs.Height) ? 1 : attribs.Height, 1);

@@ -33,6 +33,9 @@ namespace Rhino.DocObjects
     Surface = 8,
     Brep = 0x10,
     Mesh = 0x20,
+    Annotation = 0x200,
+    InstanceReference = 0x1000,
+    Hatch = 0x10000,
     AnyObject = 0xFFFFFFFF
   }
 

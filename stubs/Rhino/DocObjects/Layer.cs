@@ -1,7 +1,7 @@
 // Stand-in for the host's layer (Rhino.DocObjects.Layer).
 namespace Rhino.DocObjects
 {
-  public class Layer
+  public partial class Layer
   {
     public string Name { get; set; }
     public int Index { get; internal set; }

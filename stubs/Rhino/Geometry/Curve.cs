@@ -1,5 +1,5 @@
 // Stand-in for the host's curve base (Rhino.Geometry.Curve): each curve gives its parameter interval and its point at
-// a parameter; ends, closedness, length and closest points are worked out from those by dense sampling.
+// a parameter; ends, closedness, length and closest points are worked out from those (samples, quadrature).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,12 +30,23 @@ namespace Rhino.Geometry
     public abstract Curve DuplicateCurve();
     public override GeometryBase Duplicate() => DuplicateCurve();
 
+    static readonly double[] g_gauss_x = { -0.906179845938664, -0.5384693101056831, 0.0, 0.5384693101056831, 0.906179845938664 };
+    static readonly double[] g_gauss_w = { 0.2369268850561891, 0.4786286704993665, 0.5688888888888889, 0.4786286704993665, 0.2369268850561891 };
+
+    /// <summary>Five-point Gauss-Legendre between samples, the speed taken from central differences.</summary>
     public double GetLength()
     {
-      var points = SamplePoints();
+      var ts = SampleParameters().ToList();
       var length = 0.0;
-      for (var i = 1; i < points.Count; i++)
-        length += points[i - 1].DistanceTo(points[i]);
+      for (var i = 1; i < ts.Count; i++)
+      {
+        double half = (ts[i] - ts[i - 1]) / 2, mid = (ts[i] + ts[i - 1]) / 2, h = half * 1e-4;
+        for (var k = 0; k < 5; k++)
+        {
+          var t = mid + half * g_gauss_x[k];
+          length += g_gauss_w[k] * half * Evaluate(t + h).DistanceTo(Evaluate(t - h)) / (2 * h);
+        }
+      }
       return length;
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the host's line curve (Rhino.Geometry.LineCurve), parameterized from 0 to 1.
 namespace Rhino.Geometry
 {
-  public class LineCurve : Curve
+  public partial class LineCurve : Curve
   {
     Line m_line;
 

@@ -24,6 +24,7 @@ namespace Rhino.Geometry
     public static bool operator !=(Point3d a, Point3d b) => !(a == b);
     public static implicit operator Point3d(Point3f p) => new Point3d(p);
     public static explicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
+    public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
     public override bool Equals(object obj) => obj is Point3d p && p == this;
     public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() ^ Z.GetHashCode();
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);

@@ -4,7 +4,7 @@ using System;
 
 namespace Rhino.Geometry
 {
-  public struct Transform
+  public partial struct Transform
   {
     public double M00, M01, M02, M03;
     public double M10, M11, M12, M13;

@@ -13,7 +13,7 @@ namespace Rhino
 
 namespace Rhino.DocObjects.Tables
 {
-  public class LayerTable
+  public partial class LayerTable
   {
     readonly List<Layer> m_layers = new List<Layer> { new Layer { Name = "Default" } };
     internal LayerTable() { }

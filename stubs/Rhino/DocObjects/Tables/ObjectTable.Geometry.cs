@@ -15,8 +15,9 @@ namespace Rhino.DocObjects.Tables
       return Add(new RhinoObject(m_doc, geometry.Duplicate(), attributes?.Duplicate()));
     }
 
-    public Guid AddCurve(Curve curve) => AddCurve(curve, null);
     public Guid AddCurve(Curve curve, ObjectAttributes attributes) => Add(curve, attributes);
+
+    public Guid AddLine(Line line, ObjectAttributes attributes) => Add(new LineCurve(line), attributes);
 
     public Guid AddPolyline(IEnumerable<Point3d> points) => AddPolyline(points, null);
     public Guid AddPolyline(IEnumerable<Point3d> points, ObjectAttributes attributes) => Add(new PolylineCurve(points), attributes);

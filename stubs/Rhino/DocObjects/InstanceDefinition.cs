@@ -1,0 +1,96 @@
+// Stand-in for the host's block definitions and instances (Rhino.DocObjects.InstanceDefinition, InstanceObject,
+// Rhino.Geometry.InstanceReferenceGeometry), the document's definition table and the objects table's instances. A
+// definition keeps its geometry as given, as objects outside the objects table.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Geometry;
+
+namespace Rhino.Geometry
+{
+  public partial class InstanceReferenceGeometry : GeometryBase
+  {
+    public InstanceReferenceGeometry(Guid instanceDefinitionId, Transform transform) { ParentIdefId = instanceDefinitionId; Xform = transform; }
+    public Guid ParentIdefId { get; }
+    public Transform Xform { get; }
+    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.InstanceReference;
+    public override GeometryBase Duplicate() => new InstanceReferenceGeometry(ParentIdefId, Xform);
+  }
+}
+
+namespace Rhino.DocObjects
+{
+  public partial class InstanceDefinition
+  {
+    internal RhinoObject[] m_objects;
+    public Guid Id { get; } = Guid.NewGuid();
+    public string Name { get; internal set; }
+    public string Description { get; internal set; }
+    public int Index { get; internal set; }
+    public RhinoObject[] GetObjects() => (RhinoObject[])m_objects.Clone();
+  }
+
+  public partial class InstanceObject : RhinoObject
+  {
+    internal InstanceObject(RhinoDoc doc, InstanceReferenceGeometry geometry, ObjectAttributes attributes) : base(doc, geometry, attributes) { }
+    public InstanceDefinition InstanceDefinition => Document.InstanceDefinitions.FirstOrDefault(d => d.Id == ((InstanceReferenceGeometry)Geometry).ParentIdefId);
+    public Transform InstanceXform => ((InstanceReferenceGeometry)Geometry).Xform;
+  }
+}
+
+namespace Rhino.DocObjects.Tables
+{
+  public partial class InstanceDefinitionTable : IEnumerable<InstanceDefinition>
+  {
+    readonly RhinoDoc m_doc;
+    readonly List<InstanceDefinition> m_definitions = new List<InstanceDefinition>();
+    internal InstanceDefinitionTable(RhinoDoc doc) { m_doc = doc; }
+
+    public int Count => m_definitions.Count;
+    public InstanceDefinition this[int index] => m_definitions[index];
+
+    /// <summary>The new definition's index, or -1 when the name is taken or there is no geometry.</summary>
+    public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
+    {
+      var geometry_list = geometry.ToList();
+      var attribute_list = attributes?.ToList() ?? new List<ObjectAttributes>();
+      if (geometry_list.Count == 0 || Find(name) != null)
+        return -1;
+      var definition = new InstanceDefinition { Name = name, Description = description, Index = m_definitions.Count };
+      definition.m_objects = geometry_list.Select((g, i) =>
+        new RhinoObject(m_doc, g.Duplicate(), i < attribute_list.Count ? attribute_list[i]?.Duplicate() : null)).ToArray();
+      m_definitions.Add(definition);
+      return definition.Index;
+    }
+
+    public InstanceDefinition Find(string instanceDefinitionName) =>
+      m_definitions.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
+
+    public int InstanceDefinitionIndex(Guid instanceId, bool ignoreDeletedInstanceDefinitions) =>
+      m_definitions.FindIndex(d => d.Id == instanceId);
+
+    public IEnumerator<InstanceDefinition> GetEnumerator() => m_definitions.GetEnumerator();
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+  }
+
+  public partial class ObjectTable
+  {
+    /// <summary>An instance of the definition at the index, placed by the transform; Guid.Empty for no definition.</summary>
+    public Guid AddInstanceObject(int instanceDefinitionIndex, Transform instanceXform, ObjectAttributes attributes)
+    {
+      var definitions = m_doc.InstanceDefinitions;
+      if (instanceDefinitionIndex < 0 || instanceDefinitionIndex >= definitions.Count)
+        return Guid.Empty;
+      return Add(new InstanceObject(m_doc, new InstanceReferenceGeometry(definitions[instanceDefinitionIndex].Id, instanceXform), attributes?.Duplicate()));
+    }
+  }
+}
+
+namespace Rhino
+{
+  public partial class RhinoDoc
+  {
+    DocObjects.Tables.InstanceDefinitionTable m_instance_definitions;
+    public DocObjects.Tables.InstanceDefinitionTable InstanceDefinitions => m_instance_definitions ?? (m_instance_definitions = new DocObjects.Tables.InstanceDefinitionTable(this));
+  }
+}
