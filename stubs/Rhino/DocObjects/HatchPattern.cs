@@ -1,6 +1,4 @@
 // Stand-in for the host's hatch patterns (Rhino.DocObjects.HatchPattern) and the document's hatch pattern table.
-using System.Collections.Generic;
-
 namespace Rhino.DocObjects
 {
   public enum HatchPatternFillType
@@ -10,30 +8,18 @@ namespace Rhino.DocObjects
     Gradient = 2
   }
 
-  public partial class HatchPattern
+  public partial class HatchPattern : ModelComponent
   {
-    public string Name { get; set; }
     public HatchPatternFillType FillType { get; set; }
-    public int Index { get; internal set; } = -1;
   }
 }
 
 namespace Rhino.DocObjects.Tables
 {
-  public partial class HatchPatternTable
+  public partial class HatchPatternTable : RhinoDocCommonTable<HatchPattern>
   {
-    readonly List<HatchPattern> m_patterns = new List<HatchPattern>();
     internal HatchPatternTable() { }
-
-    public int Count => m_patterns.Count;
-    public HatchPattern this[int index] => m_patterns[index];
-
-    public int Add(HatchPattern pattern)
-    {
-      pattern.Index = m_patterns.Count;
-      m_patterns.Add(pattern);
-      return pattern.Index;
-    }
+    public int Add(HatchPattern pattern) => Append(pattern);
   }
 }
 

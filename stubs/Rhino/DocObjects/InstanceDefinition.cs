@@ -20,13 +20,10 @@ namespace Rhino.Geometry
 
 namespace Rhino.DocObjects
 {
-  public partial class InstanceDefinition
+  public partial class InstanceDefinition : ModelComponent
   {
     internal RhinoObject[] m_objects;
-    public Guid Id { get; } = Guid.NewGuid();
-    public string Name { get; internal set; }
     public string Description { get; internal set; }
-    public int Index { get; internal set; }
     public RhinoObject[] GetObjects() => (RhinoObject[])m_objects.Clone();
   }
 
@@ -40,14 +37,10 @@ namespace Rhino.DocObjects
 
 namespace Rhino.DocObjects.Tables
 {
-  public partial class InstanceDefinitionTable : IEnumerable<InstanceDefinition>
+  public partial class InstanceDefinitionTable : RhinoDocCommonTable<InstanceDefinition>
   {
     readonly RhinoDoc m_doc;
-    readonly List<InstanceDefinition> m_definitions = new List<InstanceDefinition>();
     internal InstanceDefinitionTable(RhinoDoc doc) { m_doc = doc; }
-
-    public int Count => m_definitions.Count;
-    public InstanceDefinition this[int index] => m_definitions[index];
 
     /// <summary>The new definition's index, or -1 when the name is taken or there is no geometry.</summary>
     public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
@@ -56,21 +49,16 @@ namespace Rhino.DocObjects.Tables
       var attribute_list = attributes?.ToList() ?? new List<ObjectAttributes>();
       if (geometry_list.Count == 0 || Find(name) != null)
         return -1;
-      var definition = new InstanceDefinition { Name = name, Description = description, Index = m_definitions.Count };
+      var definition = new InstanceDefinition { Name = name, Description = description };
       definition.m_objects = geometry_list.Select((g, i) =>
         new RhinoObject(m_doc, g.Duplicate(), i < attribute_list.Count ? attribute_list[i]?.Duplicate() : null)).ToArray();
-      m_definitions.Add(definition);
-      return definition.Index;
+      return Append(definition);
     }
 
-    public InstanceDefinition Find(string instanceDefinitionName) =>
-      m_definitions.FirstOrDefault(d => string.Equals(d.Name, instanceDefinitionName, StringComparison.OrdinalIgnoreCase));
+    public InstanceDefinition Find(string instanceDefinitionName) => FindName(instanceDefinitionName);
 
     public int InstanceDefinitionIndex(Guid instanceId, bool ignoreDeletedInstanceDefinitions) =>
-      m_definitions.FindIndex(d => d.Id == instanceId);
-
-    public IEnumerator<InstanceDefinition> GetEnumerator() => m_definitions.GetEnumerator();
-    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+      this.FirstOrDefault(d => d.Id == instanceId)?.Index ?? -1;
   }
 
   public partial class ObjectTable

@@ -1,9 +1,7 @@
 // Stand-in for the host's layer (Rhino.DocObjects.Layer).
 namespace Rhino.DocObjects
 {
-  public partial class Layer
+  public partial class Layer : ModelComponent
   {
-    public string Name { get; set; }
-    public int Index { get; internal set; }
   }
 }
