@@ -1,5 +1,5 @@
-// Stand-in for the host's file I/O types: file type lists and read/write options (Rhino.PlugIns), and the PLY writer the
-// host provides to plug-ins, which writes real PLY files.
+// Stand-in for the host's file I/O types: file type lists and read options (Rhino.PlugIns), write options and the PLY
+// writer the host provides to plug-ins, which writes real PLY files (Rhino.FileIO).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -15,6 +15,9 @@ namespace Rhino.PlugIns
   public class FileTypeList
   {
     internal readonly List<(string Description, string[] Extensions, bool ShowOptionsButton)> Types = new List<(string, string[], bool)>();
+
+    public FileTypeList() { }
+    public FileTypeList(string description, string extension) { AddFileType(description, extension); }
 
     public int AddFileType(string description, string extension) => AddFileType(description, extension, false);
     public int AddFileType(string description, string extension, bool showOptionsButtonInFileDialog)
@@ -36,12 +39,6 @@ namespace Rhino.PlugIns
     internal int IndexOf(string extension) => Types.FindIndex(t => t.Extensions.Any(e => string.Equals(e.TrimStart('.'), extension.TrimStart('.'), StringComparison.OrdinalIgnoreCase)));
   }
 
-  public class FileWriteOptions
-  {
-    public bool SuppressDialogBoxes { get; set; }
-    public bool WriteSelectedObjectsOnly { get; set; }
-  }
-
   public class FileReadOptions
   {
     public bool BatchMode { get; set; }
@@ -51,6 +48,12 @@ namespace Rhino.PlugIns
 
 namespace Rhino.FileIO
 {
+  public class FileWriteOptions
+  {
+    public bool SuppressDialogBoxes { get; set; }
+    public bool WriteSelectedObjectsOnly { get; set; }
+  }
+
   public class FilePlyWriteOptions
   {
     public FilePlyWriteOptions(FileWriteOptions options) { WriteOptions = options; }
