@@ -233,7 +233,7 @@ namespace MeshUtilities
         {
             if (ClosestPoint.IsValid)
             {
-                e.Display.DrawPoint(ClosestPoint, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+                e.Display.DrawPoint(ClosestPoint, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
                 if(_bevellers!=null)
                 {
                     foreach(var beveller in _bevellers.Values)

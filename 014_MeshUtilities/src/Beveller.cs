@@ -11,7 +11,6 @@ using Rhino.DocObjects;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;
-using MeshEditingTools;
 
 namespace MeshUtilities
 {

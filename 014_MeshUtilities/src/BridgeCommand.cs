@@ -45,7 +45,7 @@ namespace MeshUtilities
       while(true)
       {
         MeshSubObjectSelection selection = null;
-        var rc = MeshUtilities.Utilities.GetMeshEdges(doc, mode, "Select edges to bridge", ref selection, true, true, true);
+        var rc = MeshUtilities.Utilities.GetMeshEdges(doc, mode, ref selection, new Utilities.GetMeshEdgesParameters { Prompt = "Select edges to bridge", OnlyManifold = true, OnlyNaked = true, AllowPreSelection = true });
         if (rc != Rhino.Input.GetResult.Object)
           return Rhino.Commands.Result.Cancel;
         bridger = new EdgeBridger(doc, selection);
@@ -135,7 +135,7 @@ namespace MeshUtilities
             // Failure.
             if (rc == GetResult.Nothing)
             {
-              mesh = bridger.BridgeMesh;
+              mesh = Geometry.GetMesh(bridger.BridgeMesh);
               bridgeTopVertices = bridger.BridgeTopVertices;
             }
             else
@@ -186,7 +186,7 @@ namespace MeshUtilities
           double weldAngleRad = weldAngle.CurrentValue / 180.0 * Math.PI;
           // orient bridge mesh outward so that when it is added to doc, and
           // added to other mesh faces are consistent, and the weld normals are correct
-          MeshUtilities.MeshFaceAutoOrient.Orient(mesh, 0);
+          MeshUtilities.MeshFaceAutoOrient.Orient(new MeshGeometry(mesh), 0);
 
           // make sure face and vertex normals are recomputed
           mesh.FaceNormals.ComputeFaceNormals();
@@ -215,7 +215,7 @@ namespace MeshUtilities
               joinTarget.FaceNormals.Clear();
             // Only the bridge faces are reoriented, so they line up with the appended source
             // faces.
-            MeshUtilities.MeshFaceAutoOrient.Orient(joinTarget, Utilities.ListFromRange(0, mesh.Faces.Count-1));
+            MeshUtilities.MeshFaceAutoOrient.Orient(new MeshGeometry(joinTarget), Utilities.ListFromRange(0, mesh.Faces.Count-1));
             MeshWelder welder = new MeshWelder(joinTarget, Utilities.ListFromRange(0, mesh.Faces.Count-1), weldAngleRad);
             welder.Execute();
             if (doc.Objects.AddMesh(joinTarget) == Guid.Empty)

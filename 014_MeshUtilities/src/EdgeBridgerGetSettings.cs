@@ -38,7 +38,7 @@ namespace MeshUtilities
       // The bridge is rebuilt on every redraw so the preview follows the latest Segments,
       // Smoothness and clicked points.
       _edgeBridger.Process();
-      Mesh mesh = _edgeBridger.BridgeMesh;
+      Mesh mesh = Geometry.GetMesh(_edgeBridger.BridgeMesh);
       if (mesh != null)
         e.Display.DrawMeshWires(mesh, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
       foreach (Point3d p in _edgeBridger.ControlPoints)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rhino;
 using Rhino.Geometry;
 
 namespace MeshUtilities
@@ -143,6 +144,7 @@ namespace MeshUtilities
     /// Each instance holds one ring, so only ring index 0 is answered by the members below.
     /// </summary>
     public int EdgeRingCount { get { return 1; } } // always 1 in current implementation
+    public List<int> EdgeRingEdgeCounts { get { return new List<int> { RingEdgeIndices.Count }; } }
     public bool IsEdgeRingEdgeIndex(int edgeRingIndex, int edgeIndex, ref int connectedVertexIndex)
     {
       if (0 == edgeRingIndex)

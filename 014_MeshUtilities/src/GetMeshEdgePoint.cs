@@ -123,7 +123,7 @@ namespace MeshUtilities
     {
       if ( ClosestPoint.IsValid )
       {
-        e.Display.DrawPoint(ClosestPoint, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+        e.Display.DrawPoint(ClosestPoint, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
       }
     }
 

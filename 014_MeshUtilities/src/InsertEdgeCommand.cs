@@ -172,12 +172,12 @@ namespace MeshUtilities
           {
             foreach (var l in _edgeFormation.EdgeRingChainLines(i, ProportionalOffset, offset, topVertexIndex))
             {
-              e.Display.DrawLine(l, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+              e.Display.DrawLine(l, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
             }
           }
         }
 
-        e.Display.DrawPoint(ClosestPoint, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+        e.Display.DrawPoint(ClosestPoint, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
       }
     }
 
@@ -335,16 +335,16 @@ namespace MeshUtilities
         getEdgeFormation.DeselectAllBeforePostSelect = true;
         getEdgeFormation.EnableUnselectObjectsOnExit(false);
 
-        OptionToggle ringLoopToggle = new OptionToggle(command == EEdgeFormationType.Loop || command == EEdgeFormationType.LoopRange, "Ring", "Loop");
+        OptionToggle ringLoopToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.LoopRange, "Ring", "Loop");
         getEdgeFormation.AddOptionToggle("Type", ref ringLoopToggle);
-        OptionToggle fullRangeToggle = new OptionToggle(command == EEdgeFormationType.Loop || command == EEdgeFormationType.RingFull, "Range", "Full");
+        OptionToggle fullRangeToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.RingFull, "Range", "Full");
         getEdgeFormation.AddOptionToggle("Mode", ref fullRangeToggle);
 
         while (true)
         {
           getEdgeFormation.Type = command;
           doc.Views.Redraw();
-          if (command == EEdgeFormationType.Loop)
+          if (command == EEdgeFormationType.LoopFull)
             getEdgeFormation.SetCommandPrompt("Select edge from loop");
           else if (command == EEdgeFormationType.LoopRange)
             getEdgeFormation.SetCommandPrompt("Select edges from both ends in loop range");
@@ -366,7 +366,7 @@ namespace MeshUtilities
           if (result == GetResult.Option)
           {
             if (ringLoopToggle.CurrentValue)
-              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.Loop : EEdgeFormationType.LoopRange);
+              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.LoopFull : EEdgeFormationType.LoopRange);
             else
               command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.RingFull : EEdgeFormationType.RingRange);
             InsertEdgeCommandSettings.Instance.FormationType = command;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rhino;
 using Rhino.Geometry;
 
 namespace MeshUtilities

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Rhino;
 using Rhino.Geometry;
 
 namespace MeshUtilities
@@ -73,6 +74,13 @@ namespace MeshUtilities
         public int GetEdgeIndex(int tvi0, int tvi1)
         {
             return Mesh.TopologyEdges.GetEdgeIndex(tvi0, tvi1);
+        }
+
+        public int GetEdgeIndex(int tvi0, int tvi1, out bool sameOrientation)
+        {
+            int edgeIndex = GetEdgeIndex(tvi0, tvi1);
+            sameOrientation = edgeIndex >= 0 && Mesh.TopologyEdges.GetTopologyVertices(edgeIndex).I == tvi0;
+            return edgeIndex;
         }
         
         public bool IsValidEdgeId(int edgeId)

@@ -4,7 +4,6 @@ using System.Linq;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using Rhino.Geometry.Topology;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Display;

@@ -74,7 +74,7 @@ namespace MeshUtilities
         NgonMeshEdge nextNgonMeshEdge = seedNgonMeshEdge;
         while (true)
         {
-          NgonMeshEdge previousNgonMeshEdge = nextNgonMeshEdge.Prev(cornerAngleTolDeg);
+          previousNgonMeshEdge = nextNgonMeshEdge.Prev(cornerAngleTolDeg);
           if (previousNgonMeshEdge == null)
             break;
           if (previousNgonMeshEdge.StartTopVertexIndex == seedNgonMeshEdge.StartTopVertexIndex &&

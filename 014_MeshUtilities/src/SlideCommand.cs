@@ -39,7 +39,7 @@ namespace MeshUtilities
       }
       MeshSubObjectSelection selection = null;
       // Slide edge selection takes its getter settings from SlideCommandSettings.
-      var rc = Utilities.GetMeshEdges(doc, mode, "Select edges to slide", ref selection, true, false, true, SlideCommandSettings.Instance.GetMeshEdgesSettings);
+      var rc = Utilities.GetMeshEdges(doc, mode, ref selection, new Utilities.GetMeshEdgesParameters { Prompt = "Select edges to slide", OnlyManifold = true, OnlyNaked = false, AllowPreSelection = true, GetMeshEdgesSettings = SlideCommandSettings.Instance.GetMeshEdgesSettings });
       if (rc != Rhino.Input.GetResult.Object)
         return Rhino.Commands.Result.Cancel;
 

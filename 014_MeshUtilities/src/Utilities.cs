@@ -1319,6 +1319,11 @@ namespace MeshUtilities
         return true;
       }
 
+      internal static bool IsWeldedEdge(Mesh mesh, int eid)
+      {
+        return IsWeldedEdge(mesh, eid, false);
+      }
+
       internal static bool IsWeldedEdge(Mesh mesh, int eid, bool allowHaldUnweld)
       {
         var vis = new List<int>[] { new List<int>(), new List<int>() };
@@ -1861,6 +1866,16 @@ namespace MeshUtilities
       internal static void IncludeIfValid(List<int> list, int value)
       {
         if (value >= 0 && !list.Contains(value)) list.Add(value);
+      }
+
+      /// <summary>
+      /// A copy of the edge points ordered by distance from the given point, nearest first.
+      /// </summary>
+      internal static List<MeshEdgePoint> SortedList(List<MeshEdgePoint> points, Point3d from)
+      {
+        var sorted = new List<MeshEdgePoint>(points);
+        sorted.Sort((a, b) => a.Point.DistanceTo(from).CompareTo(b.Point.DistanceTo(from)));
+        return sorted;
       }
 
       internal static List<int> ListFromRange(int start, int end)

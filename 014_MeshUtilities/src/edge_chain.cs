@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Rhino.Geometry;
-using Rhino.Geometry.Topology;
 
 namespace MeshUtilities
 {

@@ -33,6 +33,10 @@ namespace Rhino.DocObjects
     Surface = 8,
     Brep = 0x10,
     Mesh = 0x20,
+    SubD = 0x40000,
+    MeshVertex = 0x01000000,
+    MeshEdge = 0x02000000,
+    MeshFace = 0x04000000,
     AnyObject = 0xFFFFFFFF
   }
 
@@ -52,7 +56,7 @@ namespace Rhino.DocObjects
       Id = Guid.NewGuid();
     }
 
-    public Guid Id { get; }
+    public Guid Id { get; internal set; }
     public RhinoDoc Document { get; }
     public GeometryBase Geometry { get; internal set; }
     public ObjectAttributes Attributes { get; internal set; }
@@ -60,7 +64,7 @@ namespace Rhino.DocObjects
     public bool IsDeleted { get; internal set; }
     internal bool Selected { get; set; }
     public int IsSelected(bool checkSubObjects) => Selected ? 2 : 0;
-    public int Select(bool on) { Selected = on; return on ? 1 : 0; }
+    public int Select(bool on) { Selected = on; if (!on) ClearSubSelection(); return on ? 1 : 0; }
   }
 
   public class MeshObject : RhinoObject
@@ -97,7 +101,7 @@ namespace Rhino.DocObjects.Tables
     public int UnselectAll()
     {
       var n = 0;
-      foreach (var o in this.Where(o => o.Selected)) { o.Select(false); n++; }
+      foreach (var o in this.Where(o => o.Selected || o.HasSubSelection)) { o.Select(false); n++; }
       return n;
     }
 

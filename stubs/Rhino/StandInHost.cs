@@ -156,10 +156,10 @@ namespace Rhino.Runtime
       public override string EnglishName => "SelId";
       protected override Result RunCommand(RhinoDoc doc, RunMode mode)
       {
+        // An id selects the object; "<id>/f3", "/e3", "/v3" selects that part of a mesh.
         var text = GetText("Object id to select");
-        var obj = Guid.TryParse(text?.Trim('<', '>'), out var id) ? doc.Objects.FindId(id) : null;
-        if (obj == null) return Result.Nothing;
-        obj.Select(true);
+        if (text == null || !DocObjects.ObjRef.TryParse(doc, text, out var obj, out var part) || obj == null) return Result.Nothing;
+        obj.SelectSubObject(part, true, true);
         return Result.Success;
       }
     }

@@ -1,7 +1,7 @@
 // Stand-in for the host's line segment (Rhino.Geometry.Line).
 namespace Rhino.Geometry
 {
-  public struct Line
+  public partial struct Line
   {
     public Point3d From, To;
     public Line(Point3d from, Point3d to) { From = from; To = to; }

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using Rhino.Geometry.Collections;
 
 namespace Rhino.Geometry
 {
@@ -18,7 +19,7 @@ namespace Rhino.Geometry
     public static MeshingParameters Default => new MeshingParameters();
   }
 
-  public struct MeshFace
+  public partial struct MeshFace
   {
     public int A, B, C, D;
     public MeshFace(int a, int b, int c) { A = a; B = b; C = c; D = c; }
@@ -31,8 +32,8 @@ namespace Rhino.Geometry
   {
     public Mesh()
     {
-      Vertices = new MeshVertexList();
-      Faces = new MeshFaceList();
+      Vertices = new MeshVertexList { Owner = this };
+      Faces = new MeshFaceList { Owner = this };
       Normals = new MeshVertexNormalList(this);
       VertexColors = new MeshVertexColorList();
     }
@@ -55,6 +56,7 @@ namespace Rhino.Geometry
     public void Append(Mesh other)
     {
       var offset = Vertices.Count;
+      var face_offset = Faces.Count;
       foreach (var v in other.Vertices) Vertices.Add(v.X, v.Y, v.Z);
       foreach (var f in other.Faces) Faces.AddFace(f.A + offset, f.B + offset, f.C + offset, f.D + offset);
       // Per-vertex data stays only when both meshes have it.
@@ -66,15 +68,19 @@ namespace Rhino.Geometry
         foreach (var c in other.VertexColors) VertexColors.Add(c);
       else
         VertexColors.Clear();
+      AppendParts(other, offset, face_offset);
     }
   }
+}
 
-  public class MeshVertexList : IEnumerable<Point3f>
+namespace Rhino.Geometry.Collections
+{
+  public partial class MeshVertexList : IEnumerable<Point3f>
   {
     readonly List<Point3f> m_list = new List<Point3f>();
-    public int Count => m_list.Count;
-    public Point3f this[int index] { get => m_list[index]; set => m_list[index] = value; }
-    public int Add(float x, float y, float z) { m_list.Add(new Point3f(x, y, z)); return m_list.Count - 1; }
+    public int Count { get => m_list.Count; set => SetCount(value); }
+    public Point3f this[int index] { get => m_list[index]; set { m_list[index] = value; Version++; } }
+    public int Add(float x, float y, float z) { m_list.Add(new Point3f(x, y, z)); Version++; return m_list.Count - 1; }
     public int Add(double x, double y, double z) => Add((float)x, (float)y, (float)z);
     public int Add(Point3d p) => Add(p.X, p.Y, p.Z);
     public int Add(Point3f p) => Add(p.X, p.Y, p.Z);
@@ -83,19 +89,19 @@ namespace Rhino.Geometry
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
-  public class MeshFaceList : IEnumerable<MeshFace>
+  public partial class MeshFaceList : IEnumerable<MeshFace>
   {
     readonly List<MeshFace> m_list = new List<MeshFace>();
-    public int Count => m_list.Count;
-    public MeshFace this[int index] { get => m_list[index]; set => m_list[index] = value; }
-    public int AddFace(MeshFace face) { m_list.Add(face); return m_list.Count - 1; }
+    public int Count { get => m_list.Count; set => SetCount(value); }
+    public MeshFace this[int index] { get => m_list[index]; set { m_list[index] = value; Version++; } }
+    public int AddFace(MeshFace face) { m_list.Add(face); Version++; return m_list.Count - 1; }
     public int AddFace(int a, int b, int c) => AddFace(new MeshFace(a, b, c));
     public int AddFace(int a, int b, int c, int d) => AddFace(new MeshFace(a, b, c, d));
     public IEnumerator<MeshFace> GetEnumerator() => m_list.GetEnumerator();
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
-  public class MeshVertexNormalList : IEnumerable<Vector3f>
+  public partial class MeshVertexNormalList : IEnumerable<Vector3f>
   {
     readonly Mesh m_mesh;
     readonly List<Vector3f> m_list = new List<Vector3f>();
@@ -134,7 +140,7 @@ namespace Rhino.Geometry
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
-  public class MeshVertexColorList : IEnumerable<Color>
+  public partial class MeshVertexColorList : IEnumerable<Color>
   {
     readonly List<Color> m_list = new List<Color>();
     public int Count => m_list.Count;

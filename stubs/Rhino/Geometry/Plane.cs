@@ -1,7 +1,7 @@
 // Stand-in for the host's plane (Rhino.Geometry.Plane): an origin and three unit axes.
 namespace Rhino.Geometry
 {
-  public struct Plane
+  public partial struct Plane
   {
     public Point3d Origin;
     public Vector3d XAxis, YAxis, ZAxis;

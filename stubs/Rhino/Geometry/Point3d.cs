@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Rhino.Geometry
 {
-  public struct Point3d
+  public partial struct Point3d
   {
     public double X, Y, Z;
     public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -29,7 +29,7 @@ namespace Rhino.Geometry
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Vector3d
+  public partial struct Vector3d
   {
     public double X, Y, Z;
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -63,7 +63,7 @@ namespace Rhino.Geometry
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Point3f
+  public partial struct Point3f
   {
     public float X, Y, Z;
     public Point3f(float x, float y, float z) { X = x; Y = y; Z = z; }
@@ -71,7 +71,7 @@ namespace Rhino.Geometry
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Vector3f
+  public partial struct Vector3f
   {
     public float X, Y, Z;
     public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }

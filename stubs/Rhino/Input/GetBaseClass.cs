@@ -134,7 +134,7 @@ namespace Rhino.Input.Custom
         default: return Commands.Result.Success;
       }
     }
-    public void Dispose() { }
+    public void Dispose() { Dispose(true); }
 
     /// <summary>
     /// Reads typed words until one answers the prompt. <paramref name="parse"/> is the getter's own reading of a
@@ -157,6 +157,10 @@ namespace Rhino.Input.Custom
         }
         if (TryOption(bare))
           return m_result = GetResult.Option;
+        if (m_accept_undo && bare.Equals("Undo", StringComparison.OrdinalIgnoreCase))
+          return m_result = GetResult.Undo;
+        if (word.StartsWith("'") && RunTransparentCommand(word))
+          continue;
         var rc = parse?.Invoke(word);
         if (rc.HasValue)
           return m_result = rc.Value;
@@ -165,6 +169,8 @@ namespace Rhino.Input.Custom
           m_number = number;
           return m_result = GetResult.Number;
         }
+        if (RunTransparentCommand(word))
+          continue;
         RhinoApp.WriteLine("Unknown answer: {0}", word);
       }
     }

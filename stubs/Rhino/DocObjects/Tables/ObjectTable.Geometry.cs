@@ -12,7 +12,7 @@ namespace Rhino.DocObjects.Tables
     {
       if (geometry is Mesh mesh)
         return AddMesh(mesh, attributes);
-      return Add(new RhinoObject(m_doc, geometry.Duplicate(), attributes?.Duplicate()));
+      return Add(NewObject(geometry.Duplicate(), attributes?.Duplicate()));
     }
 
     public Guid AddCurve(Curve curve) => AddCurve(curve, null);
