@@ -18,32 +18,9 @@ namespace Rhino
     public static event EventHandler<DocumentEventArgs> NewDocument;
   }
 
-  public class DocumentEventArgs : EventArgs
-  {
-    internal DocumentEventArgs(RhinoDoc doc) { Document = doc; }
-    public RhinoDoc Document { get; }
-  }
-
   public class DocumentOpenEventArgs : DocumentEventArgs
   {
     internal DocumentOpenEventArgs(RhinoDoc doc, string fileName) : base(doc) { FileName = fileName; }
     public string FileName { get; }
-  }
-}
-
-namespace Rhino.DocObjects
-{
-  public enum ObjectColorSource
-  {
-    ColorFromLayer = 0,
-    ColorFromObject = 1,
-    ColorFromMaterial = 2,
-    ColorFromParent = 3
-  }
-
-  public partial class ObjectAttributes
-  {
-    public ObjectColorSource ColorSource { get; set; }
-    public System.Drawing.Color ObjectColor { get; set; } = System.Drawing.Color.Black;
   }
 }

@@ -37,6 +37,9 @@ namespace Rhino.DocObjects
     MeshVertex = 0x01000000,
     MeshEdge = 0x02000000,
     MeshFace = 0x04000000,
+    Annotation = 0x200,
+    InstanceReference = 0x1000,
+    Hatch = 0x10000,
     AnyObject = 0xFFFFFFFF
   }
 

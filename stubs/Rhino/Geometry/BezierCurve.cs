@@ -10,7 +10,7 @@ namespace Rhino.Geometry
   {
     readonly Point3d[] m_cvs;
     public BezierCurve(IEnumerable<Point3d> controlPoints) { m_cvs = controlPoints.ToArray(); }
-    public NurbsCurve ToNurbsCurve() => new NurbsCurve(m_cvs, m_cvs.Length - 1);
+    public NurbsCurve ToNurbsCurve() => Curve.CreateControlPointCurve(m_cvs, m_cvs.Length - 1);
 
     public static BezierCurve CreateLoftedBezier(IEnumerable<Point3d> points)
     {

@@ -43,6 +43,19 @@ namespace Rhino.Geometry
     }
 
     public static NurbsCurve CreateControlPointCurve(IEnumerable<Point3d> points) => CreateControlPointCurve(points, 3);
-    public static NurbsCurve CreateControlPointCurve(IEnumerable<Point3d> points, int degree) => new NurbsCurve(points, degree);
+
+    /// <summary>A non-rational curve on the points with clamped uniform knots on [0, 1].</summary>
+    public static NurbsCurve CreateControlPointCurve(IEnumerable<Point3d> points, int degree)
+    {
+      var pts = points.ToList();
+      if (pts.Count < 2) return null;
+      degree = Math.Max(1, Math.Min(degree, pts.Count - 1));
+      var curve = new NurbsCurve(3, false, degree + 1, pts.Count);
+      for (var i = 0; i < pts.Count; i++) curve.Points[i] = pts[i];
+      // The host's knot form: degree copies of each end.
+      var spans = pts.Count - degree;
+      for (var i = 0; i < curve.Knots.Count; i++) curve.Knots[i] = Math.Max(0, Math.Min(spans, i - degree + 1)) / (double)spans;
+      return curve;
+    }
   }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the host's intersections (Rhino.Geometry.Intersect): line/line, line/plane, curve/surface (the curve
-// cut into short pieces, each solved by the secant method on the signed distance to the surface), curve/brep face and
-// mesh/line (each face split into triangles).
+// cut into short pieces, each solved by the secant method on the signed distance to the surface), curve/brep face (the
+// curve/surface points on the face) and mesh/line (each face split into triangles).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,17 +19,17 @@ namespace Rhino.Geometry.Intersect
     public void SurfacePointParameter(out double u, out double v) { u = U; v = V; }
   }
 
-  public class CurveIntersections : IEnumerable<IntersectionEvent>
+  /// <summary>Events with their parameters where the intersection found them; points alone otherwise.</summary>
+  public partial class CurveIntersections : IEnumerable<IntersectionEvent>
   {
-    readonly List<IntersectionEvent> m_events;
-    internal CurveIntersections(List<IntersectionEvent> events) { m_events = events; }
-    public int Count => m_events.Count;
-    public IntersectionEvent this[int index] => m_events[index];
-    public IEnumerator<IntersectionEvent> GetEnumerator() => m_events.GetEnumerator();
+    readonly List<IntersectionEvent> m_events = new List<IntersectionEvent>();
+    internal void Add(IntersectionEvent e) { m_events.Add(e); m_points.Add(e.PointA); }
+    public IntersectionEvent this[int index] => index < m_events.Count ? m_events[index] : new IntersectionEvent { PointA = m_points[index], PointB = m_points[index] };
+    public IEnumerator<IntersectionEvent> GetEnumerator() { for (var i = 0; i < Count; i++) yield return this[i]; }
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
   }
 
-  public static class Intersection
+  public static partial class Intersection
   {
     /// <summary>Parameters of the closest points of two lines; false when they are parallel or, with finite segments, too far apart.</summary>
     public static bool LineLine(Line lineA, Line lineB, out double a, out double b, double tolerance, bool finiteSegments)
@@ -65,7 +65,7 @@ namespace Rhino.Geometry.Intersect
 
     public static CurveIntersections CurveSurface(Curve curve, Surface surface, double tolerance, double overlapTolerance)
     {
-      var events = new List<IntersectionEvent>();
+      var events = new CurveIntersections();
       double Side(double t, out double u, out double v)
       {
         var p = curve.PointAt(t);
@@ -98,13 +98,13 @@ namespace Rhino.Geometry.Intersect
         }
         t0 = t1; f0 = f1;
       }
-      return new CurveIntersections(events);
+      return events;
     }
 
     public static bool CurveBrepFace(Curve curve, BrepFace face, double tolerance, out Curve[] overlapCurves, out Point3d[] intersectionPoints)
     {
       overlapCurves = new Curve[0];
-      intersectionPoints = CurveSurface(curve, face.UnderlyingSurface(), tolerance, tolerance).Select(e => e.PointA).ToArray();
+      intersectionPoints = CurveSurface(curve, face.UnderlyingSurface(), tolerance, tolerance).Select(e => e.PointA).Where(face.OnFace).ToArray();
       return true;
     }
 

@@ -24,7 +24,6 @@ namespace Rhino.Geometry
     public static Vector3d Multiply(Vector3d v, double t) => v * t;
     public static double Multiply(Vector3d a, Vector3d b) => a * b;
     public static Vector3d Add(Vector3d a, Vector3d b) => a + b;
-    public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
 
     /// <summary>The angle between two vectors in radians; Unset when either is zero.</summary>
     public static double VectorAngle(Vector3d a, Vector3d b)

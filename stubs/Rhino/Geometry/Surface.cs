@@ -1,6 +1,6 @@
-// Stand-in for the host's surfaces and boundary representations (Rhino.Geometry.Surface, Brep, BrepFace): the members
-// the mesh tools call on AutoPull targets. A surface type supplies its own evaluation; a brep face is its surface
-// (the stand-in keeps no trims), and the brep answers through its faces.
+// Stand-in for the host's surfaces and brep faces (Rhino.Geometry.Surface, PlaneSurface, BrepFace) and the closest
+// points of a brep: the stand-in's breps are planar, so each has one face, its loops' plane trimmed by the loops (a
+// point counts as on the face when an odd number of loops surround it).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,46 +16,68 @@ namespace Rhino.Geometry
     public abstract bool ClosestPoint(Point3d testPoint, out double u, out double v);
   }
 
+  public partial class PlaneSurface : Surface
+  {
+    readonly Plane m_plane;
+    public PlaneSurface(Plane plane) { m_plane = plane; }
+    public override Point3d PointAt(double u, double v) => m_plane.PointAt(u, v);
+    public override Vector3d NormalAt(double u, double v) => m_plane.ZAxis;
+    public override bool ClosestPoint(Point3d testPoint, out double u, out double v) => m_plane.ClosestParameter(testPoint, out u, out v);
+    public override GeometryBase Duplicate() => new PlaneSurface(m_plane);
+  }
+
   public partial class BrepFace : Surface
   {
-    readonly Surface m_surface;
-    internal BrepFace(Brep brep, int index, Surface surface) { Brep = brep; FaceIndex = index; m_surface = surface; }
+    readonly PlaneSurface m_surface;
+    readonly Plane m_plane;
+    readonly List<List<Point2d>> m_loops;
+    readonly Curve[] m_curves;
+
+    internal BrepFace(Brep brep, Curve[] loops)
+    {
+      Brep = brep;
+      m_curves = loops;
+      Plane.FitPlaneToPoints(loops[0].SamplePoints(), out m_plane);
+      m_surface = new PlaneSurface(m_plane);
+      m_loops = loops.Select(c => c.SamplePoints().Select(p => UV(p)).ToList()).ToList();
+    }
+
     public Brep Brep { get; }
-    public int FaceIndex { get; }
+    public int FaceIndex => 0;
     public Surface UnderlyingSurface() => m_surface;
     public override Point3d PointAt(double u, double v) => m_surface.PointAt(u, v);
     public override Vector3d NormalAt(double u, double v) => m_surface.NormalAt(u, v);
-    public override bool ClosestPoint(Point3d testPoint, out double u, out double v) => m_surface.ClosestPoint(testPoint, out u, out v);
     public override GeometryBase Duplicate() => m_surface.Duplicate();
-    public override BoundingBox GetBoundingBox(bool accurate) => m_surface.GetBoundingBox(accurate);
+
+    Point2d UV(Point3d p) { m_plane.ClosestParameter(p, out var u, out var v); return new Point2d(u, v); }
+
+    internal bool OnFace(Point3d p)
+    {
+      var q = UV(p);
+      var crossings = 0;
+      foreach (var loop in m_loops)
+        for (int i = 0, j = loop.Count - 1; i < loop.Count; j = i++)
+          if ((loop[i].Y > q.Y) != (loop[j].Y > q.Y) && q.X < (loop[j].X - loop[i].X) * (q.Y - loop[i].Y) / (loop[j].Y - loop[i].Y) + loop[i].X)
+            crossings++;
+      return crossings % 2 == 1;
+    }
+
+    /// <summary>The point's foot on the plane when it lies on the face, else the nearest point of the loops.</summary>
+    public override bool ClosestPoint(Point3d testPoint, out double u, out double v)
+    {
+      var p = m_plane.ClosestPoint(testPoint);
+      if (!OnFace(p))
+        p = m_curves.Select(c => c.ClosestPoint(testPoint, out var t) ? c.PointAt(t) : Point3d.Unset)
+                    .OrderBy(q => q.DistanceTo(testPoint)).First();
+      return m_plane.ClosestParameter(p, out u, out v);
+    }
   }
 
-  public partial class Brep : GeometryBase
+  public partial class Brep
   {
-    readonly List<BrepFace> m_faces = new List<BrepFace>();
-    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Brep;
-    public Collections.BrepFaceList Faces => new Collections.BrepFaceList(m_faces);
+    public Collections.BrepFaceList Faces => new Collections.BrepFaceList(new List<BrepFace> { new BrepFace(this, m_loops) });
 
-    internal BrepFace AddFace(Surface surface)
-    {
-      var face = new BrepFace(this, m_faces.Count, surface);
-      m_faces.Add(face);
-      return face;
-    }
-
-    public override GeometryBase Duplicate()
-    {
-      var rc = new Brep();
-      foreach (var f in m_faces) rc.AddFace((Surface)f.UnderlyingSurface().Duplicate());
-      return rc;
-    }
-
-    public override BoundingBox GetBoundingBox(bool accurate)
-    {
-      var bb = BoundingBox.Empty;
-      foreach (var f in m_faces) bb.Union(f.GetBoundingBox(accurate));
-      return bb;
-    }
+    public override BoundingBox GetBoundingBox(bool accurate) => new BoundingBox(m_loops.SelectMany(c => c.SamplePoints()));
 
     public Point3d ClosestPoint(Point3d testPoint) =>
       ClosestPoint(testPoint, out var p, out _, out _, out _, 0, out _) ? p : Point3d.Unset;
@@ -65,7 +87,7 @@ namespace Rhino.Geometry
     {
       closestPoint = Point3d.Unset; ci = ComponentIndex.Unset; s = t = RhinoMath.UnsetValue; normal = Vector3d.Unset;
       var best = double.MaxValue;
-      foreach (var f in m_faces)
+      foreach (var f in Faces)
       {
         if (!f.ClosestPoint(testPoint, out var u, out var v)) continue;
         var p = f.PointAt(u, v);

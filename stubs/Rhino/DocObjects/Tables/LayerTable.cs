@@ -1,7 +1,5 @@
 // Stand-in for the host's layer table (Rhino.DocObjects.Tables.LayerTable): a document starts with one layer, the
 // current one.
-using System.Collections.Generic;
-
 namespace Rhino
 {
   public partial class RhinoDoc
@@ -13,13 +11,10 @@ namespace Rhino
 
 namespace Rhino.DocObjects.Tables
 {
-  public class LayerTable
+  public partial class LayerTable : RhinoDocCommonTable<Layer>
   {
-    readonly List<Layer> m_layers = new List<Layer> { new Layer { Name = "Default" } };
-    internal LayerTable() { }
+    internal LayerTable() { Append(new Layer { Name = "Default" }); }
 
-    public int Count => m_layers.Count;
-    public Layer this[int index] => m_layers[index];
     public int CurrentLayerIndex { get; set; }
   }
 }

@@ -24,7 +24,7 @@ namespace Rhino.DocObjects.Tables
     }
 
     public Guid Add(GeometryBase geometry) => Add(geometry, null);
-    public Guid AddLine(Line line) => AddCurve(new LineCurve(line));
+    public Guid AddLine(Line line) => Add(new LineCurve(line), null);
 
     public RhinoObject Find(Guid id) => FindId(id);
 
