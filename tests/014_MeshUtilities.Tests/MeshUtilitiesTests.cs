@@ -50,6 +50,14 @@ public class MeshUtilitiesTests
   static Mesh MeshOf(Guid id) => (Doc.Objects.FindId(id) as MeshObject)?.MeshGeometry;
   static Mesh OnlyMesh() => Doc.Objects.OfType<MeshObject>().Single().MeshGeometry;
   static void Run(string script) => RhinoApp.RunScript(script, false);
+  /// <summary>The typed reference of the edge of the mesh between two points in the XY plane.</summary>
+  static string Edge(Guid id, double x0, double y0, double x1, double y1)
+  {
+    var m = MeshOf(id);
+    int Top(double x, double y) => Enumerable.Range(0, m.TopologyVertices.Count).First(t => m.TopologyVertices[t].X == x && m.TopologyVertices[t].Y == y);
+    return $"{id}/e{m.TopologyEdges.GetEdgeIndex(Top(x0, y0), Top(x1, y1))}";
+  }
+  static string Edges(Guid id, params (double, double, double, double)[] ends) => string.Join(" ", ends.Select(e => Edge(id, e.Item1, e.Item2, e.Item3, e.Item4)));
   static Vector3d Normal(Mesh m, int fi) { m.FaceNormals.ComputeFaceNormals(); return m.FaceNormals[fi]; }
   static bool Has(Mesh m, double x, double y, double z) => m.Vertices.Any(v => new Point3d(v).DistanceTo(new Point3d(x, y, z)) < 1e-6);
 
@@ -173,7 +181,9 @@ public class MeshUtilitiesTests
     // Chains: the right edge of one grid and the left edge of the other; a point near (3,y,0) keeps that side.
     a = AddGrid(3, 3);
     b = AddGrid(3, 3, dx: 4);
-    Run($"_-Stitch {a}/e8 {a}/e15 {a}/e22 Enter {b}/e3 {b}/e12 {b}/e19 Enter 3,1,0");
+    var right = Edges(a, (3, 0, 3, 1), (3, 1, 3, 2), (3, 2, 3, 3));
+    var left = Edges(b, (4, 0, 4, 1), (4, 1, 4, 2), (4, 2, 4, 3));
+    Run($"_-Stitch {right} Enter {left} Enter 3,1,0");
     m = OnlyMesh();
     Assert.Equal(28, m.TopologyVertices.Count);
     Assert.Equal(18, m.Faces.Count);
@@ -183,7 +193,9 @@ public class MeshUtilitiesTests
     // Two chains picked at once meet half way.
     a = AddGrid(3, 3);
     b = AddGrid(3, 3, dx: 4);
-    Run($"_-Stitch {a}/e8 {a}/e15 {a}/e22 {b}/e3 {b}/e12 {b}/e19 Enter Enter");
+    right = Edges(a, (3, 0, 3, 1), (3, 1, 3, 2), (3, 2, 3, 3));
+    left = Edges(b, (4, 0, 4, 1), (4, 1, 4, 2), (4, 2, 4, 3));
+    Run($"_-Stitch {right} {left} Enter Enter");
     m = OnlyMesh();
     Assert.True(Has(m, 3.5, 0, 0) && Has(m, 3.5, 3, 0) && !Has(m, 3, 0, 0));
   }

@@ -79,7 +79,7 @@ namespace Rhino.Geometry
     internal readonly List<List<int>> TopToVertices = new List<List<int>>();
     internal readonly List<IndexPair> Edges = new List<IndexPair>(); // I < J
     internal readonly List<List<int>> EdgeFaces = new List<List<int>>();
-    internal readonly int[][] FaceEdges;                     // per face, edge of side k (corner k to k+1)
+    internal readonly int[][] FaceEdges;                     // per face, edge k ends at corner k (from corner k-1)
     internal readonly List<List<int>> TopEdges = new List<List<int>>();
     internal readonly List<List<int>> TopFaces = new List<List<int>>();
     readonly Dictionary<(int, int), int> m_edge_index = new Dictionary<(int, int), int>();
@@ -112,9 +112,9 @@ namespace Rhino.Geometry
         FaceEdges[fi] = new int[corners.Length];
         for (var k = 0; k < corners.Length; k++)
         {
-          var a = Top(corners[k]);
-          var b = Top(corners[(k + 1) % corners.Length]);
-          if (!TopFaces[a].Contains(fi)) TopFaces[a].Add(fi);
+          var a = Top(corners[(k + corners.Length - 1) % corners.Length]);
+          var b = Top(corners[k]);
+          if (!TopFaces[b].Contains(fi)) TopFaces[b].Add(fi);
           if (a == b) { FaceEdges[fi][k] = -1; continue; }
           var key = (Math.Min(a, b), Math.Max(a, b));
           if (!m_edge_index.TryGetValue(key, out var ei))
@@ -212,7 +212,7 @@ namespace Rhino.Geometry.Collections
       return new Line(tv[edge.I], tv[edge.J]);
     }
 
-    /// <summary>The edges of the face's sides, in order: side k runs from corner k to corner k+1.</summary>
+    /// <summary>The edges of the face's sides, in order: edge k runs from corner k-1 to corner k.</summary>
     public int[] GetEdgesForFace(int faceIndex) => T.FaceEdges[faceIndex].ToArray();
 
     public int[] GetEdgesForFace(int faceIndex, out bool[] sameOrientation)
@@ -221,7 +221,7 @@ namespace Rhino.Geometry.Collections
       var corners = m_mesh.Faces[faceIndex].Corners;
       sameOrientation = new bool[edges.Length];
       for (var k = 0; k < edges.Length; k++)
-        sameOrientation[k] = edges[k] >= 0 && T.Edges[edges[k]].I == T.VertexToTop[corners[k]];
+        sameOrientation[k] = edges[k] >= 0 && T.Edges[edges[k]].I == T.VertexToTop[corners[(k + corners.Length - 1) % corners.Length]];
       return edges;
     }
 

@@ -103,7 +103,7 @@ namespace Rhino.Geometry
         {
           var ei = top.FaceEdges[fi][k];
           if (ei < 0 || top.EdgeFaces[ei].Count(f => faces.Contains(f)) != 1) continue;
-          int a = corners[k], b = corners[(k + 1) % corners.Length];
+          int a = corners[(k + corners.Length - 1) % corners.Length], b = corners[k];
           walls.Add(new[] { a, b, Moved(b), Moved(a) });
         }
       }
@@ -119,7 +119,7 @@ namespace Rhino.Geometry
         var fi = top.EdgeFaces[ei][0];
         var corners = m_mesh.Faces[fi].Corners;
         var k = Array.IndexOf(top.FaceEdges[fi], ei);
-        int a = corners[k], b = corners[(k + 1) % corners.Length];
+        int a = corners[(k + corners.Length - 1) % corners.Length], b = corners[k];
         int ma = moved_top.TryGetValue(top.VertexToTop[a], out var x) ? x : Moved(a);
         int mb = moved_top.TryGetValue(top.VertexToTop[b], out var y) ? y : Moved(b);
         walls.Add(new[] { b, a, ma, mb });
