@@ -936,7 +936,7 @@ namespace MeshUtilities
             if (addedPoint._input._normal.IsValid)
             {
               Vector3d existingNormal = addedPoint._input._normal;
-              Vector3d proposedNormal = (Vector3d)Utilities.FaceNormal(MyAppendMesh, addedPoint._fi, true);
+              Vector3d proposedNormal = (Vector3d)Utilities.FaceNormal(MyAppendMesh, addedPoint._fi >= 0 ? addedPoint._fi : (int)MyAppendMesh.Ngons[addedPoint._ngi].FaceIndexList()[0], true);
               if ((existingNormal * proposedNormal) < 0.0)
               {
                 MyAppendMesh.Flip(true, true, true);

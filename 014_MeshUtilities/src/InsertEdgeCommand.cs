@@ -57,8 +57,8 @@ namespace MeshUtilities
           endSelectedRange.Extend(i);
         }
 
-        // Find maximum continuous selection range that is not continuous with the beginning or end selection ranges
-        Range maxSelectedRange = new Range();  // this is the range that contains selected edges from loop end to loop beginning
+        // Find the longest run of unselected edges between selected ones, apart from the runs at the beginning and end
+        Range maxSelectedRange = new Range();  // the longest unselected run in the middle
         Range currentSelectedRange = new Range();
         for (int i = beginSelectedRange.Length; i < ringEdgeIndices.Count - endSelectedRange.Length; i++)
         {
@@ -68,8 +68,8 @@ namespace MeshUtilities
             if (currentSelectedRange.Length > maxSelectedRange.Length)
             {
               maxSelectedRange = currentSelectedRange;
-              currentSelectedRange = new Range();
             }
+            currentSelectedRange = new Range();
           }
           else
           {

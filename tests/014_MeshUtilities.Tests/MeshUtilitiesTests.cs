@@ -50,16 +50,51 @@ public class MeshUtilitiesTests
   static Mesh MeshOf(Guid id) => (Doc.Objects.FindId(id) as MeshObject)?.MeshGeometry;
   static Mesh OnlyMesh() => Doc.Objects.OfType<MeshObject>().Single().MeshGeometry;
   static void Run(string script) => RhinoApp.RunScript(script, false);
-  /// <summary>The typed reference of the edge of the mesh between two points in the XY plane.</summary>
-  static string Edge(Guid id, double x0, double y0, double x1, double y1)
+  /// <summary>A closed band of 10 quads around the Z axis, 2 rows high (rings of 10 vertices at z = 0, 1, 2).</summary>
+  static Guid AddTube()
+  {
+    var m = new Mesh();
+    for (var j = 0; j <= 2; j++)
+      for (var i = 0; i < 10; i++)
+        m.Vertices.Add(Math.Round(Math.Cos(i * Math.PI / 5), 6), Math.Round(Math.Sin(i * Math.PI / 5), 6), j);
+    for (var j = 0; j < 2; j++)
+      for (var i = 0; i < 10; i++)
+        m.Faces.AddFace(j * 10 + i, j * 10 + (i + 1) % 10, (j + 1) * 10 + (i + 1) % 10, (j + 1) * 10 + i);
+    return Doc.Objects.AddMesh(m);
+  }
+
+  /// <summary>A box of side 2 on the origin, one welded vertex per corner, faces outward.</summary>
+  static Guid AddBox()
+  {
+    var m = new Mesh();
+    foreach (var (x, y, z) in new[] { (0, 0, 0), (2, 0, 0), (2, 2, 0), (0, 2, 0), (0, 0, 2), (2, 0, 2), (2, 2, 2), (0, 2, 2) })
+      m.Vertices.Add(x, y, z);
+    foreach (var f in new[] { (0, 3, 2, 1), (4, 5, 6, 7), (0, 1, 5, 4), (1, 2, 6, 5), (2, 3, 7, 6), (3, 0, 4, 7) })
+      m.Faces.AddFace(f.Item1, f.Item2, f.Item3, f.Item4);
+    return Doc.Objects.AddMesh(m);
+  }
+
+  /// <summary>The typed reference of the mesh edge between two points.</summary>
+  static string Edge(Guid id, Point3d a, Point3d b)
   {
     var m = MeshOf(id);
-    int Top(double x, double y) => Enumerable.Range(0, m.TopologyVertices.Count).First(t => m.TopologyVertices[t].X == x && m.TopologyVertices[t].Y == y);
-    return $"{id}/e{m.TopologyEdges.GetEdgeIndex(Top(x0, y0), Top(x1, y1))}";
+    int Top(Point3d p) => Enumerable.Range(0, m.TopologyVertices.Count).First(t => new Point3d(m.TopologyVertices[t]).DistanceTo(p) < 1e-6);
+    return $"{id}/e{m.TopologyEdges.GetEdgeIndex(Top(a), Top(b))}";
   }
+  static string Edge(Guid id, double x0, double y0, double x1, double y1) => Edge(id, new Point3d(x0, y0, 0), new Point3d(x1, y1, 0));
+  /// <summary>The tube's edge k of the ring at height z, from vertex k to k+1.</summary>
+  static string RingEdge(Guid id, int k, double z) =>
+    Edge(id, new Point3d(Math.Round(Math.Cos(k * Math.PI / 5), 6), Math.Round(Math.Sin(k * Math.PI / 5), 6), z),
+             new Point3d(Math.Round(Math.Cos((k + 1) * Math.PI / 5), 6), Math.Round(Math.Sin((k + 1) * Math.PI / 5), 6), z));
+  static int[] SelectedEdges(Guid id) =>
+    (Doc.Objects.FindId(id).GetSelectedSubObjects() ?? new ComponentIndex[0]).Where(c => c.ComponentIndexType == ComponentIndexType.MeshTopologyEdge).Select(c => c.Index).OrderBy(i => i).ToArray();
+  static int[] EdgeIndices(params string[] refs) => refs.Select(r => int.Parse(r.Substring(r.IndexOf("/e") + 2))).OrderBy(i => i).ToArray();
   static string Edges(Guid id, params (double, double, double, double)[] ends) => string.Join(" ", ends.Select(e => Edge(id, e.Item1, e.Item2, e.Item3, e.Item4)));
+  static int[] Corners(MeshFace f) => f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C };
   static Vector3d Normal(Mesh m, int fi) { m.FaceNormals.ComputeFaceNormals(); return m.FaceNormals[fi]; }
-  static bool Has(Mesh m, double x, double y, double z) => m.Vertices.Any(v => new Point3d(v).DistanceTo(new Point3d(x, y, z)) < 1e-6);
+  /// <summary>Whether a face of the mesh has a corner at the point.</summary>
+  static bool Has(Mesh m, double x, double y, double z) =>
+    m.Faces.SelectMany(Corners).Any(v => new Point3d(m.Vertices[v]).DistanceTo(new Point3d(x, y, z)) < 1e-6);
 
   [Fact]
   public void ThickenOffsetsGridIntoClosedSolid()
@@ -220,5 +255,177 @@ public class MeshUtilitiesTests
       // AutoPull stays on for the session; later tests pick points without it.
       Run("_-SubdivideFace AutoPull=Off !");
     }
+  }
+
+  [Fact]
+  public void AppendNgonFollowsAutoPullNormal()
+  {
+    // With AutoPull the picks land on the target and the new faces turn to face as it does, whichever way they were picked.
+    var target = AddGrid(3, 3, dz: 1);
+    try
+    {
+      Run($"_-AutoPullSelect {target} Enter");
+      foreach (var points in new[] { "0.5,0.5,0 2,0.5,0 2.5,1.5,0 2,2.5,0 0.5,2.5,0", "0.5,2.5,0 2,2.5,0 2.5,1.5,0 2,0.5,0 0.5,0.5,0" })
+      {
+        Run($"_-Append PolygonType=Ngon {points} Enter Enter");
+        var m = Doc.Objects.OfType<MeshObject>().Single(o => o.Id != target).MeshGeometry;
+        Assert.True(m.Vertices.All(v => v.Z == 1));
+        Assert.All(Enumerable.Range(0, m.Faces.Count), fi => Assert.Equal(1, Normal(m, fi).Z, 6));
+        Doc.Objects.Delete(Doc.Objects.Single(o => o.Id != target), true);
+      }
+    }
+    finally
+    {
+      Run("_-SubdivideFace AutoPull=Off !");
+    }
+  }
+
+  [Fact]
+  public void BevelSplitsEdgeWithSegmentsSmoothnessAndShape()
+  {
+    // The box's top front edge (y = 0, z = 2), bevelled by 0.5 into the top and front faces.
+    // The middle row of two segments: on the chord, on the curve round the corner, or at the corner itself.
+    foreach (var (options, middle) in new[] {
+      ("Segments=1", (Y: 0.0, Z: -1.0)),
+      ("Segments=2 Smoothness=0 RetainShape=No", (Y: 0.25, Z: 1.75)),
+      ("Segments=2 Smoothness=1 RetainShape=No", (Y: 0.125, Z: 1.875)),
+      ("Segments=2 Smoothness=1 RetainShape=Yes", (Y: 0.0, Z: 2.0)) })
+    {
+      var id = AddBox();
+      Run($"_-Bevel {Edge(id, new Point3d(0, 0, 2), new Point3d(2, 0, 2))} Enter {options} OffsetMode=Absolute 0.5");
+      var m = MeshOf(id);
+      Assert.True(m.IsValid);
+      Assert.True(Has(m, 0, 0, 1.5) && Has(m, 2, 0, 1.5) && Has(m, 0, 0.5, 2) && Has(m, 2, 0.5, 2));
+      Assert.Equal(middle.Z == 2, Has(m, 0, 0, 2));
+      Assert.Equal(middle.Z > 0, Has(m, 0, middle.Y, middle.Z) && Has(m, 2, middle.Y, middle.Z));
+      Doc.Objects.Delete(id, true);
+    }
+  }
+
+  [Fact]
+  public void BridgeJoinsEqualChainsAndRejectsOthers()
+  {
+    var a = AddGrid(3, 3);
+    var b = AddGrid(3, 3, dx: 4);
+    var right = Edges(a, (3, 0, 3, 1), (3, 1, 3, 2), (3, 2, 3, 3));
+    var left = Edges(b, (4, 0, 4, 1), (4, 1, 4, 2), (4, 2, 4, 3));
+    // Three edges against two: rejected, nothing is added.
+    Run($"_-Bridge {right} {Edge(b, 4, 0, 4, 1)} {Edge(b, 4, 1, 4, 2)} Enter");
+    Assert.Equal(2, Doc.Objects.Count);
+
+    Run($"_-Bridge {right} {left} Enter Segments=2 JoinOutput=No Enter");
+    var bridge = Doc.Objects.OfType<MeshObject>().Single(o => o.Id != a && o.Id != b);
+    Assert.Equal(6, bridge.MeshGeometry.Faces.Count);
+    Assert.Equal(12, bridge.MeshGeometry.Vertices.Count);
+    Assert.True(Has(bridge.MeshGeometry, 3.5, 0, 0) && Has(bridge.MeshGeometry, 3.5, 3, 0));
+    Doc.Objects.Delete(bridge, true);
+
+    Run($"_-Bridge {right} {left} Enter Segments=1 JoinOutput=Yes Enter");
+    var joined = OnlyMesh();
+    Assert.Equal(9 + 9 + 3, joined.Faces.Count);
+    Assert.Equal(32, joined.TopologyVertices.Count);
+  }
+
+  [Fact]
+  public void DissolveEdgeMergesFacesAndRejectsNonManifoldEdges()
+  {
+    var id = AddGrid(3, 3);
+    var edge = Edge(id, 1, 1, 2, 1);
+    Run($"_-DissolveEdge {edge} Enter");
+    var m = MeshOf(id);
+    Assert.True(m.IsValid);
+    // The two faces either side become the one quad from (1,0) to (2,2).
+    Assert.Contains(m.Faces, f => f.IsQuad && new[] { (1, 0), (2, 0), (2, 2), (1, 2) }.All(c => Corners(f).Any(v => m.Vertices[v].X == c.Item1 && m.Vertices[v].Y == c.Item2)));
+
+    // Three faces on one edge: not accepted, the mesh stays as it was.
+    var fin = new Mesh();
+    foreach (var (x, y, z) in new[] { (0, 0, 0), (1, 0, 0), (1, 1, 0), (0, 1, 0), (1, -1, 0), (0, -1, 0), (1, 0, 1), (0, 0, 1) })
+      fin.Vertices.Add(x, y, z);
+    fin.Faces.AddFace(0, 1, 2, 3);
+    fin.Faces.AddFace(1, 0, 5, 4);
+    fin.Faces.AddFace(0, 1, 6, 7);
+    var finId = Doc.Objects.AddMesh(fin);
+    Run($"_-DissolveEdge {Edge(finId, 0, 0, 1, 0)} Enter");
+    Assert.Equal(3, MeshOf(finId).Faces.Count);
+    Assert.Equal(8, MeshOf(finId).Vertices.Count);
+  }
+
+  [Fact]
+  public void InsertEdgeAddsLoopsAndRings()
+  {
+    foreach (var (options, added) in new[] {
+      ("Type=Loop Mode=Full {0} Enter OffsetMode=Absolute 0.5", new[] { (0.0, 1.5), (3.0, 1.5) }),
+      ("Type=Loop Mode=Full {0} Enter OffsetMode=Absolute -0.5", new[] { (0.0, 0.5), (3.0, 0.5) }),
+      ("Type=Loop Mode=Full {0} Enter BothSides=Yes OffsetMode=Absolute 0.25", new[] { (0.0, 0.75), (0.0, 1.25) }),
+      ("Type=Ring Mode=Full {0} Enter OffsetMode=Absolute 0.25", new[] { (1.25, 0.0), (1.25, 3.0) }) })
+    {
+      var id = AddGrid(3, 3);
+      Run("_-InsertEdge " + string.Format(options, Edge(id, 1, 1, 2, 1)));
+      var m = MeshOf(id);
+      Assert.True(m.IsValid);
+      Assert.All(added, p => Assert.True(Has(m, p.Item1, p.Item2, 0)));
+      Doc.Objects.Delete(id, true);
+    }
+  }
+
+  [Fact]
+  public void InsertEdgeRangeOnClosedLoopKeepsEverySelectedEdge()
+  {
+    // Picks at ring positions 0, 3, 5 and 9 leave gaps of 2, 1 and 3 edges: the range is the ring less the longest gap.
+    var id = AddTube();
+    var picks = new[] { 0, 3, 5, 9 }.Select(k => RingEdge(id, k, 1)).ToArray();
+    Run($"_-InsertEdge Type=Loop Mode=Range {string.Join(" ", picks)} Enter !");
+    Assert.Equal(EdgeIndices(new[] { 9, 0, 1, 2, 3, 4, 5 }.Select(k => RingEdge(id, k, 1)).ToArray()), SelectedEdges(id));
+  }
+
+  [Fact]
+  public void InsertPointSplitsFacesAlongTheWire()
+  {
+    var id = AddGrid(3, 3);
+    Run($"_-InsertPoint {id} 1.5,0,0 1.5,3,0 Enter");
+    var m = MeshOf(id);
+    Assert.True(m.IsValid);
+    Assert.Equal(12, m.Faces.Count);
+    Assert.Equal(20, m.Vertices.Count);
+    Assert.True(Enumerable.Range(0, 4).All(y => Has(m, 1.5, y, 0)));
+    Assert.All(Enumerable.Range(0, m.TopologyEdges.Count), e => Assert.InRange(m.TopologyEdges.GetConnectedFaces(e).Length, 1, 2));
+  }
+
+  [Fact]
+  public void SlideMovesEdgeAlongItsNeighbours()
+  {
+    var id = AddGrid(3, 3);
+    Run($"_-Slide {Edge(id, 1, 1, 2, 1)} Enter OffsetMode=Absolute Smoothness=0 0.25");
+    var m = MeshOf(id);
+    Assert.True(Has(m, 1, 1.25, 0) && Has(m, 2, 1.25, 0) && !Has(m, 1, 1, 0));
+    Assert.Equal(16, m.Vertices.Count);
+  }
+
+  [Fact]
+  public void SelectionCommandsSelectLoopsRingsAndFaces()
+  {
+    var grid = AddGrid(3, 3);
+    // An open loop across the grid, and the ring of edges parallel to the picked one.
+    Run($"_-SelEdgeLoop {Edge(grid, 1, 1, 2, 1)} Enter");
+    Assert.Equal(EdgeIndices(Edge(grid, 0, 1, 1, 1), Edge(grid, 1, 1, 2, 1), Edge(grid, 2, 1, 3, 1)), SelectedEdges(grid));
+    Run("SelNone");
+    Run($"_-SelEdgeRing {Edge(grid, 1, 1, 2, 1)} Enter");
+    Assert.Equal(EdgeIndices(Edge(grid, 1, 0, 2, 0), Edge(grid, 1, 1, 2, 1), Edge(grid, 1, 2, 2, 2), Edge(grid, 1, 3, 2, 3)), SelectedEdges(grid));
+    Run("SelNone");
+    Run($"_-SelFaceLoop {Edge(grid, 1, 1, 2, 1)} Enter");
+    Assert.Equal(new[] { 1, 4, 7 }, Doc.Objects.FindId(grid).GetSelectedSubObjects().Where(c => c.ComponentIndexType == ComponentIndexType.MeshFace).Select(c => c.Index).OrderBy(i => i));
+    Run("SelNone");
+
+    // A closed loop goes all round the tube.
+    var tube = AddTube();
+    Run($"_-SelEdgeLoop {RingEdge(tube, 0, 1)} Enter");
+    Assert.Equal(EdgeIndices(Enumerable.Range(0, 10).Select(k => RingEdge(tube, k, 1)).ToArray()), SelectedEdges(tube));
+    Run("SelNone");
+
+    // Nested in another command's pick, the loop is handed to it: the grid's bottom edge loop is extruded.
+    Run($"_-Extrude 'SelEdgeLoop {Edge(grid, 0, 0, 1, 0)} Enter Enter Basis=WCS Direction=Free 1");
+    var m = MeshOf(grid);
+    Assert.Equal(9 + 3, m.Faces.Count);
+    Assert.True(Enumerable.Range(0, 4).All(x => Has(m, x, 0, 1)));
   }
 }

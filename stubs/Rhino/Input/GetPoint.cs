@@ -1,7 +1,7 @@
 // Stand-in for the host's point getter (Rhino.Input.Custom.GetPoint): a typed point "x,y,z" (or "x,y") is held to the
 // getter's constraint (a line, a plane or a mesh), then handed to OnMouseMove and OnDynamicDraw as the host does for a
-// pointer moved there and clicked, and becomes the result. Numbers, options and "Undo" as the getter accepts them.
-// Object snaps are not imitated: PointOnObject is null.
+// pointer moved there and clicked, and becomes the result. The preview (OnDynamicDraw) is also drawn once when a get
+// starts. Numbers, options and "Undo" as the getter accepts them. Object snaps are not imitated: PointOnObject is null.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -97,6 +97,8 @@ namespace Rhino.Input.Custom
 
     public GetResult Get(bool onMouseUp)
     {
+      // The host draws the getter's preview as soon as the pointer is over a view, before anything is picked.
+      OnDynamicDraw(new GetPointDrawEventArgs(this, View().ActiveViewport, m_point));
       return GetInput(word =>
       {
         if (!TryParsePoint(word, out var point))
