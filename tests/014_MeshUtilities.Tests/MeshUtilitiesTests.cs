@@ -337,6 +337,12 @@ public class MeshUtilitiesTests
     // The two faces either side become the one quad from (1,0) to (2,2).
     Assert.Contains(m.Faces, f => f.IsQuad && new[] { (1, 0), (2, 0), (2, 2), (1, 2) }.All(c => Corners(f).Any(v => m.Vertices[v].X == c.Item1 && m.Vertices[v].Y == c.Item2)));
 
+    // With EdgeLoop the whole loop through the picked edge goes: the rows either side of y = 1 become one.
+    var loop = AddGrid(3, 3);
+    Run($"_-DissolveEdge EdgeLoop {Edge(loop, 1, 1, 2, 1)} Enter");
+    Assert.Equal(6, MeshOf(loop).Faces.Count);
+    Assert.False(Has(MeshOf(loop), 0, 1, 0) || Has(MeshOf(loop), 3, 1, 0));
+
     // Three faces on one edge: not accepted, the mesh stays as it was.
     var fin = new Mesh();
     foreach (var (x, y, z) in new[] { (0, 0, 0), (1, 0, 0), (1, 1, 0), (0, 1, 0), (1, -1, 0), (0, -1, 0), (1, 0, 1), (0, 0, 1) })
