@@ -1,5 +1,6 @@
 // The host example: does the host's part and no more. It loads the plug-in assemblies named on the command line, or
-// else every plug-in assembly beside it, then hands each line typed on standard input to RhinoApp.RunScript.
+// else every plug-in assembly beside it, then hands each line typed on standard input to RhinoApp.RunScript and
+// prints the ids of the objects the line added.
 using System;
 using System.IO;
 using System.Linq;
@@ -33,7 +34,13 @@ static class Program
     RhinoApp.CommandLineInput = Console.In;
     string line;
     while ((line = Console.ReadLine()) != null)
+    {
+      // The ids of the objects a line adds are printed, so later lines can pick them (or their parts) by id.
+      var before = RhinoDoc.ActiveDoc.Objects.Select(o => o.Id).ToList();
       RhinoApp.RunScript(line, true);
+      foreach (var obj in RhinoDoc.ActiveDoc.Objects.Where(o => !before.Contains(o.Id)))
+        RhinoApp.WriteLine("Added <{0}> {1}", obj.Id, obj.ObjectType);
+    }
     return 0;
   }
 }
