@@ -203,7 +203,7 @@ namespace DorriMex
             // Unless there are errors, we should never have more than "current" and "last"
             foreach (string dir in Directory.GetDirectories(DownloadManager.DownloadCacheRoot))
             {
-                if (32 == Path.GetFileName(dir).Length)
+                if (32 == Path.GetFileName(dir).Length || 64 == Path.GetFileName(dir).Length)
                 {
                     string[] subdirs = Directory.GetDirectories(dir);
                     Array.Sort<string>(subdirs, (string a, string b) => { return Directory.GetLastWriteTimeUtc(b).CompareTo(Directory.GetLastWriteTimeUtc(a)); });
@@ -427,7 +427,7 @@ namespace DorriMex
                         this.m_download_timer.Interval = Program.Settings.MinimumActiveDownloadInterval.TotalMilliseconds;
                     else // If we've already set the interval, double it up to MaximumActiveDownloadInterval until we're inactive
                         this.m_download_timer.Interval = Math.Min(this.m_download_timer.Interval * 2, Program.Settings.MaximumActiveDownloadInterval.TotalMilliseconds);
-                    Log.Debug("Service is active; restarting download timer with delay of {0}", Program.Settings.MinimumActiveDownloadInterval.ToString());
+                    Log.Debug("Service is active; restarting download timer with delay of {0}", TimeSpan.FromMilliseconds(this.m_download_timer.Interval).ToString());
                     this.m_download_timer.Start();
                 }
                 else
@@ -502,7 +502,7 @@ namespace DorriMex
                         return;
 
                     BitsUploadManager u = new BitsUploadManager();
-                    u.ZipAndUploadFile(jsonPath, zipPath, "http://uploads.example/analytics/analyticslog.zip");
+                    u.ZipAndUploadFile(jsonPath, zipPath, Program.Settings.UploadHostname + "/analytics/analyticslog.zip");
 
                     Log.Success("Uploaded {0}", zipPath);
 
@@ -552,7 +552,7 @@ namespace DorriMex
                 Log.SaveToCsv(csvPath);
 
                 BitsUploadManager u = new BitsUploadManager();
-                u.ZipAndUploadFile(csvPath, zipPath, "http://uploads.example/eventlog/eventlog.zip");
+                u.ZipAndUploadFile(csvPath, zipPath, Program.Settings.UploadHostname + "/eventlog/eventlog.zip");
 
                 Log.Success("Uploaded {0}", zipPath);
 
@@ -581,7 +581,7 @@ namespace DorriMex
 
             try
             {
-                m_client_host.AddServiceEndpoint(typeof(IClientService), new NetNamedPipeBinding(), "pipe");
+                m_client_host.AddServiceEndpoint(typeof(IClientService), ClientChannel.CreateBinding(), "pipe");
             }
             catch
             {

@@ -392,7 +392,7 @@ namespace DorriMex
       e = e.InnerException;
     }
       // Critical entries use event id 65535.
-      Write(65535, SolbeLor.LogLevel.Critical, b.ToString(), args);
+      Write(65535, SolbeLor.LogLevel.Exception, b.ToString(), args);
     }
     static void Write(int eventId, SolbeLor.LogLevel level, string message, object[] args)
     {
@@ -405,7 +405,7 @@ namespace DorriMex
             eventType = EventLogEntryType.Warning;
             break;
           case SolbeLor.LogLevel.Error:
-          case SolbeLor.LogLevel.Critical:
+          case SolbeLor.LogLevel.Exception:
             eventType = EventLogEntryType.Error;
             break;
           case SolbeLor.LogLevel.Success:
@@ -420,7 +420,7 @@ namespace DorriMex
         {
           // With args present, each placeholder such as {0} is rewritten so its formatted value
           // ends up wrapped in literal braces, e.g. "{0}" with "x" gives "{x}".
-          message = string.Format(System.Text.RegularExpressions.Regex.Replace(message, @"\{(\d+)\}", "{{{{{$1}}}}}"), args);
+          message = string.Format(System.Text.RegularExpressions.Regex.Replace(message, @"\{(\d+)\}", "{{{$1}}}"), args);
           // Double quotes become single quotes after formatting.
           message = message.Replace("\"", "'");
         }

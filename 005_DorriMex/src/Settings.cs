@@ -10,6 +10,8 @@ namespace DorriMex
         public Settings()
         {
             AppStoreHostname = "http://store.example";
+            // The log upload server; the environment may point it elsewhere (a local server).
+            UploadHostname = Environment.GetEnvironmentVariable("UPDATE_UPLOAD_HOSTNAME") ?? "http://uploads.example";
             CacheExpirationDaily = new TimeSpan(1, 0, 0);    // 1 hour
             CacheExpirationWeekly = new TimeSpan(1, 0, 0, 0);    // 1 day
             CacheExpirationReleaseCandidate = new TimeSpan(1, 0, 0, 0); // 1 day
@@ -29,6 +31,8 @@ namespace DorriMex
                 m_hostname = value.Trim("/\\".ToCharArray());
             }
         }
+
+        public string UploadHostname { get; set; }
 
         public TimeSpan GetCacheExpiration(StabilityLevel stabilityLevel)
         {

@@ -28,7 +28,7 @@ namespace SolbeLor
       bool rc = false;
       try
       {
-        m_binding = new NetNamedPipeBinding();
+        m_binding = CreateBinding();
         string baddr = GetServicePath(m_host_name) + "pipe";
         m_endpoint = new EndpointAddress(baddr);
         m_factory = new ChannelFactory<IClientService>(m_binding, m_endpoint);

@@ -13,14 +13,24 @@ namespace SolbeLor
     string m_host_name;
     ChannelFactory<IClientService> m_factory;
     IClientService m_channel;
-    NetNamedPipeBinding m_binding;
+    NetTcpBinding m_binding;
     EndpointAddress m_endpoint;
     object m_locker;
     bool m_disposed;
 
+    /// <summary>
+    /// The address and binding below serve both the service and its clients. Mono's WCF cannot open
+    /// a NetNamedPipeBinding channel ("Channel type IDuplexSessionChannel is not supported"), so
+    /// both sides talk over TCP on a loopback port.
+    /// </summary>
     static public string GetServicePath(string hostname)
     {
-      return string.Format("net.pipe://{0}/teltera/mcneelupdate/5/", hostname);
+      return string.Format("net.tcp://{0}:8715/teltera/mcneelupdate/5/", hostname);
+    }
+
+    static public NetTcpBinding CreateBinding()
+    {
+      return new NetTcpBinding();
     }
 
     public void Echo(string message)

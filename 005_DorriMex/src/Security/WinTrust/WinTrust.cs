@@ -181,7 +181,7 @@ namespace Security.WinTrust
         /// <summary>
         /// The subject's certificate was revoked.
         /// </summary>
-        SubjectCertificateRevoked = 0x0800B010,
+        SubjectCertificateRevoked = 0x800B010C,
         /// <summary>
         /// The file is signed and the signature was verified.
         /// </summary>
