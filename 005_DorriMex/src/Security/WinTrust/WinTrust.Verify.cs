@@ -8,8 +8,8 @@ namespace Security.WinTrust
     /// <summary>
     /// Authenticode check of a signed file (.msi, .exe) through WinVerifyTrust. Where wintrust.dll
     /// is not there (Mono off Windows), the file's signing certificate is read with
-    /// X509Certificate.CreateFromSignedFile and its chain built, and the outcome is given as the
-    /// nearest WinVerifyTrust result.
+    /// X509Certificate.CreateFromSignedFile, checked against the file's hash and its chain built, and
+    /// the outcome is given as the nearest WinVerifyTrust result.
     /// </summary>
     internal static class WinTrust
     {
@@ -78,6 +78,12 @@ namespace Security.WinTrust
             {
                 return WinVerifyTrustResult.SignatureOrFileCorrupt;
             }
+
+            // CreateFromSignedFile does not compare the file with its signed hash; Mono's own Authenticode
+            // reader does (its reason 2: the hash does not match).
+            var deformatter = Type.GetType("Mono.Security.Authenticode.AuthenticodeDeformatter, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
+            if (null != deformatter && 2 == (int)deformatter.GetProperty("Reason").GetValue(Activator.CreateInstance(deformatter, fileName)))
+                return WinVerifyTrustResult.SignatureOrFileCorrupt;
 
             var chain = new X509Chain();
             chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreCertificateAuthorityRevocationUnknown | X509VerificationFlags.IgnoreEndRevocationUnknown;
