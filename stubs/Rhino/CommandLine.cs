@@ -8,7 +8,7 @@ using Rhino.Commands;
 
 namespace Rhino.Runtime
 {
-  static class CommandLine
+  static partial class CommandLine
   {
     static readonly Stack<Queue<string>> g_scripts = new Stack<Queue<string>>();
 

@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino
 {
-  public static class RhinoMath
+  public static partial class RhinoMath
   {
     public const double UnsetValue = -1.23432101234321e+308;
     public const double ZeroTolerance = 2.3283064365386962890625e-10;

@@ -24,6 +24,7 @@ namespace Rhino.Runtime
       if (g_started) return;
       g_started = true;
       EtoPlatform.Initialize();
+      ReportWindowErrors();
       g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand() });
     }
 

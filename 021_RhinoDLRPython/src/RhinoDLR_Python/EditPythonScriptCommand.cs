@@ -6,7 +6,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.DocObjects;
-using Rhino.Collections;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.UI;

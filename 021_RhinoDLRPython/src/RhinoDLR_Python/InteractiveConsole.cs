@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Scripting.Hosting.Shell;
+using Style = Microsoft.Scripting.Hosting.Shell.Style;
 using Microsoft.Scripting.Runtime;
 using Microsoft.Scripting.Utils;
 

@@ -5,7 +5,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.DocObjects;
-using Rhino.Collections;
 using IronPython.Hosting;
 using Microsoft.Scripting.Runtime;
 using RhinoPython;

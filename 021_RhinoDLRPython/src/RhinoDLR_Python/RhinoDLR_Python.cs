@@ -11,7 +11,6 @@ namespace RhinoDLR_Python
   using Rhino.Runtime;
   using Rhino.UI;
 
-  using RhinoWindows.Controls;
   using ScriptEditor.Model;
 
   using ScriptEditor;

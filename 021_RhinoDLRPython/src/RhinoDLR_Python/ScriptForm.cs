@@ -16,7 +16,7 @@ using Rhino.ApplicationSettings;
 using Rhino.Commands;
 using Rhino.Input.Custom;
 using Ripe.SharpDev;
-using Ripe.SharpDev.CodeComplete;
+using static Ripe.SharpDev.CodeComplete;
 using ScriptEditor.Controls;
 using ScriptEditor.Model;
 using Utility;

@@ -129,7 +129,6 @@ namespace Rhino.Input.Custom
       switch (m_result)
       {
         case GetResult.Cancel: return Commands.Result.Cancel;
-        case GetResult.Nothing: return Commands.Result.Nothing;
         case GetResult.NoResult: return Commands.Result.Failure;
         default: return Commands.Result.Success;
       }

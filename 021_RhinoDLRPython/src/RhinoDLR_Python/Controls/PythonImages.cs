@@ -47,6 +47,7 @@ namespace RhinoDLR_Python.Controls
             // m_images_icons
             //
             this.m_images_icons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("m_images_icons.ImageStream")));
+            this.m_images_icons.Images.AddRange(global::RhinoDLR_Python.Properties.Resources.BlankImages(11)); // the icon art is missing: blank placeholders
             this.m_images_icons.TransparentColor = System.Drawing.Color.Transparent;
             this.m_images_icons.Images.SetKeyName(0, "python_package.ico");
             this.m_images_icons.Images.SetKeyName(1, "assembly_icon.png");

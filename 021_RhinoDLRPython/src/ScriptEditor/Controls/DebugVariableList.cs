@@ -87,8 +87,8 @@ namespace ScriptEditor.Controls
       PythonDictionary d = frame.f_locals as PythonDictionary;
       if (d == null) return;
 
-      List lk = d.keys();
-      List lv = d.values();
+      System.Collections.Generic.List<object> lk = new System.Collections.Generic.List<object>(d.Keys);
+      System.Collections.Generic.List<object> lv = new System.Collections.Generic.List<object>(d.Values);
       // The keys and values lists are read from the same dictionary one after the other, so index
       // i in one matches index i in the other.
       for (int i = 0; i < lk.Count; i++)
@@ -554,11 +554,11 @@ namespace ScriptEditor.Controls
                           else
                           {
                             // look for field
-                            FieldInfo field = m_value.GetType().GetField(s1,
+                            FieldInfo @field = m_value.GetType().GetField(s1,
                               BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                            if (field != null)
+                            if (@field != null)
                             {
-                              obj1 = field.GetValue(m_value);
+                              obj1 = @field.GetValue(m_value);
                             }
                           }
                         }
@@ -743,6 +743,7 @@ namespace ScriptEditor.Controls
       // iconDataType
       // 
       this.iconDataType.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("iconDataType.ImageStream")));
+      this.iconDataType.Images.AddRange(global::RhinoDLR_Python.Properties.Resources.BlankImages(5)); // the icon art is missing: blank placeholders
       this.iconDataType.TransparentColor = System.Drawing.Color.Magenta;
       this.iconDataType.Images.SetKeyName(0, "LocalVariable.png");
       this.iconDataType.Images.SetKeyName(1, "UnknownVariable2.png");
