@@ -1,24 +1,27 @@
-// Stand-in for the host's settings store (Rhino.PersistentSettings): strings, integers and rectangles by key.
+// Stand-in for the host's settings store (Rhino.PersistentSettings): reading values that may be missing, rectangles.
 using System.Drawing;
 
 namespace Rhino
 {
   public partial class PersistentSettings
   {
-    bool TryGet<T>(string key, out T value)
+    public bool TryGetString(string key, out string value) => Get(key, typeof(string), out value);
+
+    public bool TryGetBool(string key, out bool value)
     {
-      var found = m_values.TryGetValue(key, out var v) && v is T;
-      value = found ? (T)v : default(T);
-      return found;
+      value = false;
+      return Get(key, typeof(bool), out var s) && SettingValue.TryGetBool(s, out value);
     }
 
-    public bool TryGetBool(string key, out bool value) => TryGet(key, out value);
-    public bool TryGetString(string key, out string value) => TryGet(key, out value);
-    public void SetString(string key, string value) => m_values[key] = value;
-    public bool TryGetInteger(string key, out int value) => TryGet(key, out value);
-    public int GetInteger(string key, int defaultValue) => Get(key, defaultValue);
-    public void SetInteger(string key, int value) => m_values[key] = value;
-    public Rectangle GetRectangle(string key, Rectangle defaultValue) => Get(key, defaultValue);
-    public void SetRectangle(string key, Rectangle value) => m_values[key] = value;
+    public bool TryGetInteger(string key, out int value)
+    {
+      value = 0;
+      return Get(key, typeof(int), out var s) && SettingValue.TryGetInteger(s, out value);
+    }
+
+    public Rectangle GetRectangle(string key, Rectangle defaultValue) =>
+      Get(key, typeof(Rectangle), out var s) && SettingValue.TryGetRectangle(s, out var r) ? r : defaultValue;
+
+    public void SetRectangle(string key, Rectangle value) => Set(key, typeof(Rectangle), SettingValue.RectangleToString(value));
   }
 }

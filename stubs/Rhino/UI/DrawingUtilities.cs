@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 
 namespace Rhino.UI
 {
-  public static class DrawingUtilities
+  public static partial class DrawingUtilities
   {
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static Bitmap LoadBitmapWithScaleDown(string iconName, int sizeDesired) =>

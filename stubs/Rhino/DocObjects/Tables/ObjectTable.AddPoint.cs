@@ -1,5 +1,5 @@
 // Stand-in for the host's point objects (Rhino.DocObjects.PointObject, ObjectTable.AddPoint): a point added to the
-// document.
+// document, its geometry one location.
 using System;
 using Rhino.Geometry;
 
@@ -7,8 +7,17 @@ namespace Rhino.DocObjects
 {
   public class PointObject : RhinoObject
   {
-    internal PointObject(RhinoDoc doc, Point point, ObjectAttributes attributes) : base(doc, point, attributes) { }
-    public Point PointGeometry => (Point)Geometry;
+    internal PointObject(RhinoDoc doc, Point3d location) : base(doc, new PointGeometry(location), null) { }
+
+    public Point3d Location => ((PointGeometry)Geometry).Location;
+
+    sealed class PointGeometry : GeometryBase
+    {
+      public PointGeometry(Point3d location) { Location = location; }
+      public Point3d Location { get; }
+      public override ObjectType ObjectType => ObjectType.Point;
+      public override GeometryBase Duplicate() => new PointGeometry(Location);
+    }
   }
 }
 
@@ -16,6 +25,6 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class ObjectTable
   {
-    public Guid AddPoint(Point3d point) => Add(new PointObject(m_doc, new Point(point), null));
+    public Guid AddPoint(Point3d point) => Add(new PointObject(m_doc, point));
   }
 }
