@@ -148,8 +148,10 @@ namespace RhinoDLR_Python
         if(result == "return")
         {
           m_calldepth--;
-          // The first return while stepping out turns into step in, so it breaks on the next line.
-          m_result = StepResult.StepIn;
+          // Once the frame stepped out of has returned, stepping goes on as step in, so it breaks on
+          // the caller's next line.
+          if (m_calldepth < 1)
+            m_result = StepResult.StepIn;
         }
       }
 

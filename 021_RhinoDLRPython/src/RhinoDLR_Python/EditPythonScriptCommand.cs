@@ -119,12 +119,6 @@ namespace RhinoDLR_Python
           {
             m_scriptscope.ExecuteScript(cmd);
           }
-
-          // Detach only when this run attached, leaving a debugger set up elsewhere untouched.
-          if (attach_debug)
-          {
-            IronPythonPlugIn.thePlugIn.Debugger.SetupDebugging(null, false);
-          }
         }
         catch (IronPython.Runtime.Exceptions.SystemExitException)
         {
@@ -150,6 +144,11 @@ namespace RhinoDLR_Python
         }
         finally
         {
+          // Detach only when this run attached, leaving a debugger set up elsewhere untouched.
+          if (attach_debug)
+          {
+            IronPythonPlugIn.thePlugIn.Debugger.SetupDebugging(null, false);
+          }
           Host.OnEndScript();
         }
 

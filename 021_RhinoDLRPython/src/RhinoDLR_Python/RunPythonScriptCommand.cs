@@ -124,8 +124,7 @@ namespace RhinoDLR_Python
         if (m_codeToExecute.IndexOf('\n') == -1)
         {
           string filename_to_test_for = m_codeToExecute;
-          // This .py test is case-sensitive, but the one below ignores case.
-          if (!filename_to_test_for.EndsWith(".py"))
+          if (!filename_to_test_for.EndsWith(".py", StringComparison.InvariantCultureIgnoreCase))
             filename_to_test_for = m_codeToExecute + ".py";
           var paths = new List<string>(IronPythonPlugIn.thePlugIn.SearchPaths);
           foreach (string search_path in paths)

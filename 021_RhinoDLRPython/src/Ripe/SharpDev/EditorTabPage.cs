@@ -41,9 +41,10 @@ namespace Ripe.SharpDev
       area.KeyEventHandler += OnTextAreaKey;
       area.SelectionManager.SelectionChanged += (s, e) => SearchProvider?.OnSelectionChanged(this, e);
       area.Caret.PositionChanged += (s, e) => SearchProvider?.OnCaretMoved(this, e);
+      // One search box serves every tab in turn, so its actions work on the tab it names.
       SearchProvider = new SearchProvider(this, Select, Mark, ClearMarks,
-        c => ActiveTextAreaControl.SelectionManager.SelectedText,
-        c => SelectionOrCaret.Offset, c => SelectionOrCaret.Length, SetText);
+        c => ((EditorTabPage)c).ActiveTextAreaControl.SelectionManager.SelectedText,
+        c => ((EditorTabPage)c).SelectionOrCaret.Offset, c => ((EditorTabPage)c).SelectionOrCaret.Length, SetText);
     }
 
     public Guid DocumentId => m_script.Id;
@@ -137,42 +138,46 @@ namespace Ripe.SharpDev
       }
     }
 
-    void Select(Control target, int offset, int length)
+    static void Select(Control target, int offset, int length)
     {
-      var start = Document.OffsetToPosition(offset);
-      var end = Document.OffsetToPosition(offset + length);
-      ActiveTextAreaControl.Caret.Position = end;
+      var tab = (EditorTabPage)target;
+      var start = tab.Document.OffsetToPosition(offset);
+      var end = tab.Document.OffsetToPosition(offset + length);
+      tab.ActiveTextAreaControl.Caret.Position = end;
       if (length > 0)
-        ActiveTextAreaControl.SelectionManager.SetSelection(start, end);
+        tab.ActiveTextAreaControl.SelectionManager.SetSelection(start, end);
       else
-        ActiveTextAreaControl.SelectionManager.ClearSelection();
+        tab.ActiveTextAreaControl.SelectionManager.ClearSelection();
     }
 
-    void Mark(Control target, int offset, int length, Color color)
+    static void Mark(Control target, int offset, int length, Color color)
     {
+      var tab = (EditorTabPage)target;
       var marker = new TextMarker(offset, length, TextMarkerType.SolidBlock, color);
-      m_search_marks.Add(marker);
-      Document.MarkerStrategy.AddMarker(marker);
+      tab.m_search_marks.Add(marker);
+      tab.Document.MarkerStrategy.AddMarker(marker);
     }
 
-    int ClearMarks(Control target)
+    static int ClearMarks(Control target)
     {
-      int count = m_search_marks.Count;
-      foreach (var marker in m_search_marks)
-        Document.MarkerStrategy.RemoveMarker(marker);
-      m_search_marks.Clear();
+      var tab = (EditorTabPage)target;
+      int count = tab.m_search_marks.Count;
+      foreach (var marker in tab.m_search_marks)
+        tab.Document.MarkerStrategy.RemoveMarker(marker);
+      tab.m_search_marks.Clear();
       return count;
     }
 
     /// <summary>Puts text in place of the selection, or of the whole text when nothing is selected.</summary>
-    void SetText(Control target, string text)
+    static void SetText(Control target, string text)
     {
-      var selection = ActiveTextAreaControl.SelectionManager.HasSomethingSelected ? SelectionOrCaret : null;
-      ActiveTextAreaControl.SelectionManager.ClearSelection();
+      var tab = (EditorTabPage)target;
+      var selection = tab.ActiveTextAreaControl.SelectionManager.HasSomethingSelected ? tab.SelectionOrCaret : null;
+      tab.ActiveTextAreaControl.SelectionManager.ClearSelection();
       if (selection != null)
-        Document.Replace(selection.Offset, selection.Length, text);
+        tab.Document.Replace(selection.Offset, selection.Length, text);
       else
-        Document.Replace(0, Document.TextLength, text);
+        tab.Document.Replace(0, tab.Document.TextLength, text);
     }
   }
 }
