@@ -57,8 +57,8 @@ namespace MeshUtilities
           endSelectedRange.Extend(i);
         }
 
-        // Find maximum continuous selection range that is not continuous with the beginning or end selection ranges
-        Range maxSelectedRange = new Range();  // this is the range that contains selected edges from loop end to loop beginning
+        // Find the longest run of unselected edges between selected ones, apart from the runs at the beginning and end
+        Range maxSelectedRange = new Range();  // the longest unselected run in the middle
         Range currentSelectedRange = new Range();
         for (int i = beginSelectedRange.Length; i < ringEdgeIndices.Count - endSelectedRange.Length; i++)
         {
@@ -68,8 +68,8 @@ namespace MeshUtilities
             if (currentSelectedRange.Length > maxSelectedRange.Length)
             {
               maxSelectedRange = currentSelectedRange;
-              currentSelectedRange = new Range();
             }
+            currentSelectedRange = new Range();
           }
           else
           {
@@ -172,12 +172,12 @@ namespace MeshUtilities
           {
             foreach (var l in _edgeFormation.EdgeRingChainLines(i, ProportionalOffset, offset, topVertexIndex))
             {
-              e.Display.DrawLine(l, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+              e.Display.DrawLine(l, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
             }
           }
         }
 
-        e.Display.DrawPoint(ClosestPoint, ApplicationSettings.AppearanceSettings.DefaultObjectColor);
+        e.Display.DrawPoint(ClosestPoint, Rhino.ApplicationSettings.AppearanceSettings.DefaultObjectColor);
       }
     }
 
@@ -335,16 +335,16 @@ namespace MeshUtilities
         getEdgeFormation.DeselectAllBeforePostSelect = true;
         getEdgeFormation.EnableUnselectObjectsOnExit(false);
 
-        OptionToggle ringLoopToggle = new OptionToggle(command == EEdgeFormationType.Loop || command == EEdgeFormationType.LoopRange, "Ring", "Loop");
+        OptionToggle ringLoopToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.LoopRange, "Ring", "Loop");
         getEdgeFormation.AddOptionToggle("Type", ref ringLoopToggle);
-        OptionToggle fullRangeToggle = new OptionToggle(command == EEdgeFormationType.Loop || command == EEdgeFormationType.RingFull, "Range", "Full");
+        OptionToggle fullRangeToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.RingFull, "Range", "Full");
         getEdgeFormation.AddOptionToggle("Mode", ref fullRangeToggle);
 
         while (true)
         {
           getEdgeFormation.Type = command;
           doc.Views.Redraw();
-          if (command == EEdgeFormationType.Loop)
+          if (command == EEdgeFormationType.LoopFull)
             getEdgeFormation.SetCommandPrompt("Select edge from loop");
           else if (command == EEdgeFormationType.LoopRange)
             getEdgeFormation.SetCommandPrompt("Select edges from both ends in loop range");
@@ -366,7 +366,7 @@ namespace MeshUtilities
           if (result == GetResult.Option)
           {
             if (ringLoopToggle.CurrentValue)
-              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.Loop : EEdgeFormationType.LoopRange);
+              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.LoopFull : EEdgeFormationType.LoopRange);
             else
               command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.RingFull : EEdgeFormationType.RingRange);
             InsertEdgeCommandSettings.Instance.FormationType = command;

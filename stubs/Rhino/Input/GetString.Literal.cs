@@ -21,10 +21,10 @@ namespace Rhino.Input.Custom
 
   public abstract partial class GetBaseClass
   {
-    /// <summary>The stand-in runs no command inside a prompt, so this changes nothing.</summary>
-    public void EnableTransparentCommands(bool enable) { }
+    bool m_transparent_off;
 
-    protected GetResult SetResult(GetResult result) => m_result = result;
+    /// <summary>Whether a transparent command typed at this prompt runs (on unless turned off).</summary>
+    public void EnableTransparentCommands(bool enable) { m_transparent_off = !enable; }
   }
 }
 

@@ -1,19 +1,9 @@
-// Stand-in for the host's view table (Rhino.DocObjects.Tables.ViewTable): whether views redraw; the stand-in host has
-// no views to draw.
-namespace Rhino
-{
-  public partial class RhinoDoc
-  {
-    DocObjects.Tables.ViewTable m_views;
-    public DocObjects.Tables.ViewTable Views => m_views ?? (m_views = new DocObjects.Tables.ViewTable());
-  }
-}
-
+// Stand-in for the host's view table (Rhino.DocObjects.Tables.ViewTable): whether views redraw, kept; the stand-in
+// host draws no views.
 namespace Rhino.DocObjects.Tables
 {
   public partial class ViewTable
   {
     public bool RedrawEnabled { get; set; } = true;
-    public void Redraw() { }
   }
 }

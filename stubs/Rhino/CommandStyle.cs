@@ -1,5 +1,5 @@
-// Stand-in for the host's command style attribute (Rhino.Commands.CommandStyleAttribute): read by nothing here, the
-// stand-in host runs every command the same way.
+// Stand-in for the host's command style attribute (Rhino.Commands.CommandStyleAttribute): a transparent command may
+// run while another command waits for input.
 using System;
 
 namespace Rhino.Commands
@@ -20,5 +20,11 @@ namespace Rhino.Commands
   {
     public CommandStyleAttribute(Style styles) { Styles = styles; }
     public Style Styles { get; }
+  }
+
+  public abstract partial class Command
+  {
+    internal bool IsTransparent =>
+      Attribute.GetCustomAttribute(GetType(), typeof(CommandStyleAttribute)) is CommandStyleAttribute a && (a.Styles & Style.Transparent) != 0;
   }
 }
