@@ -76,7 +76,7 @@ public class PythonTests
   const string Steps = "def g(v):\n    return v * 10\n\ndef f(x):\n    y = g(x)\n    return y + 1\n\na = 1\nb = f(a)\nc = b * 2\nprint('c =', c)\n";
 
   [Fact]
-  public void RunPythonScriptRunsAFileThatAddsPointsAndPrints()
+  public void RunPythonScriptRunsAFileThatAddsGeometryAndPrints()
   {
     var path = Write("points.py", "import scriptcontext\nfrom Rhino.Geometry import Point3d, Line\nfor i in range(3):\n    scriptcontext.doc.Objects.AddPoint(Point3d(i, 0, 0))\n" +
       "scriptcontext.doc.Objects.AddLine(Line(Point3d(0, 0, 0), Point3d(2, 0, 0)), None)\nprint('added', 4)\n");
@@ -84,6 +84,8 @@ public class PythonTests
     var output = Run($"_-RunPythonScript \"{path}\"");
     Assert.Contains("added 4", output);
     Assert.Equal(before + 4, RhinoDoc.ActiveDoc.Objects.Count);
+    // Run interactively, the script is the file named in the file dialog.
+    Assert.Contains("added 4", Run($"_RunPythonScript \"{path}\""));
   }
 
   [Fact]

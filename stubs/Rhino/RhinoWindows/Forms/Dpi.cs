@@ -11,7 +11,7 @@ namespace RhinoWindows.Forms
     public static int ScreenDpi()
     {
       if (g_dpi == 0)
-        using (var g = Graphics.FromImage(new Bitmap(1, 1)))
+        using (var g = Graphics.FromHwnd(IntPtr.Zero))
           g_dpi = Math.Max(96, (int)g.DpiX);
       return g_dpi;
     }
