@@ -1,5 +1,6 @@
 // The host example: does the host's part and no more. It loads the plug-in assemblies named on the command line, or
-// else every plug-in assembly beside it, then hands each line typed on standard input to RhinoApp.RunScript.
+// else every plug-in assembly beside it, and the component libraries among them (ComponentHost.cs), then hands each
+// line typed on standard input to RhinoApp.RunScript.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ static class Program
   {
     var dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
     var paths = args.Length > 0 ? args : Directory.GetFiles(dir, "*.dll");
+    StandInHost.LoadPlugIn(typeof(Program).Assembly);
     foreach (var path in paths)
     {
       Assembly assembly;
@@ -29,6 +31,9 @@ static class Program
       var plugin = StandInHost.LoadPlugIn(assembly);
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
+      var library = ComponentHostPlugIn.LoadLibrary(assembly);
+      if (library != null)
+        RhinoApp.WriteLine("Loaded component library {0}", library);
     }
     RhinoApp.CommandLineInput = Console.In;
     string line;

@@ -29,6 +29,7 @@ namespace Rhino.DocObjects
   {
     None = 0,
     Point = 1,
+    PointSet = 2,
     Curve = 4,
     Surface = 8,
     Brep = 0x10,

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using Grasshopper.Kernel;
-using Grasshopper.GUI.Base;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Parameters;
 using Rhino;
