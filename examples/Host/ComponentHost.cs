@@ -55,10 +55,8 @@ public class ComponentHostPlugIn : PlugIn
     {
       var items = output.VolatileData.AllData(true).ToList();
       RhinoApp.WriteLine("  {0} ({1}): {2}", output.NickName, output.Name, string.Join("; ", items));
-      var added = items.Select(i => i.ScriptVariable()).OfType<GeometryBase>().Select(g => doc.Objects.Add(g, null)).ToList();
-      foreach (var id in added) doc.Objects.FindId(id).Select(true);
-      if (added.Count > 0)
-        RhinoApp.WriteLine("    added {0}", added.Count == 1 ? added[0].ToString() : added.Count + " objects");
+      foreach (var geometry in items.Select(i => i.ScriptVariable()).OfType<GeometryBase>())
+        doc.Objects.FindId(doc.Objects.Add(geometry, null)).Select(true);
     }
   }
 }
