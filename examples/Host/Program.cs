@@ -30,9 +30,9 @@ static class Program
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
     }
-    RhinoApp.CommandLineInput = Console.In;
+    RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
-    while ((line = Console.ReadLine()) != null)
+    while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)
       RhinoApp.RunScript(line, true);
     return 0;
   }

@@ -32,6 +32,11 @@ namespace Rhino.Commands
 
     protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
-    internal Result Run(RhinoDoc doc, RunMode mode) => RunCommand(doc, mode);
+    internal Result Run(RhinoDoc doc, RunMode mode)
+    {
+      g_running.Push(this);
+      try { return RunCommand(doc, mode); }
+      finally { g_running.Pop(); }
+    }
   }
 }

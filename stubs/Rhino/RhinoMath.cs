@@ -10,5 +10,6 @@ namespace Rhino
     public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsInfinity(x) && !double.IsNaN(x);
     public static double ToRadians(double degrees) => degrees * Math.PI / 180.0;
     public static double ToDegrees(double radians) => radians * 180.0 / Math.PI;
+    public static int Clamp(int value, int bound1, int bound2) => Math.Max(Math.Min(bound1, bound2), Math.Min(value, Math.Max(bound1, bound2)));
   }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using ScriptEditor;
+using Utility = ScriptEditor.Utility;
 
 namespace GUI
 {

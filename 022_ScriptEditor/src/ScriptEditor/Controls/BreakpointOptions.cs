@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using ScriptEditor.FileServer;
+using static ScriptEditor.Controls.FileServer;
 
 namespace ScriptEditor.Controls
 {

@@ -434,8 +434,8 @@ namespace ScriptEditor.Controls
             public enum VariableScope
             {
                 Unknown,
-                Global,
                 Local,
+                Global,
                 Parameter,
                 Member
             }
@@ -476,8 +476,7 @@ namespace ScriptEditor.Controls
             /// <summary>
             /// The scope's numeric value doubles as the image index and selected image index, so
             /// the VariableScope order must match the iconDataType image order (Unknown, Local,
-            /// Global, Parameter, Member). Global and Local are swapped relative to the image key
-            /// names.
+            /// Global, Parameter, Member).
             /// </summary>
             public ValueNode(string iName, object iData, VariableScope iScope) : base(iName, (int)iScope, (int)iScope)
             {
@@ -887,7 +886,7 @@ namespace ScriptEditor.Controls
             // 
             // iconDataType
             // 
-            iconDataType.ImageStream = (ImageListStreamer)r.GetObject("iconDataType.ImageStream");
+            iconDataType.Images.AddRange(Properties.Resources.BlankImages(5));
             iconDataType.TransparentColor = Color.Magenta;
             iconDataType.Images.SetKeyName(0, "UnknownVariable2.png");
             iconDataType.Images.SetKeyName(1, "LocalVariable.png");

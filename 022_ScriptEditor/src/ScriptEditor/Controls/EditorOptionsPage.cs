@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 using Syntax;
 using ScriptEditor.Model;
-using ScriptEditor.FileServer;
+using static ScriptEditor.Controls.FileServer;
 
 namespace ScriptEditor.Controls
 {

@@ -1275,7 +1275,7 @@ namespace ScriptEditor.Controls
       // 
       // m_gutter_icons
       // 
-      this.m_gutter_icons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("m_gutter_icons.ImageStream")));
+      this.m_gutter_icons.Images.AddRange(Properties.Resources.BlankImages(4));
       this.m_gutter_icons.TransparentColor = System.Drawing.Color.Magenta;
       this.m_gutter_icons.Images.SetKeyName(0, "Null_Marker.bmp");
       this.m_gutter_icons.Images.SetKeyName(1, "Active_BreakPoint.bmp");

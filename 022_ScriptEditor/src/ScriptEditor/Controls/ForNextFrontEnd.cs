@@ -1,4 +1,4 @@
-using ScriptEditor.Syntax.Snippets;
+using Syntax.Snippets;
 using System;
 using System.Windows.Forms;
 using QWhale.Common;
@@ -37,6 +37,23 @@ namespace ScriptEditor.Controls
         txtIterationVariable.Text = l_Snippet.m_VariableName;
 
         m_Snippet = l_Snippet;
+      }
+      catch (System.Exception)
+      {
+      }
+    }
+    public override void TransposeFrontEndData()
+    {
+      try
+      {
+        m_Snippet.m_IsInteger = chkIntegerLoop.Checked;
+        m_Snippet.m_EnsureLastIteration = chkEnsureLastIteration.Checked;
+        m_Snippet.m_StartValue = System.Convert.ToDouble(numStart.Value);
+        m_Snippet.m_EndValue = System.Convert.ToDouble(numStop.Value);
+        m_Snippet.m_StepValue = System.Convert.ToDouble(numStep.Value);
+        m_Snippet.m_VariableName = txtIterationVariable.Text;
+
+        m_Snippet.OnSnippetSourceChanged();
       }
       catch (System.Exception)
       {

@@ -71,7 +71,7 @@ namespace ScriptEditor.Controls
             // 
             // HeaderIcons
             // 
-            this.HeaderIcons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("HeaderIcons.ImageStream")));
+            this.HeaderIcons.Images.AddRange(Properties.Resources.BlankImages(3));
             this.HeaderIcons.TransparentColor = System.Drawing.Color.Magenta;
             this.HeaderIcons.Images.SetKeyName(0, "");
             this.HeaderIcons.Images.SetKeyName(1, "");
@@ -110,7 +110,7 @@ namespace ScriptEditor.Controls
             // 
             // DateTagToolstripButton
             // 
-            this.DateTagToolstripButton.Image = ((System.Drawing.Image)(resources.GetObject("DateTagToolstripButton.Image")));
+            this.DateTagToolstripButton.Image = ((System.Drawing.Image)(Properties.Resources.BlankImages(1)[0]));
             this.DateTagToolstripButton.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.DateTagToolstripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.DateTagToolstripButton.Name = "DateTagToolstripButton";
@@ -121,7 +121,7 @@ namespace ScriptEditor.Controls
             // 
             // TimeTagToolstripButton
             // 
-            this.TimeTagToolstripButton.Image = ((System.Drawing.Image)(resources.GetObject("TimeTagToolstripButton.Image")));
+            this.TimeTagToolstripButton.Image = ((System.Drawing.Image)(Properties.Resources.BlankImages(1)[0]));
             this.TimeTagToolstripButton.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.TimeTagToolstripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.TimeTagToolstripButton.Name = "TimeTagToolstripButton";
@@ -139,7 +139,7 @@ namespace ScriptEditor.Controls
 			this.BulletSymbolToolStripMenuItem,
 			this.EllipsisToolStripMenuItem,
 			this.NumeroSignToolStripMenuItem});
-            this.SpecialCharsToolstripButton.Image = ((System.Drawing.Image)(resources.GetObject("SpecialCharsToolstripButton.Image")));
+            this.SpecialCharsToolstripButton.Image = ((System.Drawing.Image)(Properties.Resources.BlankImages(1)[0]));
             this.SpecialCharsToolstripButton.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.SpecialCharsToolstripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.SpecialCharsToolstripButton.Name = "SpecialCharsToolstripButton";
@@ -197,7 +197,7 @@ namespace ScriptEditor.Controls
             // 
             // DefaultHeaderToolstripButton
             // 
-            this.DefaultHeaderToolstripButton.Image = ((System.Drawing.Image)(resources.GetObject("DefaultHeaderToolstripButton.Image")));
+            this.DefaultHeaderToolstripButton.Image = ((System.Drawing.Image)(Properties.Resources.BlankImages(1)[0]));
             this.DefaultHeaderToolstripButton.ImageScaling = System.Windows.Forms.ToolStripItemImageScaling.None;
             this.DefaultHeaderToolstripButton.ImageTransparentColor = System.Drawing.Color.Magenta;
             this.DefaultHeaderToolstripButton.Name = "DefaultHeaderToolstripButton";

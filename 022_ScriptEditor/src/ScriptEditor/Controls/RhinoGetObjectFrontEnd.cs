@@ -49,6 +49,8 @@ namespace ScriptEditor.Controls
                 m_Snippet = null;
 
                 chkAllObjects.Checked = snippet.m_Filter == RhinoGetObjectSnippet.ObjectType.All;
+                foreach (ListViewItem itm in lstFilter.Items)
+                    itm.Checked = (snippet.m_Filter & FilterFlag(itm.Text)) != 0;
                 chkSelectResult.Checked = snippet.m_Select;
                 chkSelectMultiple.Checked = snippet.m_AllowMultiple;
                 chkSelectGroups.Checked = snippet.m_PickEntireGroups;
@@ -84,63 +86,7 @@ namespace ScriptEditor.Controls
                 {
                     foreach(ListViewItem itm in lstFilter.Items)
                     {
-                        RhinoGetObjectSnippet.ObjectType iFlag = RhinoGetObjectSnippet.ObjectType.All;
-                        // Cases must match the item texts in InitializeComponent exactly; an
-                        // unmatched text leaves iFlag at All.
-                        switch(itm.Text)
-                        {
-                        case "Points":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Point;
-                            break;
-                        case "Pointclouds":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.PointCloud;
-                            break;
-                        case "Grips":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Grip;
-                            break;
-                        case "Curves":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Curve;
-                            break;
-                        case "Surfaces":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Surface;
-                            break;
-                        case "Polysurfaces":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Polysurface;
-                            break;
-                        case "Meshes":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Mesh;
-                            break;
-                        case "Blocks":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Block;
-                            break;
-                        case "Morph objects":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Morph;
-                            break;
-                        case "Cage objects":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Cage;
-                            break;
-                        case "Annotations":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Annotation;
-                            break;
-                        case "Text dots":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.TextDot;
-                            break;
-                        case "Hatches":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Hatch;
-                            break;
-                        case "Lights":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Light;
-                            break;
-                        case "Phantoms":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Phantom;
-                            break;
-                        case "Detail views":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.Detail;
-                            break;
-                        case "Clipping planes":
-                            iFlag = RhinoGetObjectSnippet.ObjectType.ClippingPlane;
-                            break;
-                        }
+                        RhinoGetObjectSnippet.ObjectType iFlag = FilterFlag(itm.Text);
                         if (itm.Checked)
                             m_Snippet.m_Filter |= iFlag;
                     }
@@ -150,6 +96,71 @@ namespace ScriptEditor.Controls
                 m_Snippet.OnSnippetSourceChanged();
             }
             catch (Exception) { }
+        }
+
+        /// <summary>
+        /// The object type of a filter list item; All for a text it does not know.
+        /// </summary>
+        private static RhinoGetObjectSnippet.ObjectType FilterFlag(string text)
+        {
+            RhinoGetObjectSnippet.ObjectType iFlag = RhinoGetObjectSnippet.ObjectType.All;
+            // Cases must match the item texts in InitializeComponent exactly; an
+            // unmatched text leaves iFlag at All.
+            switch(text)
+            {
+            case "Points":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Point;
+                break;
+            case "Pointclouds":
+                iFlag = RhinoGetObjectSnippet.ObjectType.PointCloud;
+                break;
+            case "Grips":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Grip;
+                break;
+            case "Curves":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Curve;
+                break;
+            case "Surfaces":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Surface;
+                break;
+            case "Polysurfaces":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Polysurface;
+                break;
+            case "Meshes":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Mesh;
+                break;
+            case "Blocks":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Block;
+                break;
+            case "Morph objects":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Morph;
+                break;
+            case "Cage objects":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Cage;
+                break;
+            case "Annotations":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Annotation;
+                break;
+            case "Text dots":
+                iFlag = RhinoGetObjectSnippet.ObjectType.TextDot;
+                break;
+            case "Hatches":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Hatch;
+                break;
+            case "Lights":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Light;
+                break;
+            case "Phantoms":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Phantom;
+                break;
+            case "Detail views":
+                iFlag = RhinoGetObjectSnippet.ObjectType.Detail;
+                break;
+            case "Clipping planes":
+                iFlag = RhinoGetObjectSnippet.ObjectType.ClippingPlane;
+                break;
+            }
+            return iFlag;
         }
 
         public override void UpdateUI()
