@@ -1,5 +1,5 @@
-// Stand-in for the host's file I/O types (Rhino.FileIO): file type lists, read/write options, and the PLY writer the
-// host provides to plug-ins, which writes real PLY files.
+// Stand-in for the host's file I/O types: file type lists and read options (Rhino.PlugIns), write options and the PLY
+// writer the host provides to plug-ins, which writes real PLY files (Rhino.FileIO).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,16 +10,24 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Rhino.PlugIns;
 
-namespace Rhino.FileIO
+namespace Rhino.PlugIns
 {
   public class FileTypeList
   {
     internal readonly List<(string Description, string[] Extensions, bool ShowOptionsButton)> Types = new List<(string, string[], bool)>();
 
+    public FileTypeList() { }
+    public FileTypeList(string description, string extension) { AddFileType(description, extension); }
+
     public int AddFileType(string description, string extension) => AddFileType(description, extension, false);
     public int AddFileType(string description, string extension, bool showOptionsButtonInFileDialog)
     {
       Types.Add((description, new[] { extension }, showOptionsButtonInFileDialog));
+      return Types.Count - 1;
+    }
+    public int AddFileType(string description, string extension1, string extension2, bool showOptionsButtonInFileDialog)
+    {
+      Types.Add((description, new[] { extension1, extension2 }, showOptionsButtonInFileDialog));
       return Types.Count - 1;
     }
     public int AddFileType(string description, IEnumerable<string> extensions)
@@ -31,16 +39,19 @@ namespace Rhino.FileIO
     internal int IndexOf(string extension) => Types.FindIndex(t => t.Extensions.Any(e => string.Equals(e.TrimStart('.'), extension.TrimStart('.'), StringComparison.OrdinalIgnoreCase)));
   }
 
-  public class FileWriteOptions
-  {
-    public bool SuppressDialogBoxes { get; set; }
-    public bool WriteSelectedObjectsOnly { get; set; }
-  }
-
   public class FileReadOptions
   {
     public bool BatchMode { get; set; }
     public bool ImportMode { get; set; }
+  }
+}
+
+namespace Rhino.FileIO
+{
+  public class FileWriteOptions
+  {
+    public bool SuppressDialogBoxes { get; set; }
+    public bool WriteSelectedObjectsOnly { get; set; }
   }
 
   public class FilePlyWriteOptions

@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace Rhino.UI
 {
-  public static class DrawingUtilities
+  public static partial class DrawingUtilities
   {
     public static Bitmap LoadBitmapWithScaleDown(string iconName, int bitmapSize)
     {
