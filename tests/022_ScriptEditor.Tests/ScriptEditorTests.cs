@@ -61,6 +61,8 @@ public class ScriptEditorTests
 
   static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
+  static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
   static ToolStripMenuItem Menu(string text) =>
     MainWindow.TheMainWindow.MainMenuStrip.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).Single(i => i.Text == text);
 
@@ -185,6 +187,9 @@ public class ScriptEditorTests
         if (dialog == null) return;
         Application.Idle -= idle;
         var pages = Find<ListBox>(dialog, "lstPages");
+        ((EditorProperties)All(dialog).OfType<PropertyGrid>().Single().SelectedObject).TabSize = 4;
+        pages.SelectedIndex = 3;
+        Find<TextBox>(dialog, "txtCustomHelpFile").Text = "/tmp/my.chm";
         pages.SelectedIndex = 2;
         Find<QWhale.Editor.SyntaxEdit>(dialog, "HeaderEditor").Text = "Option Explicit\r\n'Written {DATE}";
         pages.SelectedIndex = 1;
@@ -195,6 +200,9 @@ public class ScriptEditorTests
       Menu("&Options...").PerformClick();
 
       Assert.True(ScriptEditor.Utility.PersistentSettings.BreakPoint_PerLine);
+      Assert.Equal("/tmp/my.chm", ScriptEditor.Utility.PersistentSettings.CustomHelpPath);
+      Assert.Equal(new[] { 4 }, Documents.ActiveDocument.m_source.Lines.TabStops);
+      ScriptEditor.Utility.PersistentSettings.TabSize = 2;
       Menu("&New").PerformClick();
       Assert.Equal("Option Explicit\r\n'Written " + DateTime.Now.ToLongDateString(), Documents.ActiveDocument.m_source.Text);
     });
