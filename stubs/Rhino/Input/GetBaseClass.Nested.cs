@@ -26,7 +26,7 @@ namespace Rhino.Input.Custom
       var mode = Commands.RunMode.Interactive;
       if (name.StartsWith("-")) { mode = Commands.RunMode.Scripted; name = name.Substring(1).TrimStart('_'); }
       var command = StandInHost.FindCommand(name);
-      if (command == null || !command.IsTransparent)
+      if (command == null || !command.IsTransparent || m_transparent_off)
         return false;
       command.Run(RhinoDoc.ActiveDoc, mode);
       return true;

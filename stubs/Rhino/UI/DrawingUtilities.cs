@@ -1,22 +1,25 @@
-// Stand-in for the host's bitmap helper (Rhino.UI.DrawingUtilities): an icon embedded in the calling assembly under
-// the given name, at the given size; a blank bitmap of that size when the assembly holds no such icon.
+// Stand-in for the host's icon loading (Rhino.UI.DrawingUtilities): an icon embedded in the calling assembly under
+// that name, else a blank image of the asked size.
 using System.Drawing;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace Rhino.UI
 {
   public static partial class DrawingUtilities
   {
-    public static Bitmap LoadBitmapWithScaleDown(string iconName, int bitmapSize)
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public static Bitmap LoadBitmapWithScaleDown(string iconName, int sizeDesired) =>
+      Load(Assembly.GetCallingAssembly(), iconName, sizeDesired)?.ToBitmap() ?? new Bitmap(sizeDesired, sizeDesired);
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public static Icon LoadIconWithScaleDown(string iconName, int sizeDesired) =>
+      Load(Assembly.GetCallingAssembly(), iconName, sizeDesired) ?? Icon.FromHandle(new Bitmap(sizeDesired, sizeDesired).GetHicon());
+
+    static Icon Load(Assembly assembly, string iconName, int size)
     {
-      var assembly = Assembly.GetCallingAssembly();
       using (var stream = assembly.GetManifestResourceStream(iconName))
-      {
-        if (stream == null)
-          return new Bitmap(bitmapSize, bitmapSize);
-        using (var icon = new Icon(stream, bitmapSize, bitmapSize))
-          return new Bitmap(icon.ToBitmap(), bitmapSize, bitmapSize);
-      }
+        return stream == null ? null : new Icon(stream, size, size);
     }
   }
 }
