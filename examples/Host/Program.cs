@@ -35,9 +35,9 @@ static class Program
       if (library != null)
         RhinoApp.WriteLine("Loaded component library {0}", library);
     }
-    RhinoApp.CommandLineInput = Console.In;
+    RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
-    while ((line = Console.ReadLine()) != null)
+    while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)
     {
       // The ids of the objects a line adds are printed, so later lines can pick them (or their parts) by id.
       var before = RhinoDoc.ActiveDoc.Objects.Select(o => o.Id).ToList();
