@@ -1,0 +1,6 @@
+namespace MeshCommands
+{
+  public class MeshCommandsPlugIn : Rhino.PlugIns.PlugIn
+  {
+  }
+}
