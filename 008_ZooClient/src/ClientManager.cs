@@ -61,7 +61,7 @@ namespace ZooClient
 
       try
       {
-        m_culture_info.SetCulture(ApplicationSettings.AppearanceSettings.LanguageIdentifier);
+        m_culture_info.SetCulture(Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier);
       }
       catch { }
 

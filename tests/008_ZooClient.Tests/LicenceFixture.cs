@@ -14,7 +14,7 @@ namespace ZooClient.Tests
     public LicenceFixture()
     {
       Folder = Path.Combine(Path.GetTempPath(), "zooclient-tests-" + Guid.NewGuid().ToString("N"));
-      ApplicationSettings.FileSettings.DataFolder = Folder;
+      Rhino.ApplicationSettings.FileSettings.DataFolder = Folder;
       Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Folder, "registry"));
       Server = new LicenceServer();
       ServerSettings.SetAddress("*", Server.Address);

@@ -243,7 +243,7 @@ namespace EtoUI.Model
 
       if (!licenseUiModel.SkipRegistration)
       {
-        postDict.Add("locale", ApplicationSettings.AppearanceSettings.LanguageIdentifier.ToString());
+        postDict.Add("locale", Rhino.ApplicationSettings.AppearanceSettings.LanguageIdentifier.ToString());
         postDict.Add("name", Name);
         postDict.Add("name_pronounce", PhoneticName);
         postDict.Add("organization", Organization);
