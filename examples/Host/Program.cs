@@ -1,5 +1,6 @@
 // The host example: does the host's part and no more. It loads the plug-in assemblies named on the command line, or
-// else every plug-in assembly beside it, then hands each line typed on standard input to RhinoApp.RunScript.
+// else every plug-in assembly beside it, and the component libraries among them (ComponentHost.cs), then hands each
+// line typed on standard input to RhinoApp.RunScript and prints the ids of the objects the line added.
 using System;
 using System.IO;
 using System.Linq;
@@ -13,6 +14,7 @@ static class Program
   {
     var dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
     var paths = args.Length > 0 ? args : Directory.GetFiles(dir, "*.dll");
+    StandInHost.LoadPlugIn(typeof(Program).Assembly);
     foreach (var path in paths)
     {
       Assembly assembly;
@@ -29,14 +31,23 @@ static class Program
       var plugin = StandInHost.LoadPlugIn(assembly);
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
+      var library = ComponentHostPlugIn.LoadLibrary(assembly);
+      if (library != null)
+        RhinoApp.WriteLine("Loaded component library {0}", library);
     }
     // As the host does at start: with its licence client beside it, it asks for its own licence.
     if (StandInHost.ZooClient != null)
       StandInHost.GetLicense();
-    RhinoApp.CommandLineInput = Console.In;
+    RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
-    while ((line = Console.ReadLine()) != null)
+    while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)
+    {
+      // The ids of the objects a line adds are printed, so later lines can pick them (or their parts) by id.
+      var before = RhinoDoc.ActiveDoc.Objects.Select(o => o.Id).ToList();
       RhinoApp.RunScript(line, true);
+      foreach (var obj in RhinoDoc.ActiveDoc.Objects.Where(o => !before.Contains(o.Id)))
+        RhinoApp.WriteLine("Added <{0}> {1}", obj.Id, obj.ObjectType);
+    }
     return 0;
   }
 }

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace Rhino.Geometry
 {
-  public struct Point3d
+  public partial struct Point3d
   {
     public double X, Y, Z;
     public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -24,12 +24,13 @@ namespace Rhino.Geometry
     public static bool operator !=(Point3d a, Point3d b) => !(a == b);
     public static implicit operator Point3d(Point3f p) => new Point3d(p);
     public static explicit operator Vector3d(Point3d p) => new Vector3d(p.X, p.Y, p.Z);
+    public static explicit operator Point3d(Vector3d v) => new Point3d(v.X, v.Y, v.Z);
     public override bool Equals(object obj) => obj is Point3d p && p == this;
     public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() ^ Z.GetHashCode();
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Vector3d
+  public partial struct Vector3d
   {
     public double X, Y, Z;
     public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
@@ -63,7 +64,7 @@ namespace Rhino.Geometry
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Point3f
+  public partial struct Point3f
   {
     public float X, Y, Z;
     public Point3f(float x, float y, float z) { X = x; Y = y; Z = z; }
@@ -71,7 +72,7 @@ namespace Rhino.Geometry
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
   }
 
-  public struct Vector3f
+  public partial struct Vector3f
   {
     public float X, Y, Z;
     public Vector3f(float x, float y, float z) { X = x; Y = y; Z = z; }
