@@ -34,21 +34,7 @@ namespace ZooClient.Tests
           Ui.Click(w, "Use Only on This Computer");
         }
         else if (Ui.Page(w) != "SelectLicense")
-        {
-          if (Ui.Page(w) == "EnterEmail")
-          {
-            Ui.Type(w, 0, "user@example.com");
-            Ui.Type(w, 1, "user@example.com");
-            Ui.Next(w);
-          }
-          Ui.WaitFor(w, "Registration1");
-          Ui.Click(w, "Skip Registration");
-          Ui.WaitFor(w, "ReadyToValidate");
-          Ui.Next(w);
-          Ui.WaitFor(w, "ErrorStep");
-          seen.Add("ErrorStep");
-          Ui.Next(w);
-        }
+          seen.Add(Ui.ValidateOnline(w));
       }, text => { messages.Add(text); return DialogResult.Yes; }))
       {
         Assert.False(StandInHost.GetLicense());

@@ -55,6 +55,29 @@ namespace ZooClient.Tests
       return found;
     }
 
+    /// <summary>On the validation wizard: gives the e-mail address when it is asked for, skips registration, asks the
+    /// validation server, and closes the error page that follows; returns the page the answer led to.</summary>
+    public static string ValidateOnline(Window w)
+    {
+      GiveEmailIfAsked(w);
+      WaitFor(w, "Registration1");
+      Click(w, "Skip Registration");
+      WaitFor(w, "ReadyToValidate");
+      Next(w);
+      WaitFor(w, "ErrorStep");
+      Next(w);
+      return "ErrorStep";
+    }
+
+    public static void GiveEmailIfAsked(Window w)
+    {
+      if (Page(w) != "EnterEmail")
+        return;
+      Type(w, 0, "user@example.com");
+      Type(w, 1, "user@example.com");
+      Next(w);
+    }
+
     public static void Next(Window w) => ((Button)w.GetType().GetProperty("NextButton").GetValue(w)).PerformClick();
 
     public static string Title(Window w) => w.DataContext?.GetType().GetProperty("Title")?.GetValue(w.DataContext) as string;

@@ -44,24 +44,8 @@ namespace ZooClient.Tests
     {
       LicenceFixture.StoreKey(StandInHost.HostLicenseId, LicenseBuildType.Release);
       var pages = new List<string>();
-      using (Ui.Driving(w =>
-      {
-        if (Ui.Page(w) == "EnterEmail")
-        {
-          Ui.Type(w, 0, "user@example.com");
-          Ui.Type(w, 1, "user@example.com");
-          Ui.Next(w);
-        }
-        Ui.WaitFor(w, "Registration1");
-        Ui.Click(w, "Skip Registration");
-        Ui.Next(w);
-        Ui.WaitFor(w, "ErrorStep");
-        pages.Add(Ui.Page(w));
-        Ui.Next(w);
-      }))
-      {
-        Assert.False(RhinoApp.RunScript("ValidateLicense", false) && Validated());
-      }
+      using (Ui.Driving(w => pages.Add(Ui.ValidateOnline(w))))
+        RhinoApp.RunScript("ValidateLicense", false);
       Assert.Equal(new[] { "ErrorStep" }, pages);
       Assert.Contains("POST /license/validate", m_fixture.Server.Requests);
       Assert.False(Validated());
@@ -77,12 +61,7 @@ namespace ZooClient.Tests
       {
         using (Ui.Driving(w =>
         {
-          if (Ui.Page(w) == "EnterEmail")
-          {
-            Ui.Type(w, 0, "user@example.com");
-            Ui.Type(w, 1, "user@example.com");
-            Ui.Next(w);
-          }
+          Ui.GiveEmailIfAsked(w);
           Ui.WaitFor(w, "ServerNotFoundStep");
           Ui.Click(w, "Get Validation Code Manually");
           Ui.WaitFor(w, "ValidateManually");
