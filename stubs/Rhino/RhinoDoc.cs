@@ -41,6 +41,8 @@ namespace Rhino.DocObjects
     Annotation = 0x200,
     InstanceReference = 0x1000,
     Hatch = 0x10000,
+    PolysrfFilter = 0x20000000,
+    Extrusion = 0x40000000,
     AnyObject = 0xFFFFFFFF
   }
 

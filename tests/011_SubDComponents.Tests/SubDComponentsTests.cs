@@ -127,5 +127,6 @@ public class SubDComponentsTests
     new QuadRemeshSettingsGoo().Write(chunk);
     copy.Read(chunk);
     Assert.Null(copy.Value);
+    Assert.False(copy.IsValid);
   }
 }

@@ -84,7 +84,9 @@ namespace QuadRemeshComponents
         {
             get
             {
-                // This reads Value with no null check, so the rules below assume a non-null Value.
+                // An empty goo is not valid settings; the rules below need a non-null Value.
+                if (Value == null)
+                    return "No quad meshing settings.";
                 if (Value.TargetQuadCount <= 0)
                     return "Target quad count must be strictly positive";
                 if (Value.AdaptiveSize < 0.0)

@@ -38,10 +38,7 @@ namespace QuadRemesh
         return ScriptedMode(doc);
       }
 
-      // The interactive result is discarded, so a cancel here still reports Success.
-      InteractiveMode(doc);
-
-      return Result.Success;
+      return InteractiveMode(doc);
     }
 
     private Result InteractiveMode(RhinoDoc doc)
@@ -108,8 +105,6 @@ namespace QuadRemesh
       var getDetectHardEdges = new OptionToggle(settings.DetectHardEdges, offString, onString);
       var getUseIndexedNormals = new OptionToggle(settings.UseIndexedNormals, offString, onString);
       var getToSubD = new OptionToggle(vm.ConvertToSubD, offString, onString);
-      // InterpSubD is shown on the command line but its result is never copied back to the view
-      // model.
       var getInterpSubD = new OptionToggle(vm.InterpolateSubD, offString, onString);
 
       var brepListValues = new[]
@@ -136,7 +131,8 @@ namespace QuadRemesh
       go.GeometryFilter = ObjectType.Brep | ObjectType.Mesh | ObjectType.PolysrfFilter |
                              ObjectType.SubD;
       go.GroupSelect = true;
-      // A maximum of -1 gathers objects until Enter, unlike the 0 used in interactive mode.
+      // A maximum of -1 stops as soon as one object is picked, unlike the 0 (until Enter) used in
+      // interactive mode.
       go.GetMultiple(1, -1);
 
       if (go.Result() != GetResult.Object)
@@ -189,7 +185,7 @@ namespace QuadRemesh
 
       settings.TargetQuadCount = getTargetQuadCount.CurrentValue;
       settings.AdaptiveQuadCount = getAdaptiveQuadCount.CurrentValue;
-      settings.DetectHardEdges = getDetectHardEdges.CurrentValue;
+      vm.DetectHardEdges = getDetectHardEdges.CurrentValue;
       settings.AdaptiveSize = getAdaptiveSize.CurrentValue;
       // This toggle is never added to the prompt, so the value written back is the one read from
       // settings.
@@ -200,6 +196,7 @@ namespace QuadRemesh
       vm.SymmetryZ = getSymmetryZ.CurrentValue;
       vm.TargetEdgeLength = editTargetEdgeLength.CurrentValue;
       vm.ConvertToSubD = getToSubD.CurrentValue;
+      vm.InterpolateSubD = getInterpSubD.CurrentValue;
 
       vm.SetSelectedObjects(go.Objects().Select(c => c.Object()).ToList());
       vm.ApplyButtonClick();

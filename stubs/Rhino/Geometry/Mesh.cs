@@ -14,7 +14,7 @@ namespace Rhino.Geometry
     public abstract GeometryBase Duplicate();
   }
 
-  public class MeshingParameters
+  public partial class MeshingParameters
   {
     public static MeshingParameters Default => new MeshingParameters();
   }

@@ -1,7 +1,8 @@
 // Stand-in for the host's object getter (Rhino.Input.Custom.GetObject): takes the current selection where preselection
 // is on (whole objects and selected parts that pass the filters), else reads typed references ("<guid>", or
-// "<guid>/f3", "/e3", "/v3" for a mesh face, topology edge or topology vertex) until the maximum is reached or Enter
-// ends the list. Picked objects and parts are selected in the document as the host highlights them.
+// "<guid>/f3", "/e3", "/v3" for a mesh face, topology edge or topology vertex) until the maximum is reached (the
+// minimum when the maximum is -1) or Enter ends the list. Picked objects and parts are selected in the document as the
+// host highlights them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,12 +96,12 @@ namespace Rhino.Input.Custom
             AppendToPickList(pick);
             post_picked.Add(pick);
             obj.SelectSubObject(ci, true, true);
-            return maximumNumber > 0 && m_picks.Count >= maximumNumber ? GetResult.Object : GetResult.NoResult;
+            return Enough(minimumNumber, maximumNumber) ? GetResult.Object : GetResult.NoResult;
           });
           AcceptsNothing = accept_nothing;
           if (rc == GetResult.NoResult)
           {
-            if (maximumNumber > 0 && m_picks.Count >= maximumNumber) return SetResult(GetResult.Object);
+            if (Enough(minimumNumber, maximumNumber)) return SetResult(GetResult.Object);
             continue;
           }
           if (rc == GetResult.Nothing)
@@ -121,6 +122,10 @@ namespace Rhino.Input.Custom
         g_active.Remove(this);
       }
     }
+
+    /// <summary>Picking stops at the maximum, or at the minimum when the maximum is -1; 0 picks until Enter.</summary>
+    bool Enough(int minimumNumber, int maximumNumber) =>
+      maximumNumber > 0 ? m_picks.Count >= maximumNumber : maximumNumber < 0 && m_picks.Count >= minimumNumber;
 
     static ObjRef Ref(RhinoObject obj, ComponentIndex ci)
     {

@@ -300,14 +300,14 @@ namespace QuadRemesh.UI
       if (Eto.EtoEnvironment.Platform.IsWindows)
       {
         // On Windows the Checked-to-Preview update is deferred by 0.1 seconds, so a quick run of
-        // toggles reaches the view model as fewer preview changes. Neither branch runs on any
-        // other platform, so there the Preview checkbox stays unbound.
+        // toggles reaches the view model as fewer preview changes. Other platforms bind it
+        // directly.
         preview.BindDataContext(
           Binding.Property((CheckBox c) => (bool)c.Checked).AfterDelay(0.1, true),
           Binding.Property((QuadRemesherViewModel m) => m.Preview),
           DualBindingMode.TwoWay);
       }
-      else if (Eto.EtoEnvironment.Platform.IsMac)
+      else
       {
         preview.BindDataContext(c => c.Checked, (QuadRemesherViewModel m) => m.Preview);
       }

@@ -443,12 +443,8 @@ namespace QuadRemesh.UI
 
                     if (outputMesh != null)
                     {
-                        // The average is only filled by a preview. Without one it is computed here
-                        // so the report line has a value.
-                        if (m_average_edge_length == string.Empty || m_average_edge_length == "0")
-                        {
-                            GetAverageEdgeLength(ref outputMesh);
-                        }
+                        // Computed for this object's mesh, so the report line tells of this mesh.
+                        GetAverageEdgeLength(ref outputMesh);
 
                         RhinoApp.WriteLine(LOC.STR($"Created 1 re-meshed object - average edge length {m_average_edge_length}, {outputMesh?.Faces.Count} faces and {outputMesh?.Vertices.Count} vertices"));
                         // The new mesh takes the source object's attributes, so layer, colour and
@@ -870,11 +866,11 @@ namespace QuadRemesh.UI
                 {
                     if (m_display_conduits.Any())
                     {
-                        var partialPDC = m_display_conduits.First(c => c.Id == ro.Id);
+                        var partialPDC = m_display_conduits.FirstOrDefault(c => c.Id == ro.Id);
 
                         // Passes the stored preview SubD, if any, so apply does not rebuild a SubD
                         // that preview already made.
-                        MakeSubDMesh(outputMesh, ro.Attributes, partialPDC.DisplaySubD);
+                        MakeSubDMesh(outputMesh, ro.Attributes, partialPDC?.DisplaySubD);
                     }
                     else
                     {
@@ -1144,7 +1140,7 @@ namespace QuadRemesh.UI
 
             // The rounding uses the document's display precision. Invariant culture keeps the
             // decimal point independent of the user's locale.
-            var edgeLengthStr = Math.Round(edgeLengths.Average(), ModelDistanceDisplayPrecision).ToString(CultureInfo.InvariantCulture);
+            var edgeLengthStr = Math.Round(edgeLengths.Average(), Document.ModelDistanceDisplayPrecision).ToString(CultureInfo.InvariantCulture);
             m_average_edge_length = (edgeLengthStr + " " + Localization.UnitSystemName(Document.ModelUnitSystem, false, true, true));
             RaisePropertyChanged(nameof(AverageEdgeLength));
         }
