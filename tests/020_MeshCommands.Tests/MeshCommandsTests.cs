@@ -38,6 +38,12 @@ public class MeshCommandsTests
     Assert.Equal(2 * 4 * 4, mesh.Faces.Count);
     Assert.All(mesh.Faces, f => Assert.True(f.IsTriangle));
     Assert.Equal(1, Doc.Objects.Count(o => o.Id == id));
+
+    var subd = AddQuad();
+    RhinoApp.RunScript($"_-TestMeshRefineLoop Level=1 Output=SubD {subd} Enter", false);
+    Assert.Equal(8, ((SubD)Doc.Objects.FindId(subd).Geometry).Faces.Count);
+    // Back to meshes (the option is kept) for the other test; nothing is picked.
+    RhinoApp.RunScript("_-TestMeshRefineLoop Output=LimitSurfaceMesh", false);
   }
 
   [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
@@ -9,14 +10,17 @@ using Rhino.Input.Custom;
 namespace MeshCommands.Commands
 {
   /// <summary>
-  /// A mesh refinement command: picks meshes with the refinement options (passes, naked edges) and the subclass's
-  /// own, has the subclass refine each one and puts the result in its place.
+  /// A mesh refinement command: picks meshes with the refinement options (passes, naked edges, output) and the
+  /// subclass's own, has the subclass refine each one and puts the result in its place, as a mesh or a SubD.
   /// </summary>
   public abstract class RefinementCommandWithCreaseEdgeOptions : Command
   {
     private readonly OptionInteger m_level = new OptionInteger(1, 1, 5);
     private CreaseEdges m_naked_edges = CreaseEdges.Auto;
     private int m_naked_edges_option_index;
+    private static readonly OutputType[] g_outputs = { OutputType.LimitSurfaceMesh, OutputType.SubD };
+    private OutputType m_output = OutputType.LimitSurfaceMesh;
+    private int m_output_option_index;
 
     protected abstract Mesh RunCommandSpecialization(Mesh mesh, RefinementSettings ops);
 
@@ -28,12 +32,15 @@ namespace MeshCommands.Commands
       var level = m_level;
       go.AddOptionInteger("Level", ref level);
       m_naked_edges_option_index = go.AddOptionEnumList("NakedEdges", m_naked_edges);
+      m_output_option_index = go.AddOptionList("Output", g_outputs.Select(o => o.ToString()), System.Array.IndexOf(g_outputs, m_output));
     }
 
     protected virtual void OptionsOnSwitch(GetObject go, CommandLineOption commandLineOption, int optionIndex)
     {
       if (optionIndex == m_naked_edges_option_index)
         m_naked_edges = go.GetSelectedEnumValue<CreaseEdges>();
+      else if (optionIndex == m_output_option_index)
+        m_output = g_outputs[commandLineOption.CurrentListOptionIndex];
     }
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
@@ -63,7 +70,10 @@ namespace MeshCommands.Commands
           RhinoApp.WriteLine("Unable to refine the mesh.");
           return Result.Failure;
         }
-        doc.Objects.Replace(objref, refined);
+        if (m_output == OutputType.SubD)
+          doc.Objects.Replace(objref.ObjectId, SubD.CreateFromMesh(refined));
+        else
+          doc.Objects.Replace(objref, refined);
       }
       doc.Views.Redraw();
       return Result.Success;
