@@ -45,6 +45,8 @@ namespace Rhino.Runtime
       {
         g_scripts.Pop();
       }
+      if (!Command.InCommand())
+        RhinoApp.RaiseIdle();
       return true;
     }
 

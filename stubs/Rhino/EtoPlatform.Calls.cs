@@ -1,7 +1,8 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): Application.Invoke and AsyncInvoke run the
 // action at once on the calling thread (there is no UI thread), a control's font starts as the system font, a window is on
 // one screen, a fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and answered
-// through MessageBoxShowing, and Close is recorded so a test can wait, as a user would, until the code closes a modal.
+// through MessageBoxShowing, and Close raises Closing (which may refuse) and Closed and is recorded so a test can wait, as a
+// user would, until the code closes a modal.
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
@@ -40,6 +41,14 @@ namespace Rhino.Runtime
           values["Screen"] = result = new Screen((Screen.IHandler)new HandlerProxy(typeof(Screen.IHandler)).GetTransparentProxy());
           return true;
         case "Close":
+          // As a platform does, a window about to close asks its Closing handlers, which may refuse, then tells Closed.
+          if (values.TryGetValue("Widget", out var w) && w is Window window && ((Eto.ICallbackSource)window).Callback is Window.ICallback callback)
+          {
+            var closing = new System.ComponentModel.CancelEventArgs();
+            callback.OnClosing(window, closing);
+            if (closing.Cancel) return true;
+            callback.OnClosed(window, EventArgs.Empty);
+          }
           Closed(values).Set();
           return true;
       }

@@ -43,6 +43,7 @@ namespace Rhino.PlugIns
   {
     public bool BatchMode { get; set; }
     public bool ImportMode { get; set; }
+    public bool OpenMode { get; set; }
   }
 }
 

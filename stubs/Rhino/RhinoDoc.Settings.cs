@@ -1,5 +1,6 @@
 // Stand-in for more of the host's document (Rhino.RhinoDoc): tolerances, default attributes, views and the document
-// events plug-ins subscribe to (the stand-in host opens no files and makes no new documents, so they are not raised).
+// events plug-ins subscribe to (the stand-in host makes no new documents; it raises BeginOpenDocument when it opens a
+// file, RhinoDoc.Documents.cs).
 using System;
 
 namespace Rhino

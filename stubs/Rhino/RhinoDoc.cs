@@ -16,6 +16,7 @@ namespace Rhino
     public RhinoDoc()
     {
       Objects = new DocObjects.Tables.ObjectTable(this);
+      g_documents.Add(this);
     }
 
     public DocObjects.Tables.ObjectTable Objects { get; }
@@ -47,7 +48,12 @@ namespace Rhino.DocObjects
   public partial class ObjectAttributes
   {
     public string Name { get; set; }
-    public ObjectAttributes Duplicate() => (ObjectAttributes)MemberwiseClone();
+    public ObjectAttributes Duplicate()
+    {
+      var rc = (ObjectAttributes)MemberwiseClone();
+      rc.CopyUserData();
+      return rc;
+    }
   }
 
   public partial class RhinoObject

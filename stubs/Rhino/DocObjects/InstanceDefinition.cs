@@ -12,7 +12,7 @@ namespace Rhino.Geometry
   {
     public InstanceReferenceGeometry(Guid instanceDefinitionId, Transform transform) { ParentIdefId = instanceDefinitionId; Xform = transform; }
     public Guid ParentIdefId { get; }
-    public Transform Xform { get; }
+    public Transform Xform { get; private set; }
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.InstanceReference;
     public override GeometryBase Duplicate() => new InstanceReferenceGeometry(ParentIdefId, Xform);
   }
@@ -45,14 +45,10 @@ namespace Rhino.DocObjects.Tables
     /// <summary>The new definition's index, or -1 when the name is taken or there is no geometry.</summary>
     public int Add(string name, string description, Point3d basePoint, IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
     {
-      var geometry_list = geometry.ToList();
-      var attribute_list = attributes?.ToList() ?? new List<ObjectAttributes>();
-      if (geometry_list.Count == 0 || Find(name) != null)
+      var objects = DefinitionObjects(geometry, attributes);
+      if (objects.Length == 0 || Find(name) != null)
         return -1;
-      var definition = new InstanceDefinition { Name = name, Description = description };
-      definition.m_objects = geometry_list.Select((g, i) =>
-        new RhinoObject(m_doc, g.Duplicate(), i < attribute_list.Count ? attribute_list[i]?.Duplicate() : null)).ToArray();
-      return Append(definition);
+      return Append(new InstanceDefinition { Name = name, Description = description, m_objects = objects });
     }
 
     public InstanceDefinition Find(string instanceDefinitionName) => FindName(instanceDefinitionName);

@@ -25,7 +25,7 @@ namespace Rhino.Geometry
     public Point3d PointAtStart => Evaluate(DomainStart);
     public Point3d PointAtEnd => Evaluate(DomainEnd);
 
-    public abstract bool Transform(Transform xform);
+    public abstract override bool Transform(Transform xform);
     public abstract bool Reverse();
     public abstract Curve DuplicateCurve();
     public override GeometryBase Duplicate() => DuplicateCurve();

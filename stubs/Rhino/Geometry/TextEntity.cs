@@ -25,7 +25,7 @@ namespace Rhino.Geometry
       };
     }
 
-    public bool Transform(Transform xform)
+    public override bool Transform(Transform xform)
     {
       var plane = Plane;
       var rc = plane.Transform(xform);

@@ -129,9 +129,11 @@ namespace Rhino.Input.Custom
       return rc;
     }
 
-    /// <summary>Whether the object, or its part, passes the geometry filter, sub-object selection and the custom filter.</summary>
+    /// <summary>Whether the object, or its part, is neither locked nor hidden and passes the geometry filter, sub-object selection and the custom filter.</summary>
     bool Accepts(RhinoObject obj, ComponentIndex ci)
     {
+      if (obj.IsLocked || obj.IsHidden)
+        return false;
       if (ci.IsUnset)
         return (obj.ObjectType & GeometryFilter) != 0 && CustomGeometryFilter(obj, obj.Geometry, ci);
       if (!SubObjectSelect || !(obj.Geometry is Mesh mesh))

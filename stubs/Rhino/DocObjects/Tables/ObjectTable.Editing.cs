@@ -19,6 +19,7 @@ namespace Rhino.DocObjects.Tables
         case Curve curve: return new CurveObject(m_doc, curve, attributes);
         case Brep brep: return new BrepObject(m_doc, brep, attributes);
         case Surface surface: return new SurfaceObject(m_doc, surface, attributes);
+        case InstanceReferenceGeometry instance: return new InstanceObject(m_doc, instance, attributes);
       }
       return new RhinoObject(m_doc, geometry, attributes);
     }
