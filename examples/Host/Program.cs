@@ -35,6 +35,9 @@ static class Program
       if (library != null)
         RhinoApp.WriteLine("Loaded component library {0}", library);
     }
+    // As the host does at start: with its licence client beside it, it asks for its own licence.
+    if (StandInHost.ZooClient != null)
+      StandInHost.GetLicense();
     RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
     while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)

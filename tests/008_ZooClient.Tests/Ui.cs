@@ -35,8 +35,14 @@ namespace ZooClient.Tests
     {
       var box = Soon(() => Controls(w).OfType<TextControl>().Where(c => c is TextBox || c is TextArea).ElementAtOrDefault(index))
         ?? throw new InvalidOperationException("No text box " + index + " on " + Page(w));
-      box.Text = text;
-      typeof(TextControl).GetMethod("OnTextChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+      Type(box, text);
+    }
+
+    /// <summary>Types into a text box or password box: sets the text and raises its TextChanged, as typing does.</summary>
+    public static void Type(Control box, string text)
+    {
+      box.GetType().GetProperty("Text").SetValue(box, text);
+      box.GetType().GetMethod("OnTextChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
     }
 
     /// <summary>A page shown from another thread may still be building: look again for a few seconds.</summary>
@@ -47,6 +53,29 @@ namespace ZooClient.Tests
       while ((found = find()) == null && DateTime.Now < until)
         Thread.Sleep(50);
       return found;
+    }
+
+    /// <summary>On the validation wizard: gives the e-mail address when it is asked for, skips registration, asks the
+    /// validation server, and closes the error page that follows; returns the page the answer led to.</summary>
+    public static string ValidateOnline(Window w)
+    {
+      GiveEmailIfAsked(w);
+      WaitFor(w, "Registration1");
+      Click(w, "Skip Registration");
+      WaitFor(w, "ReadyToValidate");
+      Next(w);
+      WaitFor(w, "ErrorStep");
+      Next(w);
+      return "ErrorStep";
+    }
+
+    public static void GiveEmailIfAsked(Window w)
+    {
+      if (Page(w) != "EnterEmail")
+        return;
+      Type(w, 0, "user@example.com");
+      Type(w, 1, "user@example.com");
+      Next(w);
     }
 
     public static void Next(Window w) => ((Button)w.GetType().GetProperty("NextButton").GetValue(w)).PerformClick();
