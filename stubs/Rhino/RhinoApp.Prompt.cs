@@ -1,6 +1,5 @@
-// Stand-in for the host's command prompt and application events (RhinoApp.CommandPrompt, SetCommandPrompt, Idle,
-// EscapeKeyPressed): the prompt is kept and printed; the stand-in host has no message loop and no keyboard, so it
-// raises neither event.
+// Stand-in for the host's command prompt and Escape key (RhinoApp.CommandPrompt, SetCommandPrompt, EscapeKeyPressed):
+// the prompt is kept and printed; the stand-in host has no keyboard, so Escape is never pressed.
 using System;
 
 namespace Rhino
@@ -9,7 +8,6 @@ namespace Rhino
   {
     static string g_command_prompt = "";
 
-    public static event EventHandler Idle;
     public static event EventHandler EscapeKeyPressed;
 
     public static string CommandPrompt

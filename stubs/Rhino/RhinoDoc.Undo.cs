@@ -1,5 +1,5 @@
 // Stand-in for the host's undo records (RhinoDoc.BeginUndoRecord, EndUndoRecord): records are numbered and counted
-// while open; nothing is undone.
+// while open; nothing is undone. And the document's distance display precision (3 decimals).
 namespace Rhino
 {
   public partial class RhinoDoc
@@ -19,6 +19,8 @@ namespace Rhino
       m_open_undo_records--;
       return true;
     }
+
+    public int DistanceDisplayPrecision { get; set; } = 3;
 
     /// <summary>The model's distance display precision, under its longer name.</summary>
     public int ModelDistanceDisplayPrecision

@@ -1,6 +1,6 @@
 // Stand-in for the host's object meshes (RhinoObject.CreateMeshes, GetMeshes) and hiding objects: a mesh object's mesh is
 // its render mesh; a planar brep face is meshed by ear clipping its outer loop (holes are left out); other objects have
-// none. Hidden objects stay in the document, marked.
+// none. Objects are hidden and shown by id (RhinoObject.Modes.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,8 +19,6 @@ namespace Rhino.DocObjects
 
   public partial class RhinoObject
   {
-    public bool IsHidden { get; internal set; }
-
     /// <summary>The number of meshes the object has for the type (the stand-in makes them when asked for).</summary>
     public int CreateMeshes(MeshType meshType, MeshingParameters parameters, bool ignoreCustomParameters) => GetMeshes(meshType).Length;
 
@@ -55,16 +53,8 @@ namespace Rhino.DocObjects.Tables
     public int Select(IEnumerable<Guid> objectIds) => Select(objectIds, true);
     public int Select(IEnumerable<Guid> objectIds, bool select) => objectIds.Count(id => Select(id, select));
 
-    public bool Hide(RhinoObject obj, bool ignoreLayerMode) => SetHidden(obj, true);
-    public bool Show(RhinoObject obj, bool ignoreLayerMode) => SetHidden(obj, false);
-
-    bool SetHidden(RhinoObject obj, bool hidden)
-    {
-      if (obj == null || obj.IsDeleted) return false;
-      if (hidden) obj.Select(false);
-      obj.IsHidden = hidden;
-      return true;
-    }
+    public bool Hide(RhinoObject obj, bool ignoreLayerMode) => obj != null && Hide(obj.Id, ignoreLayerMode);
+    public bool Show(RhinoObject obj, bool ignoreLayerMode) => obj != null && Show(obj.Id, ignoreLayerMode);
 
     public Guid AddSubD(SubD subD, ObjectAttributes attributes) => Add(subD, attributes);
   }

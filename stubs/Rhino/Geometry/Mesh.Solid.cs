@@ -1,5 +1,5 @@
 // Stand-in for the host's mesh closedness and repairs (Mesh.IsClosed, SolidOrientation, HealNakedEdges, Translate,
-// Transform, MeshVertexList.CombineIdentical): computed on the mesh's topology.
+// MeshVertexList.CombineIdentical): computed on the mesh's topology.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,15 +54,6 @@ namespace Rhino.Geometry
     }
 
     public bool Translate(Vector3d translationVector) => Transform(Geometry.Transform.Translation(translationVector));
-
-    public bool Transform(Transform xform)
-    {
-      for (var i = 0; i < Vertices.Count; i++)
-        Vertices.SetVertex(i, xform * Vertices.Point3dAt(i));
-      if (Normals.Count > 0) Normals.ComputeNormals();
-      if (FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
-      return true;
-    }
   }
 }
 

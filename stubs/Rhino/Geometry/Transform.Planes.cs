@@ -1,4 +1,4 @@
-// Stand-in for the host's plane-to-plane transformation and inverse (Transform.PlaneToPlane, TryGetInverse): exact.
+// Stand-in for the host's plane-to-plane transformation (Transform.PlaneToPlane) and its matrix by row and column.
 namespace Rhino.Geometry
 {
   public partial struct Transform
@@ -18,20 +18,6 @@ namespace Rhino.Geometry
       xform.M13 = plane1.Origin.Y - moved.Y;
       xform.M23 = plane1.Origin.Z - moved.Z;
       return xform;
-    }
-
-    public bool TryGetInverse(out Transform inverseTransform)
-    {
-      var m = new Matrix(4, 4);
-      for (var r = 0; r < 4; r++)
-        for (var c = 0; c < 4; c++)
-          m[r, c] = this[r, c];
-      var ok = m.Invert(0.0);
-      inverseTransform = Identity;
-      for (var r = 0; ok && r < 4; r++)
-        for (var c = 0; c < 4; c++)
-          inverseTransform[r, c] = m[r, c];
-      return ok;
     }
 
     public double this[int row, int column]
