@@ -24,6 +24,8 @@ using Rhino.UI.Forms;
 using Rhino.Runtime.Notifications;
 using Icon = System.Drawing.Icon;
 using Image = System.Drawing.Image;
+using Notification = Rhino.Runtime.Notifications.Notification;
+using Command = Rhino.Commands.Command;
 
 namespace Commands
 {
@@ -134,7 +136,7 @@ namespace Commands
         {
           switch (buttonClicked)
           {
-            case ButtonType.OK:
+            case ButtonType.Confirm:
               Commands.UpdatePluginsCommand.OpenUpdatePluginsPage(plugins);
               notification.HideModal();
               break;

@@ -31,6 +31,7 @@ static class Program
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
     }
+    StandInHost.RaiseInitialized();
     RhinoApp.CommandLineInput = Console.In;
     string line;
     while ((line = Console.ReadLine()) != null)

@@ -60,7 +60,7 @@ namespace Rhino.DocObjects
     }
 
     public Guid Id { get; internal set; }
-    public RhinoDoc Document { get; }
+    public RhinoDoc Document { get; internal set; }
     public GeometryBase Geometry { get; internal set; }
     public ObjectAttributes Attributes { get; internal set; }
     public ObjectType ObjectType => Geometry.ObjectType;

@@ -44,6 +44,7 @@ namespace Rhino.Runtime
         command.PlugIn = plugin;
         g_commands.Add(command);
       }
+      plugin.RunCreateCommands();
       var message = "";
       if (plugin.Load(ref message) != LoadReturnCode.Success)
       {

@@ -9,7 +9,7 @@ namespace Rhino.UI
     public static string LocalizeString(string english, int contextId) => english;
   }
 
-  public static class RhinoEtoApp
+  public static partial class RhinoEtoApp
   {
     static Eto.Forms.Window g_main_window;
     public static Eto.Forms.Window MainWindow => g_main_window ?? (g_main_window = new Eto.Forms.Form { Title = "Main window" });

@@ -90,3 +90,24 @@ void RHC_Rdk_UiHolder_SetPlatformCallbacks(create_ui_holder_proc createFromCpp)
 {
   g_create_ui_holder = createFromCpp;
 }
+
+/* The Commands plug-in's hooks: the native side keeps the managed functions it calls when the Insert command shows
+ * block properties, when a file is dropped on the main window, when a text field is built and when it asks whether
+ * an options page is an annotation style's page. The stand-in host has no native UI that raises these. */
+typedef int (*block_properties_proc)(void *parent, void *args);
+typedef int (*drop_file_proc)(unsigned int document, const void *fileName);
+typedef bool (*text_field_proc)(void *result, int x, int y);
+typedef int (*is_style_page_proc)(void *page, const void *styleId);
+static block_properties_proc g_block_properties;
+static drop_file_proc g_drop_file;
+static text_field_proc g_text_field;
+static is_style_page_proc g_is_style_page;
+
+void CRhCmnCommandsCallbacks_SetHooks(block_properties_proc blockProperties, drop_file_proc dropFile, text_field_proc textField,
+                                      is_style_page_proc isStylePage)
+{
+  g_block_properties = blockProperties;
+  g_drop_file = dropFile;
+  g_text_field = textField;
+  g_is_style_page = isStylePage;
+}

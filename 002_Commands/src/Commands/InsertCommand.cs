@@ -211,7 +211,7 @@ namespace Commands.Commands
       // kept.
       int insert_as = Settings.GetInteger("InsertAs", (int)def.InsertAs);
       // Internal save only stores in integer. BY default the internal save stores Int32.MaxValue if no int is stored in the settings bag.
-      if (insert_as >= (int)(InsertCommandArguments.InsertAsMode.Block) && insert_as <= (int)(InsertCommandArguments.InsertAsMode.InNewLayer)) 
+      if (insert_as >= (int)(InsertCommandArguments.InsertAsMode.Block) && insert_as <= (int)(InsertCommandArguments.InsertAsMode.Objects)) 
         def.InsertAs = (InsertCommandArguments.InsertAsMode)insert_as;
 
       int update_type = Settings.GetInteger("UpdateType", (int)def.UpdateType);

@@ -95,8 +95,8 @@ namespace Commands.ViewModels
       // construction. Which resource it uses depends on the platform.
       if (g_default_image == null)
         g_default_image = HostUtils.RunningOnWindows
-          ? Icon.FromResource("Commands.Resources.unloaded_plugin.png", null)
-          : Icon.FromResource("Commands.Resources.rhino.png", null);
+          ? Icon.FromResource("Commands.Resources.unloaded_plugin.png", (System.Reflection.Assembly)null)
+          : Icon.FromResource("Commands.Resources.rhino.png", (System.Reflection.Assembly)null);
       Status = status;
       Parent = parent;
     }

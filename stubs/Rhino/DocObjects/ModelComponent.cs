@@ -24,11 +24,12 @@ namespace Rhino.DocObjects.Tables
     public int Count => m_items.Count;
     public T this[int index] => m_items[index];
 
-    /// <summary>Adds the component with the next index and a new id; returns the index.</summary>
+    /// <summary>Adds the component with the next index, keeping its id unless it has none or the id is taken; returns the index.</summary>
     internal int Append(T item)
     {
       item.Index = m_items.Count;
-      item.Id = Guid.NewGuid();
+      if (item.Id == Guid.Empty || m_items.Any(c => c.Id == item.Id))
+        item.Id = Guid.NewGuid();
       m_items.Add(item);
       return item.Index;
     }

@@ -42,7 +42,7 @@ namespace Rhino.Input
 
 namespace Rhino.Input.Custom
 {
-  public class OptionToggle
+  public partial class OptionToggle
   {
     public OptionToggle(bool initialValue, string offValue, string onValue)
     {

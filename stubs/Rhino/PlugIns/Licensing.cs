@@ -22,6 +22,7 @@ namespace Rhino.PlugIns
     Unsupported = 0,
     Release = 100,
     Trial = 200,
+    Evaluation = Trial,
     Developer = 300
   }
 

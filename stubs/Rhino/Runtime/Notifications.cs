@@ -7,9 +7,9 @@ using System.Reflection;
 
 namespace Rhino.Runtime.Notifications
 {
-  public enum ButtonType { Primary, Secondary, Cancel }
+  public enum ButtonType { Primary, Secondary, Cancel, Default, Confirm = Primary, Alternate = Secondary }
 
-  public class Notification
+  public partial class Notification
   {
     public enum Severity { Information, Warning, Error, Critical }
 

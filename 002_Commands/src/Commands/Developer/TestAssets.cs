@@ -14,6 +14,7 @@ using Color = Eto.Drawing.Color;
 using Image = Eto.Drawing.Image;
 using ImageView = Eto.Forms.ImageView;
 using Size = Eto.Drawing.Size;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -134,7 +134,7 @@ namespace Commands.Commands.MacroEditorCommand
     public void PanelClosing(uint documentSerialNumber, bool onCloseDocument) { }
   }
 
-  class MacroEditorViewModel : UI.ViewModel
+  class MacroEditorViewModel : Rhino.UI.ViewModel
   {
     #region internal
 

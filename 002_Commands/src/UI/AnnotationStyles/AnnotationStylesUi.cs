@@ -5,8 +5,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino.UI;
 using Rhino.UI.Controls;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Collections;

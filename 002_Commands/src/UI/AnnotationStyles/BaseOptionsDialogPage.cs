@@ -34,7 +34,7 @@ namespace Commands.UI.AnnotationStyles
         m_data_context = value;
         // A null DataContext is allowed. The parent window is only looked up for a non-null model.
         if (m_data_context != null)
-          m_data_context.EtoParentWindow = Runtime.PlatformServiceProvider.Service.GetRhinoDocumentPropertiesWindow(this);
+          m_data_context.EtoParentWindow = Rhino.UI.Runtime.PlatformServiceProvider.Service.GetRhinoDocumentPropertiesWindow(this);
       }
     }
 

@@ -36,7 +36,7 @@ namespace Commands.UI.AnnotationStyles
         // The Eto window is resolved from the native handle once and then cached. A later
         // WindowHandle change does not replace a window that is already cached.
         return (m_eto_window != null || WindowHandle == IntPtr.Zero) ?
-          m_eto_window : (m_eto_window = Runtime.PlatformServiceProvider.Service.GetEtoWindow(m_window_handle));
+          m_eto_window : (m_eto_window = Rhino.UI.Runtime.PlatformServiceProvider.Service.GetEtoWindow(m_window_handle));
       }
       internal set 
       {

@@ -212,7 +212,7 @@ namespace Commands.UI.AnnotationStyles
       #region Layout lines panel
 
       var content = new TableLayout();
-      content.Spacing = Commands.UI.AnnotationStyles.StandardLayout.Spacing;
+      content.Spacing = global::Commands.UI.AnnotationStyles.StandardLayout.Spacing;
       content.Padding = new Padding(0);
 
       TableRow row;

@@ -6,6 +6,7 @@ using Eto.Forms;
 using Rhino;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using Rhino.Runtime;
 
 namespace Commands.UI.AnnotationStyles
 {

@@ -65,10 +65,10 @@ namespace Commands.UI.AnnotationStyles
     /// <summary>
     /// Same stepper as above with a lower limit added.
     /// </summary>
-    protected NumericStepper NewNumericStepper(int decimalPlaces, double increment, double minMalue)
+    protected NumericStepper NewNumericStepper(int decimalPlaces, double increment, double min)
     {
       var control = NewNumericStepper(decimalPlaces, increment);
-      control.MinValue = minMalue;
+      control.MinValue = min;
       return control;
     }
     protected NumericStepper NewNumericStepper(int decimalPlaces, double increment, double minMalue, double maxValue)

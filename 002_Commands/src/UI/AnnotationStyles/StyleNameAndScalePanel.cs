@@ -39,7 +39,7 @@ namespace Commands.UI.AnnotationStyles
 
       var content = new TableLayout();
       content.Padding = 0;
-      content.Spacing = Commands.UI.AnnotationStyles.StandardLayout.Spacing;
+      content.Spacing = global::Commands.UI.AnnotationStyles.StandardLayout.Spacing;
       // Row 0
       content.Rows.Add(new TableRow(styleNameLabel, styleNameTextBox));
 

@@ -2,7 +2,6 @@ using System;
 
 using Eto.Drawing;
 using Eto.Forms;
-using Eto.Serialization.Xaml;
 
 using Rhino;
 using Rhino.DocObjects.Tables;
