@@ -33,12 +33,6 @@ namespace Rhino
     }
   }
 
-  public static partial class RhinoApp
-  {
-    /// <summary>The stand-in host has no main window to focus.</summary>
-    public static void SetFocusToMainWindow() { }
-  }
-
   public partial class PersistentSettings
   {
     static readonly System.Collections.Generic.Dictionary<Guid, PersistentSettings> g_by_plugin = new System.Collections.Generic.Dictionary<Guid, PersistentSettings>();

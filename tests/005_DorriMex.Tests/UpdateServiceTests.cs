@@ -200,7 +200,8 @@ public class UpdateServiceTests
     // The last upload was at start; the hour between uploads is let go by.
     Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5").DeleteValue("Log last uploaded", false);
     Channel.UploadEventLog();
-    string csv = Read(Path.Combine(Root, "uploads", "eventlog", "eventlog.zip"), "eventlog.csv");
+    string csv = null;
+    Assert.True(Wait(() => (csv = Read(Path.Combine(Root, "uploads", "eventlog", "eventlog.zip"), "eventlog.csv")) != null));
     Assert.StartsWith("Timestamp,EventType,Message,Version,HostId,UserId,UserEmail", csv);
     Assert.Contains("productID={" + p.ID + "}", csv);
   }

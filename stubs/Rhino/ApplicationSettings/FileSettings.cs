@@ -1,6 +1,5 @@
-// Stand-in for the host's settings namespace (Rhino.ApplicationSettings): the user data folder (a temporary folder
+// Stand-in for the host's application settings (Rhino.ApplicationSettings): the user data folder (a temporary folder
 // unless a test or the example sets DataFolder) and the appearance language (English).
-using System;
 using System.IO;
 
 namespace Rhino.ApplicationSettings

@@ -15,8 +15,6 @@ namespace Rhino.UI
 
   public static partial class Dialogs
   {
-    public static ShowMessageResult ShowMessage(string message, string title) => ShowMessage(message, title, ShowMessageButton.OK, ShowMessageIcon.None);
-
     public static ShowMessageResult ShowMessage(object parent, string message, string title, ShowMessageButton buttons, ShowMessageIcon icon) =>
       ShowMessage(message, title, buttons, icon);
 
@@ -39,10 +37,6 @@ namespace Rhino.UI
     }
   }
 
-  public static partial class LOC
-  {
-    public static string COMMANDNAME(string english) => english;
-  }
 }
 
 namespace Rhino.UI

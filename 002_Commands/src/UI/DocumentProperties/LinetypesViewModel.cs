@@ -13,6 +13,7 @@ using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.FileIO;
 using Rhino.Runtime;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 
 namespace Commands.UI.DocumentProperties
