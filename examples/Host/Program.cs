@@ -38,6 +38,7 @@ static class Program
     // As the host does at start: with its licence client beside it, it asks for its own licence.
     if (StandInHost.ZooClient != null)
       StandInHost.GetLicense();
+    StandInHost.RaiseInitialized();
     RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
     while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)

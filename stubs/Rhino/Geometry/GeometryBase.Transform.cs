@@ -20,6 +20,7 @@ namespace Rhino.Geometry
         Vertices[i] = new Point3f((float)p.X, (float)p.Y, (float)p.Z);
       }
       if (Normals.Count > 0) Normals.ComputeNormals();
+      if (FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
       return true;
     }
   }

@@ -13,6 +13,7 @@ using Rhino.Input.Custom;
 using Rhino.DocObjects;
 using Rhino.Runtime;
 using Rhino.FileIO;
+using OpenFileDialog = Eto.Forms.OpenFileDialog;
 
 namespace Commands.UI.DocumentProperties
 {

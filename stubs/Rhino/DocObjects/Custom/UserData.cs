@@ -63,28 +63,15 @@ namespace Rhino.DocObjects
   public partial class ObjectAttributes
   {
     Custom.UserDataList m_user_data = new Custom.UserDataList();
-    Dictionary<string, string> m_user_strings = new Dictionary<string, string>();
 
     public Custom.UserDataList UserData => m_user_data;
 
-    /// <summary>A null or empty value removes the key.</summary>
-    public bool SetUserString(string key, string value)
-    {
-      if (string.IsNullOrEmpty(key)) return false;
-      if (string.IsNullOrEmpty(value)) m_user_strings.Remove(key);
-      else m_user_strings[key] = value;
-      return true;
-    }
-
-    public string GetUserString(string key) => m_user_strings.TryGetValue(key, out var value) ? value : null;
-
-    /// <summary>A copy's own user data and strings, made from the source's.</summary>
+    /// <summary>A copy's own user data, made from the source's (user strings are replaced, never changed in place).</summary>
     void CopyUserData()
     {
       var source = m_user_data;
       m_user_data = new Custom.UserDataList();
       m_user_data.CopyFrom(source);
-      m_user_strings = new Dictionary<string, string>(m_user_strings);
     }
   }
 }
