@@ -39,9 +39,16 @@ namespace Rhino.DocObjects
     MeshVertex = 0x01000000,
     MeshEdge = 0x02000000,
     MeshFace = 0x04000000,
+    Light = 0x100,
     Annotation = 0x200,
+    InstanceDefinition = 0x800,
     InstanceReference = 0x1000,
+    TextDot = 0x2000,
+    Grip = 0x4000,
+    Detail = 0x8000,
     Hatch = 0x10000,
+    MorphControl = 0x20000,
+    ClipPlane = 0x80000,
     PolysrfFilter = 0x20000000,
     Extrusion = 0x40000000,
     AnyObject = 0xFFFFFFFF
@@ -76,7 +83,7 @@ namespace Rhino.DocObjects
     public bool IsDeleted { get; internal set; }
     internal bool Selected { get; set; }
     public int IsSelected(bool checkSubObjects) => Selected ? 2 : 0;
-    public int Select(bool on) { Selected = on; if (!on) ClearSubSelection(); return on ? 1 : 0; }
+    public int Select(bool on) { if (on && (IsHidden || IsLocked)) return 0; Selected = on; if (!on) ClearSubSelection(); return on ? 1 : 0; }
   }
 
   public class MeshObject : RhinoObject

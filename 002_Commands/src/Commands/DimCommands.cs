@@ -119,7 +119,7 @@ namespace Commands.Commands
               // When a sub-object such as a polycurve segment or an edge was picked, the component
               // type and index are appended as "id:type,index" so the formula measures only that
               // piece.
-              if (!objref.GeometryComponentIndex.IsUnset())
+              if (!objref.GeometryComponentIndex.IsUnset)
               {
                 textHeader = $"%<CurveLength(\"{id}:{(int)objref.GeometryComponentIndex.ComponentIndexType},{objref.GeometryComponentIndex.Index}\")>%";
               }
@@ -282,7 +282,7 @@ namespace Commands.Commands
                 // Same id and optional "id:type,index" form as DimCurveLength, using the Area
                 // field instead.
                 var textHeader = $"%<Area(\"{id}\")>%";
-                if (!cmpIndex.IsUnset())
+                if (!cmpIndex.IsUnset)
                 {
                   textHeader = $"%<Area(\"{id}:{(int)cmpIndex.ComponentIndexType},{cmpIndex.Index}\")>%";
                 }
@@ -299,7 +299,7 @@ namespace Commands.Commands
                   {
                     var leader_geo = Leader.Create(textHeader, plane, dimstyle, ptList.ToArray());
                     //use history to let apply text dot field formulas if an object is picked
-                    var bEnableHistory = ApplicationSettings.HistorySettings.RecordingEnabled;
+                    var bEnableHistory = Rhino.ApplicationSettings.HistorySettings.RecordingEnabled;
                     if( !bEnableHistory )
                     {
                       Rhino.ApplicationSettings.HistorySettings.RecordingEnabled = true;
@@ -318,7 +318,7 @@ namespace Commands.Commands
 
                     const bool quiet = false;
                     doc.Objects.AddLeader(leader_geo, null, history, quiet);
-                    ApplicationSettings.HistorySettings.RecordingEnabled = bEnableHistory;
+                    Rhino.ApplicationSettings.HistorySettings.RecordingEnabled = bEnableHistory;
                     rc = Result.Success;
                   }
                 }

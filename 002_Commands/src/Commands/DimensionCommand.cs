@@ -96,7 +96,7 @@ namespace Commands.Commands
           Items =
             {
               helpbutton,
-              Eto.Forms.Layout.AlignedColumn(win.OkButton, win.AbortButton, Eto.Forms.Application.Instance.IsMac)
+              new Eto.Forms.StackLayout(win.OkButton, win.AbortButton) { Orientation = Eto.Forms.Orientation.Horizontal, Spacing = 6 }
             }
         };
 
@@ -112,7 +112,7 @@ namespace Commands.Commands
           TGeometry geoNew = model.CreateCurrentAnnotation() as TGeometry;
           // The old attributes are reused so layer, colour and the like survive the replace.
           ObjectAttributes attr = objPrevious.Attributes;
-          doc.Objects.Replace(objPrevious.ObjectId, geoNew, attr);
+          doc.Objects.Replace(objPrevious.Id, geoNew, attr);
         }
         doc.Views.Redraw();
       }

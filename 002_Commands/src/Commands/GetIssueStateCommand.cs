@@ -29,7 +29,7 @@ namespace Commands.Commands
         return rc;
       // Issue ids are uppercased before use, so lowercase input gives the same path.
       issue = issue.ToUpperInvariant();
-      var url = $"https://api.issues.example/issues/committed/{commit}/{issue}";
+      var url = $"{Settings.GetString("IssueServer", "https://api.issues.example")}/issues/committed/{commit}/{issue}";
       var request = HttpWebRequest.CreateHttp(url);
       var network_error = Localization.LocalizeString("Error occured communicating with server", 384);
 

@@ -5,6 +5,8 @@ using Rhino.Geometry;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.PlugIns;
+using Rhino.Runtime;
+using Rhino.UI;
 
 namespace Commands.Commands
 {

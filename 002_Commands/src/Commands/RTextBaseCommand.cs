@@ -19,7 +19,6 @@ using Rhino.UI.Annotations;
 using Rhino.Runtime;
 using Commands.UI;
 using Line = Rhino.Geometry.Line;
-using Point = Rhino.Geometry.Point;
 
 namespace Commands.Commands
 {
@@ -65,7 +64,7 @@ namespace Commands.Commands
       var replaceInfo = new { WasReplaced = false, OriginalText = "", ReplacedWith = "" };
       if (MakeTextObject)
       {
-        if (mode == RunMode.Script)
+        if (mode == RunMode.Scripted)
         {
           // Both the platform newline and a bare "\n" are checked. The replacement removes the
           // platform newline outright, but turns a lone "\n" into a space. So "A\r\nB" becomes
@@ -107,7 +106,7 @@ namespace Commands.Commands
       }
 
 			// Get the user's choices, with command prompt or dialog box.
-			var rc = mode == RunMode.Script ? RunScript(model, doc) : RunInteractive(model);
+			var rc = mode == RunMode.Scripted ? RunScript(model, doc) : RunInteractive(model);
 
 			if (rc != Result.Success)
 				return rc;
@@ -116,7 +115,7 @@ namespace Commands.Commands
       // The text has to be restored after the options are read but before wrapping, formatting and
       // adding take place. Otherwise the flattened single-line text would be the one used. The
       // comparison is trimmed, so added leading or trailing whitespace still counts as unchanged.
-      if (MakeTextObject && mode == RunMode.Script && replaceInfo.WasReplaced)
+      if (MakeTextObject && mode == RunMode.Scripted && replaceInfo.WasReplaced)
       {
         // if the user didn't change the replaced string, restore the original text
         if (text.PlainText.Trim() == replaceInfo.ReplacedWith.Trim())
@@ -163,7 +162,7 @@ namespace Commands.Commands
       // save the add the text object to the command and save any commandline options
       if (MakeTextObject)
       {
-        if (mode == RunMode.Script)
+        if (mode == RunMode.Scripted)
         {
           text.SetFacename(true, model.SelectedFontQuartetName);
           text.SetBold(model.TextObjectScriptedBold);
@@ -215,7 +214,7 @@ namespace Commands.Commands
       // Only polysurface output (type 2) or higher is redirected, and only when the application
       // prefers extrusions; curves and surfaces are left as they are. Type 3 can only be reached
       // this way, because the CreateGeometry option list offers just three entries (0 to 2).
-      if (2 <= textObjectType && ApplicationSettings.GeneralSettings.UseExtrusions)
+      if (2 <= textObjectType && Rhino.ApplicationSettings.GeneralSettings.UseExtrusions)
         textObjectType = 3;
       // Small caps scale is stored as a percentage and passed on as a fraction, so the default of
       // 80 becomes 0.8. When small caps are off, 1.0 leaves the letter sizes unchanged. Spacing is
@@ -800,19 +799,19 @@ namespace Commands.Commands
         {
           var count = m_curves.Length;
           for (int i = 0; i < count; i++)
-            e.Display.DrawCurve(m_curves[i], ApplicationSettings.AppearanceSettings.FeedbackColor);
+            e.Display.DrawCurve(m_curves[i], Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
         }
         if (null != m_breps)
         {
           var count = m_breps.Length;
           for (int i = 0; i < count; i++)
-            e.Display.DrawBrepWires(m_breps[i], ApplicationSettings.AppearanceSettings.FeedbackColor);
+            e.Display.DrawBrepWires(m_breps[i], Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
         }
         if (null != m_extrusions)
         {
           var count = m_extrusions.Length;
           for (int i = 0; i < count; i++)
-            e.Display.DrawExtrusionWires(m_extrusions[i], ApplicationSettings.AppearanceSettings.FeedbackColor);
+            e.Display.DrawExtrusionWires(m_extrusions[i], Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
         }
         e.Display.DisplayPipelineAttributes.ShowSurfaceEdges = bShowEdges;
 
@@ -831,7 +830,7 @@ namespace Commands.Commands
         CalculateTransform(View().ActiveViewport, Point());
 
         var rc = CommandResult();
-        if (rc == Result.Success)
+        if (rc == Rhino.Commands.Result.Success)
           xform = m_xform;
         return rc;
       }

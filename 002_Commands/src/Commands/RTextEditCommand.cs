@@ -45,7 +45,7 @@ namespace Commands.Commands
     {
       TextGetObject go = new TextGetObject();
       go.SetCommandPrompt(Rhino.UI.Localization.LocalizeString("Text to edit", 80));
-      go.GeometryFilter = ObjectType.AnnotationText;
+      go.GeometryFilter = ObjectType.Annotation;
       Rhino.Input.GetResult get_rc = go.Get();
       if (get_rc == Rhino.Input.GetResult.Cancel)
         return Result.Cancel;

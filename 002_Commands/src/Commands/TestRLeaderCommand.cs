@@ -73,9 +73,9 @@ namespace Commands.Commands
                 }
 
                 // Recording is switched on just for adding this leader and restored after.
-                var hr_setting = ApplicationSettings.HistorySettings.RecordingEnabled;
+                var hr_setting = Rhino.ApplicationSettings.HistorySettings.RecordingEnabled;
                 if (!hr_setting)
-                    ApplicationSettings.HistorySettings.RecordingEnabled = true;
+                    Rhino.ApplicationSettings.HistorySettings.RecordingEnabled = true;
 
                 HistoryRecord history = null;
                 if( first_ref != null ) 
@@ -123,7 +123,7 @@ namespace Commands.Commands
                 doc.Objects.AddLeader(leader, null, history, false);
 
                 if (!hr_setting)
-                    ApplicationSettings.HistorySettings.RecordingEnabled = hr_setting;
+                    Rhino.ApplicationSettings.HistorySettings.RecordingEnabled = hr_setting;
 
             }
 

@@ -1,5 +1,7 @@
 using System;
 using Rhino.Commands;
+using Rhino.Runtime;
+using Rhino.UI;
 
 namespace Commands.Commands
 {

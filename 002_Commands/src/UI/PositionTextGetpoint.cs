@@ -58,7 +58,7 @@ namespace Commands.UI
             plane = new Plane(Plane.WorldXY);
             Get();
             Result rc = CommandResult();
-            if (rc == Result.Success)
+            if (rc == Rhino.Commands.Result.Success)
             {
                 var angle = m_text.TextRotationRadians;
                 // Undoes the text's own rotation so the returned plane carries only the placement,

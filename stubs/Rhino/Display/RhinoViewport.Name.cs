@@ -3,6 +3,6 @@ namespace Rhino.Display
 {
   public partial class RhinoViewport
   {
-    public string Name => "Top";
+    public string Name { get; set; } = "Top";
   }
 }

@@ -77,8 +77,15 @@ namespace Rhino.DocObjects.Tables
       return Append(linetype);
     }
 
-    public Linetype FindName(string name) => base.FindName(name);
-    public Linetype FindIndex(int index) => index >= 0 && index < Count ? this[index] : null;
+    // The two linetypes objects and layers take from elsewhere, outside the table.
+    readonly Linetype m_by_layer = new Linetype { Name = "By Layer", Index = -1 };
+    readonly Linetype m_by_parent = new Linetype { Name = "By Parent", Index = -2 };
+
+    public Linetype FindName(string name) =>
+      string.Equals(name, ByLayerLinetypeName, StringComparison.OrdinalIgnoreCase) ? m_by_layer :
+      string.Equals(name, ByParentLinetypeName, StringComparison.OrdinalIgnoreCase) ? m_by_parent : base.FindName(name);
+
+    public Linetype FindIndex(int index) => index == -1 ? m_by_layer : index == -2 ? m_by_parent : index >= 0 && index < Count ? this[index] : null;
 
     public bool Delete(int index, bool quiet)
     {

@@ -1,6 +1,7 @@
 // Stand-in for the host's object reference (Rhino.DocObjects.ObjRef): an object of the active document, or a part of
 // it, by id and component index. Also reads the typed references of the stand-in's command line: an object id
-// ("<guid>" or bare), or a part of a mesh: "<guid>/f3" face 3, "/e3" topology edge 3, "/v3" topology vertex 3.
+// ("<guid>" or bare), or a part of a mesh: "<guid>/f3" face 3, "/e3" topology edge 3, "/v3" topology vertex 3; either
+// may end in "@x,y,z", the point where the object was picked.
 using System;
 using System.Globalization;
 using Rhino.Geometry;
@@ -49,8 +50,19 @@ namespace Rhino.DocObjects
     /// Reads a typed reference. False when the word is none; otherwise the object (null when no object has the id)
     /// and the component (Unset for the whole object, or an index that may be out of range).
     /// </summary>
-    internal static bool TryParse(RhinoDoc doc, string word, out RhinoObject rhinoObject, out ComponentIndex componentIndex)
+    internal static bool TryParse(RhinoDoc doc, string word, out RhinoObject rhinoObject, out ComponentIndex componentIndex) =>
+      TryParse(doc, word, out rhinoObject, out componentIndex, out _);
+
+    /// <summary>As TryParse; a reference may end in "@x,y,z", the point where the object was picked.</summary>
+    internal static bool TryParse(RhinoDoc doc, string word, out RhinoObject rhinoObject, out ComponentIndex componentIndex, out Point3d pickPoint)
     {
+      pickPoint = Point3d.Unset;
+      var at = word.IndexOf('@');
+      if (at >= 0)
+      {
+        if (!Input.Custom.GetPoint.TryParsePoint(word.Substring(at + 1), out pickPoint)) { rhinoObject = null; componentIndex = ComponentIndex.Unset; return false; }
+        word = word.Substring(0, at);
+      }
       rhinoObject = null;
       componentIndex = ComponentIndex.Unset;
       var text = word.Replace("<", "").Replace(">", "");

@@ -63,12 +63,12 @@ namespace Rhino.Geometry
       m_cvs = Enumerable.Range(0, pointCount).Select(i => new[] { 0.0, 0.0, 0.0, 1.0 }).ToList();
       m_knots = new List<double>(new double[Math.Max(order + pointCount - 2, 0)]);
       Points = new NurbsCurvePointList(m_cvs);
-      Knots = new NurbsCurveKnotList(m_knots);
+      Knots = new NurbsCurveKnotList(m_knots) { Curve = this };
     }
 
     public NurbsCurvePointList Points { get; }
     public NurbsCurveKnotList Knots { get; }
-    int Degree => m_order - 1;
+    public int Degree => m_order - 1;
 
     // The full knot vector of the textbook form: the host's with one more knot at each end.
     List<double> FullKnots()

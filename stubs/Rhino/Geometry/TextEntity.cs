@@ -1,14 +1,11 @@
-// Stand-in for the host's text annotation (Rhino.Geometry.TextEntity): the text, its plane and its dimension style.
+// Stand-in for the host's text annotation (Rhino.Geometry.TextEntity): the text, its plane and its dimension style
+// (kept by the annotation base, Annotation.cs).
 using System;
 
 namespace Rhino.Geometry
 {
-  public partial class TextEntity : GeometryBase
+  public partial class TextEntity : AnnotationBase
   {
-    public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Annotation;
-    public string PlainText { get; set; }
-    public Plane Plane { get; set; }
-    public Guid DimensionStyleId { get; set; }
     public bool IsValid => !string.IsNullOrEmpty(PlainText) && Plane.IsValid;
 
     public override GeometryBase Duplicate() => (TextEntity)MemberwiseClone();
@@ -23,14 +20,6 @@ namespace Rhino.Geometry
         Plane = new Plane(plane.Origin, plane.XAxis * c + plane.YAxis * s, plane.YAxis * c - plane.XAxis * s),
         DimensionStyleId = style?.Id ?? Guid.Empty
       };
-    }
-
-    public override bool Transform(Transform xform)
-    {
-      var plane = Plane;
-      var rc = plane.Transform(xform);
-      Plane = plane;
-      return rc;
     }
   }
 }

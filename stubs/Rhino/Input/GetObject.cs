@@ -82,7 +82,7 @@ namespace Rhino.Input.Custom
           AcceptsNothing = true;
           var rc = GetInput(word =>
           {
-            if (!ObjRef.TryParse(doc, word, out var obj, out var ci))
+            if (!ObjRef.TryParse(doc, word, out var obj, out var ci, out var pick_point))
               return null;
             if (obj == null || !Accepts(obj, ci))
             {
@@ -93,6 +93,7 @@ namespace Rhino.Input.Custom
               doc.Objects.UnselectAll();
             first = false;
             var pick = Ref(obj, ci);
+            pick.m_selection_point = pick_point;
             AppendToPickList(pick);
             post_picked.Add(pick);
             obj.SelectSubObject(ci, true, true);
@@ -140,7 +141,7 @@ namespace Rhino.Input.Custom
       if (obj.IsLocked || obj.IsHidden)
         return false;
       if (ci.IsUnset)
-        return (obj.ObjectType & GeometryFilter) != 0 && CustomGeometryFilter(obj, obj.Geometry, ci);
+        return (obj.ObjectType & GeometryFilter) != 0 && PassesAttributeFilter(obj.Geometry) && CustomGeometryFilter(obj, obj.Geometry, ci);
       if (!SubObjectSelect || !(obj.Geometry is Mesh mesh))
         return false;
       ObjectType needed;

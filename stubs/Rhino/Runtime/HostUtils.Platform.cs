@@ -43,7 +43,7 @@ namespace Rhino.Runtime
       string.Equals(Environment.GetEnvironmentVariable("STANDIN_HOST_PLATFORM"), "mac", StringComparison.OrdinalIgnoreCase);
   }
 
-  public static class Analytics
+  public static partial class Analytics
   {
     /// <summary>The stand-in host has no usage-statistics user.</summary>
     public static Guid UserId => Guid.Empty;

@@ -78,4 +78,6 @@ namespace Rhino.Runtime.InteropWrappers
   public class SimpleArrayInt : SimpleArray<int> { }
 
   public class SimpleArrayDouble : SimpleArray<double> { }
+
+  public class ClassArrayString : SimpleArray<string> { }
 }

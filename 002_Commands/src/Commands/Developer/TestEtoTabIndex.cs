@@ -3,6 +3,7 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.UI;
 using Rhino.UI.Forms;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -5,6 +5,7 @@ using Rhino.Commands;
 using Rhino.Input;
 using Rhino.UI;
 using Rhino.UI.Controls;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -4,6 +4,7 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.UI;
 using Rhino.Input;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -6,6 +6,7 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Collections;
 using Rhino.UI;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -4,6 +4,8 @@ using Eto.Drawing;
 using Eto.Forms;
 using Rhino;
 using Rhino.Commands;
+using Command = Rhino.Commands.Command;
+using Style = Rhino.Commands.Style;
 
 namespace Commands.Commands.Developer
 {

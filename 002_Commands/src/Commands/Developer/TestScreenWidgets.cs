@@ -7,6 +7,7 @@ using Rhino.Commands;
 using Rhino.UI;
 using Rhino.Display;
 using Rhino.Geometry;
+using Command = Rhino.Commands.Command;
 
 namespace Commands.Commands.Developer
 {

@@ -42,8 +42,8 @@ namespace Commands.Commands.TestCommands
       LineTypeGridView lineTypeView = new LineTypeGridView(doc);
       Linetype byLayerType = doc.Linetypes.FindName(doc.Linetypes.ByLayerLinetypeName);
       Linetype byParentType = doc.Linetypes.FindName(doc.Linetypes.ByParentLinetypeName);
-      lineTypeView.AddLineTypeItem(byParentType, doc.Linetypes.ByLayerLinetypeName);
-      lineTypeView.AddLineTypeItem(byLayerType, doc.Linetypes.ByParentLinetypeName);
+      lineTypeView.AddLineTypeItem(byParentType, doc.Linetypes.ByParentLinetypeName);
+      lineTypeView.AddLineTypeItem(byLayerType, doc.Linetypes.ByLayerLinetypeName);
 
       CommandDialog dialog = new CommandDialog()
       {

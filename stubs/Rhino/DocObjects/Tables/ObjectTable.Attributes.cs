@@ -19,6 +19,7 @@ namespace Rhino.DocObjects
     public bool HiddenObjects { get; set; }
     public bool LockedObjects { get; set; } = true;
     public bool NormalObjects { get; set; } = true;
+    public bool ReferenceObjects { get; set; } = true;
     public bool DeletedObjects { get; set; }
     public string NameFilter { get; set; }
     // The stand-in document holds no reference objects, lights or phantoms, so these choose nothing.
@@ -38,6 +39,7 @@ namespace Rhino.DocObjects.Tables
 
     public RhinoObject[] FindByFilter(ObjectEnumeratorSettings filter) =>
       this.Where(o => (o.ObjectType & filter.ObjectTypeFilter) != 0 &&
+                      (o.IsHidden ? filter.HiddenObjects : o.IsLocked ? filter.LockedObjects : filter.NormalObjects) &&
                       (!filter.SelectedObjectsFilter || o.IsSelected(false) > 0) &&
                       (filter.NameFilter == null || string.Equals(o.Attributes.Name, filter.NameFilter, StringComparison.OrdinalIgnoreCase)))
           .ToArray();

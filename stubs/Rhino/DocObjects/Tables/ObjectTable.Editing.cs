@@ -21,7 +21,7 @@ namespace Rhino.DocObjects.Tables
         case Surface surface: return new SurfaceObject(m_doc, surface, attributes);
         case InstanceReferenceGeometry instance: return new InstanceObject(m_doc, instance, attributes);
       }
-      return new RhinoObject(m_doc, geometry, attributes);
+      return geometry.CreateDocumentObject(m_doc, attributes) ?? new RhinoObject(m_doc, geometry, attributes);
     }
 
     public Guid Add(GeometryBase geometry) => Add(geometry, null);
@@ -39,6 +39,7 @@ namespace Rhino.DocObjects.Tables
       replacement.Selected = old.Selected;
       old.IsDeleted = true;
       m_objects.Add(replacement);
+      ReplayHistory(objectId);
       return true;
     }
 

@@ -62,6 +62,15 @@ namespace Rhino.UI.Forms
       set { m_content = value; Layout(); }
     }
 
+    /// <summary>A row of the caller's own in place of the standard buttons.</summary>
+    public Control CommandButtonsRow
+    {
+      get => m_buttons_row;
+      set { m_buttons_row = value; Layout(); }
+    }
+
+    Control m_buttons_row;
+
     void Layout()
     {
       var buttons = new StackLayout { Orientation = Orientation.Horizontal, Spacing = 6 };
@@ -69,7 +78,7 @@ namespace Rhino.UI.Forms
         if ((m_buttons & flag) != 0) buttons.Items.Add(button);
       m_layout.Rows.Clear();
       m_layout.Rows.Add(new TableRow(m_content) { ScaleHeight = true });
-      m_layout.Rows.Add(new TableRow(buttons));
+      m_layout.Rows.Add(new TableRow(m_buttons_row ?? buttons));
     }
 
     /// <summary>Pushes the values of the dialog's controls to the bound data context.</summary>
