@@ -69,6 +69,7 @@ namespace Rhino.Runtime
       }
       if (echo)
         RhinoApp.WriteLine("Command: {0}", word);
+      CommandSerial++;
       var rc = command.Run(RhinoDoc.ActiveDoc, mode);
       if (rc != Result.Success && rc != Result.Nothing && echo)
         RhinoApp.WriteLine("{0}: {1}", command.EnglishName, rc);

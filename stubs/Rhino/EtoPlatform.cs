@@ -62,7 +62,11 @@ namespace Rhino.Runtime
         else if (name.StartsWith("get_") && m_values.TryGetValue(name.Substring(4) + Index(call, 0), out var value))
           result = value;
         else if (name == "ShowModal" || name == "ShowModalAsync")
-          ModalShowing?.Invoke(m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null);
+        {
+          var window = m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null;
+          ModalShowing?.Invoke(window);
+          RaiseClosed(window);
+        }
         if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
           result = Activator.CreateInstance(method.ReturnType);
         if (name == "ShowModalAsync")

@@ -106,6 +106,7 @@ namespace Rhino.DocObjects.Tables
 
     internal Guid Add(RhinoObject obj)
     {
+      NoteAdded(obj);
       m_objects.Add(obj);
       return obj.Id;
     }

@@ -1,8 +1,8 @@
-// Stand-in for the host's hide, show, lock, unlock and invert commands, which the project's macros run ("_-Hide name",
-// "_-Show name", "_-Lock name", "_-Unlock name", "_-Invert"), and for the objects' visibility and lock state
+// Stand-in for the host's hide, show, lock, unlock, invert and select-last commands, which the project's macros run
+// ("_-Hide name", "_-Show name", "_-Lock name", "_-Unlock name", "_-Invert", "SelLast"), and for the objects' visibility and lock state
 // (RhinoObject.IsHidden, IsLocked): Hide and Lock act on the selected objects and file them under the typed set name
 // (Enter for none); Show and Unlock act on the objects of the named set, or on all without a name; Invert selects the
-// visible, unlocked objects that were not selected. The objects' modes are their attributes' (RhinoObject.Modes.cs).
+// visible, unlocked objects that were not selected; SelLast selects the objects the last command that added any added. The objects' modes are their attributes' (RhinoObject.Modes.cs).
 using System.Collections.Generic;
 using System.Linq;
 using Rhino.Commands;
@@ -21,15 +21,50 @@ namespace Rhino.DocObjects
   }
 }
 
+namespace Rhino.DocObjects.Tables
+{
+  public partial class ObjectTable
+  {
+    readonly List<RhinoObject> m_last_added = new List<RhinoObject>();
+    int m_last_added_serial = -1;
+
+    /// <summary>The objects the last command that added objects added (still in the document).</summary>
+    internal IEnumerable<RhinoObject> LastAdded => m_last_added.Select(o => FindId(o.Id)).Where(o => o != null).ToList();
+
+    void NoteAdded(RhinoObject obj)
+    {
+      if (m_last_added_serial != Runtime.CommandLine.CommandSerial) m_last_added.Clear();
+      m_last_added_serial = Runtime.CommandLine.CommandSerial;
+      m_last_added.Add(obj);
+    }
+  }
+}
+
 namespace Rhino.Runtime
 {
+  static partial class CommandLine
+  {
+    /// <summary>How many commands have been started, nested ones too.</summary>
+    internal static int CommandSerial;
+  }
+
   public static partial class StandInHost
   {
     static IEnumerable<Command> VisibilityCommands() => new Command[]
     {
       new VisibilityCommand("Hide", true, false), new VisibilityCommand("Show", false, false),
-      new VisibilityCommand("Lock", true, true), new VisibilityCommand("Unlock", false, true), new InvertCommand()
+      new VisibilityCommand("Lock", true, true), new VisibilityCommand("Unlock", false, true), new InvertCommand(), new SelLastCommand()
     };
+
+    class SelLastCommand : Command
+    {
+      public override string EnglishName => "SelLast";
+      protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+      {
+        var count = doc.Objects.LastAdded.Count(o => o.Select(true) > 0);
+        return count > 0 ? Result.Success : Result.Nothing;
+      }
+    }
 
     static string SetName(string prompt)
     {

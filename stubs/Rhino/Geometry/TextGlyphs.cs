@@ -48,6 +48,8 @@ namespace Rhino.Geometry
           {
             path.AddString(ch.ToString(), family, (int)style, em, new PointF(x, l * line_height), StringFormat.GenericTypographic);
             path.Flatten(new System.Drawing.Drawing2D.Matrix(), 0.25f);
+            // A space has no outline; the next glyph starts a third of the em further.
+            if (path.PointCount == 0) { x += em / 3 + (float)(spacing / scale); continue; }
             var points = path.PathPoints;
             var types = path.PathTypes;
             List<Point3d> contour = null;

@@ -1,5 +1,5 @@
 // Stand-in for the host's object getter (Rhino.Input.Custom.GetObject): takes the current selection where preselection
-// is on (whole objects and selected parts that pass the filters), else reads typed references ("<guid>", or
+// is on (on a getter's first Get only) (whole objects and selected parts that pass the filters), else reads typed references ("<guid>", or
 // "<guid>/f3", "/e3", "/v3" for a mesh face, topology edge or topology vertex) until the maximum is reached (the
 // minimum when the maximum is -1) or Enter ends the list. Picked objects and parts are selected in the document as the
 // host highlights them.
@@ -15,7 +15,7 @@ namespace Rhino.Input.Custom
   {
     static readonly List<GetObject> g_active = new List<GetObject>();
     readonly List<ObjRef> m_picks = new List<ObjRef>();
-    bool m_preselect = true, m_postselect = true, m_clear_on_entry = true, m_unselect_on_exit = true;
+    bool m_preselect = true, m_postselect = true, m_clear_on_entry = true, m_unselect_on_exit = true, m_got;
 
     public ObjectType GeometryFilter { get; set; } = ObjectType.AnyObject;
     public bool SubObjectSelect { get; set; } = true;
@@ -52,7 +52,10 @@ namespace Rhino.Input.Custom
       if (m_clear_on_entry) m_picks.Clear();
       ObjectsWerePreselected = false;
       var doc = RhinoDoc.ActiveDoc;
-      if (m_preselect && m_picks.Count == 0)
+      // As the host does, only a getter's first Get takes the objects selected before it.
+      var first_get = !m_got;
+      m_got = true;
+      if (m_preselect && m_picks.Count == 0 && first_get)
       {
         foreach (var obj in doc.Objects)
         {

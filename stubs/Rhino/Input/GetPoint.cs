@@ -1,7 +1,8 @@
 // Stand-in for the host's point getter (Rhino.Input.Custom.GetPoint): a typed point "x,y,z" (or "x,y") is held to the
 // getter's constraint (a line, a plane or a mesh), then handed to OnMouseMove and OnDynamicDraw as the host does for a
 // pointer moved there and clicked, and becomes the result. The preview (OnDynamicDraw) is also drawn once when a get
-// starts. Numbers, options and "Undo" as the getter accepts them. Object snaps are not imitated: PointOnObject is null.
+// starts. Numbers, options and "Undo" as the getter accepts them. Object snaps are not imitated; a point typed as
+// "x,y,z@<guid>" is the point snapped onto that object (onto the curve, for a curve): PointOnObject then refers to it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -87,7 +88,8 @@ namespace Rhino.Input.Custom
     public void PermitElevatorMode(int permitMode) { }
 
     public Point3d Point() => m_point;
-    public ObjRef PointOnObject() => null;
+    ObjRef m_point_on_object;
+    public ObjRef PointOnObject() => m_point_on_object;
     public RhinoView View() => RhinoView.Top;
 
     protected virtual void OnMouseMove(GetPointMouseEventArgs e) { MouseMove?.Invoke(this, e); }
@@ -101,6 +103,16 @@ namespace Rhino.Input.Custom
       OnDynamicDraw(new GetPointDrawEventArgs(this, View().ActiveViewport, m_point));
       return GetInput(word =>
       {
+        m_point_on_object = null;
+        var at = word.IndexOf('@');
+        if (at > 0)
+        {
+          if (!ObjRef.TryParse(RhinoDoc.ActiveDoc, word.Substring(at + 1), out var on, out _) || on == null || !TryParsePoint(word.Substring(0, at), out var snapped))
+            return null;
+          m_point_on_object = new ObjRef(on);
+          if (on.Geometry is Curve onCurve && onCurve.ClosestPoint(snapped, out var t)) snapped = onCurve.PointAt(t);
+          word = snapped.X.ToString("R", CultureInfo.InvariantCulture) + "," + snapped.Y.ToString("R", CultureInfo.InvariantCulture) + "," + snapped.Z.ToString("R", CultureInfo.InvariantCulture);
+        }
         if (!TryParsePoint(word, out var point))
           return null;
         point = Constrained(point);
