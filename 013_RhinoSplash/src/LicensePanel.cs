@@ -212,7 +212,7 @@ namespace RhinoSplash
 
     void btnEvaluateRhino_Click(object sender, EventArgs e)
     {
-      SplashController.SetActiveTab(SplashController.RecentFileExists ? Tabs.Recent : Tabs.Templates);
+      SplashController.SetActiveTab(SplashController.RecentFileExists ? Tabs.Recent : Tabs.New);
     }
 
     void linkLicenseAgreement_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) { System.Diagnostics.Process.Start("http://www.vendor.example/eula/rhino/6"); }

@@ -90,6 +90,7 @@ namespace RhinoSplash
       // 
       resources.ApplyResources(this.tableLayoutPanel2, "tableLayoutPanel2");
       this.tableLayoutPanel2.Controls.Add(this.imgGreenCheck, 0, 0);
+      this.tableLayoutPanel2.Controls.Add(this.clock1, 0, 1);
       this.tableLayoutPanel2.Name = "tableLayoutPanel2";
       // 
       // tableLayoutPanel3

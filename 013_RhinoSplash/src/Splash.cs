@@ -12,7 +12,6 @@ using System.Diagnostics;
 using Rhino;
 using Rhino.UI;
 using RhinoSplash.Properties;
-using RhinoWindows.Controls;
 using RhinoWindows.Forms;
 using RhinoWindows.WindowsLocalization;
 
@@ -327,10 +326,10 @@ namespace RhinoSplash
 
       // Evaluation installs, or non-beta licenses expiring in fewer than 90 days, open on the
       // license tab. Otherwise the form opens on Recent when a recent file exists, else on New.
-      if (RhinoApp.InstallationType == ApplicationSettings.Installation.Evaluation
-        || RhinoApp.InstallationType == ApplicationSettings.Installation.EvaluationTimed
+      if (RhinoApp.InstallationType == Rhino.ApplicationSettings.Installation.Evaluation
+        || RhinoApp.InstallationType == Rhino.ApplicationSettings.Installation.EvaluationTimed
         || (RhinoApp.LicenseExpires &&
-           RhinoApp.InstallationType != ApplicationSettings.Installation.Beta &&
+           RhinoApp.InstallationType != Rhino.ApplicationSettings.Installation.Beta &&
            RhinoApp.DaysUntilExpiration < 90))
       {
         // Make the license page the active tab.
@@ -345,7 +344,7 @@ namespace RhinoSplash
     private void SetInitialPosition()
     {
       System.Drawing.Rectangle rect;
-      if (ApplicationSettings.AppearanceSettings.InitialMainWindowPosition(out rect))
+      if (Rhino.ApplicationSettings.AppearanceSettings.InitialMainWindowPosition(out rect))
       {
         var bounds = Screen.GetWorkingArea(rect);
         StartPosition = FormStartPosition.Manual;
@@ -902,10 +901,10 @@ namespace RhinoSplash
 
         // Same rule as in Splash_Load: evaluation installs, or non-beta licenses expiring in fewer
         // than 90 days, switch to the license tab.
-        if (RhinoApp.InstallationType == ApplicationSettings.Installation.Evaluation
-          || RhinoApp.InstallationType == ApplicationSettings.Installation.EvaluationTimed
+        if (RhinoApp.InstallationType == Rhino.ApplicationSettings.Installation.Evaluation
+          || RhinoApp.InstallationType == Rhino.ApplicationSettings.Installation.EvaluationTimed
           || (RhinoApp.LicenseExpires &&
-             RhinoApp.InstallationType != ApplicationSettings.Installation.Beta &&
+             RhinoApp.InstallationType != Rhino.ApplicationSettings.Installation.Beta &&
              RhinoApp.DaysUntilExpiration < 90))
         {
           SetActiveTab(Tabs.License);

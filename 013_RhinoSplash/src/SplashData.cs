@@ -145,13 +145,13 @@ namespace RhinoSplash
 
     public ProductUpdateStatus GetUpdateStatus()
     {
-      var platform = Environment.Is64BitProcess ? Platform.X64 : Platform.X86;
-      var edition = Edition.NONE;
+      var platform = Environment.Is64BitProcess ? Platform.Win64 : Platform.Win32;
+      var edition = Edition.None;
       switch (RhinoApp.InstallationType)
       {
         case ApplicationSettings.Installation.Beta:
         case ApplicationSettings.Installation.BetaLab:
-          edition = Edition.RHINO_WIP;
+          edition = Edition.WIP;
           break;
         case ApplicationSettings.Installation.Commercial:
         case ApplicationSettings.Installation.Educational:
@@ -161,11 +161,11 @@ namespace RhinoSplash
         case ApplicationSettings.Installation.Evaluation:
         case ApplicationSettings.Installation.Corporate:
         case ApplicationSettings.Installation.EvaluationTimed:
-          edition = Edition.RHINO_LIC;
+          edition = Edition.Release;
           break;
       }
       // Installation types not listed above map to no edition and get no update check.
-      if (edition == Edition.NONE)
+      if (edition == Edition.None)
       {
         Trace.WriteLine("IsUpdateAvaliableEx returning false; Edition == " + edition);
         return null;
@@ -174,7 +174,7 @@ namespace RhinoSplash
       var language_identifier = ApplicationSettings.AppearanceSettings.LanguageIdentifier;
       var culture = new System.Globalization.CultureInfo(language_identifier);
 
-      var stability_level = StabilityLevel.WIP_RELEASE;
+      var stability_level = StabilityLevel.Weekly;
       // See if there's a local hive setting for stability level
       using (RegistryKey key = Registry.CurrentUser.OpenSubKey(TelteRaUpdateRegistryKey, false))
       {
@@ -185,7 +185,7 @@ namespace RhinoSplash
           if (!string.IsNullOrEmpty(level))
           {
             // Spaces are removed before parsing. A value that does not parse leaves the
-            // WIP_RELEASE default.
+            // Weekly default.
             level = level.Replace(" ", "");
             StabilityLevel parsed;
             if (Enum.TryParse(level, out parsed))
@@ -378,17 +378,17 @@ namespace RhinoSplash
       // Escaped twice, so a space becomes "%20" and then "%2520". The whole URL travels as one
       // path segment.
       string escaped = Uri.EscapeDataString(Uri.EscapeDataString(url));
-      return "http://store.splashvendor.example/bits_cache/" + escaped;
+      return ServerSettings.Address("http://store.splashvendor.example") + "/bits_cache/" + escaped;
     }
 
     private static string TwoLetterLangName()
     {
       string lang2 = "en";
       var culture = new System.Globalization.CultureInfo(ApplicationSettings.AppearanceSettings.LanguageIdentifier);
-      // Takes the region part of the culture name. "de-DE" gives "de" and "zh-CN" gives "cn". A
-      // name shorter than five characters throws, and both callers turn that into null.
+      // Takes the language of the culture: "de-DE" gives "de" and "en-GB" gives "en". Chinese gives
+      // "cn", the name its feeds go by.
       if (culture.Name != "en-US")
-        lang2 = culture.Name.Substring(3, 2);
+        lang2 = culture.TwoLetterISOLanguageName == "zh" ? "cn" : culture.TwoLetterISOLanguageName;
       return lang2.ToLower();
     }
 
@@ -396,7 +396,9 @@ namespace RhinoSplash
     {
       var http = Proxy.CreateHttpClient();
       System.ServiceModel.Syndication.SyndicationFeed feed = null;
-      var response = await http.GetAsync(url);
+      // The feed's server is reached at the address its name is given in the host's server settings.
+      var uri = new Uri(url);
+      var response = await http.GetAsync(ServerSettings.Address(uri.GetLeftPart(UriPartial.Authority)) + uri.PathAndQuery);
       // On any status other than OK, the feed is fetched through the local update service's
       // download instead.
       if (response.StatusCode == System.Net.HttpStatusCode.OK)

@@ -1,7 +1,9 @@
 // The host example: does the host's part and no more. It loads the plug-in assemblies named on the command line, or
-// else every plug-in assembly beside it, and the component libraries among them (ComponentHost.cs), then hands each
-// line typed on standard input to RhinoApp.RunScript and prints the ids of the objects the line added.
+// else every plug-in assembly beside it, and the component libraries among them (ComponentHost.cs), with the splash of
+// a skin among them shown meanwhile, then hands each line typed on standard input to RhinoApp.RunScript and prints the
+// ids of the objects the line added.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,20 +16,27 @@ static class Program
   {
     var dir = Path.GetDirectoryName(typeof(Program).Assembly.Location);
     var paths = args.Length > 0 ? args : Directory.GetFiles(dir, "*.dll");
-    StandInHost.LoadPlugIn(typeof(Program).Assembly);
+    var assemblies = new List<Assembly>();
     foreach (var path in paths)
     {
-      Assembly assembly;
       try
       {
-        assembly = Assembly.LoadFrom(Path.GetFullPath(path));
-        if (!assembly.GetReferencedAssemblies().Any(a => a.Name == "Rhino"))
-          continue;
+        var assembly = Assembly.LoadFrom(Path.GetFullPath(path));
+        if (assembly.GetReferencedAssemblies().Any(a => a.Name == "Rhino"))
+          assemblies.Add(assembly);
       }
       catch (BadImageFormatException)
       {
-        continue;
       }
+    }
+    // A skin among them shows its splash while the host starts: the licence check, each plug-in loaded, the end.
+    foreach (var assembly in assemblies)
+      if (StandInHost.StartSkin(assembly) != null)
+        break;
+    StandInHost.CheckLicense();
+    StandInHost.LoadPlugIn(typeof(Program).Assembly);
+    foreach (var assembly in assemblies)
+    {
       var plugin = StandInHost.LoadPlugIn(assembly);
       if (plugin != null)
         RhinoApp.WriteLine("Loaded {0}", plugin.Name);
@@ -35,10 +44,7 @@ static class Program
       if (library != null)
         RhinoApp.WriteLine("Loaded component library {0}", library);
     }
-    // As the host does at start: with its licence client beside it, it asks for its own licence.
-    if (StandInHost.ZooClient != null)
-      StandInHost.GetLicense();
-    StandInHost.RaiseInitialized();
+    StandInHost.EndStart();
     RhinoApp.CommandLineInput = new MessageLoopReader(Console.In);
     string line;
     while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)

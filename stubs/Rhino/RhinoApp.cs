@@ -24,7 +24,8 @@ namespace Rhino
     public static void WriteLine(string message) => Console.WriteLine(message);
     public static void WriteLine(string format, params object[] args) => Console.WriteLine(format, args);
 
-    public static IntPtr MainWindowHandle() => IntPtr.Zero;
+    /// <summary>The main window's handle once the host has made its main window, else zero.</summary>
+    public static IntPtr MainWindowHandle() => RhinoWindows.RhinoWinApp.MainWindowHandle;
 
     public static bool RunScript(string script, bool echo) => Runtime.CommandLine.RunScript(script, echo);
   }

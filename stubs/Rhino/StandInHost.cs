@@ -27,6 +27,7 @@ namespace Rhino.Runtime
       ReportWindowErrors();
       g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand(), new BuiltInBlockEditCommand() });
       g_commands.Add(new ValidateLicenseCommand());
+      g_commands.Add(new AboutCommand());
     }
 
     public static IReadOnlyList<PlugIn> PlugIns => g_plugins;
@@ -40,6 +41,7 @@ namespace Rhino.Runtime
       var type = assembly.GetTypes().FirstOrDefault(t => typeof(PlugIn).IsAssignableFrom(t) && !t.IsAbstract);
       if (type == null) return null;
       var plugin = (PlugIn)Activator.CreateInstance(type);
+      g_skin?.OnBeginLoadPlugIn(plugin.Name);
       foreach (var t in assembly.GetTypes().Where(t => typeof(Command).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
       {
         var command = (Command)Activator.CreateInstance(t);

@@ -8,6 +8,9 @@ namespace RhinoWindows
   {
     static Form g_main_window;
 
+    /// <summary>Stand-in only: the main window's handle once it is made, else zero.</summary>
+    internal static System.IntPtr MainWindowHandle { get; private set; }
+
     public static IWin32Window MainWindow
     {
       get
@@ -16,6 +19,7 @@ namespace RhinoWindows
         {
           g_main_window = new Form { Text = "Main window", ShowInTaskbar = false };
           g_main_window.CreateControl();
+          MainWindowHandle = g_main_window.Handle;
         }
         return g_main_window;
       }
