@@ -96,10 +96,11 @@ namespace RhinoSplash
       return IntPtr.Zero;
     }
 
+    /// <summary>Runs the change on the window's own thread: at once when called there, else queued to it.</summary>
     static void OnItsThread(Control control, Action action)
     {
       if (control.InvokeRequired)
-        control.Invoke(action);
+        control.BeginInvoke(action);
       else
         action();
     }
