@@ -1,7 +1,7 @@
 // Stand-in only: the host's start with a skin. The splash is shown on a thread of its own (the skin's ShowSplash keeps
 // it until the splash closes), then the host checks its licence, loads its plug-ins (telling the skin of each), ends
-// its start (RhinoApp.Initialized) and asks the skin to hide its splash. The host's About command shows the skin's
-// help screen.
+// its start (RhinoApp.Initialized) and asks the skin to hide its splash. The host's about box is the skin's help
+// screen.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -52,15 +52,12 @@ namespace Rhino.Runtime
       g_skin?.HideSplash();
     }
 
-    class AboutCommand : Commands.Command
+    /// <summary>What the host's about box does with a skin: shows the skin's help screen. False without a skin.</summary>
+    internal static bool ShowSkinHelp()
     {
-      public override string EnglishName => "About";
-      protected override Commands.Result RunCommand(RhinoDoc doc, Commands.RunMode mode)
-      {
-        if (g_skin == null) return Commands.Result.Nothing;
-        g_skin.ShowHelp();
-        return Commands.Result.Success;
-      }
+      if (g_skin == null) return false;
+      g_skin.ShowHelp();
+      return true;
     }
   }
 }

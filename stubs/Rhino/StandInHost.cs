@@ -28,7 +28,6 @@ namespace Rhino.Runtime
       g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand(), new BuiltInBlockEditCommand() });
       g_commands.AddRange(VisibilityCommands());
       g_commands.Add(new ValidateLicenseCommand());
-      g_commands.Add(new AboutCommand());
     }
 
     public static IReadOnlyList<PlugIn> PlugIns => g_plugins;

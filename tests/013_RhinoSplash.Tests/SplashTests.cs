@@ -162,11 +162,12 @@ public class SplashTests : IClassFixture<SplashFixture>
     Assert.Equal(new[] { Path.Combine(FileSettings.TemplateFolder, "Large Objects.3dm") }, NewCommand.Templates);
     Until(() => Application.OpenForms.OfType<Splash>().Any() ? null : "closed");
 
-    // Help: the same form, modal on the host's thread, on the Recent tab now that a file was opened; it stays until closed.
+    // Help (the host's about box): the same form, modal on the host's thread, on the Recent tab now that a file was
+    // opened; it stays until closed.
     var recent = Path.Combine(m_fixture.Folder, "chair.3dm");
     File.WriteAllText(recent, "");
     FileSettings.RecentFiles.Insert(0, recent);
-    var help = HostThread.Post(() => RhinoApp.RunScript("About", false));
+    var help = HostThread.Post(() => Rhino.UI.Dialogs.ShowAboutDialog(false));
     splash = OpenSplash();
     Assert.Equal(Tabs.Recent, On(splash, () => ((TabPanel)Find(splash, "m_TabPanel")).ActiveTab));
     Assert.Equal(recent, On(splash, () => Find(splash, "m_ThumbnailView").Controls[0].Controls.OfType<Thumbnail>().Single().Filename));

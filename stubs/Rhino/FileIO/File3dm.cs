@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Rhino.FileIO
 {
-  public static partial class File3dm
+  public partial class File3dm
   {
     public const string StandInHeader = "3dm model (stand-in)";
 

@@ -1,6 +1,7 @@
 // Stand-in for more of the host's dialogs and panels (Rhino.UI.Dialogs.ShowAboutDialog, ShowListBox,
-// RhinoUiSettingsPanel, Panels by type): the about box is printed; a list box reads the typed item (its text, or its
-// first word) from the command line; the settings panel shows the host's appearance settings.
+// RhinoUiSettingsPanel, Panels by type): the about box is the skin's help screen, or printed; a list box reads the
+// typed item (its text, or its first word) from the command line; the settings panel shows the host's appearance
+// settings.
 using System;
 using System.Collections;
 using System.Linq;
@@ -12,9 +13,11 @@ namespace Rhino.UI
 {
   public static partial class Dialogs
   {
-    /// <summary>The host's about box: its name, version and build, printed.</summary>
+    /// <summary>The host's about box: the skin's help screen when a skin runs (unless a simple box is asked for), else its name, version and build, printed.</summary>
     public static void ShowAboutDialog(bool forceSimpleDialog)
     {
+      if (!forceSimpleDialog && Rhino.Runtime.StandInHost.ShowSkinHelp())
+        return;
       RhinoApp.WriteLine("Stand-in host {0} (build {1}){2}", RhinoApp.Version, RhinoApp.VersionControlRevision, forceSimpleDialog ? "" : " - plug-ins: " + string.Join(", ", Rhino.Runtime.StandInHost.PlugIns.Select(p => p.Name)));
     }
 
