@@ -21,6 +21,8 @@ namespace Rhino.Runtime
     {
       if (values.TryGetValue("StandIn.Mask", out var m) || (name == "Create" && call.MethodBase.DeclaringType == typeof(FixedMaskedTextProvider.IHandler)))
         return Mask(name, call, values, (System.ComponentModel.MaskedTextProvider)m, ref result);
+      if (call.MethodBase.DeclaringType == typeof(Grid.IHandler) && Selection(name, call, values))
+        return true;
       switch (name)
       {
         case "Invoke":

@@ -58,7 +58,12 @@ namespace Rhino.Runtime
         object result = null;
         if (Answer(name, call, m_values, ref result)) { }
         else if (name.StartsWith("set_") && call.ArgCount > 0)
-          m_values[name.Substring(4) + Index(call, 1)] = call.Args[call.ArgCount - 1];
+        {
+          var key = name.Substring(4) + Index(call, 1);
+          var changed = !m_values.TryGetValue(key, out var old) || (old is ValueType || old is string ? !Equals(old, call.Args[call.ArgCount - 1]) : !ReferenceEquals(old, call.Args[call.ArgCount - 1]));
+          m_values[key] = call.Args[call.ArgCount - 1];
+          if (changed) RaiseChanged(name.Substring(4), m_values);
+        }
         else if (name.StartsWith("get_") && m_values.TryGetValue(name.Substring(4) + Index(call, 0), out var value))
           result = value;
         else if (name == "ShowModal" || name == "ShowModalAsync")

@@ -40,6 +40,7 @@ namespace Rhino.DocObjects
     MeshEdge = 0x02000000,
     MeshFace = 0x04000000,
     Annotation = 0x200,
+    Grip = 0x100,
     InstanceReference = 0x1000,
     Hatch = 0x10000,
     PolysrfFilter = 0x20000000,

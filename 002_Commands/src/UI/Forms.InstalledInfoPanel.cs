@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using Eto.Serialization.Xaml;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Runtime;
@@ -8,7 +7,6 @@ using Rhino.UI;
 using System;
 using System.Diagnostics;
 using System.Web;
-using System.Web.Script.Serialization;
 using Yak;
 
 namespace Commands.UI
@@ -101,7 +99,7 @@ namespace Commands.UI
         parent.GlobalRestartRequired = true;
       };
 
-      var smallerFont = Fonts.GetUiFont(Fonts.Style.Bold, Fonts.Size.XSmall).ToEto();
+      var smallerFont = Rhino.UI.Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.XSmall).ToEto();
       
       Content = new TableLayout
       {

@@ -45,7 +45,7 @@ namespace Commands.UI
                 while ((modalCollection = GetModalNotifications(collection)).Count > 0)
                 {
                     Rhino.UI.Dialogs.KillSplash();
-                    var notificationModal = new NotificationModal(modalCollection.First(), forcedClose: true);
+                    var notificationModal = new NotificationModal(modalCollection.First(), centerOnScreen: true);
 
                     var modalClosedDueToReshuffle = false;
                     var eventId = notificationModal.Notification.ShowEventId.Value;

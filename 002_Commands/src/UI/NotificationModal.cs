@@ -5,6 +5,7 @@ using Rhino.Runtime.Notifications;
 using Rhino.UI;
 using Eto.Forms;
 using Eto.Drawing;
+using Notification = Rhino.Runtime.Notifications.Notification;
 
 namespace Commands.UI
 {

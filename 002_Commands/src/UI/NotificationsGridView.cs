@@ -2,6 +2,7 @@ using Eto.Forms;
 using Rhino.Runtime.Notifications;
 using System.Globalization;
 using System.Reflection;
+using Notification = Rhino.Runtime.Notifications.Notification;
 
 namespace Commands.UI
 {
@@ -29,7 +30,7 @@ namespace Commands.UI
                 Sortable = true,
                 DataCell = new ImageViewCell
                 {
-                    ImageInterpolation = ImageInterpolation.High,
+                    ImageInterpolation = Eto.Drawing.ImageInterpolation.High,
                     Binding = Binding.Property<Notification, Notification.Severity>(n => n.SeverityLevel).Convert(r =>
                     {
                         string s = "info";
@@ -55,7 +56,7 @@ namespace Commands.UI
                                 break;
                         }
 
-                        var icon = Eto.Drawing.Icon.FromResource($"Commands.Resources.{s}128_128.png", this.GetType().Assembly);
+                        Eto.Drawing.Image icon = Eto.Drawing.Icon.FromResource($"Commands.Resources.{s}128_128.png", this.GetType().Assembly);
                         return icon;
                     })
                 },

@@ -4,7 +4,6 @@ using Eto.Drawing;
 using Eto.Forms;
 using System.Runtime.InteropServices;
 using Rhino.Runtime.Notifications;
-using Eto.Serialization.Xaml;
 using Rhino.Runtime;
 
 namespace Commands.UI

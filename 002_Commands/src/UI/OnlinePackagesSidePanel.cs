@@ -101,7 +101,7 @@ namespace Commands.UI
                 CommandsPlugIn.PackageManagerApplicationRestartRequired = true;
                 manager.GlobalRestartRequired = true;
             };
-            var mono_font = Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.Small).ToEto();
+            var mono_font = Rhino.UI.Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.Small).ToEto();
             //Layout
             var content = new TableLayout
             {
@@ -156,7 +156,7 @@ namespace Commands.UI
                 Items =
                 {
                     new StackLayoutItem(Progresslabel, HorizontalAlignment.Left, false),
-                    new StackLayoutItem(downloadButton, expand:true, vAlign: VerticalAlignment.Bottom)
+                    new StackLayoutItem(downloadButton, VerticalAlignment.Bottom, expand: true)
                 }
             };
             // Added as the last row, below the description row that takes the extra height, so the

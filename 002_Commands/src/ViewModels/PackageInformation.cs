@@ -30,7 +30,7 @@ namespace Commands.ViewModels
         public bool ShowPreReleases
         {
             get => m_show_pre_releases;
-            set => SetProperty(ref m_show_pre_releases, value);
+            set => SetProperty(value, ref m_show_pre_releases);
         }
 
         public bool UpdateAvailable
@@ -83,7 +83,7 @@ namespace Commands.ViewModels
                 m_selected_version = YakVersion[DropDownIndex].Number;
                 return m_selected_version;
             }
-            set => SetProperty(ref m_selected_version, value);
+            set => SetProperty(value, ref m_selected_version);
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Commands.ViewModels
             }
             set
             {
-                SetProperty(ref m_idx, value);
+                SetProperty(value, ref m_idx);
             }
         }
 
@@ -164,7 +164,7 @@ namespace Commands.ViewModels
         public string ProgressText
         {
             get => m_progress_text;
-            private set => SetProperty(ref m_progress_text, value);
+            private set => SetProperty(value, ref m_progress_text);
         }
 
         private bool? m_is_url_valid;

@@ -76,7 +76,7 @@ namespace Commands.ViewModels
             get => m_settings;
             set
             {
-                SetProperty(ref m_settings, value);
+                SetProperty(value, ref m_settings);
                 RaisePropertyChanged(nameof(IncludePreReleases));
             }
         }
@@ -95,7 +95,7 @@ namespace Commands.ViewModels
             {
                 // setter hit in the view when restart is required.
                 CommandsPlugIn.PackageManagerApplicationRestartRequired = value;
-                SetProperty(ref m_global_restart_required, value);
+                SetProperty(value, ref m_global_restart_required);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Commands.ViewModels
             private set
             {
                 Settings.SetBool("ShowPreReleases", value);
-                SetProperty(ref m_include_pre_releases, value);
+                SetProperty(value, ref m_include_pre_releases);
                 RefreshOnlinePackageFilters();
             }
         }

@@ -1,17 +1,17 @@
-// Stand-in for the host's notification center (Rhino.Runtime.Notifications): notifications are kept in a list and a
-// modal one is printed; a test may press its buttons through ButtonClicked.
+// Stand-in for the host's notification center (Rhino.Runtime.Notifications): notifications are kept in an observable
+// list and a modal one is printed and given a new show-event id (a watcher in a plug-in may show it as a dialog); a
+// test may press its buttons through ButtonClicked.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Reflection;
 
 namespace Rhino.Runtime.Notifications
 {
   public enum ButtonType { Primary, Secondary, Cancel, Default, Confirm = Primary, Alternate = Secondary }
 
-  public partial class Notification
+  public partial class Notification : System.ComponentModel.INotifyPropertyChanged
   {
-    public enum Severity { Information, Warning, Error, Critical }
+    public enum Severity { None, Debug, Information, Warning, Error, Critical, Info = Information, Serious = Error }
 
     readonly Dictionary<string, string> m_metadata = new Dictionary<string, string>();
 
@@ -34,14 +34,25 @@ namespace Rhino.Runtime.Notifications
     public Severity SeverityLevel { get; set; }
     public Action<ButtonType> ButtonClicked { get; set; }
     public bool IsModal { get; private set; }
+    public DateTime DateUpdated { get; set; } = DateTime.UtcNow;
+    /// <summary>Set anew each time the notification is to be shown modally, null once hidden.</summary>
+    public Guid? ShowEventId { get; private set; }
+    public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
     public void ShowModal()
     {
       IsModal = true;
       RhinoApp.WriteLine("{0}: {1}", Title, Message);
+      ShowEventId = Guid.NewGuid();
+      PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(ShowEventId)));
     }
 
-    public void HideModal() { IsModal = false; }
+    public void HideModal()
+    {
+      IsModal = false;
+      ShowEventId = null;
+      PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(ShowEventId)));
+    }
 
     public static void ExecuteAssemblyProtectedCode(Action code) => code();
     public static T ExecuteAssemblyProtectedCode<T>(Func<T> code) => code();
@@ -49,6 +60,6 @@ namespace Rhino.Runtime.Notifications
 
   public static class NotificationCenter
   {
-    public static Collection<Notification> Notifications { get; } = new Collection<Notification>();
+    public static TrulyObservableOrderedSet<Notification> Notifications { get; } = new TrulyObservableOrderedSet<Notification>();
   }
 }

@@ -8,7 +8,7 @@ using Rhino.Commands;
 
 namespace Rhino.UI.Forms
 {
-  public class CommandDialog : Dialog<Result>
+  public partial class CommandDialog : Dialog<Result>
   {
     [Flags]
     public enum ShowButtons { None = 0, OK = 1, Cancel = 2, Apply = 4, Help = 8, OKCancel = OK | Cancel, OKCancelHelp = OK | Cancel | Help }
