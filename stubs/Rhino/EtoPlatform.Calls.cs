@@ -21,7 +21,7 @@ namespace Rhino.Runtime
     {
       if (values.TryGetValue("StandIn.Mask", out var m) || (name == "Create" && call.MethodBase.DeclaringType == typeof(FixedMaskedTextProvider.IHandler)))
         return Mask(name, call, values, (System.ComponentModel.MaskedTextProvider)m, ref result);
-      if (call.MethodBase.DeclaringType == typeof(Grid.IHandler) && Selection(name, call, values))
+      if ((call.MethodBase.DeclaringType == typeof(Grid.IHandler) || call.MethodBase.DeclaringType == typeof(GridView.IHandler)) && Selection(name, call, values, ref result))
         return true;
       switch (name)
       {

@@ -20,13 +20,25 @@ namespace Rhino.Runtime
       method?.Invoke(callback, new[] { widget, EventArgs.Empty });
     }
 
-    /// <summary>A grid's row selection: SelectRow, UnselectRow, SelectAll and UnselectAll change SelectedRows.</summary>
-    static bool Selection(string name, System.Runtime.Remoting.Messaging.IMethodCallMessage call, Dictionary<string, object> values)
+    /// <summary>
+    /// A grid's row selection: SelectRow (replacing the selection unless several rows may be selected), UnselectRow and
+    /// UnselectAll change SelectedRows; the selected items are the
+    /// data store's items at those rows.
+    /// </summary>
+    static bool Selection(string name, System.Runtime.Remoting.Messaging.IMethodCallMessage call, Dictionary<string, object> values, ref object result)
     {
       var rows = values.TryGetValue("SelectedRows", out var r) ? ((IEnumerable<int>)r).ToList() : new List<int>();
       switch (name)
       {
-        case "SelectRow": if (!rows.Contains((int)call.Args[0])) rows.Add((int)call.Args[0]); break;
+        case "get_SelectedItems":
+          var items = values.TryGetValue("DataStore", out var store) ? ((System.Collections.IEnumerable)store).Cast<object>().ToList() : new List<object>();
+          result = rows.Where(i => i >= 0 && i < items.Count).Select(i => items[i]).ToList();
+          return true;
+        case "SelectRow":
+          // Without multiple selection, a selected row replaces the selection.
+          if (!(values.TryGetValue("AllowMultipleSelection", out var multiple) && (bool)multiple)) rows.Clear();
+          if (!rows.Contains((int)call.Args[0])) rows.Add((int)call.Args[0]);
+          break;
         case "UnselectRow": rows.Remove((int)call.Args[0]); break;
         case "UnselectAll": rows.Clear(); break;
         default: return false;

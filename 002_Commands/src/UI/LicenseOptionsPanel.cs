@@ -123,7 +123,7 @@ namespace Commands.UI
             if (Rhino.Runtime.HostUtils.RunningOnOSX)
                 serial_number_box.BackgroundColor = Eto.Drawing.SystemColors.WindowBackground;
             else if (Rhino.Runtime.HostUtils.RunningOnWindows)
-                serial_number_box.BackgroundColor = new Eto.Drawing.Color(240f, 240f, 240f, 0f);
+                serial_number_box.BackgroundColor = Eto.Drawing.Color.FromArgb(240, 240, 240);
 
             serial_number_box.BindDataContext(c => c.Text, (ViewModels.License m) => m.SerialNumber);
 

@@ -14,7 +14,8 @@ namespace Rhino.DocObjects
     public int LinetypeIndex => Index;
     public bool IsDeleted { get; internal set; }
     public bool IsReference { get; set; }
-    public bool IsSystemComponent => Index < 0;
+    /// <summary>One of the host's built-in linetypes; a new linetype, not yet in a table, is not.</summary>
+    public bool IsSystemComponent { get; internal set; }
     public int SegmentCount => m_segments.Count;
     public double PatternLength => m_segments.Sum(s => s.Length);
 

@@ -242,6 +242,9 @@ namespace Commands.UI.AnnotationStyles
 			// item and then disposed, so items must not keep a reference to it.
 			using (var dlg_style = NewStyleDialog.GetNewStyle(this, EtoParentWindow, SelectedItems))
 			{
+				// A cancelled dialog gives no style, and nothing is matched.
+				if (dlg_style == null)
+					return;
 				foreach (var item in SelectedItems)
 				{
 					item.CopyFrom(dlg_style);

@@ -98,9 +98,8 @@ namespace Commands.UI.DocumentProperties
       }
       set
       {
-        // SetProperty is given the cached value and the incoming value, so the item is updated
-        // only when the new value differs from the last computed one.
-        if (SetProperty(m_can_rename, ref value))
+        // The item is updated only when the new value differs from the last computed one.
+        if (SetProperty(value, ref m_can_rename))
         {
           HatchCollection[SelectedRow].CanRename = value;
         }
@@ -141,7 +140,7 @@ namespace Commands.UI.DocumentProperties
       }
       set
       {
-        if (SetProperty(m_can_delete, ref value))
+        if (SetProperty(value, ref m_can_delete))
         {
           HatchCollection[SelectedRow].CanDelete = value;
         }
@@ -154,8 +153,6 @@ namespace Commands.UI.DocumentProperties
       get { return m_enable_hatch_scaling; }
       set
       {
-        // The arguments are in the opposite order from CanRename and CanDelete: the incoming value
-        // comes first and the field is passed by ref.
         if (SetProperty(value, ref m_enable_hatch_scaling))
         {
           RaisePropertyChanged(nameof(EnableHatchScaling));
