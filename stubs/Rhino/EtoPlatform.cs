@@ -1,7 +1,7 @@
 // Stand-in for an Eto platform (no Eto platform package is served): every Eto handler interface is answered by a
 // proxy that keeps the values set on it and returns them when read, so screens can be built, bound and driven from
-// code; nothing is drawn. ShowModal returns at once after telling ModalShowing, where a test or the example may
-// click the dialog's buttons.
+// code; nothing is drawn, and all clipboards share one handler. ShowModal returns at once after telling ModalShowing,
+// where a test or the example may click the dialog's buttons.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,9 @@ namespace Rhino.Runtime
         var handler_type = type;
         Add(handler_type, () => new HandlerProxy(handler_type).GetTransparentProxy());
       }
+      // There is one system clipboard: every Clipboard shares its handler.
+      var clipboard = new HandlerProxy(typeof(Eto.Forms.Clipboard.IHandler)).GetTransparentProxy();
+      Add(typeof(Eto.Forms.Clipboard.IHandler), () => clipboard);
     }
 
     internal static void Initialize()

@@ -11,11 +11,8 @@ namespace Rhino.Display
     internal const double PixelsPerUnit = 1000;
     const double Depth = 1e6;
 
-    public bool IsParallelProjection => true;
-    public bool IsPerspectiveProjection => false;
-    public Vector3d CameraDirection => -Vector3d.ZAxis;
-    public Point3d CameraLocation => new Point3d(0, 0, Depth);
-    public Vector3d CameraUp => Vector3d.YAxis;
+    /// <summary>The camera (see RhinoViewport.Camera.cs): the top view's unless the projection was set.</summary>
+    internal DocObjects.ViewportInfo Camera { get; } = DocObjects.ViewportInfo.TopView(new Point3d(0, 0, Depth), 800 / PixelsPerUnit, 600 / PixelsPerUnit);
 
     public Point2d WorldToClient(Point3d worldPoint) => new Point2d(worldPoint.X * PixelsPerUnit, -worldPoint.Y * PixelsPerUnit);
 

@@ -3,9 +3,9 @@ namespace Commands.Commands.ViewCaptureCommand
   enum Resolutions
   {
     /// <summary>
-    /// Viewport and Custom carry no fixed size; the other member names state width and height.
+    /// ViewportSize and Custom carry no fixed size; the other member names state width and height.
     /// </summary>
-    Viewport,
+    ViewportSize,
     Custom,
     R640X480,
     R800X600,

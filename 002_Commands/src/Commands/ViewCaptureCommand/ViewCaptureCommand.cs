@@ -58,7 +58,7 @@ namespace Commands.Commands.ViewCaptureCommand
 
       // Size is re-derived from the viewport when the source is Screen, or on the first scripted
       // run of this command instance. After that run, scripted calls keep the remembered size.
-      if (model.ResolutionSource == Resolutions.Screen || (mode == RunMode.Scripted && !scripted_res_set))
+      if (model.ResolutionSource == Resolutions.ViewportSize || (mode == RunMode.Scripted && !scripted_res_set))
       {
         if (mode == RunMode.Scripted)
           scripted_res_set = true;
@@ -79,19 +79,19 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Millimeters:
               if (model.Dpi > 0)
               {
-                // Converts the inch value to millimetres using a factor of 25. For example, 960 px
-                // at 96 dpi gives 250 mm.
-                model.Height = (25.0) * (view.ActiveViewport.Size.Height / model.Dpi);
-                model.Width = (25.0) * (view.ActiveViewport.Size.Width / model.Dpi);
+                // Converts the inch value to millimetres using a factor of 25.4. For example, 960
+                // px at 96 dpi gives 254 mm.
+                model.Height = (25.4) * (view.ActiveViewport.Size.Height / model.Dpi);
+                model.Width = (25.4) * (view.ActiveViewport.Size.Width / model.Dpi);
               }
               break;
             case SizeUnit.Centimeters:
               if (model.Dpi > 0)
               {
-                // Converts the inch value to centimetres using a factor of 2.5. For example, 960
-                // px at 96 dpi gives 25 cm.
-                model.Height = (2.5) * (view.ActiveViewport.Size.Height / model.Dpi);
-                model.Width = (2.5) * (view.ActiveViewport.Size.Width / model.Dpi);
+                // Converts the inch value to centimetres using a factor of 2.54. For example, 960
+                // px at 96 dpi gives 25.4 cm.
+                model.Height = (2.54) * (view.ActiveViewport.Size.Height / model.Dpi);
+                model.Width = (2.54) * (view.ActiveViewport.Size.Width / model.Dpi);
               }
               break;
           }
@@ -132,11 +132,11 @@ namespace Commands.Commands.ViewCaptureCommand
         return Result.Failure;
       }
 
-      if (!Directory.Exists(fileName))
+      if (!Directory.Exists(Path.GetDirectoryName(fileName)))
       {
-        // Takes the parent of the parent of the file name and tries to create it. A failure is
-        // only reported, and the command goes on to the capture.
-        var d = Path.GetDirectoryName(Path.GetDirectoryName(fileName));
+        // Takes the folder of the file name and tries to create it. A failure is only reported,
+        // and the command goes on to the capture.
+        var d = Path.GetDirectoryName(fileName);
         if (d != null)
         {
           try
@@ -168,16 +168,14 @@ namespace Commands.Commands.ViewCaptureCommand
       // Tiled-capture autosave registration is switched on only around CaptureToBitmap. If the
       // capture throws, it is not switched back off.
       UnsafeNativeMethods.RHC_RegisterAutosaveForTiledCapture(true);
-      // Width and Height are in the model's chosen unit until this point. From here on they hold
-      // pixels, which ViewCapture requires as integers.
+      // Width and Height stay in the model's chosen unit, as the settings keep them. ViewCapture
+      // takes the size in pixels, as integers.
       var wh = model.ConvertToPixels();
-      model.Width = wh.Width;
-      model.Height = wh.Height;
 
       ViewCapture captureSettings = new ViewCapture()
       {
-        Width = (int)model.Width,
-        Height = (int)model.Height,
+        Width = wh.Width,
+        Height = wh.Height,
         ScaleScreenItems = false,
         DrawAxes = model.DrawAxes,
         DrawGrid = model.DrawGrid,
@@ -442,12 +440,12 @@ namespace Commands.Commands.ViewCaptureCommand
 
         if (rcGet == GetResult.Nothing)
         {
-          string directory = ApplicationSettings.FileSettings.WorkingFolder;
+          string directory = Rhino.ApplicationSettings.FileSettings.WorkingFolder;
           // Pressing Enter with no name gives a timestamped file in the working folder, using the
           // current extension. The 12-hour clock with AM/PM keeps names from colliding between
           // morning and evening.
           fileName = DateTime.Now.ToString("yyyyMMdd_hhmmsstt");
-          fileName = directory + "\\ViewCapture_" + fileName + "." + extension;
+          fileName = Path.Combine(directory, "ViewCapture_" + fileName + "." + extension);
           break;
         }
 
@@ -464,7 +462,7 @@ namespace Commands.Commands.ViewCaptureCommand
 
           // A name whose directory does not exist is moved into the working folder, keeping only
           // the file name.
-          var working_folder = ApplicationSettings.FileSettings.WorkingFolder;
+          var working_folder = Rhino.ApplicationSettings.FileSettings.WorkingFolder;
           fileName = Path.Combine(working_folder, Path.GetFileName(fileName));
           break;
         }

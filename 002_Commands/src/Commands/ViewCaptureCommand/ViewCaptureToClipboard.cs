@@ -80,18 +80,18 @@ namespace Commands.Commands.ViewCaptureCommand
             case SizeUnit.Millimeters:
               if (model.Dpi > 0)
               {
-                // Uses 25 millimetres per inch; 600 px at 300 dpi gives 50.
-                model.Height = 25 * (rhinoView.ActiveViewport.Size.Height / model.Dpi);
-                model.Width = 25 * (rhinoView.ActiveViewport.Size.Width / model.Dpi);
+                // Uses 25.4 millimetres per inch; 600 px at 300 dpi gives 50.8.
+                model.Height = 25.4 * (rhinoView.ActiveViewport.Size.Height / model.Dpi);
+                model.Width = 25.4 * (rhinoView.ActiveViewport.Size.Width / model.Dpi);
               }
               break;
 
             case SizeUnit.Centimeters:
               if (model.Dpi > 0)
               {
-                // Uses 2.5 centimetres per inch; 600 px at 300 dpi gives 5.
-                model.Height = 2.5 * (rhinoView.ActiveViewport.Size.Height / model.Dpi);
-                model.Width = 2.5 * (rhinoView.ActiveViewport.Size.Width / model.Dpi);
+                // Uses 2.54 centimetres per inch; 600 px at 300 dpi gives 5.08.
+                model.Height = 2.54 * (rhinoView.ActiveViewport.Size.Height / model.Dpi);
+                model.Width = 2.54 * (rhinoView.ActiveViewport.Size.Width / model.Dpi);
               }
               break;
           }
