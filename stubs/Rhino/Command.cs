@@ -35,8 +35,9 @@ namespace Rhino.Commands
     internal Result Run(RhinoDoc doc, RunMode mode)
     {
       g_running.Push(this);
-      try { return RunCommand(doc, mode); }
-      finally { g_running.Pop(); }
+      var rc = Result.Failure;
+      try { RaiseBeginCommand(doc); return rc = RunCommand(doc, mode); }
+      finally { RaiseEndCommand(doc, rc); g_running.Pop(); }
     }
   }
 }

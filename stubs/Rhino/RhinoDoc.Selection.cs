@@ -15,11 +15,11 @@ namespace Rhino
 
 namespace Rhino.DocObjects
 {
-  public class RhinoObjectSelectionEventArgs : EventArgs
+  public partial class RhinoObjectSelectionEventArgs : EventArgs
   {
   }
 
-  public class RhinoDeselectAllObjectsEventArgs : EventArgs
+  public partial class RhinoDeselectAllObjectsEventArgs : EventArgs
   {
   }
 }

@@ -34,7 +34,7 @@ namespace Rhino
     public static string DoubleToString(double value) => value.ToString("R", ParseCulture);
     public static string ColorToString(Color value) => Join(value.A, value.R, value.G, value.B);
     public static string SizeToString(Size value) => Join(value.Width, value.Height);
-    public static string PointToString(Point value) => Join(value.X, value.Y);
+    public static string PointToString(System.Drawing.Point value) => Join(value.X, value.Y);
     public static string RectangleToString(Rectangle value) => Join(value.X, value.Y, value.Width, value.Height);
     public static string RectangleToTLRBString(Rectangle value) => Join(value.Top, value.Left, value.Right, value.Bottom);
     public static string Point3dToString(Point3d value) => string.Join(",", new[] { value.X, value.Y, value.Z }.Select(DoubleToString));

@@ -39,7 +39,7 @@ namespace Rhino.DocObjects
 
 namespace Rhino.DocObjects.Tables
 {
-  public class StringTable
+  public partial class StringTable
   {
     readonly List<KeyValuePair<string, string>> m_strings = new List<KeyValuePair<string, string>>();
 

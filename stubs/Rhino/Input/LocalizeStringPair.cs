@@ -16,6 +16,7 @@ namespace Rhino.UI
     public string English { get; }
     public string Local { get; }
     public override string ToString() => English;
+    public static implicit operator string(LocalizeStringPair pair) => pair?.English;
   }
 }
 
@@ -39,5 +40,9 @@ namespace Rhino.Input.Custom
     public int AddOptionInteger(LocalizeStringPair optionName, ref OptionInteger intValue) => AddOptionInteger(optionName.English, ref intValue);
     public int AddOptionList(LocalizeStringPair optionName, IEnumerable<LocalizeStringPair> listValues, int listCurrentIndex) =>
       AddOptionList(optionName.English, listValues.Select(v => v.English), listCurrentIndex);
+    public int AddOptionList(string optionName, IEnumerable<LocalizeStringPair> listValues, int listCurrentIndex) =>
+      AddOptionList(optionName, listValues.Select(v => v.English), listCurrentIndex);
+    public int AddOption(string englishOption, LocalizeStringPair optionValue, bool hiddenOption) => AddOption(englishOption);
+
   }
 }

@@ -5,6 +5,7 @@ using Rhino.Runtime;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Point = System.Drawing.Point;
 using System.IO;
 using System.Text;
 

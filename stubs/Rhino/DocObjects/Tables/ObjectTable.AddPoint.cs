@@ -7,17 +7,9 @@ namespace Rhino.DocObjects
 {
   public class PointObject : RhinoObject
   {
-    internal PointObject(RhinoDoc doc, Point3d location) : base(doc, new PointGeometry(location), null) { }
+    internal PointObject(RhinoDoc doc, Point3d location) : base(doc, new Point(location), null) { }
 
-    public Point3d Location => ((PointGeometry)Geometry).Location;
-
-    sealed class PointGeometry : GeometryBase
-    {
-      public PointGeometry(Point3d location) { Location = location; }
-      public Point3d Location { get; }
-      public override ObjectType ObjectType => ObjectType.Point;
-      public override GeometryBase Duplicate() => new PointGeometry(Location);
-    }
+    public Point3d Location => ((Point)Geometry).Location;
   }
 }
 

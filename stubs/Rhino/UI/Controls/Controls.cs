@@ -53,7 +53,7 @@ namespace Rhino.UI.Controls
     TextChangeAndLostFocus
   }
 
-  public class NumericUpDownWithUnitParsing : NumericStepper
+  public partial class NumericUpDownWithUnitParsing : NumericStepper
   {
     public NumericUpDownWithUnitParsing() { }
     public NumericUpDownWithUnitParsing(bool parseUnits) { ParseUnits = parseUnits; }
@@ -73,15 +73,15 @@ namespace Rhino.UI.Controls
       DecimalPlaces = viewModel.DistanceDisplayPrecision;
     }
 
-    /// <summary>The document's units and its distance display mode (0, decimal).</summary>
-    public static void GetFormatUnitSystem(RhinoDoc doc, out UnitSystem unitSystem, out int displayMode)
+    /// <summary>The document's units and its distance display mode (decimal).</summary>
+    public static void GetFormatUnitSystem(RhinoDoc doc, out UnitSystem unitSystem, out DistanceDisplayMode displayMode)
     {
       unitSystem = doc?.ModelUnitSystem ?? UnitSystem.Millimeters;
-      displayMode = 0;
+      displayMode = DistanceDisplayMode.Decimal;
     }
   }
 
-  public class NumericUpDownByOrderOfMagnitude : NumericStepper
+  public partial class NumericUpDownByOrderOfMagnitude : NumericStepper
   {
   }
 
