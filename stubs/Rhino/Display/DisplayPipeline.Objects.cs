@@ -1,5 +1,5 @@
 // Stand-in for more of the host's drawing pipeline (Rhino.Display.DisplayPipeline.DrawObject, DrawPatternedLine, and
-// the display attributes for object colour, point size and style, curve thickness): kept or drawn as nothing, like
+// the display attributes for point size and style and curve thickness): kept or drawn as nothing, like
 // the rest of the stand-in's display.
 using System.Drawing;
 using Rhino.DocObjects;
@@ -9,7 +9,6 @@ namespace Rhino.Display
 {
   public partial class DisplayPipelineAttributes
   {
-    public Color ObjectColor { get; set; } = Color.Black;
     public float PointRadius { get; set; } = 2;
     public PointStyle PointStyle { get; set; } = PointStyle.ControlPoint;
     public int CurveThickness { get; set; } = 1;

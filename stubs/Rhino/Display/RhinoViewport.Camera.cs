@@ -1,5 +1,6 @@
 // Stand-in for the host viewport's camera and size (Rhino.Display.RhinoViewport: projection, camera frame, near
-// rectangle, standard projections, zoom to a box) and the view's pipeline, document and activation event. A viewport
+// rectangle, standard projections, zoom to a box), the view's pipeline and activation event, and the view table's
+// views in turn. A viewport
 // keeps its camera in a ViewportInfo; the stand-in's one view is the top view, 800 by 600 pixels.
 using System;
 using Rhino.DocObjects;
@@ -7,13 +8,6 @@ using Rhino.Geometry;
 
 namespace Rhino.Display
 {
-  public enum ViewportType
-  {
-    StandardModelingViewport = 0,
-    PageViewMainViewport = 1,
-    DetailViewport = 2
-  }
-
   public enum DefinedViewportProjection
   {
     None = 0,
@@ -28,9 +22,7 @@ namespace Rhino.Display
 
   public partial class RhinoViewport
   {
-    public Guid Id { get; } = Guid.NewGuid();
     public System.Drawing.Size Size => new System.Drawing.Size(800, 600);
-    public ViewportType ViewportType => ViewportType.StandardModelingViewport;
 
     public bool IsParallelProjection => Camera.IsParallelProjection;
     public bool IsPerspectiveProjection => Camera.IsPerspectiveProjection;
@@ -80,7 +72,6 @@ namespace Rhino.Display
   public partial class RhinoView
   {
     public DisplayPipeline DisplayPipeline { get; } = new DisplayPipeline();
-    public RhinoDoc Document => RhinoDoc.ActiveDoc;
 
     /// <summary>Raised when a view becomes the active one; the stand-in's one view always is.</summary>
     public static event EventHandler<ViewEventArgs> SetActive { add { } remove { } }
@@ -91,10 +82,6 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class ViewTable : System.Collections.Generic.IEnumerable<Display.RhinoView>
   {
-    /// <summary>The model views; the stand-in has no page views.</summary>
-    public Display.RhinoView[] GetViewList(bool includeStandardViews, bool includePageViews) =>
-      includeStandardViews ? new[] { ActiveView } : new Display.RhinoView[0];
-
     public System.Collections.Generic.IEnumerator<Display.RhinoView> GetEnumerator() =>
       ((System.Collections.Generic.IEnumerable<Display.RhinoView>)GetViewList(true, false)).GetEnumerator();
 

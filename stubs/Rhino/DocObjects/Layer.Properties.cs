@@ -1,5 +1,5 @@
-// Stand-in for more of the host's layers (Rhino.DocObjects.Layer colour, plot colour and weight, parent and
-// full path; LayerTable.Add, FindByFullPath, CurrentLayer) and the object attributes that take them from the layer
+// Stand-in for more of the host's layers (Rhino.DocObjects.Layer plot colour and weight, parent and full path;
+// LayerTable.Add, FindByFullPath) and the object attributes that take them from the layer
 // (plot colour and weight, linetype sources, the colour an object is drawn in, leaving all groups). A layer's full
 // path is its parents' names and its own, joined by "::".
 using System;
@@ -16,7 +16,6 @@ namespace Rhino.DocObjects
   {
     internal Tables.LayerTable Table { get; set; }
 
-    public Color Color { get; set; } = Color.Black;
     public Color PlotColor { get; set; } = Color.Black;
     public double PlotWeight { get; set; }
     public Guid ParentLayerId { get; set; } = Guid.Empty;
@@ -56,8 +55,6 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class LayerTable
   {
-    public Layer CurrentLayer => this[CurrentLayerIndex];
-
     /// <summary>The new layer's index; -1 when its name is not valid or its full path is taken.</summary>
     public int Add(Layer layer)
     {

@@ -7,6 +7,8 @@ using Rhino.Commands;
 using Rhino.UI;
 using Rhino.Display;
 using Rhino.Geometry;
+using Command = Rhino.Commands.Command;
+using Point = System.Drawing.Point;
 
 namespace Commands.Commands.Developer
 {

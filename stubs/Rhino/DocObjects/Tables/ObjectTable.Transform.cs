@@ -1,7 +1,6 @@
-// Stand-in for the host's object transforms and runtime serial numbers (ObjectTable.Transform, Find by serial number,
-// RhinoObject.RuntimeSerialNumber, NextRuntimeSerialNumber, IsSelectable, GetRenderMeshes): every object made gets the
-// next serial number; a transform moves the object's geometry in place (the object is replaced under its id) or adds
-// a moved copy with the same attributes.
+// Stand-in for the host's object transforms (ObjectTable.Transform, RhinoObject.NextRuntimeSerialNumber, IsSelectable,
+// GetRenderMeshes): a transform moves the object's geometry in place (the object is replaced under its id) or adds a
+// moved copy with the same attributes; the next serial number is the one the next object made gets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,10 +10,8 @@ namespace Rhino.DocObjects
 {
   public partial class RhinoObject
   {
-    static uint g_next_runtime_serial_number = 1;
-
-    public uint RuntimeSerialNumber { get; } = g_next_runtime_serial_number++;
-    public static uint NextRuntimeSerialNumber => g_next_runtime_serial_number;
+    /// <summary>The serial number the next object made will have (see AnnotationObjects.cs).</summary>
+    public static uint NextRuntimeSerialNumber => g_next_serial_number + 1;
 
     /// <summary>Visible, unlocked and not deleted; a selected object counts only when the selection state is ignored.</summary>
     public bool IsSelectable(bool ignoreSelectionState, bool ignoreGripsState, bool ignoreLayerLocking, bool ignoreLayerVisibility) =>
@@ -30,8 +27,6 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class ObjectTable
   {
-    public RhinoObject Find(uint runtimeSerialNumber) => this.FirstOrDefault(o => o.RuntimeSerialNumber == runtimeSerialNumber);
-
     /// <summary>The id of the moved object (its own) or of the moved copy; empty when the geometry cannot be moved.</summary>
     public Guid Transform(RhinoObject obj, Transform xform, bool deleteOriginal)
     {
