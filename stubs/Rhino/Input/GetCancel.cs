@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace Rhino.Input.Custom
 {
-  public class GetCancel : GetBaseClass
+  public partial class GetCancel : GetBaseClass
   {
     /// <summary>Success when the task ran to its end, Cancel when it was cancelled, Failure when it threw.</summary>
     public Commands.Result Wait(Task task, RhinoDoc doc)
