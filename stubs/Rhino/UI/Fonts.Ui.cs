@@ -1,4 +1,4 @@
-// Stand-in for more of the host's UI fonts (Rhino.UI.Fonts.GetUiFont, NormalFont) and their Eto form: plain sans-serif
+// Stand-in for more of the host's UI fonts (Rhino.UI.Fonts.GetUiFont) and their Eto form: plain sans-serif
 // fonts of the asked style and size.
 namespace Rhino.UI
 {
@@ -6,8 +6,6 @@ namespace Rhino.UI
   {
     public enum Style { Regular, Bold, Italic }
     public enum Size { XSmall, Small, Normal, Medium, Large, XLarge }
-
-    public static System.Drawing.Font NormalFont => new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 9);
 
     public static System.Drawing.Font GetUiFont(Style style, Size size)
     {
