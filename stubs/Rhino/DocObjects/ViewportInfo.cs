@@ -18,7 +18,7 @@ namespace Rhino.DocObjects
 
     public ViewportInfo(Display.RhinoViewport rhinoViewport) : this(rhinoViewport.Camera) { Id = rhinoViewport.Id; }
 
-    internal ViewportInfo(ViewportInfo other)
+    public ViewportInfo(ViewportInfo other)
     {
       Id = other.Id;
       m_location = other.m_location; m_direction = other.m_direction; m_up = other.m_up; m_parallel = other.m_parallel;

@@ -2,7 +2,7 @@
 // is shown.
 namespace Rhino.UI
 {
-  public static class StatusBar
+  public static partial class StatusBar
   {
     static int g_lower, g_upper, g_position;
 

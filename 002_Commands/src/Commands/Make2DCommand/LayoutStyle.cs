@@ -5,7 +5,7 @@ namespace Commands.Commands.Make2DCommand
   /// </summary>
   enum LayoutStyle
   {
-    View,
+    ViewProjection,
     CPlane,
     Us4View,
     Eu4View

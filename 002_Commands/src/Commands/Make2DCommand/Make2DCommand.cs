@@ -13,6 +13,7 @@ using Rhino.UI.Forms;
 using Eto.Forms;
 using Commands.Commands.Make2DCommand;
 using Rhino.UI;
+using Rhino.Runtime;
 
 namespace Commands.Commands.Make2DCommand
 {

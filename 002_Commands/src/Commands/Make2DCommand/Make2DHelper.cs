@@ -383,7 +383,7 @@ namespace Commands.Commands.Make2DCommand
 
       Vector2d delta = new Vector2d(basePoint.X, basePoint.Y);
 
-      if (placement == JustificationStyle.Left)
+      if (placement == JustificationStyle.LeftJustified)
       // translate so left-bottom of the 2D bounding box will land on the base point
         delta -= new Vector2d(box.Min.X, box.Min.Y);
 
@@ -566,13 +566,13 @@ namespace Commands.Commands.Make2DCommand
           else if (rhObj != null)
           {         
             layerIndex = rhObj.Attributes.LayerIndex;
-            attributes = rhObj.Attributes;          
+            attributes = rhObj.Attributes.Duplicate();        
             // Output curves never carry the source material.
             attributes.MaterialIndex = -1;
 
             // ByInputObjects freezes the layer's color, plot color and plot weight onto the
             // object, because the output goes on different layers.
-            if ( m_properties.OutputProperties == OutputProperties.ByInputObjects )
+            if ( m_properties.OutputProperties == OutputProperties.FromInputObjects )
             {
               if ( rhObj.Attributes.ColorSource == ObjectColorSource.ColorFromLayer )
               {
@@ -681,10 +681,10 @@ namespace Commands.Commands.Make2DCommand
           else if (rhObj != null)
           {
             layerIndex = rhObj.Attributes.LayerIndex;
-            attributes = rhObj.Attributes;
+            attributes = rhObj.Attributes.Duplicate();
             attributes.MaterialIndex = -1;
 
-            if ( m_properties.OutputProperties == OutputProperties.ByInputObjects )
+            if ( m_properties.OutputProperties == OutputProperties.FromInputObjects )
             {
               if ( rhObj.Attributes.ColorSource == ObjectColorSource.ColorFromLayer )
               {
@@ -748,7 +748,7 @@ namespace Commands.Commands.Make2DCommand
       }
 
       //Make the view rectangle
-      if (m_properties.ShowViewRectangle && ((m_properties.LayoutStyle == LayoutStyle.ActiveViewWindow)||
+      if (m_properties.ShowViewRectangle && ((m_properties.LayoutStyle == LayoutStyle.ViewProjection)||
         (m_properties.LayoutStyle == LayoutStyle.CPlane && m_is_parallel_view)))
       {
         if(m_view_rectangle != null)

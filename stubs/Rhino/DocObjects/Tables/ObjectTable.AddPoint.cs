@@ -7,7 +7,7 @@ namespace Rhino.DocObjects
 {
   public class PointObject : RhinoObject
   {
-    internal PointObject(RhinoDoc doc, Point3d location) : base(doc, new Point(location), null) { }
+    internal PointObject(RhinoDoc doc, Point3d location, ObjectAttributes attributes = null) : base(doc, new Point(location), attributes) { }
 
     public Point3d Location => ((Point)Geometry).Location;
   }
@@ -18,5 +18,6 @@ namespace Rhino.DocObjects.Tables
   public partial class ObjectTable
   {
     public Guid AddPoint(Point3d point) => Add(new PointObject(m_doc, point));
+    public Guid AddPoint(Point3d point, ObjectAttributes attributes) => Add(new PointObject(m_doc, point, attributes?.Duplicate()));
   }
 }
