@@ -7,17 +7,9 @@ namespace Rhino.DocObjects
 {
   public class PointObject : RhinoObject
   {
-    internal PointObject(RhinoDoc doc, Point3d location) : base(doc, new PointGeometry(location), null) { }
+    internal PointObject(RhinoDoc doc, Point3d location, ObjectAttributes attributes = null) : base(doc, new Point(location), attributes) { }
 
-    public Point3d Location => ((PointGeometry)Geometry).Location;
-
-    sealed class PointGeometry : GeometryBase
-    {
-      public PointGeometry(Point3d location) { Location = location; }
-      public Point3d Location { get; }
-      public override ObjectType ObjectType => ObjectType.Point;
-      public override GeometryBase Duplicate() => new PointGeometry(Location);
-    }
+    public Point3d Location => ((Point)Geometry).Location;
   }
 }
 
@@ -26,5 +18,6 @@ namespace Rhino.DocObjects.Tables
   public partial class ObjectTable
   {
     public Guid AddPoint(Point3d point) => Add(new PointObject(m_doc, point));
+    public Guid AddPoint(Point3d point, ObjectAttributes attributes) => Add(new PointObject(m_doc, point, attributes?.Duplicate()));
   }
 }
