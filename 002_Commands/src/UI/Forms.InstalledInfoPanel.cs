@@ -1,6 +1,5 @@
 using Eto.Drawing;
 using Eto.Forms;
-using Eto.Serialization.Xaml;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Runtime;
@@ -101,7 +100,7 @@ namespace Commands.UI
         parent.GlobalRestartRequired = true;
       };
 
-      var smallerFont = Fonts.GetUiFont(Fonts.Style.Bold, Fonts.Size.XSmall).ToEto();
+      var smallerFont = Rhino.UI.Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.XSmall).ToEto();
       
       Content = new TableLayout
       {

@@ -10,10 +10,9 @@ namespace Rhino.DocObjects
   public partial class RhinoObject
   {
     static uint g_next_serial_number;
-    uint m_serial_number;
 
-    /// <summary>A number for the object that lasts as long as the session.</summary>
-    public uint RuntimeSerialNumber => m_serial_number != 0 ? m_serial_number : (m_serial_number = ++g_next_serial_number);
+    /// <summary>A number for the object, given as it is made, that lasts as long as the session.</summary>
+    public uint RuntimeSerialNumber { get; } = ++g_next_serial_number;
 
     public static RhinoObject FromRuntimeSerialNumber(uint serialNumber) =>
       serialNumber == 0 ? null : RhinoDoc.ActiveDoc.Objects.FirstOrDefault(o => o.RuntimeSerialNumber == serialNumber);
