@@ -21,6 +21,8 @@ namespace Rhino.Runtime
     {
       if (values.TryGetValue("StandIn.Mask", out var m) || (name == "Create" && call.MethodBase.DeclaringType == typeof(FixedMaskedTextProvider.IHandler)))
         return Mask(name, call, values, (System.ComponentModel.MaskedTextProvider)m, ref result);
+      if (FontCall(name, call, values, ref result))
+        return true;
       if ((call.MethodBase.DeclaringType == typeof(Grid.IHandler) || call.MethodBase.DeclaringType == typeof(GridView.IHandler)) && Selection(name, call, values, ref result))
         return true;
       switch (name)

@@ -82,6 +82,23 @@ public class AnnotationTests
   }
 
   [Fact]
+  public void LeadersWhoseFirstPointIsOnACurveFollowItWhenItMoves()
+  {
+    var line = Doc.Objects.AddLine(new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)));
+    var measured = (LeaderObject)Run($"_SelNone _-DimCurveLength Type=Leader <{line}> 4,0,0@<{line}> 8,5,0 Enter").Single();
+    var plain = (LeaderObject)Run($"_-Leader 6,0,0@<{line}> 9,5,0 Enter note").Single();
+    var free = (LeaderObject)Run("_-Leader 6,0,0 9,5,0 Enter free").Single();
+    Doc.Objects.Transform(line, Transform.Translation(0, 3, 0), true);
+    var moved = (Leader)Doc.Objects.FindId(measured.Id).Geometry;
+    Assert.Equal(new Point3d(4, 3, 0), moved.Plane.Origin, new PointComparer());
+    Assert.Equal(new Point3d(8, 8, 0), moved.Points3D.Last(), new PointComparer());
+    Assert.Equal("10.000", ((LeaderObject)Doc.Objects.FindId(measured.Id)).DisplayText);
+    Assert.Equal(new Point3d(6, 3, 0), ((Leader)Doc.Objects.FindId(plain.Id).Geometry).Plane.Origin, new PointComparer());
+    // A leader started in space has no history: it stays.
+    Assert.Equal(new Point3d(6, 0, 0), ((Leader)Doc.Objects.FindId(free.Id).Geometry).Plane.Origin, new PointComparer());
+  }
+
+  [Fact]
   public void TextPlacesAnnotationTextAndRTextEditCommitsOrReverts()
   {
     var text = (TextObject)Run("_-Text Height=2 \"two words\" 3,4,0").Single();

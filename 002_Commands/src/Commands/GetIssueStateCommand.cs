@@ -29,7 +29,8 @@ namespace Commands.Commands
         return rc;
       // Issue ids are uppercased before use, so lowercase input gives the same path.
       issue = issue.ToUpperInvariant();
-      var url = $"{Settings.GetString("IssueServer", "https://api.issues.example")}/issues/committed/{commit}/{issue}";
+      // The server is the one the command's IssueServer setting names; the local stand-in (stubs/Servers) by default.
+      var url = $"{Settings.GetString("IssueServer", "http://127.0.0.1:8571")}/issues/committed/{commit}/{issue}";
       var request = HttpWebRequest.CreateHttp(url);
       var network_error = Localization.LocalizeString("Error occured communicating with server", 384);
 

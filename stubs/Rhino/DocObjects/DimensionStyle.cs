@@ -17,7 +17,8 @@ namespace Rhino.DocObjects.Tables
 {
   public partial class DimStyleTable : RhinoDocCommonTable<DimensionStyle>
   {
-    internal DimStyleTable() { }
+    // A document starts with its default style, as the host's do.
+    internal DimStyleTable() { EnsureDefault(); }
     public int Add(DimensionStyle dimstyle, bool reference) => Append(dimstyle);
     public DimensionStyle Find(Guid id, bool ignoreDeleted) => this.FirstOrDefault(s => s.Id == id);
   }

@@ -46,7 +46,8 @@ namespace Rhino.DocObjects.Tables
     RhinoObject[] DefinitionObjects(IEnumerable<GeometryBase> geometry, IEnumerable<ObjectAttributes> attributes)
     {
       var attribute_list = attributes?.ToList() ?? new List<ObjectAttributes>();
-      return geometry.Select((g, i) => new RhinoObject(m_doc, g.Duplicate(), i < attribute_list.Count ? attribute_list[i]?.Duplicate() : null)).ToArray();
+      // Each piece is a document object of its geometry's kind (a text object for a text), as in the host.
+      return geometry.Select((g, i) => m_doc.Objects.NewObject(g.Duplicate(), i < attribute_list.Count ? attribute_list[i]?.Duplicate() : null)).ToArray();
     }
 
     /// <summary>The definition's objects become copies of the geometry; false for no geometry or no such definition.</summary>

@@ -109,8 +109,8 @@ namespace Rhino.Input.Custom
         {
           if (!ObjRef.TryParse(RhinoDoc.ActiveDoc, word.Substring(at + 1), out var on, out _) || on == null || !TryParsePoint(word.Substring(0, at), out var snapped))
             return null;
-          m_point_on_object = new ObjRef(on);
           if (on.Geometry is Curve onCurve && onCurve.ClosestPoint(snapped, out var t)) snapped = onCurve.PointAt(t);
+          m_point_on_object = new ObjRef(on) { m_selection_point = snapped };
           word = snapped.X.ToString("R", CultureInfo.InvariantCulture) + "," + snapped.Y.ToString("R", CultureInfo.InvariantCulture) + "," + snapped.Z.ToString("R", CultureInfo.InvariantCulture);
         }
         if (!TryParsePoint(word, out var point))

@@ -1,5 +1,5 @@
 // Stand-in for the host's string getter extras (Rhino.Input.Custom.GetString): a default answer for Enter, and a
-// literal string that is the whole typed line, spaces and quotes kept.
+// literal string that is the whole typed line, spaces and quotes kept (Enter gives the default string, if set).
 using Rhino.Runtime;
 
 namespace Rhino.Input.Custom
@@ -14,8 +14,11 @@ namespace Rhino.Input.Custom
       var line = CommandLine.NextLine(Prompt);
       if (line == null || line == "!")
         return SetResult(GetResult.Cancel);
+      // Enter answers with the default string, where there is one.
+      if (line.Length == 0 && m_default != null)
+        line = m_default;
       m_string = line;
-      return SetResult(line.Length == 0 ? GetResult.Nothing : GetResult.String);
+      return SetResult(line.Length == 0 && m_default == null ? GetResult.Nothing : GetResult.String);
     }
   }
 

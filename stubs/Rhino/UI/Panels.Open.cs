@@ -1,5 +1,5 @@
 // Stand-in for the host's panel windows (Rhino.UI.Panels, IPanel): a registered panel type is opened by its id as one
-// instance (made with its document serial number where it takes one), told when it is shown, hidden and closed, and
+// instance (made with its document serial number, or its document, where it takes one), told when it is shown, hidden and closed, and
 // found again by id or type. Nothing is drawn and there are no dock bars.
 using System;
 using System.Collections.Generic;
@@ -49,7 +49,8 @@ namespace Rhino.UI
       var serial = RhinoDoc.ActiveDoc.RuntimeSerialNumber;
       if (!g_open.TryGetValue(panelId, out var panel))
       {
-        panel = type.GetConstructor(new[] { typeof(uint) }) != null ? Activator.CreateInstance(type, serial) : Activator.CreateInstance(type);
+        panel = type.GetConstructor(new[] { typeof(uint) }) != null ? Activator.CreateInstance(type, serial) :
+          type.GetConstructor(new[] { typeof(RhinoDoc) }) != null ? Activator.CreateInstance(type, RhinoDoc.ActiveDoc) : Activator.CreateInstance(type);
         g_open[panelId] = panel;
       }
       (panel as IPanel)?.PanelShown(serial, ShowPanelReason.Show);

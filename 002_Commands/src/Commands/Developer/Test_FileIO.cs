@@ -21,7 +21,7 @@ namespace Commands.Commands.Developer
     }
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      // This is the Z axis despite the name; crossing the line direction with it gives an in-plane
+      // This is the Z axis despite the name; crossing it with the line direction gives an in-plane
       // perpendicular for the Y axis.
       var x_axis = Vector3d.ZAxis;
 
@@ -38,9 +38,9 @@ namespace Commands.Commands.Developer
       plane.Origin = pnt1;
 
       // The X axis follows the line direction, so with Aligned set the dimension measures along
-      // the line rather than horizontally.
-      Vector3d xAxis = new Vector3d(110, 120, 0);
-      Vector3d yAxis = Vector3d.CrossProduct(xAxis, x_axis);
+      // the line rather than horizontally. Z cross X gives the Y axis of a right-handed plane.
+      Vector3d xAxis = pnt2 - pnt1;
+      Vector3d yAxis = Vector3d.CrossProduct(x_axis, xAxis);
       // Both axes are normalized after the cross product so the plane gets unit axes.
       xAxis.Unitize();
       yAxis.Unitize();
@@ -48,11 +48,12 @@ namespace Commands.Commands.Developer
       plane.YAxis = yAxis;
       plane.ZAxis = Vector3d.ZAxis;
 
-      // Definition points are given as X and Y only; they line up with the plane because its
-      // origin is pnt1 and its axes come from the line.
-      Point2d def1 = new Point2d(pnt1.X, pnt1.Y);
-      Point2d def2 = new Point2d(pnt2.X, pnt2.Y);
-      Point2d def3 = new Point2d(pnt3.X, pnt3.Y);
+      // Definition points are coordinates on the dimension's plane, so the world points are
+      // taken to the plane's parameters.
+      Point2d ToPlane(Point3d world) { plane.ClosestParameter(world, out double s, out double t); return new Point2d(s, t); }
+      Point2d def1 = ToPlane(pnt1);
+      Point2d def2 = ToPlane(pnt2);
+      Point2d def3 = ToPlane(pnt3);
 
       LinearDimension linearDims = new LinearDimension(plane, def1, def2, def3);
       linearDims.Aligned = true;

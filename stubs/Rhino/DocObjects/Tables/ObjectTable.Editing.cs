@@ -11,7 +11,7 @@ namespace Rhino.DocObjects.Tables
   public partial class ObjectTable
   {
     /// <summary>A document object of the geometry's kind (a plain one for kinds the stand-in has no class for).</summary>
-    RhinoObject NewObject(GeometryBase geometry, ObjectAttributes attributes)
+    internal RhinoObject NewObject(GeometryBase geometry, ObjectAttributes attributes)
     {
       switch (geometry)
       {
