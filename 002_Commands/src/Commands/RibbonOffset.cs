@@ -187,7 +187,7 @@ namespace Commands.Commands
             var pointA = m_offset_ncurve.PointAt(param);
             var line = new Line(e.CurrentPoint, pointA);
 
-            if (line.Length > 0) e.Display.DrawLine(line, ApplicationSettings.AppearanceSettings.FeedbackColor);
+            if (line.Length > 0) e.Display.DrawLine(line, Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
         }
     }
 }

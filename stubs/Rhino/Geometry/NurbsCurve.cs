@@ -51,7 +51,7 @@ namespace Rhino.Geometry
   {
     readonly int m_dimension;
     readonly bool m_rational;
-    readonly int m_order;
+    int m_order;
     readonly List<double[]> m_cvs;
     readonly List<double> m_knots;
 

@@ -108,6 +108,7 @@ namespace Rhino.Input.Custom
         var viewport = View().ActiveViewport;
         OnMouseMove(new GetPointMouseEventArgs(this, viewport, point));
         OnDynamicDraw(new GetPointDrawEventArgs(this, viewport, point));
+        OnMouseDown(new GetPointMouseEventArgs(this, viewport, point));
         return GetResult.Point;
       });
     }
