@@ -7,6 +7,7 @@ using Rhino.UI;
 using System;
 using System.Diagnostics;
 using System.Web;
+using System.Web.Script.Serialization;
 using Yak;
 
 namespace Commands.UI

@@ -14,7 +14,8 @@ namespace Rhino.DocObjects
     public int LinetypeIndex => Index;
     public bool IsDeleted { get; internal set; }
     public bool IsReference { get; set; }
-    public bool IsSystemComponent => Index < 0;
+    /// <summary>One of the host's built-in linetypes; a new linetype, not yet in a table, is not.</summary>
+    public bool IsSystemComponent { get; internal set; }
     public int SegmentCount => m_segments.Count;
     public double PatternLength => m_segments.Sum(s => s.Length);
 
@@ -78,8 +79,8 @@ namespace Rhino.DocObjects.Tables
     }
 
     // The two linetypes objects and layers take from elsewhere, outside the table.
-    readonly Linetype m_by_layer = new Linetype { Name = "By Layer", Index = -1 };
-    readonly Linetype m_by_parent = new Linetype { Name = "By Parent", Index = -2 };
+    readonly Linetype m_by_layer = new Linetype { Name = "By Layer", Index = -1, IsSystemComponent = true };
+    readonly Linetype m_by_parent = new Linetype { Name = "By Parent", Index = -2, IsSystemComponent = true };
 
     public Linetype FindName(string name) =>
       string.Equals(name, ByLayerLinetypeName, StringComparison.OrdinalIgnoreCase) ? m_by_layer :
