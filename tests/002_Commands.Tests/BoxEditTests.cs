@@ -12,13 +12,6 @@ public class BoxEditTests
 {
   static readonly Guid PanelId = typeof(Commands.Commands.BoxEdit.BoxEditCommand).Assembly.GetType("Commands.Commands.BoxEdit.BoxEditPanel").GUID;
 
-  /// <summary>Types the value into the number box as a user would: the platform then tells the box its value changed.</summary>
-  static void Type(NumericStepper box, double value)
-  {
-    box.Value = value;
-    ((NumericStepper.ICallback)((Eto.ICallbackSource)box).Callback).OnValueChanged(box, EventArgs.Empty);
-  }
-
   static Guid SelectedBox(Point3d corner)
   {
     var id = Run($"_-MeshBox {corner} {corner + new Vector3d(10, 10, 0)} 5").Single().Id;
@@ -38,8 +31,8 @@ public class BoxEditTests
       var boxes = panel.Children.OfType<NumericUpDownWithUnitParsing>().ToList();
       Assert.Equal(10, boxes[0].Value);
       // Size X (the pivot is the box's minimum) and position Z (the pivot's).
-      Type(boxes[0], 20);
-      Type(boxes[8], 3);
+      boxes[0].Value = 20;
+      boxes[8].Value = 3;
       panel.Children.OfType<Button>().Single(b => b.Text == "Apply").PerformClick();
       var box = Doc.Objects.Find(id).Geometry.GetBoundingBox(true);
       Assert.Equal(new Point3d(100, 0, 3), box.Min);
@@ -48,7 +41,7 @@ public class BoxEditTests
       Assert.Equal(20, boxes[0].Value);
       panel.Children.OfType<CheckBox>().Single(c => c.Text == "Copy objects").Checked = true;
       panel.UpdateBindings(BindingUpdateMode.Source);
-      Type(boxes[3], 0.5);
+      boxes[3].Value = 0.5;
       panel.Children.OfType<Button>().Single(b => b.Text == "Apply").PerformClick();
       var copy = Doc.Objects.Last();
       Assert.NotEqual(id, copy.Id);
