@@ -35,6 +35,7 @@ namespace Rhino.DocObjects
     Surface = 8,
     Brep = 0x10,
     Mesh = 0x20,
+    Grip = 0x100,
     SubD = 0x40000,
     MeshVertex = 0x01000000,
     MeshEdge = 0x02000000,

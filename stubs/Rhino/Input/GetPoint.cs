@@ -99,7 +99,7 @@ namespace Rhino.Input.Custom
     {
       // The host draws the getter's preview as soon as the pointer is over a view, before anything is picked.
       OnDynamicDraw(new GetPointDrawEventArgs(this, View().ActiveViewport, m_point));
-      return GetInput(word =>
+      return WithDefaultNumber(() => GetInput(word =>
       {
         if (!TryParsePoint(word, out var point))
           return null;
@@ -109,7 +109,7 @@ namespace Rhino.Input.Custom
         OnMouseMove(new GetPointMouseEventArgs(this, viewport, point));
         OnDynamicDraw(new GetPointDrawEventArgs(this, viewport, point));
         return GetResult.Point;
-      });
+      }));
     }
 
     Point3d Constrained(Point3d point)

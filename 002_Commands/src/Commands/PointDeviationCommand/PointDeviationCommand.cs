@@ -156,6 +156,9 @@ namespace Commands.Commands.PointDeviationCommand
 
         if (GetResult.Cancel != rc)
         {
+          model.GoodDistance = goodpoint.CurrentValue;
+          model.BadDistance = badpoint.CurrentValue;
+          model.IgnoreDistance = ignore.CurrentValue;
           model.UpdateValues();
           model.Apply();
         }
@@ -206,6 +209,8 @@ namespace Commands.Commands.PointDeviationCommand
         {
           model.ShowHair = showHair.CurrentValue;
           model.CreateLines = createLines.CurrentValue;
+          model.ProximityAngle = proximityAngle.CurrentValue;
+          model.HairScale = hairScale.CurrentValue;
           model.UpdateValues();
           model.Apply();
         }

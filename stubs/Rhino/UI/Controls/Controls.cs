@@ -53,7 +53,7 @@ namespace Rhino.UI.Controls
     TextChangeAndLostFocus
   }
 
-  public class NumericUpDownWithUnitParsing : NumericStepper
+  public partial class NumericUpDownWithUnitParsing : NumericStepper
   {
     public NumericUpDownWithUnitParsing() { }
     public NumericUpDownWithUnitParsing(bool parseUnits) { ParseUnits = parseUnits; }
@@ -81,7 +81,7 @@ namespace Rhino.UI.Controls
     }
   }
 
-  public class NumericUpDownByOrderOfMagnitude : NumericStepper
+  public partial class NumericUpDownByOrderOfMagnitude : NumericStepper
   {
   }
 

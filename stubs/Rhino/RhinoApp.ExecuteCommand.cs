@@ -1,0 +1,17 @@
+// Stand-in for the host's command launcher (Rhino.RhinoApp.ExecuteCommand): runs one command by name in a document
+// ("-" before the name runs it scripted) and gives its result.
+using Rhino.Commands;
+
+namespace Rhino
+{
+  public static partial class RhinoApp
+  {
+    public static Result ExecuteCommand(RhinoDoc document, string commandName)
+    {
+      var name = commandName.TrimStart('_');
+      var mode = name.StartsWith("-") ? RunMode.Scripted : RunMode.Interactive;
+      var command = Runtime.StandInHost.FindCommand(name.TrimStart('-', '_'));
+      return command == null ? Result.UnknownCommand : command.Run(document ?? RhinoDoc.ActiveDoc, mode);
+    }
+  }
+}
