@@ -228,4 +228,56 @@ public class MeshCommandTests
     labels = panel.Children.OfType<Label>().Select(l => l.Text).ToList();
     Assert.Equal("", After("Point count:"));
   }
+
+  static ObjRef[] Refs(params Guid[] ids) => ids.Select(id => new ObjRef(id)).ToArray();
+
+  [Fact]
+  public void MeshCheckReportsGoodAndBadMeshesAndCountsTheirProblems()
+  {
+    var box = Doc.Objects.AddMesh(Mesh.CreateFromBox(new BoundingBox(Point3d.Origin, new Point3d(1, 2, 3)), 1, 1, 1));
+    var bad = Grid(2);
+    bad.Faces.AddFace(bad.Faces[0]);
+    var bad_id = Doc.Objects.AddMesh(bad);
+    var point = Doc.Objects.AddPoint(Point3d.Origin);
+    var output = new Commands.Models.CRhCheckMeshOutput();
+    Assert.True(Commands.Commands.MeshRepairTools.RhCheckMesh(Refs(box, bad_id, point), out var log, ref output));
+    var text = log.ToString();
+    Assert.Contains("This is a good mesh.", text);
+    Assert.Contains("This is a bad mesh.", text);
+    Assert.Contains("Mesh has 1 duplicate face.", text);
+    // The repeated face doubles two naked edges and makes two inner edges non-manifold.
+    Assert.Contains("Mesh has 2 non manifold edges.", text);
+    Assert.Contains("Mesh has 6 naked edges.", text);
+    Assert.Contains("Skipping face direction check", text);
+    Assert.Contains("Object is not a mesh.", text);
+
+    var totals = Commands.Commands.MeshRepairTools.CheckStoredMesh(Refs(box, bad_id), "");
+    Assert.Equal((1, 2, 6), (totals.TotalDuplicateFaceCt, totals.TotalNonManifoldEdgeCt, totals.TotalNakedEdgeCt));
+
+    // The abbreviated check writes only the validity and the description.
+    output = new Commands.Models.CRhCheckMeshOutput { AbbreviatedVersion = true };
+    Assert.False(Commands.Commands.MeshRepairTools.RhCheckMesh(Refs(bad_id), out log, ref output));
+    Assert.DoesNotContain("bad mesh", log.ToString());
+    Assert.Contains("Open mesh: 9 vertices, 5 faces", log.ToString());
+  }
+
+  [Fact]
+  public void MeshCheckAddsUpTheClashingFacesOfEveryMesh()
+  {
+    // Two triangles, one standing through the other.
+    Guid Crossing(double x)
+    {
+      var mesh = new Mesh();
+      foreach (var p in new[] { new Point3d(x, 0, 0), new Point3d(x + 2, 0, 0), new Point3d(x, 2, 0), new Point3d(x + 0.5, 0.5, -1), new Point3d(x + 0.5, 0.5, 1), new Point3d(x + 1.5, 0.5, 0) })
+        mesh.Vertices.Add(p);
+      mesh.Faces.AddFace(0, 1, 2);
+      mesh.Faces.AddFace(3, 5, 4);
+      return Doc.Objects.AddMesh(mesh);
+    }
+    var output = new Commands.Models.CRhCheckMeshOutput();
+    Commands.Commands.MeshRepairTools.RhCheckMesh(Refs(Crossing(0), Crossing(10)), out var log, ref output);
+    Assert.Contains("Mesh has 1 pair of face that intersect each other.", log.ToString());
+    Assert.Equal(2, output.TotalClashingPairsCt);
+    Assert.Equal(4, output.TotalDisjointMeshCt);
+  }
 }

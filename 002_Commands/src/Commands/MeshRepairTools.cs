@@ -665,10 +665,7 @@ namespace Commands.Commands
                             int selfCt = mesh.Faces.GetClashingFacePairs(0).Length;
                             if (0 < selfCt)
                             {
-                                // Unlike the other totals, this one is assigned, so it holds only
-                                // the last self-intersecting mesh's pair count rather than a
-                                // running sum.
-                                output.TotalClashingPairsCt = selfCt;
+                                output.TotalClashingPairsCt += selfCt;
                                 complaints = true;
                                 string selfintersect;
                                 switch (selfCt)

@@ -44,7 +44,7 @@ namespace Rhino.Geometry
 
 namespace Rhino.Geometry.Collections
 {
-  public class MeshNgonList : IEnumerable<MeshNgon>
+  public partial class MeshNgonList : IEnumerable<MeshNgon>
   {
     readonly Mesh m_mesh;
     internal MeshNgonList(Mesh mesh) { m_mesh = mesh; }
