@@ -1,6 +1,6 @@
 // Stand-in for the host's mesh part operations (Rhino.Geometry.Mesh): faces taken out into a mesh of their own,
-// compacting, unwelding by angle and making face directions agree (UnifyNormals turns the faces that run against the
-// larger share of their connected piece, across edges shared by two faces).
+// compacting, and making face directions agree (UnifyNormals turns the faces that run against the larger share of
+// their connected piece, across edges shared by two faces; or only counts them).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,22 +16,6 @@ namespace Rhino.Geometry
       Vertices.CullUnused();
       return true;
     }
-
-    /// <summary>Unwelds the edges whose two faces' normals differ by the angle or more.</summary>
-    public void Unweld(double angleToleranceRadians, bool modifyNormals)
-    {
-      var edges = TopologyEdges;
-      var cut = new List<int>();
-      for (var ei = 0; ei < edges.Count; ei++)
-      {
-        var faces = edges.GetConnectedFaces(ei);
-        if (faces.Length == 2 && Vector3d.VectorAngle(FaceNormal(this, Faces[faces[0]]), FaceNormal(this, Faces[faces[1]])) >= angleToleranceRadians)
-          cut.Add(ei);
-      }
-      if (cut.Count > 0) UnweldEdge(cut, modifyNormals);
-    }
-
-    public int UnifyNormals() => UnifyNormals(false);
 
     /// <summary>The number of faces that run against the rest of their piece; unless countOnly, they are turned.</summary>
     public int UnifyNormals(bool countOnly)
@@ -62,7 +46,9 @@ namespace Rhino.Geometry
       if (!countOnly && to_turn.Count > 0)
       {
         foreach (var fi in to_turn) Faces[fi] = Faces[fi].Flip();
-        if (FaceNormals.Count == Faces.Count) FaceNormals.ComputeFaceNormals();
+        DestroyTopology();
+        if (Normals.Count > 0) Normals.ComputeNormals();
+        if (FaceNormals.Count > 0) FaceNormals.ComputeFaceNormals();
       }
       return to_turn.Count;
     }
