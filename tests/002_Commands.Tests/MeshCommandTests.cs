@@ -176,6 +176,33 @@ public class MeshCommandTests
     Assert.Equal(5, MeshOf(id).Faces.Count);
   }
 
+  [Fact]
+  public void TestTalvetoUnifiesTheFacesThatRunAgainstTheRest()
+  {
+    var mesh = Grid(2);
+    mesh.Faces[3] = mesh.Faces[3].Flip();
+    var id = Doc.Objects.AddMesh(mesh);
+    Assert.Contains("Reversed the orientation of 1 faces.", Printed($"_TestTalveto_UMN {id}"));
+    mesh = MeshOf(id);
+    mesh.FaceNormals.ComputeFaceNormals();
+    Assert.All(mesh.FaceNormals, n => Assert.Equal(1, n.Z, 6));
+
+    var before = Doc.Objects.FindId(id);
+    Assert.Contains("already oriented in the same direction", Printed($"_TestTalveto_UMN {id}"));
+    Assert.Same(before, Doc.Objects.FindId(id));
+  }
+
+  [Fact]
+  public void TestMeshPatchFillsAPolylineAndACancelledPickAddsNothing()
+  {
+    var square = Doc.Objects.AddPolyline(new[] { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 4, 0), new Point3d(0, 4, 0), new Point3d(0, 0, 0) });
+    var patch = (Mesh)Run($"_TestRhinoCommonMeshPatch {square}").Single().Geometry;
+    Assert.Equal(2, patch.Faces.Count);
+    Assert.Equal(4, patch.Vertices.Count);
+    Doc.Objects.UnselectAll();
+    Assert.Empty(Run("_TestRhinoCommonMeshPatch !"));
+  }
+
   /// <summary>A 10 by 10 mesh at z 0 and points 0.05, 0.5, 2 and 20 above it, and one off its side.</summary>
   static (Guid Mesh, Guid[] Points) DeviationScene()
   {

@@ -121,7 +121,8 @@ namespace Commands.Commands
             Rhino.Input.Custom.GetObject go = new Rhino.Input.Custom.GetObject();
             go.SetCommandPrompt("select polyline");
             go.GeometryFilter = Rhino.DocObjects.ObjectType.Curve;
-            go.Get();
+            if (go.Get() != Rhino.Input.GetResult.Object)
+                return go.CommandResult();
             // Only a PolylineCurve is accepted; other curves, or a cancelled pick, are meant to
             // end without adding a mesh.
             var pl = go.Object(0).Curve() as Rhino.Geometry.PolylineCurve;
