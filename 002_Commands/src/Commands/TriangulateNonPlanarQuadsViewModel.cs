@@ -103,11 +103,16 @@ namespace Commands.Commands
 
     void Corners(int faceIndex, out Point3d a, out Point3d b, out Point3d c, out Point3d d)
     {
-      var face = m_mesh.Faces[faceIndex];
-      a = m_mesh.Vertices.Point3dAt(face.A);
-      b = m_mesh.Vertices.Point3dAt(face.B);
-      c = m_mesh.Vertices.Point3dAt(face.C);
-      d = m_mesh.Vertices.Point3dAt(face.D);
+      Corners(m_mesh, faceIndex, out a, out b, out c, out d);
+    }
+
+    static void Corners(Mesh mesh, int faceIndex, out Point3d a, out Point3d b, out Point3d c, out Point3d d)
+    {
+      var face = mesh.Faces[faceIndex];
+      a = mesh.Vertices.Point3dAt(face.A);
+      b = mesh.Vertices.Point3dAt(face.B);
+      c = mesh.Vertices.Point3dAt(face.C);
+      d = mesh.Vertices.Point3dAt(face.D);
     }
 
     bool IsOutOfPlane(int faceIndex)
@@ -199,8 +204,7 @@ namespace Commands.Commands
       m_doc.Objects.UnselectAll();
       if (mesh == null || index < 0 || !mesh.Faces[index].IsQuad)
         return Result.Nothing;
-      var face = mesh.Faces[index];
-      Point3d a = mesh.Vertices.Point3dAt(face.A), b = mesh.Vertices.Point3dAt(face.B), c = mesh.Vertices.Point3dAt(face.C), d = mesh.Vertices.Point3dAt(face.D);
+      Corners(mesh, index, out var a, out var b, out var c, out var d);
       if (measure == 0)
         Distance = DiagonalDistance(a, b, c, d);
       else
