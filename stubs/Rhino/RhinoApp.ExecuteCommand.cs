@@ -1,5 +1,6 @@
-// Stand-in for the host's way of running a command from code (Rhino.RhinoApp.ExecuteCommand, RhinoDoc.GetGumballPlane):
-// the command line is handed the command name; the stand-in host has no gumball.
+// Stand-in for the host's command launcher (Rhino.RhinoApp.ExecuteCommand): runs one command by name in a document
+// ("-" before the name runs it scripted) and gives its result; and RhinoDoc.GetGumballPlane: the stand-in host has no
+// gumball.
 using Rhino.Commands;
 using Rhino.Geometry;
 
@@ -7,8 +8,13 @@ namespace Rhino
 {
   public static partial class RhinoApp
   {
-    public static Result ExecuteCommand(RhinoDoc document, string commandName) =>
-      RunScript(commandName, false) ? Result.Success : Result.Failure;
+    public static Result ExecuteCommand(RhinoDoc document, string commandName)
+    {
+      var name = commandName.TrimStart('_');
+      var mode = name.StartsWith("-") ? RunMode.Scripted : RunMode.Interactive;
+      var command = Runtime.StandInHost.FindCommand(name.TrimStart('-', '_'));
+      return command == null ? Result.UnknownCommand : command.Run(document ?? RhinoDoc.ActiveDoc, mode);
+    }
   }
 
   public partial class RhinoDoc
