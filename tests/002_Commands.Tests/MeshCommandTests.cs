@@ -147,14 +147,14 @@ public class MeshCommandTests
   public void TestMeshSphereMakesTheStyleAtTheRadiusAndRemembersIt()
   {
     var center = new Point3d(1, 2, 3);
-    var quads = (Mesh)Run("_TestMeshSphere Style=Quads Subdivisions=1 1,2,3 1,2,5").Single().Geometry;
+    var quads = (Mesh)Run("_TestMeshSphere Style=Quads Subdivisions=1 1,2,3 1,2,4.5").Single().Geometry;
     Assert.Equal(24, quads.Faces.Count);
     Assert.All(quads.Faces, f => Assert.True(f.IsQuad));
-    Assert.All(quads.Vertices, v => Assert.Equal(2, center.DistanceTo(new Point3d(v)), 5));
+    Assert.All(quads.Vertices, v => Assert.Equal(1.5, center.DistanceTo(new Point3d(v)), 5));
 
     var ico = (Mesh)Run("_TestMeshSphere Style=Triangles Subdivisions=1 0,0,0 Enter").Single().Geometry;
     Assert.Equal(80, ico.Faces.Count);
-    Assert.All(ico.Vertices, v => Assert.Equal(2, new Point3d(v).DistanceTo(Point3d.Origin), 5));
+    Assert.All(ico.Vertices, v => Assert.Equal(1.5, new Point3d(v).DistanceTo(Point3d.Origin), 5));
 
     var uv = (Mesh)Run("_TestMeshSphere Style=UV VerticalFaces=4 AroundFaces=6 0,0,0 -3").Single().Geometry;
     Assert.Equal(24, uv.Faces.Count);

@@ -1,5 +1,5 @@
 // Stand-in for the host's point cloud items (Rhino.Geometry.PointCloudItem) and the object reference's point and point
-// cloud (ObjRef.Point, ObjRef.PointCloud); a referenced point is its point object, which holds the location.
+// cloud (ObjRef.Point, ObjRef.PointCloud).
 namespace Rhino.Geometry
 {
   public class PointCloudItem
@@ -18,7 +18,7 @@ namespace Rhino.DocObjects
 {
   public partial class ObjRef
   {
-    public PointObject Point() => Object() as PointObject;
+    public Geometry.Point Point() => Geometry() as Geometry.Point;
     public Geometry.PointCloud PointCloud() => Geometry() as Geometry.PointCloud;
   }
 }

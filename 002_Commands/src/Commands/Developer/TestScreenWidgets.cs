@@ -8,6 +8,7 @@ using Rhino.UI;
 using Rhino.Display;
 using Rhino.Geometry;
 using Command = Rhino.Commands.Command;
+using Point = System.Drawing.Point;
 
 namespace Commands.Commands.Developer
 {
