@@ -144,6 +144,26 @@ public class MeshCommandTests
   }
 
   [Fact]
+  public void TriangulateNonPlanarQuadsDialogMeasuresAPickedQuadByTheCheckedCriterion()
+  {
+    var id = TwoQuads();
+    Action<Window> user = w =>
+    {
+      var content = (Panel)((Rhino.UI.Forms.CommandDialog)w).Content;
+      var radios = content.Children.OfType<RadioButton>().ToList();
+      radios.ForEach(r => r.Checked = false);
+      radios.Single(r => r.Text == "Angle").Checked = true;
+      // The lifted quad's own angle becomes the criterion, so it is not beyond it.
+      content.Children.OfType<Button>().Single(b => b.Text == "Select Quad").PerformClick();
+      ((Dialog)w).DefaultButton.PerformClick();
+    };
+    EtoPlatform.ModalShowing += user;
+    try { RhinoApp.RunScript($"_TriangulateNonPlanarQuads {id} {id}/f0", false); }
+    finally { EtoPlatform.ModalShowing -= user; }
+    Assert.Equal(2, MeshOf(id).Faces.Count);
+  }
+
+  [Fact]
   public void TestMeshSphereMakesTheStyleAtTheRadiusAndRemembersIt()
   {
     var center = new Point3d(1, 2, 3);
