@@ -1,6 +1,6 @@
-// Stand-in for the host's way of running a command from code (Rhino.RhinoApp.ExecuteCommand, RhinoDoc.GetGumballPlane):
-// one command run by name in a document ("-" before the name runs it scripted), giving its result; the stand-in host
-// has no gumball.
+// Stand-in for the host's command launcher (Rhino.RhinoApp.ExecuteCommand): runs one command by name in a document
+// ("-" before the name runs it scripted) and gives its result; and RhinoDoc.GetGumballPlane: the stand-in host has no
+// gumball.
 using Rhino.Commands;
 using Rhino.Geometry;
 
