@@ -144,17 +144,37 @@ public class MeshCommandTests
   }
 
   [Fact]
+  public void TriangulateNonPlanarQuadsDialogMeasuresAPickedQuadByTheCheckedCriterion()
+  {
+    var id = TwoQuads();
+    Action<Window> user = w =>
+    {
+      var content = (Panel)((Rhino.UI.Forms.CommandDialog)w).Content;
+      var radios = content.Children.OfType<RadioButton>().ToList();
+      radios.ForEach(r => r.Checked = false);
+      radios.Single(r => r.Text == "Angle").Checked = true;
+      // The lifted quad's own angle becomes the criterion, so it is not beyond it.
+      content.Children.OfType<Button>().Single(b => b.Text == "Select Quad").PerformClick();
+      ((Dialog)w).DefaultButton.PerformClick();
+    };
+    EtoPlatform.ModalShowing += user;
+    try { RhinoApp.RunScript($"_TriangulateNonPlanarQuads {id} {id}/f0", false); }
+    finally { EtoPlatform.ModalShowing -= user; }
+    Assert.Equal(2, MeshOf(id).Faces.Count);
+  }
+
+  [Fact]
   public void TestMeshSphereMakesTheStyleAtTheRadiusAndRemembersIt()
   {
     var center = new Point3d(1, 2, 3);
-    var quads = (Mesh)Run("_TestMeshSphere Style=Quads Subdivisions=1 1,2,3 1,2,5").Single().Geometry;
+    var quads = (Mesh)Run("_TestMeshSphere Style=Quads Subdivisions=1 1,2,3 1,2,4.5").Single().Geometry;
     Assert.Equal(24, quads.Faces.Count);
     Assert.All(quads.Faces, f => Assert.True(f.IsQuad));
-    Assert.All(quads.Vertices, v => Assert.Equal(2, center.DistanceTo(new Point3d(v)), 5));
+    Assert.All(quads.Vertices, v => Assert.Equal(1.5, center.DistanceTo(new Point3d(v)), 5));
 
     var ico = (Mesh)Run("_TestMeshSphere Style=Triangles Subdivisions=1 0,0,0 Enter").Single().Geometry;
     Assert.Equal(80, ico.Faces.Count);
-    Assert.All(ico.Vertices, v => Assert.Equal(2, new Point3d(v).DistanceTo(Point3d.Origin), 5));
+    Assert.All(ico.Vertices, v => Assert.Equal(1.5, new Point3d(v).DistanceTo(Point3d.Origin), 5));
 
     var uv = (Mesh)Run("_TestMeshSphere Style=UV VerticalFaces=4 AroundFaces=6 0,0,0 -3").Single().Geometry;
     Assert.Equal(24, uv.Faces.Count);
