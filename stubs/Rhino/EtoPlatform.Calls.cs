@@ -1,10 +1,11 @@
-// Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): Application.Invoke and AsyncInvoke run the
-// action at once on the calling thread (there is no UI thread), a control's font starts as the system font, a window is on
-// one screen, a fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and answered
-// through MessageBoxShowing, and Close raises Closing (which may refuse) and Closed and is recorded so a test can wait, as a
-// user would, until the code closes a modal.
+// Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): a shown window loads the controls in it,
+// Application.Invoke and AsyncInvoke run the action at once on the calling thread (there is no UI thread), a control's
+// font starts as the system font, a window is on one screen, a fixed-mask text provider masks with the framework's
+// MaskedTextProvider, a message box is printed and answered through MessageBoxShowing, and Close raises Closing (which
+// may refuse) and Closed and is recorded so a test can wait, as a user would, until the code closes a modal.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
@@ -25,6 +26,13 @@ namespace Rhino.Runtime
         return true;
       switch (name)
       {
+        case "get_RecurseToChildren":
+          // As on a platform, loading a shown window loads the controls inside it: a container's own children.
+          result = true;
+          return true;
+        case "get_VisualControls":
+          result = (values.TryGetValue("Widget", out var c) ? (c as Container)?.Controls : null) ?? Enumerable.Empty<Control>();
+          return true;
         case "Invoke":
         case "AsyncInvoke":
           (call.Args[0] as Action)?.Invoke();

@@ -1,8 +1,10 @@
 // Stand-in for the host's native Insert command and its argument block (UnsafeNativeMethods.CRhinoInsertCommandArgs_*,
 // CRhinoInsertCommand_Run). The argument block is a managed object behind a handle. Running the command inserts the
 // named block definition of the document as a block instance, as grouped objects or as loose objects, at the
-// insertion point with the scale and rotation given (asked on the command line where the block says to prompt). The
-// stand-in host reads no model files, so inserting a file's contents fails.
+// insertion point with the scale and rotation given (asked on the command line where the block says to prompt). A
+// file's contents are read through the import plug-ins: as a block they become a new definition (named after the
+// file unless the arguments name it, with the block properties asked for when run interactively), else loose or
+// grouped objects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -90,12 +92,27 @@ public static partial class UnsafeNativeMethods
   {
     var args = Args(pointer);
     var doc = RhinoDoc.FromRuntimeSerialNumber(args.DocSerialNumber) ?? RhinoDoc.ActiveDoc;
-    var idef = doc.InstanceDefinitions.FirstOrDefault(d => d.Id == args.BlockId) ??
+    var file = args.Strings.TryGetValue(InsertCommandArgsStringConsts.SourceArchive, out var f) ? f : "";
+    var from_file = !string.IsNullOrEmpty(file) && args.Bools.TryGetValue(InsertCommandArgsBoolConsts.InsertSourceArchive, out var b) && b;
+    var insert_as = args.Ints.TryGetValue(InsertCommandArgsIntConsts.InsertAs, out var mode) ? mode : 0;
+    var idef = from_file ? null : doc.InstanceDefinitions.FirstOrDefault(d => d.Id == args.BlockId) ??
                (args.Strings.TryGetValue(InsertCommandArgsStringConsts.BlockName, out var name) ? doc.InstanceDefinitions.Find(name) : null);
-    if (idef == null)
+    IEnumerable<RhinoObject> source = idef?.GetObjects();
+    if (from_file)
     {
-      RhinoApp.WriteLine(args.Strings.TryGetValue(InsertCommandArgsStringConsts.SourceArchive, out var file) && !string.IsNullOrEmpty(file)
-        ? "Unable to read " + file : "No block to insert.");
+      var scratch = new RhinoDoc();
+      if (!Rhino.Runtime.StandInHost.ReadFile(scratch, file, new Rhino.PlugIns.FileReadOptions { BatchMode = true, ImportMode = true }) || scratch.Objects.Count == 0)
+      {
+        RhinoApp.WriteLine("Unable to read " + file);
+        return (int)Result.Failure;
+      }
+      source = scratch.Objects.ToList();
+      if (insert_as == 0 && (idef = AddFileDefinition(doc, pointer, file, source, interactive)) == null)
+        return (int)Result.Cancel;
+    }
+    if (source == null)
+    {
+      RhinoApp.WriteLine("No block to insert.");
       return (int)Result.Failure;
     }
     var point = args.InsertionPoint;
@@ -124,11 +141,10 @@ public static partial class UnsafeNativeMethods
     }
     var xform = Transform.Translation(point - Point3d.Origin) * Transform.Rotation(rotation, Point3d.Origin) *
                 Transform.Scale(Plane.WorldXY, scale.X, scale.Y, scale.Z);
-    var insert_as = args.Ints.TryGetValue(InsertCommandArgsIntConsts.InsertAs, out var mode) ? mode : 0;
     if (insert_as == 0)
       return doc.Objects.AddInstanceObject(idef.Index, xform, null) == Guid.Empty ? (int)Result.Failure : (int)Result.Success;
     var group = insert_as == 1 ? doc.Groups.Add(doc.Groups.GetUnusedGroupName()) : -1;
-    foreach (var obj in idef.GetObjects())
+    foreach (var obj in source)
     {
       var geometry = obj.Geometry.Duplicate();
       geometry.Transform(xform);
@@ -137,5 +153,26 @@ public static partial class UnsafeNativeMethods
       doc.Objects.Add(geometry, attributes);
     }
     return (int)Result.Success;
+  }
+  /// <summary>
+  /// The file's objects as a new block definition: named after the file unless the arguments name a free name; run
+  /// interactively, the block properties are asked for first (null when cancelled). A linked definition keeps its file.
+  /// </summary>
+  static InstanceDefinition AddFileDefinition(RhinoDoc doc, IntPtr pointer, string file, IEnumerable<RhinoObject> objects, bool interactive)
+  {
+    var args = Args(pointer);
+    if (!args.Strings.TryGetValue(InsertCommandArgsStringConsts.BlockName, out var name) || string.IsNullOrWhiteSpace(name) || doc.InstanceDefinitions.Find(name) != null)
+      args.Strings[InsertCommandArgsStringConsts.BlockName] = System.IO.Path.GetFileNameWithoutExtension(file);
+    if (interactive && Rhino.Runtime.StandInHost.ShowBlockProperties(pointer) == Result.Cancel)
+      return null;
+    args = Args(pointer);
+    name = args.Strings[InsertCommandArgsStringConsts.BlockName];
+    var index = doc.InstanceDefinitions.Add(name, args.Strings.TryGetValue(InsertCommandArgsStringConsts.BlockDescription, out var d) ? d : "",
+      Point3d.Origin, objects.Select(o => o.Geometry), objects.Select(o => o.Attributes));
+    if (index < 0) return null;
+    var update = (InstanceDefinitionUpdateType)(args.Ints.TryGetValue(InsertCommandArgsIntConsts.UpdateType, out var u) ? u : 0);
+    if (update != InstanceDefinitionUpdateType.Static)
+      doc.InstanceDefinitions.ModifySourceArchive(index, file, update, true);
+    return doc.InstanceDefinitions[index];
   }
 }

@@ -93,11 +93,18 @@ void RHC_Rdk_UiHolder_SetPlatformCallbacks(create_ui_holder_proc createFromCpp)
 
 /* The Commands plug-in's hooks: the native side keeps the managed functions it calls when the Insert command shows
  * block properties, when a file is dropped on the main window, when a text field is built and when it asks whether
- * an options page is an annotation style's page. The stand-in host has no native UI that raises these. */
+ * an options page is an annotation style's page. The RhCmn_Call* entries are the host's native side calling them
+ * (the stand-in host's managed side calls these where the host would). */
+typedef struct
+{
+  uint32_t data1;
+  uint16_t data2, data3;
+  uint8_t data4[8];
+} guid_t;
 typedef int (*block_properties_proc)(void *parent, void *args);
 typedef int (*drop_file_proc)(unsigned int document, const void *fileName);
 typedef bool (*text_field_proc)(void *result, int x, int y);
-typedef int (*is_style_page_proc)(void *page, const void *styleId);
+typedef int (*is_style_page_proc)(void *page, guid_t styleId);
 static block_properties_proc g_block_properties;
 static drop_file_proc g_drop_file;
 static text_field_proc g_text_field;
@@ -110,4 +117,25 @@ void CRhCmnCommandsCallbacks_SetHooks(block_properties_proc blockProperties, dro
   g_drop_file = dropFile;
   g_text_field = textField;
   g_is_style_page = isStylePage;
+}
+
+/* Each answers as a host without the plug-in would (-1 or false: nothing done) when the hook was never set. */
+int RhCmn_CallBlockProperties(void *parent, void *args)
+{
+  return g_block_properties ? g_block_properties(parent, args) : -1;
+}
+
+int RhCmn_CallDropFile(unsigned int document, const void *fileName)
+{
+  return g_drop_file ? g_drop_file(document, fileName) : -1;
+}
+
+bool RhCmn_CallTextField(void *result, int x, int y)
+{
+  return g_text_field && g_text_field(result, x, y);
+}
+
+int RhCmn_CallIsStylePage(void *page, guid_t styleId)
+{
+  return g_is_style_page ? g_is_style_page(page, styleId) : 0;
 }

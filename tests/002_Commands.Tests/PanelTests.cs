@@ -78,4 +78,16 @@ public class PanelTests
     buttons[2].PerformClick();
     Assert.Single(sets);
   }
+
+  [Fact]
+  public void EdgeContinuityPanelSetsTheAnalysisLabelsItShows()
+  {
+    Panels.OpenPanel(typeof(Commands.UI.EdgeContinuity.EdgeContinuityPanel).GUID);
+    var panel = (Control)Panels.GetPanel(typeof(Commands.UI.EdgeContinuity.EdgeContinuityPanel).GUID);
+    var tangency = UnsafeNativeMethods.CRhEdgeContinuity_ShowTangency();
+    var distance = Find<CheckBox>(panel, c => c.Text == "Show distance");
+    distance.Checked = !distance.Checked;
+    Assert.Equal(distance.Checked, UnsafeNativeMethods.CRhEdgeContinuity_ShowDistance());
+    Assert.Equal(tangency, UnsafeNativeMethods.CRhEdgeContinuity_ShowTangency());
+  }
 }

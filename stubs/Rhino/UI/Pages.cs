@@ -127,7 +127,8 @@ namespace Rhino.UI
 
   public static class RhinoPageInterop
   {
-    /// <summary>The host's native page hands back its managed page; the stand-in host has no native pages.</summary>
-    public static OptionsDialogPage StackedDialogPageFromUnmanagedPointer(IntPtr pointer) => null;
+    /// <summary>The host's native page hands back its managed page; the stand-in host's page pointers are handles to them.</summary>
+    public static OptionsDialogPage StackedDialogPageFromUnmanagedPointer(IntPtr pointer) =>
+      pointer == IntPtr.Zero ? null : System.Runtime.InteropServices.GCHandle.FromIntPtr(pointer).Target as OptionsDialogPage;
   }
 }

@@ -355,7 +355,7 @@ namespace Commands.UI.EdgeContinuity
       {
         if (SetProperty(value, ref m_show_distance))
         {
-          UnsafeNativeMethods.CRhEdgeContinuity_SetShowTangency(m_show_distance);
+          UnsafeNativeMethods.CRhEdgeContinuity_SetShowDistance(m_show_distance);
           RedrawViews();
         }
       }
