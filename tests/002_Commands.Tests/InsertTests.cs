@@ -57,6 +57,58 @@ public class InsertTests
     Assert.Equal(ObjectType.Mesh, added.Single().ObjectType);
     Assert.Single(added.Single().Attributes.GetGroupList());
   }
+
+  [Fact]
+  public void InsertBlockOpensTheInsertDialogOnTheNamedBlock()
+  {
+    Block("Lamp");
+    Block("Sofa");
+    RhinoObject[] added = null;
+    PageTests.WithModal(w => ((Dialog<Rhino.Commands.Result>)w).DefaultButton.PerformClick(), () => added = CommandsTests.Run("_-InsertBlock Sofa 2,2,0").ToArray());
+    Assert.Equal("Sofa", ((InstanceObject)added.Single()).InstanceDefinition.Name);
+    Assert.Contains("Unable to insert block Bed", CommandsTests.Printed("_-InsertBlock Bed"));
+  }
+
+  [Fact]
+  public void InsertFileMakesABlockOfTheFileNamedInItsBlockProperties()
+  {
+    var path = SvgFile();
+    var titles = new System.Collections.Generic.List<string>();
+    RhinoObject[] added = null;
+    PageTests.WithModal(w =>
+    {
+      titles.Add(w.Title);
+      if (w.Title == "Insert")
+        InsertDialog(null, 0)(w);
+      else
+      {
+        PageTests.Find<TextBox>(w).Text = "Logo";
+        ((Dialog<Rhino.Commands.Result>)w).DefaultButton.PerformClick();
+      }
+    }, () => added = CommandsTests.Run("_InsertFile \"" + path + "\" Enter 0,0,0").ToArray());
+    Assert.Equal(new[] { "Insert", "Block Definition Properties" }, titles);
+    var definition = ((InstanceObject)added.Single()).InstanceDefinition;
+    Assert.Equal("Logo", definition.Name);
+    Assert.Equal(2, definition.GetObjects().Length);
+  }
+
+  [Fact]
+  public void AFileDroppedOnTheMainWindowIsInsertedAsObjects()
+  {
+    var definitions = Doc.InstanceDefinitions.Count;
+    RhinoObject[] added = null;
+    PageTests.WithModal(InsertDialog(null, 2), () =>
+    {
+      var before = Doc.Objects.Select(o => o.Id).ToList();
+      RhinoApp.CommandLineInput = new StringReader("Enter 0,0,0\n");
+      Assert.Equal(Rhino.Commands.Result.Success, StandInHost.DropFile(SvgFile()));
+      RhinoApp.CommandLineInput = null;
+      added = Doc.Objects.Where(o => !before.Contains(o.Id)).ToArray();
+    });
+    Assert.Equal(2, added.Count(o => o.ObjectType == ObjectType.Curve));
+    Assert.Equal(definitions, Doc.InstanceDefinitions.Count);
+    Assert.Equal(Rhino.Commands.Result.Failure, StandInHost.DropFile(Path.Combine(Path.GetTempPath(), "missing.svg")));
+  }
 }
 
 static class PointExtensions

@@ -98,6 +98,7 @@ public class PageTests
     grid.SelectRow(IndexOf(grid.DataStore, "Bricks"));
     RhinoApp.CommandLineInput = new System.IO.StringReader("Tiles\n");
     Find<Button>(page.PageControl, b => b.Text == "Rename...").PerformClick();
+    RhinoApp.CommandLineInput = null;
     Find<CheckBox>(page.PageControl).Checked = true;
     Find<NumericStepper>(page.PageControl).Value = 2.5;
     page.OnApply();
@@ -203,5 +204,31 @@ public class PageTests
     var page = PropertyPage("TestObjectPropertiesPage");
     Find<Button>(page.PageControl, b => b.Text == "Call ModifyPage").PerformClick();
     Assert.Contains(((Container)page.PageControl).Children.OfType<Label>(), l => l.Text == "OnModifyPage(1) eventArgs.ObjectCount(1)");
+  }
+
+  [Fact]
+  public void TheHostFindsTheChildPageOfAnAnnotationStyle()
+  {
+    var styles = CommandsTests.Doc.DimStyles;
+    var other = styles[styles.Add("Other")];
+    var page = DocumentPage("Annotation Styles");
+    var child = page.Children.Single(c => c.EnglishPageTitle == "Other");
+    Assert.True(StandInHost.IsAnnotationStylePage(child, other.Id));
+    Assert.False(StandInHost.IsAnnotationStylePage(child, styles.Current.Id));
+  }
+
+  [Fact]
+  public void TheHostBuildsATextFieldWithTheFieldDialog()
+  {
+    string field = null;
+    WithModal(w =>
+    {
+      Find<DropDown>(w).SelectedValue = "UserText";
+      Find<TextBox>(w).Text = "Author";
+      ((Dialog<Rhino.Commands.Result>)w).DefaultButton.PerformClick();
+    }, () => field = StandInHost.GetTextField(-1, -1));
+    Assert.Equal("%<UserText(\"Author\")>%", field);
+    WithModal(w => ((Dialog<Rhino.Commands.Result>)w).AbortButton.PerformClick(), () => field = StandInHost.GetTextField(10, 10));
+    Assert.Null(field);
   }
 }
