@@ -30,6 +30,9 @@ namespace Rhino.Runtime
       var rows = values.TryGetValue("SelectedRows", out var r) ? ((IEnumerable<int>)r).ToList() : new List<int>();
       switch (name)
       {
+        case "get_SelectedRows":
+          result = rows;
+          return true;
         case "get_SelectedItems":
           var items = values.TryGetValue("DataStore", out var store) ? ((System.Collections.IEnumerable)store).Cast<object>().ToList() : new List<object>();
           result = rows.Where(i => i >= 0 && i < items.Count).Select(i => items[i]).ToList();
