@@ -101,7 +101,7 @@ namespace Rhino.Input.Custom
     {
       // The host draws the getter's preview as soon as the pointer is over a view, before anything is picked.
       OnDynamicDraw(new GetPointDrawEventArgs(this, View().ActiveViewport, m_point));
-      return GetInput(word =>
+      return WithDefaultNumber(() => GetInput(word =>
       {
         m_point_on_object = null;
         var at = word.IndexOf('@');
@@ -120,8 +120,9 @@ namespace Rhino.Input.Custom
         var viewport = View().ActiveViewport;
         OnMouseMove(new GetPointMouseEventArgs(this, viewport, point));
         OnDynamicDraw(new GetPointDrawEventArgs(this, viewport, point));
+        OnMouseDown(new GetPointMouseEventArgs(this, viewport, point));
         return GetResult.Point;
-      });
+      }));
     }
 
     Point3d Constrained(Point3d point)
