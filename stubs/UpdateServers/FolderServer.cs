@@ -5,51 +5,29 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 
 namespace StandIn.Servers
 {
-  public class FolderServer : IDisposable
+  public class FolderServer : LocalHttpServer
   {
-    readonly HttpListener m_listener = new HttpListener();
     readonly string m_folder;
     static bool m_trace;
 
-    public FolderServer(string folder, int port)
+    public FolderServer(string folder, int port) : base(port)
     {
       m_folder = Path.GetFullPath(folder);
-      Url = "http://127.0.0.1:" + port;
-      m_listener.Prefixes.Add(Url + "/");
-      m_listener.Start();
-      new Thread(Serve) { IsBackground = true }.Start();
     }
 
-    public string Url { get; private set; }
+    public string Url => Address;
 
-    public static int FreePort()
+    protected override void Answer(HttpListenerContext context)
     {
-      var probe = new TcpListener(IPAddress.Loopback, 0);
-      probe.Start();
-      int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-      probe.Stop();
-      return port;
+      try { AnswerFromFolder(context); }
+      finally { context.Response.Close(); }
     }
 
-    void Serve()
-    {
-      while (m_listener.IsListening)
-      {
-        HttpListenerContext context;
-        try { context = m_listener.GetContext(); }
-        catch (Exception) { return; }
-        try { Answer(context); }
-        catch (Exception e) { Console.Error.WriteLine(e.Message); }
-        finally { context.Response.Close(); }
-      }
-    }
-
-    void Answer(HttpListenerContext context)
+    void AnswerFromFolder(HttpListenerContext context)
     {
       var request = context.Request;
       string path = Path.GetFullPath(Path.Combine(m_folder, Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/')));
@@ -78,11 +56,6 @@ namespace StandIn.Servers
       byte[] body = File.ReadAllBytes(path);
       context.Response.ContentLength64 = body.Length;
       context.Response.OutputStream.Write(body, 0, body.Length);
-    }
-
-    public void Dispose()
-    {
-      m_listener.Close();
     }
 
     static void Main(string[] args)
