@@ -50,7 +50,7 @@ static class Program
     while ((line = RhinoApp.CommandLineInput.ReadLine()) != null)
     {
       // The ids of the objects a line adds are printed, so later lines can pick them (or their parts) by id.
-      var before = RhinoDoc.ActiveDoc.Objects.Select(o => o.Id).ToList();
+      var before = new HashSet<Guid>(RhinoDoc.ActiveDoc.Objects.Select(o => o.Id));
       RhinoApp.RunScript(line, true);
       foreach (var obj in RhinoDoc.ActiveDoc.Objects.Where(o => !before.Contains(o.Id)))
         RhinoApp.WriteLine("Added <{0}> {1}", obj.Id, obj.ObjectType);

@@ -50,18 +50,24 @@ namespace Rhino.Runtime
       return true;
     }
 
-    static void RunCommand(string word, bool echo)
+    /// <summary>The command a typed name runs: a leading "_" is ignored, a leading "-" runs it scripted.</summary>
+    internal static Command FindCommand(string word, out RunMode mode)
     {
-      if (word == "!")
-        return;
       var name = word.TrimStart('_');
-      var mode = RunMode.Interactive;
+      mode = RunMode.Interactive;
       if (name.StartsWith("-"))
       {
         mode = RunMode.Scripted;
         name = name.Substring(1).TrimStart('_');
       }
-      var command = StandInHost.FindCommand(name);
+      return StandInHost.FindCommand(name);
+    }
+
+    static void RunCommand(string word, bool echo)
+    {
+      if (word == "!")
+        return;
+      var command = FindCommand(word, out var mode);
       if (command == null)
       {
         RhinoApp.WriteLine("Unknown command: {0}", word);

@@ -10,9 +10,7 @@ namespace Rhino
   {
     public static Result ExecuteCommand(RhinoDoc document, string commandName)
     {
-      var name = commandName.TrimStart('_');
-      var mode = name.StartsWith("-") ? RunMode.Scripted : RunMode.Interactive;
-      var command = Runtime.StandInHost.FindCommand(name.TrimStart('-', '_'));
+      var command = Runtime.CommandLine.FindCommand(commandName, out var mode);
       return command == null ? Result.UnknownCommand : command.Run(document ?? RhinoDoc.ActiveDoc, mode);
     }
   }

@@ -51,13 +51,8 @@ namespace Rhino.Runtime
     /// <summary>Reads the file into the document with the import plug-in for its extension; false when none reads it.</summary>
     internal static bool ReadFile(RhinoDoc doc, string path, PlugIns.FileReadOptions options)
     {
-      var extension = System.IO.Path.GetExtension(path);
-      foreach (var p in g_plugins.OfType<PlugIns.FileImportPlugIn>())
-      {
-        var index = p.FileTypes(options).IndexOf(extension);
-        if (index >= 0) return File.Exists(path) && p.Read(System.IO.Path.GetFullPath(path), index, doc, options);
-      }
-      return false;
+      var p = FindImporter(System.IO.Path.GetExtension(path), options, out _, out var index);
+      return p != null && File.Exists(path) && p.Read(System.IO.Path.GetFullPath(path), index, doc, options);
     }
   }
 }

@@ -62,17 +62,37 @@ namespace Rhino.Runtime
     internal static Command FindCommand(string name) =>
       g_commands.LastOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>What the Options button beside a file type in the host's Export dialog does.</summary>
-    public static void ShowExportOptions(string extension)
+    /// <summary>The loaded export plug-in that writes files with the extension, and the index of that file type; null when none does.</summary>
+    internal static FileExportPlugIn FindExporter(string extension, FileWriteOptions options, out FileTypeList types, out int index)
     {
-      var options = new FileWriteOptions();
       foreach (var p in g_plugins.OfType<FileExportPlugIn>())
       {
-        var types = p.FileTypes(options);
-        var index = types.IndexOf(extension);
-        if (index >= 0) { p.OptionsDialog(types.Types[index].Description, extension); return; }
+        types = p.FileTypes(options);
+        index = types.IndexOf(extension);
+        if (index >= 0) return p;
       }
+      types = null;
+      index = -1;
+      return null;
     }
+
+    /// <summary>The loaded import plug-in that reads files with the extension, and the index of that file type; null when none does.</summary>
+    internal static FileImportPlugIn FindImporter(string extension, FileReadOptions options, out FileTypeList types, out int index)
+    {
+      foreach (var p in g_plugins.OfType<FileImportPlugIn>())
+      {
+        types = p.FileTypes(options);
+        index = types.IndexOf(extension);
+        if (index >= 0) return p;
+      }
+      types = null;
+      index = -1;
+      return null;
+    }
+
+    /// <summary>What the Options button beside a file type in the host's Export dialog does.</summary>
+    public static void ShowExportOptions(string extension) =>
+      FindExporter(extension, new FileWriteOptions(), out var types, out var index)?.OptionsDialog(types.Types[index].Description, extension);
 
     /// <summary>What the host's "reset message boxes" option does for every file export plug-in.</summary>
     public static void ResetMessageBoxes()
@@ -100,16 +120,15 @@ namespace Rhino.Runtime
           WriteSelectedObjectsOnly = doc.Objects.GetSelectedObjects(false, false).Any()
         };
         var extension = Path.GetExtension(filename);
-        foreach (var p in g_plugins.OfType<FileExportPlugIn>())
+        var p = FindExporter(extension, options, out _, out var index);
+        if (p == null)
         {
-          var index = p.FileTypes(options).IndexOf(extension);
-          if (index < 0) continue;
-          var rc = p.Write(Path.GetFullPath(filename), index, doc, options);
-          if (rc == WriteFileResult.Success) RhinoApp.WriteLine("Exported {0}", filename);
-          return rc == WriteFileResult.Success ? Result.Success : rc == WriteFileResult.Cancel ? Result.Cancel : Result.Failure;
+          RhinoApp.WriteLine("No export plug-in writes {0} files.", extension);
+          return Result.Failure;
         }
-        RhinoApp.WriteLine("No export plug-in writes {0} files.", extension);
-        return Result.Failure;
+        var rc = p.Write(Path.GetFullPath(filename), index, doc, options);
+        if (rc == WriteFileResult.Success) RhinoApp.WriteLine("Exported {0}", filename);
+        return rc == WriteFileResult.Success ? Result.Success : rc == WriteFileResult.Cancel ? Result.Cancel : Result.Failure;
       }
     }
 
@@ -122,17 +141,16 @@ namespace Rhino.Runtime
         if (filename == null) return Result.Cancel;
         var options = new FileReadOptions { BatchMode = mode == RunMode.Scripted, ImportMode = true };
         var extension = Path.GetExtension(filename);
-        foreach (var p in g_plugins.OfType<FileImportPlugIn>())
+        var p = FindImporter(extension, options, out _, out var index);
+        if (p == null)
         {
-          var index = p.FileTypes(options).IndexOf(extension);
-          if (index < 0) continue;
-          if (!File.Exists(filename)) { RhinoApp.WriteLine("File not found: {0}", filename); return Result.Failure; }
-          var ok = p.Read(Path.GetFullPath(filename), index, doc, options);
-          RhinoApp.WriteLine(ok ? "Imported {0}" : "Unable to import {0}", filename);
-          return ok ? Result.Success : Result.Failure;
+          RhinoApp.WriteLine("No import plug-in reads {0} files.", extension);
+          return Result.Failure;
         }
-        RhinoApp.WriteLine("No import plug-in reads {0} files.", extension);
-        return Result.Failure;
+        if (!File.Exists(filename)) { RhinoApp.WriteLine("File not found: {0}", filename); return Result.Failure; }
+        var ok = p.Read(Path.GetFullPath(filename), index, doc, options);
+        RhinoApp.WriteLine(ok ? "Imported {0}" : "Unable to import {0}", filename);
+        return ok ? Result.Success : Result.Failure;
       }
     }
 

@@ -16,7 +16,7 @@ namespace Rhino.FileIO
     /// <summary>A new writer from the plug-in that exports PDF files, or null when no such plug-in is loaded.</summary>
     public static FilePdf Create()
     {
-      var plugin = StandInHost.PlugIns.OfType<FileExportPlugIn>().FirstOrDefault(p => p.FileTypes(new FileWriteOptions()).IndexOf("pdf") >= 0);
+      var plugin = StandInHost.FindExporter("pdf", new FileWriteOptions(), out _, out _);
       return plugin?.GetPlugInObject() as FilePdf;
     }
 

@@ -22,10 +22,7 @@ namespace Rhino.Input.Custom
 
     bool RunTransparentCommand(string word)
     {
-      var name = word.TrimStart('\'', '_');
-      var mode = Commands.RunMode.Interactive;
-      if (name.StartsWith("-")) { mode = Commands.RunMode.Scripted; name = name.Substring(1).TrimStart('_'); }
-      var command = StandInHost.FindCommand(name);
+      var command = CommandLine.FindCommand(word.TrimStart('\'', '_'), out var mode);
       if (command == null || !command.IsTransparent || m_transparent_off)
         return false;
       command.Run(RhinoDoc.ActiveDoc, mode);
