@@ -2495,7 +2495,8 @@ namespace Import_SVG
 
     /// <summary>
     /// Places an instance of a block from defs. The y offset is negated like every other y here.
-    /// A width or height of 0 means no scaling in that direction.
+    /// Only the use's own width or height scales it (not one stacked from the root svg); 0 means no
+    /// scaling in that direction. The parents' transform applies after the use's offset and scale.
     /// </summary>
     protected List<SvgRhinoObject> Read_use_Node(XmlNode node)
     {
@@ -2509,14 +2510,15 @@ namespace Import_SVG
         if (null != def)
         {
           var translate_xform = Rhino.Geometry.Transform.Translation(attribs.X, -attribs.Y, 0);
+          var own = ReadSvgAttributes(node.Attributes);
           var scale_xform =
             Rhino.Geometry.Transform.Scale(Rhino.Geometry.Plane.WorldXY,
-              (0 == attribs.Width) ? 1.0 : attribs.Width, (0 == attribs.Height) ? 1 : attribs.Height, 1);
+              (0 == own.Width) ? 1.0 : own.Width, (0 == own.Height) ? 1 : own.Height, 1);
 
           var rc = new SvgRhinoObject
           {
             InstanceDefId = def.Id,
-            InstanceRefXform = translate_xform * scale_xform * attribs.Xform,
+            InstanceRefXform = attribs.Xform * translate_xform * scale_xform,
             Attribs = CreateObjectAttributes(attribs)
           };
           return new List<SvgRhinoObject>() { rc };

@@ -148,7 +148,9 @@ namespace Rhino.Runtime
           return Result.Failure;
         }
         if (!File.Exists(filename)) { RhinoApp.WriteLine("File not found: {0}", filename); return Result.Failure; }
-        var ok = p.Read(Path.GetFullPath(filename), index, doc, options);
+        var ok = false;
+        try { ok = p.Read(Path.GetFullPath(filename), index, doc, options); }
+        catch (Exception e) { RhinoApp.WriteLine(e.Message); }
         RhinoApp.WriteLine(ok ? "Imported {0}" : "Unable to import {0}", filename);
         return ok ? Result.Success : Result.Failure;
       }

@@ -19,7 +19,7 @@ public class ImportSvgTests
   static RhinoObject[] Import(string body, string options = "")
   {
     var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".svg");
-    File.WriteAllText(path, "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" id=\"svg1\" width=\"100mm\" height=\"50mm\">" + body + "</svg>");
+    File.WriteAllText(path, "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" id=\"svg1\" width=\"100mm\" height=\"100mm\">" + body + "</svg>");
     var before = RhinoDoc.ActiveDoc.Objects.Count;
     RhinoApp.RunScript($"_-Import \"{path}\" {options} Enter", false);
     return RhinoDoc.ActiveDoc.Objects.Skip(before).ToArray();
@@ -31,13 +31,13 @@ public class ImportSvgTests
   public void PathRectCircleUseAndGroupReachTheDocument()
   {
     var objects = Import(
-      "<defs><circle id=\"dot\" r=\"2\"/></defs>" +
+      "<defs><rect id=\"sq\" width=\"2\" height=\"2\"/></defs>" +
       "<path d=\"M 0,0 L 10,0 L 10,10 Z\"/>" +
       "<rect x=\"20\" y=\"0\" width=\"10\" height=\"5\"/>" +
       "<circle cx=\"50\" cy=\"10\" r=\"5\"/>" +
       "<g id=\"grp\"><line x1=\"0\" y1=\"20\" x2=\"10\" y2=\"20\"/><ellipse cx=\"30\" cy=\"20\" rx=\"4\" ry=\"2\"/></g>" +
-      "<use xlink:href=\"#dot\" x=\"60\" y=\"30\"/>", "ObjectType=Curves");
-    Assert.Equal(6, objects.Length);
+      "<g transform=\"scale(2)\"><rect x=\"10\" y=\"10\" width=\"2\" height=\"2\"/><use xlink:href=\"#sq\" x=\"10\" y=\"10\"/></g>", "ObjectType=Curves");
+    Assert.Equal(7, objects.Length);
 
     var path = (PolyCurve)objects[0].Geometry;
     Assert.True(path.IsClosed);
@@ -52,23 +52,45 @@ public class ImportSvgTests
     Assert.Equal(new[] { group }, objects[3].Attributes.GetGroupList());
     Assert.Equal(new[] { group }, objects[4].Attributes.GetGroupList());
 
-    var use = (InstanceObject)objects[5];
-    Assert.Equal("dot", use.InstanceDefinition.Name);
-    Assert.Equal(new Point3d(60, -30, 0), use.InstanceXform * Point3d.Origin);
+    // The use lands where the same rect drawn in its group lands: 20..24.
+    var use = (InstanceObject)objects[6];
+    Assert.Equal("sq", use.InstanceDefinition.Name);
+    var placed = use.InstanceDefinition.GetObjects()[0].Geometry.Duplicate();
+    placed.Transform(use.InstanceXform);
+    Assert.Equal(new BoundingBox(new Point3d(20, -24, 0), new Point3d(24, -20, 0)), objects[5].Geometry.GetBoundingBox(true));
+    Assert.Equal(objects[5].Geometry.GetBoundingBox(true), placed.GetBoundingBox(true));
   }
 
   [Fact]
   public void FilledShapesBecomeHatchesOrSurfaces()
   {
-    const string shapes = "<path fill=\"red\" d=\"M0,0 H40 V40 H0 Z M10,10 H30 V30 H10 Z\"/><circle r=\"1\"/>";
+    const string shapes = "<path fill=\"red\" d=\"M0,0 H40 V40 H0 Z M10,10 H30 V30 H10 Z\"/><circle r=\"1\"/>" +
+      "<rect fill=\"blue\" x=\"50\" y=\"10\" width=\"20\" height=\"10\" rx=\"3\"/>";
     var hatches = Import(shapes, "ObjectType=Hatches");
     var hatch = (Hatch)hatches[0].Geometry;
     Assert.Equal(1, hatch.Get3dCurves(true).Length);
     Assert.Equal(20 * 4, hatch.Get3dCurves(false)[0].GetLength(), 6);
     Assert.IsType<NurbsCurve>(hatches[1].Geometry);
+    // A rounded rect off the origin closes: sides of 14 and 4, corners of radius 3.
+    Assert.Equal(36 + 6 * Math.PI, ((Hatch)hatches[2].Geometry).Get3dCurves(true)[0].GetLength(), 6);
 
     var surfaces = Import(shapes, "ObjectType=Surfaces");
     Assert.IsType<Brep>(surfaces.Single(o => o.Attributes.ObjectColor.R == 255).Geometry);
+  }
+
+  [Fact]
+  public void ATruncatedFileIsReportedAndTheNextCommandRuns()
+  {
+    var path = Path.ChangeExtension(Path.GetTempFileName(), "svg");
+    File.WriteAllText(path, "<svg><rect x=\"1\"");
+    var old = Console.Out;
+    var printed = new StringWriter();
+    Console.SetOut(printed);
+    try { RhinoApp.RunScript($"_-Import \"{path}\" Enter _SelNone", true); }
+    finally { Console.SetOut(old); }
+    Assert.Contains("Unexpected end of file", printed.ToString());
+    Assert.Contains("Import: Failure", printed.ToString());
+    Assert.Contains("Command: _SelNone", printed.ToString());
   }
 
   [Fact]

@@ -163,9 +163,9 @@ namespace Rhino.Geometry
     /// </summary>
     public Curve Trim(double t0, double t1)
     {
-      // Parameters within a hair of an end are taken as that end.
+      // Parameters within a hair of a knot (an end among them) are taken as that knot: no span a rounding step wide.
       var hair = 1e-10 * (DomainEnd - DomainStart);
-      double Snap(double t) => Math.Abs(t - DomainStart) <= hair ? DomainStart : Math.Abs(t - DomainEnd) <= hair ? DomainEnd : t;
+      double Snap(double t) => m_knots.Where(k => Math.Abs(t - k) <= hair).DefaultIfEmpty(t).First();
       t0 = Snap(t0);
       t1 = Snap(t1);
       if (t0 < t1)
