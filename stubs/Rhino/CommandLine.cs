@@ -12,15 +12,26 @@ namespace Rhino.Runtime
   {
     static readonly Stack<Queue<string>> g_scripts = new Stack<Queue<string>>();
 
-    /// <summary>Words at spaces; double quotes keep a word whole.</summary>
+    /// <summary>
+    /// Words at spaces; double quotes keep a word whole, and a lone "(" starts a word that runs to the script's last
+    /// ")", both kept (a script's text, "-_RunScript ( text )").
+    /// </summary>
     internal static List<string> Split(string script)
     {
       var words = new List<string>();
       var word = new StringBuilder();
       bool quoted = false, any = false;
-      foreach (var c in script ?? "")
+      script = script ?? "";
+      var end = script.LastIndexOf(')');
+      for (var i = 0; i < script.Length; i++)
       {
-        if (c == '"') { quoted = !quoted; any = true; }
+        var c = script[i];
+        if (c == '(' && !any && end > i && char.IsWhiteSpace(script[i + 1]))
+        {
+          words.Add(script.Substring(i, end - i + 1));
+          i = end;
+        }
+        else if (c == '"') { quoted = !quoted; any = true; }
         else if (char.IsWhiteSpace(c) && !quoted)
         {
           if (any) words.Add(word.ToString());
@@ -39,7 +50,12 @@ namespace Rhino.Runtime
       try
       {
         while (g_scripts.Peek().Count > 0)
-          RunCommand(g_scripts.Peek().Dequeue(), echo);
+        {
+          // NoEcho: the script's following commands are not echoed.
+          var word = g_scripts.Peek().Dequeue();
+          if (string.Equals(word.TrimStart('-', '_'), "NoEcho", StringComparison.OrdinalIgnoreCase)) echo = false;
+          else RunCommand(word, echo);
+        }
       }
       finally
       {

@@ -25,7 +25,7 @@ namespace Rhino.Runtime
       g_started = true;
       if (ActAsMac) HostUtils.StartMacPlatform(); else EtoPlatform.Initialize();
       ReportWindowErrors();
-      g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand(), new BuiltInBlockEditCommand() });
+      g_commands.AddRange(new Command[] { new ExportCommand(), new ImportCommand(), new SelAllCommand(), new SelNoneCommand(), new SelIdCommand(), new BuiltInBlockEditCommand(), new RunScriptCommand() });
       g_commands.AddRange(VisibilityCommands());
       g_commands.Add(new ValidateLicenseCommand());
     }

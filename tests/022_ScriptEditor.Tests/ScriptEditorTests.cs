@@ -231,6 +231,46 @@ public class ScriptEditorTests
   }
 
   [Fact]
+  public void DebugRunStopsAtTheBreakpointWithItsValues()
+  {
+    var output = new StringWriter();
+    var console = Console.Out;
+    Console.SetOut(output);
+    object[] shown = null;
+    try
+    {
+      Ui(() =>
+      {
+        var source = Open("Option Explicit\r\nDim g\r\nSub Main()\r\n  g = 1\r\nEnd Sub\r\n").m_source;
+        source.Position = new Point(0, 3);
+        Menu("&Toggle breakpoint").PerformClick();
+        var window = MainWindow.TheMainWindow;
+        GUI.MenuShortcutManager.GenerateShortcutCommand(Keys.Control | Keys.F5, window.MainMenuStrip);
+
+        // The script's breakpoint call, late-bound on the object the host gives it for the id in the script.
+        var id = System.Text.RegularExpressions.Regex.Match(output.ToString(), "GetPlugInObject\\(\"([^\"]+)\"\\)").Groups[1].Value;
+        var debug = RhinoWindows.Runtime.HostUtils.GetPlugInObject(id);
+        var list = Find<DebugVariableList>(window, "m_debug_list");
+        window.BeginInvoke((Action)(() =>
+        {
+          var node = list.tvwVariableList.Nodes[0];
+          shown = new[] { list.Visible, node.Text, node.GetType().GetProperty("Data").GetValue(node), FileServer.ScriptServer.TextEditor.Selection.SelectedText };
+          Find<ToolStrip>(list, "DebugToolbar").Items["btnRunToEnd"].PerformClick();
+        }));
+        var none = DBNull.Value;
+        debug.GetType().InvokeMember("BreakPoint", BindingFlags.InvokeMethod, null, debug, new object[] { false, 3, new object[] { "g" }, new object[] { 1 }, none, none, none, none, none, none });
+        Assert.False(list.Visible);
+      });
+    }
+    finally
+    {
+      Console.SetOut(console);
+    }
+    Assert.Contains("  | Call RhinoScriptUserBreakPoint(3, Array(\"g\"), Array(g), Null, Null, Null, Null, Null, Null) :   g = 1", output.ToString());
+    Assert.Equal(new object[] { true, "g", "1", "  g = 1\r\n" }, shown);
+  }
+
+  [Fact]
   public void BreakpointToggleCyclesAndMarksLinesThatCannotBreak()
   {
     Ui(() =>

@@ -24,6 +24,14 @@ namespace ScriptEditor
     internal DebugEngine DebugEngine { get; } = new DebugEngine();
 
     /// <summary>
+    /// The object a script gets for this plug-in's id: the breakpoint calls of a debug run.
+    /// </summary>
+    public override object GetPlugInObject()
+    {
+      return new BreakPointObject();
+    }
+
+    /// <summary>
     /// The editor window, created on first use.
     /// </summary>
     internal MainWindow MainForm

@@ -16,6 +16,7 @@ namespace ScriptEditor.Forms
   {
     private MenuStrip m_menu;
     private FileServer m_file_server;
+    private DebugVariableList m_debug_list;
     private DockedContent m_snippet_dock;
     private ComboBox cmbSnippets;
     private Panel pnlSnippetFrontEnd;
@@ -42,6 +43,21 @@ namespace ScriptEditor.Forms
     public void SetTemporaryActiveEditor(SyntaxEdit editor)
     {
       m_temporary_editor = editor;
+    }
+
+    /// <summary>
+    /// A stop of a debug run: the variable list shows under the script, emptied for the stop's values, and the
+    /// stop's line is selected.
+    /// </summary>
+    public DebugVariableList ShowDebugStop(int line)
+    {
+      m_debug_list.tvwVariableList.Nodes.Clear();
+      m_debug_list.Visible = true;
+      SyntaxEdit editor = m_file_server.TextEditor;
+      editor.Source.Position = new Point(0, line);
+      editor.Selection.SelectLine();
+      editor.MakeVisible(editor.Source.Position);
+      return m_debug_list;
     }
 
     #region Menu handlers
@@ -196,6 +212,7 @@ namespace ScriptEditor.Forms
     {
       m_menu = new MenuStrip();
       m_file_server = new FileServer();
+      m_debug_list = new DebugVariableList();
       m_snippet_dock = new DockedContent();
       cmbSnippets = new ComboBox();
       pnlSnippetFrontEnd = new Panel();
@@ -278,9 +295,14 @@ namespace ScriptEditor.Forms
       m_file_server.Name = "m_file_server";
       m_file_server.Dock = DockStyle.Fill;
       m_file_server.TextEditor.KeyDown += EditorKeyDownEvent;
+      m_debug_list.Name = "m_debug_list";
+      m_debug_list.Dock = DockStyle.Bottom;
+      m_debug_list.Height = ScaleInt(200);
+      m_debug_list.Visible = false;
 
       ClientSize = new Size(ScaleInt(1000), ScaleInt(640));
       Controls.Add(m_file_server);
+      Controls.Add(m_debug_list);
       Controls.Add(m_snippet_dock);
       Controls.Add(m_menu);
       MainMenuStrip = m_menu;
