@@ -39,9 +39,8 @@ namespace ScriptEditor
       List<object>[] values = new List<object>[4];
       for (int i = 0; i < 4; i++)
       {
-        values[i] = new List<object>(variables[2 * i] as object[] ?? new object[0]);
-        names[i] = values[i].ConvertAll(Convert.ToString);
-        values[i] = new List<object>(variables[2 * i + 1] as object[] ?? new object[0]);
+        names[i] = Items(variables[2 * i]).ConvertAll(Convert.ToString);
+        values[i] = Items(variables[2 * i + 1]);
         for (int j = 0; j < names[i].Count; j++)
           m_cache[names[i][j]] = values[i][j];
       }
@@ -63,6 +62,11 @@ namespace ScriptEditor
       // Step into: stop at the next automatic point; run: at the next breakpoint; run to end: nowhere.
       BreakOnAutoPoints = m_continuation == DebugVariableList.DebuggingContinuationFlag.StepToNextStatement;
       EngineEnabled = m_continuation != DebugVariableList.DebuggingContinuationFlag.RunToEndOfScript;
+    }
+
+    private static List<object> Items(object array)
+    {
+      return new List<object>(array as object[] ?? new object[0]);
     }
 
     private void ContinueDebuggingEvent(DebugVariableList.DebuggingContinuationFlag DebugMode)
