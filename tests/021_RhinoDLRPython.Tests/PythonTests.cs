@@ -79,7 +79,7 @@ public class PythonTests
   public void RunPythonScriptRunsAFileThatAddsGeometryAndPrints()
   {
     var path = Write("points.py", "import scriptcontext\nfrom Rhino.Geometry import Point3d, Line\nfor i in range(3):\n    scriptcontext.doc.Objects.AddPoint(Point3d(i, 0, 0))\n" +
-      "scriptcontext.doc.Objects.AddLine(Line(Point3d(0, 0, 0), Point3d(2, 0, 0)), None)\nprint('added', 4)\n");
+      "scriptcontext.doc.Objects.AddLine(Line(Point3d(0, 0, 0), Point3d(2, 0, 0)), None)\nif __name__ == '__main__':\n    print('added', 4)\n");
     var before = RhinoDoc.ActiveDoc.Objects.Count;
     var output = Run($"_-RunPythonScript \"{path}\"");
     Assert.Contains("added 4", output);

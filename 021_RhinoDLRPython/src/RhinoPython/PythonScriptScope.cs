@@ -32,7 +32,7 @@ namespace RhinoPython
 
     public void ExecuteFile(string path)
     {
-      Execute(Host.Engine.CreateScriptSourceFromFile(path), path);
+      Execute(Host.Engine.CreateScriptSourceFromFile(path, Encoding.UTF8, SourceCodeKind.Statements), path);
     }
 
     public void ExecuteScript(string code)
