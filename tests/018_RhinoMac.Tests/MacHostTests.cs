@@ -53,7 +53,7 @@ public class MacHostTests
   }
 
   [Fact]
-  public void DeletingAnItemRemovesItFromItsOwnGroupOnly()
+  public void DeletingAnItemOrAChildRemovesItFromItsOwnGroupOnly()
   {
     var window = g_ply.Settings.AddChild("Window");
     g_ply.Settings.SetInteger("Width", 3);
@@ -63,6 +63,10 @@ public class MacHostTests
     window.DeleteItem("Width");
     Assert.Null(Defaults[Key("Window.Width")]);
     Assert.Equal(3, ((NSNumber)Defaults[Key("Width")]).Int32Value);
+
+    window.SetInteger("Height", 5);
+    g_ply.Settings.DeleteChild("Window");
+    Assert.Null(Defaults[Key("Window.Height")]);
   }
 
   [Fact]

@@ -1091,7 +1091,7 @@ namespace RhinoMac.Runtime
         var allKeys = KeysForPlugIn(persistentSettings.Parent.PlugInId);
         // The trailing "." limits removal to keys under this child, so a sibling whose name only
         // starts with the same text is kept.
-        var pathWithKey = PlistKeyFromPersistentSettings(persistentSettings) + "." + key + ".";
+        var pathWithKey = PlistKeyFromPersistentSettings(persistentSettings).TrimEnd('.') + "." + key + ".";
         var removed = 0;
         foreach (var itr in allKeys)
         {
