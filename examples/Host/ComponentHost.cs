@@ -1,7 +1,8 @@
 // The host example's component-host part: it loads component libraries, and its command SolveComponent creates a
 // component by name, gives each input the values typed for it, solves it in the one component document and prints
 // its outputs, adding their geometry to the host's document (selected, for the next component to take). A component
-// that the document solves again later (a watched file changed) is printed again.
+// that the document solves again later (a watched file changed) is printed again. A parameter made by name takes the
+// typed values as its own and prints them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,10 +29,10 @@ public class ComponentHostPlugIn : PlugIn
     Document.SolutionEnd += (sender, e) => { foreach (var c in e.Solved) Print(c); };
   }
 
-  /// <summary>Registers the assembly's components; returns the library's name, or null when it has none.</summary>
+  /// <summary>Registers the assembly's components and parameters; returns the library's name, or null when it has none.</summary>
   public static string LoadLibrary(Assembly assembly)
   {
-    var types = assembly.GetTypes().Where(t => typeof(GH_Component).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
+    var types = assembly.GetTypes().Where(t => typeof(GH_ActiveObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
     if (types.Count == 0)
       return null;
     g_components.AddRange(types.Except(g_components));
@@ -39,19 +40,20 @@ public class ComponentHostPlugIn : PlugIn
     return info == null ? assembly.GetName().Name : ((GH_AssemblyInfo)Activator.CreateInstance(info)).Name;
   }
 
-  internal static GH_Component Create(string name) =>
-    g_components.Select(t => (GH_Component)Activator.CreateInstance(t))
+  internal static GH_ActiveObject Create(string name) =>
+    g_components.Select(t => (GH_ActiveObject)Activator.CreateInstance(t))
       .FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase) || string.Equals(c.NickName, name, StringComparison.OrdinalIgnoreCase));
 
-  static void Print(GH_Component component)
+  internal static void Print(GH_ActiveObject obj)
   {
-    RhinoApp.WriteLine("{0}{1}", component.Name, string.IsNullOrEmpty(component.Message) ? "" : " [" + component.Message + "]");
+    var component = obj as GH_Component;
+    RhinoApp.WriteLine("{0}{1}", obj.Name, string.IsNullOrEmpty(component?.Message) ? "" : " [" + component.Message + "]");
     foreach (var level in new[] { GH_RuntimeMessageLevel.Warning, GH_RuntimeMessageLevel.Error })
-      foreach (var message in component.RuntimeMessages(level))
+      foreach (var message in obj.RuntimeMessages(level))
         RhinoApp.WriteLine("  {0}: {1}", level, message);
     var doc = RhinoDoc.ActiveDoc;
     doc.Objects.UnselectAll();
-    foreach (var output in component.Params.Output)
+    foreach (var output in component?.Params.Output ?? new List<IGH_Param> { (IGH_Param)obj })
     {
       var items = output.VolatileData.AllData(true).ToList();
       RhinoApp.WriteLine("  {0} ({1}): {2}", output.NickName, output.Name, string.Join("; ", items));
@@ -70,11 +72,21 @@ public class SolveComponentCommand : Command
     var name = Ask("Component name", true);
     if (string.IsNullOrEmpty(name))
       return Result.Cancel;
-    var component = ComponentHostPlugIn.Create(name);
-    if (component == null)
+    var obj = ComponentHostPlugIn.Create(name);
+    if (obj == null)
     {
       RhinoApp.WriteLine("No component named {0}", name);
       return Result.Failure;
+    }
+    if (!(obj is GH_Component component))
+    {
+      var rc = AskValues((IGH_Param)obj);
+      if (rc == Result.Success)
+      {
+        ((IGH_Param)obj).CollectData();
+        ComponentHostPlugIn.Print(obj);
+      }
+      return rc;
     }
 
     if (component is IGH_VariableParameterComponent variable)

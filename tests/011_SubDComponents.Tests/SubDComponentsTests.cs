@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
@@ -26,6 +27,16 @@ public class SubDComponentsTests
   static GH_Component Last => (GH_Component)ComponentHostPlugIn.Document.Objects.Last();
   static string[] Output(int index) => Last.Params.Output[index].VolatileData.AllData(true).Select(g => g.ToString()).ToArray();
   static string Warnings => string.Join("\n", Last.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+
+  static string Printed(string script)
+  {
+    var old = Console.Out;
+    var text = new StringWriter();
+    Console.SetOut(text);
+    try { RhinoApp.RunScript(script, false); }
+    finally { Console.SetOut(old); }
+    return text.ToString();
+  }
 
   /// <summary>The one selected object (the last output added), or the object given, selected alone.</summary>
   static T Pick<T>(Guid id = default) where T : GeometryBase
@@ -101,12 +112,11 @@ public class SubDComponentsTests
   [Fact]
   public void QuadmeshSettingsCastFromCountsAndSettingsAndRoundTrip()
   {
-    var param = new QuadRemeshSettingsParameter();
-    param.SetPersistentData(250);
-    Assert.Equal(250, param.PersistentData.AllData(true).Single().Value.TargetQuadCount);
-    param.SetPersistentData(0);
-    Assert.True(param.PersistentData.IsEmpty);
+    // Made by its nickname, the parameter takes a typed count as its data, and refuses zero.
+    Assert.Contains("QMS (Quadmesh Settings): Target:250,", Printed("_-SolveComponent QMS 250"));
+    Assert.Contains("Quadmesh Settings (QMS) takes no 0", Printed("_-SolveComponent QMS 0"));
 
+    var param = new QuadRemeshSettingsParameter();
     var settings = new QuadRemeshParameters { TargetQuadCount = 10, AdaptiveSize = 25, GuideCurveInfluence = 2, SymmetryAxis = QuadRemeshSymmetryAxis.X | QuadRemeshSymmetryAxis.Z };
     param.SetPersistentData(settings);
     var goo = param.PersistentData.AllData(true).Single();
