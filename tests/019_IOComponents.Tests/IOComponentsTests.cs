@@ -23,6 +23,14 @@ public class IOComponentsTests
   static string[] Output(GH_Component c, int index) => c.Params.Output[index].VolatileData.AllData(true).Select(g => g.ToString()).ToArray();
   static string Messages(GH_RuntimeMessageLevel level) => string.Join("\n", Last.RuntimeMessages(level));
 
+  /// <summary>Waits (10 s at most) for a solution that a file event starts on another thread.</summary>
+  static void WaitFor(Func<bool> done)
+  {
+    var clock = Stopwatch.StartNew();
+    while (clock.Elapsed.TotalSeconds < 10 && !done())
+      Thread.Sleep(50);
+  }
+
   const string Water =
     "HETATM    1  O   HOH A   1       0.000   0.000   0.000  1.00  0.00           O\n" +
     "HETATM    2  H1  HOH A   1       0.957   0.000   0.000  1.00  0.00           H\n" +
@@ -38,7 +46,7 @@ public class IOComponentsTests
     "ATOM      6 FE   HEM A   3       1.000   1.000   2.000  1.00  0.00          FE\n";
 
   [Fact]
-  public void ImportPdbGivesAtomsAndEachBondOnce()
+  public void ImportPdbGivesAtomsAndEachBondOnceAndReadsItsFileAgainWhenItChanges()
   {
     var path = Temp(".pdb");
     File.WriteAllText(path, Water);
@@ -46,8 +54,9 @@ public class IOComponentsTests
     Assert.Equal(new[] { "O 1 O at 0,0,0", "H 2 H1 at 0.957,0,0", "H 3 H2 at -0.24,0.927,0", "C 4 CA at 3,1,2" }, Output(Last, 0));
     Assert.Equal(new[] { "Line 0,0,0 to 0.957,0,0", "Line 0,0,0 to -0.24,0.927,0" }, Output(Last, 1));
 
+    // The file path watches its file: writing it again solves the component again.
     File.WriteAllText(path, "HEADER    NO ATOMS\nCONECT    1    2\n");
-    RhinoApp.RunScript($"_-SolveComponent PDB \"{path}\"", false);
+    WaitFor(() => Messages(GH_RuntimeMessageLevel.Error) != "");
     Assert.Equal("File could not be parsed", Messages(GH_RuntimeMessageLevel.Error));
   }
 
@@ -88,9 +97,7 @@ public class IOComponentsTests
 
     // Writing the file again: the watching input solves again, with one output.
     RhinoApp.RunScript($"_-SolveComponent Output 1 Destination \"{file}\" Enter 8", false);
-    var clock = Stopwatch.StartNew();
-    while (clock.Elapsed.TotalSeconds < 10 && !(input.Params.Output.Count == 1 && Output(input, 0).SequenceEqual(new[] { "8" })))
-      Thread.Sleep(50);
+    WaitFor(() => input.Params.Output.Count == 1 && Output(input, 0).SequenceEqual(new[] { "8" }));
     Assert.Equal(new[] { "8" }, Output(input, 0));
   }
 

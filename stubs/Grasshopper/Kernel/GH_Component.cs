@@ -156,7 +156,7 @@ namespace Grasshopper.Kernel
     internal void ComputeData()
     {
       m_expired = false;
-      foreach (var p in Params.Input) p.CollectData();
+      foreach (var p in Params.Input) { ((GH_ActiveObject)p).m_owner = this; p.CollectData(); }
       foreach (var p in Params.Output) p.ClearData();
       var missing = Params.Input.FirstOrDefault(p => !p.Optional && p.VolatileData.IsEmpty);
       if (missing != null)

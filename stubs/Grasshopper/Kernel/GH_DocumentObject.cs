@@ -90,6 +90,8 @@ namespace Grasshopper.Kernel
   {
     readonly List<KeyValuePair<GH_RuntimeMessageLevel, string>> m_messages = new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();
     internal bool m_expired = true;
+    /// <summary>The component a parameter is an input of, which expires with it.</summary>
+    internal GH_Component m_owner;
 
     protected GH_ActiveObject(string name, string nickname, string description, string category, string subCategory)
       : base(name, nickname, description, category, subCategory) { }
@@ -102,12 +104,14 @@ namespace Grasshopper.Kernel
 
     public void ClearRuntimeMessages() => m_messages.Clear();
 
-    /// <summary>Drops the results and messages; with recompute, the document solves again at once.</summary>
+    /// <summary>Drops the results and messages (an input expires its component); with recompute, the document solves again at once.</summary>
     public virtual void ExpireSolution(bool recompute)
     {
       m_expired = true;
       ClearRuntimeMessages();
-      if (recompute)
+      if (m_owner != null)
+        m_owner.ExpireSolution(recompute);
+      else if (recompute)
         OnPingDocument()?.NewSolution(false);
     }
   }

@@ -1,5 +1,7 @@
 // Stand-in for the node editor's parameter types (Grasshopper.Kernel.Parameters): one persistent parameter per goo type.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel.Parameters
@@ -25,9 +27,24 @@ namespace Grasshopper.Kernel.Parameters
   public class Param_FilePath : GH_PersistentParam<GH_String>
   {
     public Param_FilePath() : base("File Path", "File", "File paths", "Params", "Primitive") { }
+    GH_FileWatcher m_watcher;
+    string m_watched;
+
     public string FileFilter { get; set; }
-    /// <summary>Kept; the stand-in watches no files for this parameter.</summary>
     public bool ExpireOnFileEvent { get; set; }
+
+    /// <summary>With ExpireOnFileEvent, watches the file it names and expires (with its component) when it changes.</summary>
+    public override void CollectData()
+    {
+      base.CollectData();
+      var path = VolatileData.AllData(true).FirstOrDefault()?.ToString();
+      if (!ExpireOnFileEvent || path == m_watched || !File.Exists(path))
+        return;
+      m_watcher?.Dispose();
+      m_watched = path;
+      m_watcher = GH_FileWatcher.CreateFileWatcher(path, GH_FileWatcherEvents.All, (w, f, c) => ExpireSolution(true));
+      m_watcher.Active = true;
+    }
   }
 
   public class Param_Point : GH_PersistentParam<GH_Point>
