@@ -26,10 +26,10 @@ namespace Grasshopper.Kernel.Parameters
 
   public class Param_FilePath : GH_PersistentParam<GH_String>
   {
-    public Param_FilePath() : base("File Path", "File", "File paths", "Params", "Primitive") { }
     GH_FileWatcher m_watcher;
     string m_watched;
 
+    public Param_FilePath() : base("File Path", "File", "File paths", "Params", "Primitive") { }
     public string FileFilter { get; set; }
     public bool ExpireOnFileEvent { get; set; }
 
