@@ -110,6 +110,9 @@ public class AnnotationTests
     // An emptied text is not committed.
     WithDialog(d => TextBoxOf(d.Content).Text = " ", () => Run($"_SelNone _-RTextEdit <{text.Id}>"));
     Assert.Equal("new", ((TextEntity)Doc.Objects.FindId(text.Id).Geometry).PlainText);
+    // A typed rotation turns the text in the same run.
+    Assert.True(((TextEntity)Run("_-Text Rotation=90 \"abcdef\" 0,0,0").Single().Geometry).Plane.XAxis.IsParallelTo(Vector3d.YAxis) == 1);
+    Assert.True(((TextEntity)Run("_-Text Rotation=0 \"abcdef\" 0,0,0").Single().Geometry).Plane.XAxis.IsParallelTo(Vector3d.XAxis) == 1);
   }
 
   [Fact]

@@ -24,7 +24,23 @@ namespace Rhino.Geometry
     public string RichText { get => PlainText; set => PlainText = value; }
     public string TextFormula => PlainText;
     public Guid DimensionStyleId { get; set; }
-    public double TextRotationRadians { get; set; }
+    /// <summary>The turn of the plane about its normal, from the plane's x axis unturned (world x, or the horizontal
+    /// along the plane): one thing with the plane, which setting it turns.</summary>
+    public double TextRotationRadians
+    {
+      get
+      {
+        var plane = Plane;
+        var x = Math.Abs(plane.ZAxis.Z) > 1 - RhinoMath.ZeroTolerance ? Vector3d.XAxis : Vector3d.CrossProduct(Vector3d.ZAxis, plane.ZAxis);
+        return Math.Atan2(Vector3d.CrossProduct(x, plane.XAxis) * plane.ZAxis, x * plane.XAxis);
+      }
+      set
+      {
+        var plane = Plane;
+        plane.Transform(Geometry.Transform.Rotation(value - TextRotationRadians, plane.ZAxis, plane.Origin));
+        Plane = plane;
+      }
+    }
     public bool TextIsWrapped { get; set; }
     public double FormatWidth { get; set; }
 
