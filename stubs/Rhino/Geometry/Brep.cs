@@ -10,7 +10,7 @@ namespace Rhino.Geometry
     Curve[] m_loops;
 
     public override DocObjects.ObjectType ObjectType => DocObjects.ObjectType.Brep;
-    public override GeometryBase Duplicate() => new Brep { m_loops = m_loops.Select(c => c.DuplicateCurve()).ToArray() };
+    public override GeometryBase Duplicate() => new Brep { m_loops = m_loops.Select(c => c.DuplicateCurve()).ToArray(), m_face_count = m_face_count };
 
     /// <summary>One planar face per region the closed planar curves bound; null when they bound none.</summary>
     public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops, double tolerance)
