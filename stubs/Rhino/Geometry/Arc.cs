@@ -47,12 +47,23 @@ namespace Rhino.Geometry
     public Point3d MidPoint => PointAt(AngleRadians / 2);
     public Point3d EndPoint => PointAt(AngleRadians);
 
-    /// <summary>A deformable copy: a NURBS curve of the degree on the given number of points spread along the arc.</summary>
+    /// <summary>A deformable copy: a NURBS curve of the degree through the given number of points spread along the arc,
+    /// each reached at its control point's Greville parameter (the average of the knots it spans).</summary>
     public NurbsCurve ToNurbsCurve(int degree, int cvCount)
     {
       if (!IsValid || cvCount < 2) return null;
       var arc = this;
-      return Curve.CreateControlPointCurve(Enumerable.Range(0, cvCount).Select(i => arc.PointAt(arc.AngleRadians * i / (cvCount - 1))), degree);
+      var points = Enumerable.Range(0, cvCount).Select(i => arc.PointAt(arc.AngleRadians * i / (cvCount - 1))).ToList();
+      var curve = Curve.CreateControlPointCurve(points, degree);
+      var t = Enumerable.Range(0, cvCount).Select(i => Enumerable.Range(i, curve.Degree).Average(k => curve.Knots[k])).ToList();
+      // Each control point moves by what its point misses until none misses: the curve there is a totally positive
+      // average of the control points, so this converges.
+      while (true)
+      {
+        var miss = points.Select((p, i) => p - curve.PointAt(t[i])).ToList();
+        if (miss.Max(v => v.Length) <= RhinoMath.SqrtEpsilon * Radius) return curve;
+        for (var i = 0; i < cvCount; i++) curve.Points[i] = curve.Points[i].Location + miss[i];
+      }
     }
   }
 
