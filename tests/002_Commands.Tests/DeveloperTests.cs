@@ -153,6 +153,12 @@ public class DeveloperTests
     Assert.All(difference, d => Assert.True(d.IsSelected(false) > 0));
     // The second inside out: nothing is left.
     Assert.Empty(Run($"_SelNone _TestCurveBooleanInRhinoCommon <{b}> <{a}>"));
+    // Crossing circles: the first less the lens they share (4π - 4.91), a closed polyline.
+    var left = Doc.Objects.AddCurve(new ArcCurve(new Circle(Plane.WorldXY, 2)));
+    var right = Doc.Objects.AddCurve(new ArcCurve(new Circle(new Plane(new Point3d(2, 0, 0), Vector3d.XAxis, Vector3d.YAxis), 2)));
+    var rest = Run($"_SelNone _TestCurveBooleanInRhinoCommon <{left}> <{right}>").Single();
+    Assert.True(((PolylineCurve)rest.Geometry).IsClosed);
+    Assert.InRange(double.Parse(RhinoApp.ParseTextField($"%<Area(\"{rest.Id}\")>%", null, null)), 7.6, 7.7);
     RhinoApp.RunScript("_SelNone", false);
   }
 

@@ -24,12 +24,16 @@ public class DrawingTests
     var deformable = (NurbsCurve)Run("_-Circle Deformable=Yes PointCount=8 Degree=3 Diameter=No 0,0,0 2").Single().Geometry;
     Assert.Equal(8, deformable.Points.Count);
     Assert.Equal(3, deformable.Degree);
+    Assert.Equal(4 * Math.PI, deformable.GetLength(), 1);
   }
 
   [Fact]
   public void ConeIsABrepAndCylinderAnExtrusionUpTheZAxis()
   {
-    var cone = Run("_-Cone 0,0,0 2 5").Single().Geometry.GetBoundingBox(true);
+    var brep = (Brep)Run("_-Cone 0,0,0 2 5").Single().Geometry;
+    // The side and the cap.
+    Assert.Equal(2, brep.FaceCount);
+    var cone = brep.GetBoundingBox(true);
     Assert.Equal(new Point3d(-2, -2, 0), cone.Min, new PointComparer());
     Assert.Equal(new Point3d(2, 2, 5), cone.Max, new PointComparer());
     var cylinder = Run("_-Cylinder BothSides=Yes 10,0,0 1 4").Single();
