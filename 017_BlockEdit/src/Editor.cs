@@ -151,7 +151,9 @@ namespace BlockEdit
       Process process;
       try
       {
-        process = Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        // The system's opener: the shell on Windows, else xdg-open, which Mono's shell execute looks up but never starts.
+        process = Process.Start(Environment.OSVersion.Platform == PlatformID.Win32NT ? new ProcessStartInfo(path) { UseShellExecute = true }
+          : new ProcessStartInfo("xdg-open", "\"" + path + "\"") { UseShellExecute = false });
       }
       catch (Win32Exception e)
       {

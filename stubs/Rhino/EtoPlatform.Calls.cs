@@ -1,12 +1,11 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): a shown window loads the controls in it,
 // Application.Invoke and AsyncInvoke run the action at once on the calling thread (there is no UI thread), a control's
 // font starts as the system font, a window is on one screen, a fixed-mask text provider masks with the framework's
-// MaskedTextProvider, a message box is printed and answered through MessageBoxShowing, and Close raises Closing (which
-// may refuse) and Closed and is recorded so a test can wait, as a user would, until the code closes a modal.
+// MaskedTextProvider, a message box is printed and answered through MessageBoxShowing, Close closes a window
+// (EtoPlatform.Closed.cs), and a timer ticks every Interval seconds on a pool thread until stopped.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Threading;
 using Eto.Forms;
@@ -53,15 +52,16 @@ namespace Rhino.Runtime
           values["Screen"] = result = new Screen((Screen.IHandler)new HandlerProxy(typeof(Screen.IHandler)).GetTransparentProxy());
           return true;
         case "Close":
-          // As a platform does, a window about to close asks its Closing handlers, which may refuse, then tells Closed.
-          if (values.TryGetValue("Widget", out var w) && w is Window window && ((Eto.ICallbackSource)window).Callback is Window.ICallback callback)
-          {
-            var closing = new System.ComponentModel.CancelEventArgs();
-            callback.OnClosing(window, closing);
-            if (closing.Cancel) return true;
-            callback.OnClosed(window, EventArgs.Empty);
-          }
-          Closed(values).Set();
+          if (values.TryGetValue("Widget", out var w) && w is Window window)
+            Close(window, values);
+          return true;
+        case "Start" when values.TryGetValue("Widget", out var t) && t is UITimer timer:
+          var ms = (int)(1000 * (values.TryGetValue("Interval", out var s) ? (double)s : 1));
+          values["StandIn.Timer"] = new Timer(_ => ((UITimer.ICallback)((Eto.ICallbackSource)timer).Callback).OnElapsed(timer, EventArgs.Empty), null, ms, ms);
+          return true;
+        case "Stop" when values.TryGetValue("StandIn.Timer", out var running):
+          ((Timer)running).Dispose();
+          values.Remove("StandIn.Timer");
           return true;
       }
       return false;
@@ -103,13 +103,6 @@ namespace Rhino.Runtime
           values["StandIn.Closed"] = e = new ManualResetEventSlim();
         return (ManualResetEventSlim)e;
       }
-    }
-
-    /// <summary>Waits until the window's code closes it (or the time is up); true when it was closed.</summary>
-    public static bool WaitUntilClosed(Window window, TimeSpan timeout)
-    {
-      var proxy = RemotingServices.GetRealProxy(window.Handler) as HandlerProxy;
-      return proxy != null && Closed(proxy.Values).Wait(timeout);
     }
   }
 }

@@ -1,19 +1,45 @@
-// Stand-in for the Eto platform's closing of a modal window (see EtoPlatform.cs): once ShowModal returns, the window
-// has closed, so it is told as a platform tells it (Closing, then Closed).
+// Stand-in for the Eto platform's modal windows (see EtoPlatform.cs): a window shown modally is told Shown, then
+// ModalShowing, where a test or the example may answer it. Nobody else answers, so a window still open is then closed
+// as by its close box, unless it shows work in progress (a progress bar): that one, and one that refuses to close, stay
+// up until the window's code closes it, as on a platform. A window is told Closing and Closed once.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
-using System.Reflection;
+using System.Linq;
+using Eto.Forms;
 
 namespace Rhino.Runtime
 {
   public partial class EtoPlatform
   {
-    static void RaiseClosed(Eto.Forms.Window window)
+    static void ShowModal(Window window, Dictionary<string, object> values)
     {
       if (window == null) return;
-      var flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
-      typeof(Eto.Forms.Window).GetMethod("OnClosing", flags, null, new[] { typeof(CancelEventArgs) }, null)?.Invoke(window, new object[] { new CancelEventArgs() });
-      typeof(Eto.Forms.Window).GetMethod("OnClosed", flags, null, new[] { typeof(EventArgs) }, null)?.Invoke(window, new object[] { EventArgs.Empty });
+      var closed = Closed(values);
+      // A window shown again starts open; one its code closed before it was shown stays closed.
+      if (values.ContainsKey("StandIn.Shown")) closed.Reset();
+      values["StandIn.Shown"] = true;
+      Callback(window).OnShown(window, EventArgs.Empty);
+      ModalShowing?.Invoke(window);
+      if (!window.Children.OfType<ProgressBar>().Any(p => p.Visible))
+        Close(window, values);
+      closed.Wait();
     }
+
+    /// <summary>As a platform does, a window about to close asks its Closing handlers, which may refuse, then tells Closed.</summary>
+    static void Close(Window window, Dictionary<string, object> values)
+    {
+      lock (values)
+      {
+        if (Closed(values).IsSet) return;
+        var closing = new CancelEventArgs();
+        Callback(window).OnClosing(window, closing);
+        if (closing.Cancel) return;
+        Callback(window).OnClosed(window, EventArgs.Empty);
+        Closed(values).Set();
+      }
+    }
+
+    static Window.ICallback Callback(Window window) => (Window.ICallback)((Eto.ICallbackSource)window).Callback;
   }
 }

@@ -1,7 +1,7 @@
 // Stand-in for an Eto platform (no Eto platform package is served): every Eto handler interface is answered by a
 // proxy that keeps the values set on it and returns them when read, so screens can be built, bound and driven from
-// code; nothing is drawn, and all clipboards share one handler. ShowModal returns at once after telling ModalShowing,
-// where a test or the example may click the dialog's buttons.
+// code; nothing is drawn, and all clipboards share one handler. ShowModal tells Shown, then ModalShowing, where a test
+// or the example may click the dialog's buttons, and returns once the window is closed (EtoPlatform.Closed.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,9 +71,7 @@ namespace Rhino.Runtime
           result = value;
         else if (name == "ShowModal" || name == "ShowModalAsync")
         {
-          var window = m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null;
-          ModalShowing?.Invoke(window);
-          RaiseClosed(window);
+          ShowModal(m_values.TryGetValue("Widget", out var widget) ? widget as Eto.Forms.Window : null, m_values);
         }
         if (result == null && method.ReturnType.IsValueType && method.ReturnType != typeof(void))
           result = Activator.CreateInstance(method.ReturnType);

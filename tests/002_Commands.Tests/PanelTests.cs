@@ -38,11 +38,11 @@ public class PanelTests
     Rhino.Runtime.Notifications.NotificationCenter.Notifications.Add(n);
     Assert.True(Panels.IsPanelVisible(id));
 
-    Action<Window> click = w => ((Dialog<bool>)w).DefaultButton.PerformClick();
+    Action<Window> click = w => { ((Dialog<bool>)w).DefaultButton.PerformClick(); ((Dialog<bool>)w).AbortButton.PerformClick(); };
     Rhino.Runtime.EtoPlatform.ModalShowing += click;
     try { n.ShowModal(); }
     finally { Rhino.Runtime.EtoPlatform.ModalShowing -= click; }
-    Assert.Equal(Rhino.Runtime.Notifications.ButtonType.Confirm, pressed.First());
+    Assert.Equal(new[] { Rhino.Runtime.Notifications.ButtonType.Confirm, Rhino.Runtime.Notifications.ButtonType.Default }, pressed.ToArray());
     Rhino.Runtime.Notifications.NotificationCenter.Notifications.Remove(n);
   }
 

@@ -21,9 +21,7 @@ namespace ZooClient.Tests
       var loginPressed = false;
       using (Ui.Driving(w =>
       {
-        if (w is ValidationClient.UI.ProgressModal)
-          Assert.True(EtoPlatform.WaitUntilClosed(w, TimeSpan.FromSeconds(60)), "The task behind the progress never ended.");
-        else if (w.GetType().Name == "CloudZooLeaseErrorModal")
+        if (w.GetType().Name == "CloudZooLeaseErrorModal")
           errors.Add(((Label)w.GetType().GetProperty("Message").GetValue(w)).Text);
         else if (Ui.Page(w) == "SelectLicense" && !loginPressed)
         {

@@ -14,6 +14,7 @@ public class BlockEditTests
   static BlockEditTests()
   {
     StandInHost.LoadPlugIn(typeof(BlockEdit.BlockEditPlugIn).Assembly);
+    StandInHost.LoadPlugIn(typeof(Import_SVG.ImportSvgPlugIn).Assembly);
   }
 
   /// <summary>An empty document holding a block of one line from 0,0,0 to 1,0,0, placed at 10,0,0; also a loose line.</summary>
@@ -172,5 +173,21 @@ public class BlockEditTests
     Assert.False(BlockEdit.BlockEditPlugIn.PromptToPromptToShellExecute);
     Assert.Equal("/nowhere/part.svg", definition.SourceArchive);
     Assert.Empty(Copies(instance.Id));
+  }
+
+  [Fact]
+  public void TheLinkedFileOpensInItsProgramAndTheBlockIsReadAgainWhenThatEnds()
+  {
+    var (definition, instance, _) = Block();
+    var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".svg");
+    System.IO.File.WriteAllText(file, "<svg xmlns=\"http://www.w3.org/2000/svg\"><line x1=\"0\" y1=\"0\" x2=\"5\" y2=\"0\"/></svg>");
+    Doc.InstanceDefinitions.ModifySourceArchive(definition.Index, file, InstanceDefinitionUpdateType.Linked, true);
+    StandIn.Servers.StandInBrowser.InstallOnPath();
+    // The program the opener starts writes a change to the file while it is open.
+    Environment.SetEnvironmentVariable("EDITOR", "sed -i s/x2=.5./x2=\"7\"/");
+    try { RhinoApp.RunScript($"_-BlockEdit {instance.Id} LinkedFile Enter", false); }
+    finally { Environment.SetEnvironmentVariable("EDITOR", null); }
+    var ends = Ends(definition.GetObjects().Single());
+    Assert.Equal(7, ends[0].DistanceTo(ends[1]), 6);
   }
 }
