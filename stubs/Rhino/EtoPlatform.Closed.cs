@@ -23,7 +23,10 @@ namespace Rhino.Runtime
       ModalShowing?.Invoke(window);
       if (!window.Children.OfType<ProgressBar>().Any(p => p.Visible))
         Close(window, values);
-      closed.Wait();
+      // As a modal loop does, the thread keeps taking its window messages (work awaited on it continues there).
+      while (!closed.Wait(15))
+        if (System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
+          System.Windows.Forms.Application.DoEvents();
     }
 
     /// <summary>As a platform does, a window about to close asks its Closing handlers, which may refuse, then tells Closed.</summary>

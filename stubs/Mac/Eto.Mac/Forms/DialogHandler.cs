@@ -1,5 +1,6 @@
-// Stand-in for the Eto Mac dialog, colour dialog, application and modal-session handlers (Eto.Mac.Forms.*): a modal
-// session runs the session body until it says to stop; the colour dialog is the shared colour panel.
+// Stand-in for the Eto Mac dialog, colour dialog, application and modal-session handlers (Eto.Mac.Forms.*): a dialog
+// shown is told Shown, then its modal session runs the session body until it says to stop; the colour dialog is the
+// shared colour panel.
 using System;
 using System.Threading.Tasks;
 using AppKit;
@@ -58,6 +59,7 @@ namespace Eto.Mac.Forms
     public virtual void ShowModal()
     {
       Control.MakeKeyAndOrderFront(null);
+      Callback.OnShown(Widget, EventArgs.Empty);
       new ModalEventArgs(Widget, Control, isModal: true).RunModal();
     }
 
