@@ -1,7 +1,7 @@
 // Stand-in for the Eto platform's modal windows (see EtoPlatform.cs): a window shown modally is told Shown, then
 // ModalShowing, where a test or the example may answer it. Nobody else answers, so a window still open is then closed
-// as by its close box, unless it shows work in progress (a progress bar): that one, and one that refuses to close, stay
-// up until the window's code closes it, as on a platform. A window is told Closing and Closed once.
+// as by its close box, unless it shows work in progress (a progress bar): that one stays up until its code closes it
+// or its work is done, and one that refuses to close until its code closes it, as on a platform. A window is told Closing and Closed once.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,12 +21,18 @@ namespace Rhino.Runtime
       values["StandIn.Shown"] = true;
       Callback(window).OnShown(window, EventArgs.Empty);
       ModalShowing?.Invoke(window);
-      if (!window.Children.OfType<ProgressBar>().Any(p => p.Visible))
-        Close(window, values);
-      // As a modal loop does, the thread keeps taking its window messages (work awaited on it continues there).
-      while (!closed.Wait(15))
+      // As a modal loop does, the thread keeps taking its window messages (work awaited on it continues there). The
+      // window is closed as by its close box once it shows no work in progress (at once, or when its work is done).
+      var busy = true;
+      while (!closed.IsSet)
+      {
+        var was_busy = busy;
+        busy = window.Children.OfType<ProgressBar>().Any(p => p.Visible);
+        if (was_busy && !busy) Close(window, values);
+        if (closed.Wait(15)) break;
         if (System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
           System.Windows.Forms.Application.DoEvents();
+      }
     }
 
     /// <summary>As a platform does, a window about to close asks its Closing handlers, which may refuse, then tells Closed.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the host's idle event (Rhino.RhinoApp.Idle) and Command.InCommand: the host is idle when a script has
-// run out and no command runs.
+// run out and no command runs; then linked blocks whose files changed are read again.
 using System;
+using System.Linq;
 
 namespace Rhino
 {
@@ -8,7 +9,12 @@ namespace Rhino
   {
     public static event EventHandler Idle;
 
-    internal static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
+    internal static void RaiseIdle()
+    {
+      foreach (var doc in RhinoDoc.OpenDocuments().ToList())
+        doc.InstanceDefinitions.RefreshChangedLinkedBlocks();
+      Idle?.Invoke(null, EventArgs.Empty);
+    }
   }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for the host's block definition edits (Rhino.DocObjects.InstanceDefinition.SourceArchive, UpdateType,
 // UsesDefinition; InstanceDefinitionTable.ModifyGeometry, ModifySourceArchive, RefreshLinkedBlock). A linked
-// definition is read from its file through the import plug-ins, as the host's Import would read it.
+// definition is read from its file through the import plug-ins, as the host's Import would read it, and read again
+// when the host is idle after its file changed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,8 @@ namespace Rhino.DocObjects
   {
     public string SourceArchive { get; internal set; } = "";
     public InstanceDefinitionUpdateType UpdateType { get; internal set; }
+    /// <summary>When the linked file was last read (or linked).</summary>
+    internal DateTime m_file_time;
 
     /// <summary>0 when this definition does not use the other, 1 when it holds an instance of it, 2 or more when nested deeper.</summary>
     public int UsesDefinition(int otherIdefIndex)
@@ -64,6 +67,8 @@ namespace Rhino.DocObjects.Tables
       if (idefIndex < 0 || idefIndex >= Count) return false;
       this[idefIndex].SourceArchive = sourceArchive ?? "";
       this[idefIndex].UpdateType = updateType;
+      var path = m_doc.FindFile(sourceArchive);
+      this[idefIndex].m_file_time = path == "" ? DateTime.MinValue : File.GetLastWriteTimeUtc(path);
       return true;
     }
 
@@ -73,9 +78,21 @@ namespace Rhino.DocObjects.Tables
       var path = definition == null ? null : m_doc.FindFile(definition.SourceArchive);
       if (string.IsNullOrEmpty(path)) return false;
       var scratch = new RhinoDoc();
+      definition.m_file_time = File.GetLastWriteTimeUtc(path);
       if (!Runtime.StandInHost.ReadFile(scratch, path, new PlugIns.FileReadOptions { BatchMode = true, ImportMode = true }))
         return false;
       return ModifyGeometry(definition.Index, scratch.Objects.Select(o => o.Geometry), scratch.Objects.Select(o => o.Attributes));
+    }
+
+    /// <summary>The linked definitions whose file changed since it was read are read again (the host's update of linked blocks).</summary>
+    internal void RefreshChangedLinkedBlocks()
+    {
+      foreach (var definition in this.Where(d => d.UpdateType == InstanceDefinitionUpdateType.Linked || d.UpdateType == InstanceDefinitionUpdateType.LinkedAndEmbedded).ToList())
+      {
+        var path = m_doc.FindFile(definition.SourceArchive);
+        if (path != "" && File.GetLastWriteTimeUtc(path) > definition.m_file_time && RefreshLinkedBlock(definition))
+          RhinoApp.WriteLine("Linked block \"{0}\" updated from {1}.", definition.Name, path);
+      }
     }
   }
 }
