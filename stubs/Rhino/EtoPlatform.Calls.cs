@@ -1,5 +1,6 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): a shown window loads the controls in it,
-// Application.Invoke and AsyncInvoke run the action at once on the calling thread (there is no UI thread), a control's
+// Application.Invoke and AsyncInvoke run the action at once on the calling thread (there is no UI thread), a bitmap made
+// from image data keeps the image (and so its size), a control's
 // font starts as the system font, a window is on one screen, a fixed-mask text provider masks with the framework's
 // MaskedTextProvider, a message box is printed and answered through MessageBoxShowing, and Close raises Closing (which
 // may refuse) and Closed and is recorded so a test can wait, as a user would, until the code closes a modal.
@@ -38,6 +39,11 @@ namespace Rhino.Runtime
         case "Invoke":
         case "AsyncInvoke":
           (call.Args[0] as Action)?.Invoke();
+          return true;
+        case "Create" when call.MethodBase.DeclaringType == typeof(Eto.Drawing.Bitmap.IHandler) && call.Args[0] is System.IO.Stream stream:
+          var image = new System.Drawing.Bitmap(stream);
+          values["StandIn.Image"] = image;
+          values["Size"] = new Eto.Drawing.Size(image.Width, image.Height);
           return true;
         case "ShowDialog" when values.TryGetValue("Text", out var text):
           RhinoApp.WriteLine("{0}", text);

@@ -73,7 +73,7 @@ public class ViewCaptureTests
   public void ClipboardCaptureLeavesTheImageOnTheClipboard()
   {
     new Clipboard().Clear();
-    Printed("_-ViewCaptureToClipboard Enter");
-    Assert.NotNull(new Clipboard().Image);
+    Printed("_-ViewCaptureToClipboard LockApectRatio=No Unit=Pixels Width=300 Height=150 Enter");
+    Assert.Equal(new Eto.Drawing.Size(300, 150), new Clipboard().Image.Size);
   }
 }
