@@ -1,7 +1,7 @@
 // The host example: does the host's part and no more. It loads the plug-in assemblies named on the command line, or
 // else every plug-in assembly beside it, and the component libraries among them (ComponentHost.cs), with the splash of
 // a skin among them shown meanwhile, then hands each line typed on standard input to RhinoApp.RunScript and prints the
-// ids of the objects the line added.
+// ids of the objects the line added; at the end of the input it exits as the host does (RhinoApp.Exit).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,6 +55,7 @@ static class Program
       foreach (var obj in RhinoDoc.ActiveDoc.Objects.Where(o => !before.Contains(o.Id)))
         RhinoApp.WriteLine("Added <{0}> {1}", obj.Id, obj.ObjectType);
     }
+    RhinoApp.Exit();
     return 0;
   }
 }
