@@ -1,7 +1,7 @@
 // Stand-in only: the host's start with a skin. The splash is shown on a thread of its own (the skin's ShowSplash keeps
 // it until the splash closes), then the host checks its licence, loads its plug-ins (telling the skin of each), ends
-// its start (RhinoApp.Initialized) and asks the skin to hide its splash. The host's about box is the skin's help
-// screen.
+// its start (RhinoApp.Initialized), asks the skin to hide its splash and goes on once the splash's thread has ended.
+// The host's about box is the skin's help screen.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -13,6 +13,7 @@ namespace Rhino.Runtime
   public static partial class StandInHost
   {
     static Skin g_skin;
+    static Thread g_splash;
 
     /// <summary>Creates the assembly's skin and shows its splash; returns the skin, or null when the assembly has none or a skin is already running.</summary>
     public static Skin StartSkin(Assembly assembly)
@@ -24,7 +25,7 @@ namespace Rhino.Runtime
       _ = RhinoWindows.RhinoWinApp.MainWindow;
       g_skin = (Skin)Activator.CreateInstance(type);
       var before = Application.OpenForms.Cast<Form>().ToList();
-      var thread = new Thread(g_skin.ShowSplash) { IsBackground = true, Name = "Splash" };
+      var thread = g_splash = new Thread(g_skin.ShowSplash) { IsBackground = true, Name = "Splash" };
       thread.SetApartmentState(ApartmentState.STA);
       thread.Start();
       // The host goes on once the splash window is up (or ShowSplash has returned without one).
@@ -50,6 +51,13 @@ namespace Rhino.Runtime
       g_skin?.OnEndLoadAtStartPlugIns();
       RaiseInitialized();
       g_skin?.HideSplash();
+      // Mono's X11 driver cannot run message loops on two threads at once (a scroll on one waits for an X event that
+      // the other's loop may take, for good), so a window the splash still shows (a new user's usage-statistics
+      // notice, which nobody answers here) closes with it.
+      var closed = new System.Collections.Generic.HashSet<Form>();
+      while (g_splash != null && !g_splash.Join(50))
+        foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.InvokeRequired && f.Visible && closed.Add(f)).ToList())
+          form.BeginInvoke(new Action(form.Close));
     }
 
     /// <summary>What the host's about box does with a skin: shows the skin's help screen. False without a skin.</summary>
