@@ -62,12 +62,12 @@ namespace Rhino.Runtime
     internal static Command FindCommand(string name) =>
       g_commands.LastOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase));
 
-    /// <summary>The loaded export plug-in that writes files with the extension, and the index of that file type; null when none does.</summary>
-    internal static FileExportPlugIn FindExporter(string extension, FileWriteOptions options, out FileTypeList types, out int index)
+    /// <summary>The loaded plug-in of the kind whose file types hold the extension, and the index of that file type; null when none does.</summary>
+    static T FindFilePlugIn<T>(string extension, Func<T, FileTypeList> fileTypes, out FileTypeList types, out int index) where T : PlugIn
     {
-      foreach (var p in g_plugins.OfType<FileExportPlugIn>())
+      foreach (var p in g_plugins.OfType<T>())
       {
-        types = p.FileTypes(options);
+        types = fileTypes(p);
         index = types.IndexOf(extension);
         if (index >= 0) return p;
       }
@@ -76,19 +76,13 @@ namespace Rhino.Runtime
       return null;
     }
 
+    /// <summary>The loaded export plug-in that writes files with the extension, and the index of that file type; null when none does.</summary>
+    internal static FileExportPlugIn FindExporter(string extension, FileWriteOptions options, out FileTypeList types, out int index) =>
+      FindFilePlugIn<FileExportPlugIn>(extension, p => p.FileTypes(options), out types, out index);
+
     /// <summary>The loaded import plug-in that reads files with the extension, and the index of that file type; null when none does.</summary>
-    internal static FileImportPlugIn FindImporter(string extension, FileReadOptions options, out FileTypeList types, out int index)
-    {
-      foreach (var p in g_plugins.OfType<FileImportPlugIn>())
-      {
-        types = p.FileTypes(options);
-        index = types.IndexOf(extension);
-        if (index >= 0) return p;
-      }
-      types = null;
-      index = -1;
-      return null;
-    }
+    internal static FileImportPlugIn FindImporter(string extension, FileReadOptions options, out FileTypeList types, out int index) =>
+      FindFilePlugIn<FileImportPlugIn>(extension, p => p.FileTypes(options), out types, out index);
 
     /// <summary>What the Options button beside a file type in the host's Export dialog does.</summary>
     public static void ShowExportOptions(string extension) =>
