@@ -1,9 +1,9 @@
 // Stand-in for the Eto platform's calls that do work (see EtoPlatform.cs): a shown window loads the controls in it,
 // Application.Invoke and AsyncInvoke run the action at once on the calling thread (there is no UI thread), a bitmap made
-// from image data keeps the image (and so its size), a control's
-// font starts as the system font, a window is on one screen, a fixed-mask text provider masks with the framework's
-// MaskedTextProvider, a message box is printed and answered through MessageBoxShowing, Close closes a window
-// (EtoPlatform.Closed.cs), and a timer ticks every Interval seconds on a pool thread until stopped.
+// from image data keeps the image (and so its size), a control's font starts as the system font, a window is on one
+// screen, a fixed-mask text provider masks with the framework's MaskedTextProvider, a message box is printed and
+// answered through MessageBoxShowing, Close closes a window (EtoPlatform.Closed.cs), and a timer ticks every Interval
+// seconds on a pool thread until stopped.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,8 @@
 // Stand-in for the Eto platform's modal windows (see EtoPlatform.cs): a window shown modally is told Shown, then
 // ModalShowing, where a test or the example may answer it. Nobody else answers, so a window still open is then closed
 // as by its close box, unless it shows work in progress (a progress bar): that one stays up until its code closes it
-// or its work is done, and one that refuses to close until its code closes it, as on a platform. A window is told Closing and Closed once.
+// or its work is done, and one that refuses to close until its code closes it, as on a platform. A window is told
+// Closing and Closed once.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -29,8 +30,7 @@ namespace Rhino.Runtime
         var was_busy = busy;
         busy = window.Children.OfType<ProgressBar>().Any(p => p.Visible);
         if (was_busy && !busy) Close(window, values);
-        if (closed.Wait(15)) break;
-        if (System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
+        if (!closed.Wait(15) && System.Threading.SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
           System.Windows.Forms.Application.DoEvents();
       }
     }
