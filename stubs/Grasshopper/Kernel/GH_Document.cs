@@ -111,17 +111,32 @@ namespace Grasshopper.Kernel
   public sealed class GH_FileWatcher : IDisposable
   {
     readonly FileSystemWatcher m_watcher;
+    DateTime? m_seen;
 
+    /// <summary>Events are handled one at a time, and only for a change since the last one seen (or since the watch began).</summary>
     GH_FileWatcher(string path, GH_FileWatcherEvents events, GH_FileWatcherHandler handler)
     {
       var full = Path.GetFullPath(path);
       m_watcher = new FileSystemWatcher(Path.GetDirectoryName(full), Path.GetFileName(full));
-      FileSystemEventHandler changed = (s, e) => handler(this, e.FullPath, e.ChangeType);
+      m_seen = WriteTime(full);
+      Action<string, WatcherChangeTypes> raise = (file, change) =>
+      {
+        lock (m_watcher)
+        {
+          var now = WriteTime(full);
+          if (now == m_seen) return;
+          m_seen = now;
+          handler(this, file, change);
+        }
+      };
+      FileSystemEventHandler changed = (s, e) => raise(e.FullPath, e.ChangeType);
       if (events.HasFlag(GH_FileWatcherEvents.Changed)) m_watcher.Changed += changed;
       if (events.HasFlag(GH_FileWatcherEvents.Created)) m_watcher.Created += changed;
       if (events.HasFlag(GH_FileWatcherEvents.Deleted)) m_watcher.Deleted += changed;
-      if (events.HasFlag(GH_FileWatcherEvents.Renamed)) m_watcher.Renamed += (s, e) => handler(this, e.FullPath, e.ChangeType);
+      if (events.HasFlag(GH_FileWatcherEvents.Renamed)) m_watcher.Renamed += (s, e) => raise(e.FullPath, e.ChangeType);
     }
+
+    static DateTime? WriteTime(string path) => File.Exists(path) ? File.GetLastWriteTimeUtc(path) : (DateTime?)null;
 
     public static GH_FileWatcher CreateFileWatcher(string path, GH_FileWatcherEvents events, GH_FileWatcherHandler handler) =>
       new GH_FileWatcher(path, events, handler);
