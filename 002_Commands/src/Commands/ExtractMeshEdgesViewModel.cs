@@ -188,8 +188,8 @@ namespace Commands.Commands
             vertex_2b_top_index = mesh_face2[j];
         }
 
-        // Are any of the vertices welded?
-        if (vertex_1a_top_index == vertex_2a_top_index || vertex_1b_top_index == vertex_2b_top_index || vertex_1b_top_index == vertex_2a_top_index || vertex_1a_top_index == vertex_2b_top_index)
+        // Are both ends welded?
+        if (vertex_1a_top_index == vertex_2a_top_index && vertex_1b_top_index == vertex_2b_top_index)
           continue;
 
         m_index_array.Add(i);
@@ -342,9 +342,14 @@ namespace Commands.Commands
                 Vector3f vb = mesh.FaceNormals[faces[1]];
                 if (Vector3f.Unset != va && Vector3f.Unset != vb)
                 {
-                  // Unlike the break-angle scan, this value is not clamped before Acos, so
-                  // rounding can produce NaN for nearly parallel normals.
-                  double degrees = Math.Acos(va * vb / (va.Length * vb.Length));
+                  // As in the break-angle scan, this value is clamped before Acos, so
+                  // rounding cannot produce NaN for nearly parallel normals.
+                  double dDot = va * vb / (va.Length * vb.Length);
+                  if (dDot > 1.0)
+                    dDot = 1.0;
+                  else if (dDot < -1.0)
+                    dDot = -1.0;
+                  double degrees = Math.Acos(dDot);
                   if (bGreaterThan)
                     GreaterThanAngleDegrees = RhinoMath.ToDegrees(degrees);
                   else
