@@ -127,6 +127,8 @@ namespace Commands.Commands
                 {
                     if (0 < pts.Count())
                         pts.RemoveAt(pts.Count() - 1);
+                    if (0 == pts.Count())
+                        default_plane = new Plane(Plane.Unset);
                 }
 
                 else if (GetResult.Nothing == gr)
