@@ -171,9 +171,9 @@ namespace Commands.Commands.MacroEditorCommand
 
     string SanatizeMacroString(string str)
     {
-      // Null becomes an empty string; carriage returns become line feeds, so "a\r\nb" turns into
-      // "a\n\nb".
-      return str?.Trim().Replace("\r", "\n") ?? string.Empty;
+      // Null becomes an empty string; each line ending becomes a single line feed, so "a\r\nb" turns
+      // into "a\nb".
+      return str?.Trim().Replace("\r\n", "\n").Replace("\r", "\n") ?? string.Empty;
     }
 
     public void DeleteMacro()
