@@ -666,6 +666,8 @@ namespace Commands.Commands.Make2DCommand
           ctyp = HiddenLineCurveOutputType.HiddenLine;
         else
           ctyp = HiddenLineCurveOutputType.None;
+        if (ctyp == HiddenLineCurveOutputType.None)
+          continue;
         int layerIndex = -1;
         ObjectAttributes attributes = new ObjectAttributes();
 
