@@ -29,6 +29,7 @@ namespace Commands.Commands
             Result rc = SelectInput(doc, out curveRef0, out curveRef1);
             if (rc != Result.Success)
                 return rc;
+            m_curve_out_0 = m_curve_out_1 = null;
             
             MatchCurveViewModel model = new MatchCurveViewModel(doc, curveRef0, curveRef1, m_continuity, m_preserve, m_average, m_join, m_merge, m_perpendicular);
             model.PropertyChanged += model_PropertyChanged;
@@ -137,7 +138,7 @@ namespace Commands.Commands
                     Vector3d t = (t0 + t1) / 2.0;
                     Vector3d k = (k0 + k1) / 2.0;
                     curveOut0.SetEndCondition(rev0, continuity, p, t, k);
-                    curveOut1.SetEndCondition(rev1, continuity, p, t, k);
+                    curveOut1.SetEndCondition(rev1, continuity, p, rev0 == rev1 ? -t : t, k);
                 }
                 else
                 {
@@ -253,6 +254,7 @@ namespace Commands.Commands
                     RhinoApp.CommandPrompt = "Index: " + id;
                 }
             }
+            dlg.Close();
             model.Document.Views.Redraw();
             
             return rc;
