@@ -19,5 +19,6 @@ namespace Rhino.DocObjects
 
     public Guid OwnerId { get; }
     public int Index { get; }
+    public Rhino.Geometry.Point3d CurrentLocation { get; set; }
   }
 }

@@ -27,6 +27,11 @@ namespace Commands.Commands.PointDeviationCommand
           if (null != point)
             data.InputPoints.Add(point.Location);
           break;
+        case ObjectType.Grip:
+          var grip = obj.Object() as GripObject;
+          if (null != grip)
+            data.InputPoints.Add(grip.CurrentLocation);
+          break;
         case ObjectType.PointSet:
           var pointcloud = obj.PointCloud();
           if (null != pointcloud)
