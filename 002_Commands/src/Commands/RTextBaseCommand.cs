@@ -241,6 +241,8 @@ namespace Commands.Commands
         // The group is named after the plain text. Every object added below shares this one
         // attributes instance, so they all land in the same group.
         var group_index = doc.Groups.Add(text.PlainText);
+        if (group_index < 0)
+          group_index = doc.Groups.Add();
         attribs.AddToGroup(group_index);
       }
 
@@ -826,8 +828,8 @@ namespace Commands.Commands
       public Result GetTransform(out Transform xform)
       {
         xform = Transform.Identity;
-        Get();
-        CalculateTransform(View().ActiveViewport, Point());
+        if (Get() == GetResult.Point)
+          CalculateTransform(View().ActiveViewport, Point());
 
         var rc = CommandResult();
         if (rc == Rhino.Commands.Result.Success)
