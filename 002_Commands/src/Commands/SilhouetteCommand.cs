@@ -131,8 +131,8 @@ namespace Commands.Commands
       var styles = SilhouetteType.Boundary;
       if (includeCreases)
       {
-        // Creases are computed with the SectionCut style added to Boundary.
-        styles |= SilhouetteType.SectionCut;
+        // Creases are computed with the Crease style added to Boundary.
+        styles |= SilhouetteType.Crease;
       }
 
       GeometryBase geometry;
