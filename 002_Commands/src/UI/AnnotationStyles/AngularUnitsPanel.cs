@@ -52,7 +52,7 @@ namespace Commands.UI.AnnotationStyles
 
       m_ang_round_label = NewEditControlLabel(Rhino.UI.Localization.LocalizeString("Round off:", this, 1004));
       m_ang_round_edit = NewNumericStepper(3, 0.1, 0.0);
-      m_ang_round_edit.ValueBinding.BindDataContext<StyleViewModel>(m => m.AltLengthRoundOff, DualBindingMode.TwoWay);
+      m_ang_round_edit.ValueBinding.BindDataContext<StyleViewModel>(m => m.AngleRoundOff, DualBindingMode.TwoWay);
       var round_row = new TableRow(
         m_ang_round_label,
         m_ang_round_edit,

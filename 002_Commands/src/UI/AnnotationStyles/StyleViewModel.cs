@@ -303,6 +303,7 @@ namespace Commands.UI.AnnotationStyles
     public AngleDisplayFormat AngleFormat { get => m_style.AngleFormat; set => Set(value, () => AngleFormat, v => m_style.AngleFormat = v); }
     public List<string> AngleResolutions { get; } = Enumerable.Range(0, 7).Select(i => i == 0 ? "1" : "0." + new string('0', i - 1) + "1").ToList();
     public int AngleResolution { get => m_style.AngleResolution; set => Set(value, () => AngleResolution, v => m_style.AngleResolution = v); }
+    public double AngleRoundOff { get => m_style.AngleRoundoff; set => Set(value, () => AngleRoundOff, v => m_style.AngleRoundoff = v); }
     public ZeroSuppression AngleZeroSuppress { get => m_style.AngleZeroSuppress; set => Set(value, () => AngleZeroSuppress, v => m_style.AngleZeroSuppress = v); }
 
     // Leaders
