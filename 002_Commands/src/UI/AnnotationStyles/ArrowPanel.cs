@@ -19,6 +19,7 @@ namespace Commands.UI.AnnotationStyles
     DropDown m_leader_arrow_block_dropdown;
     AnnotationArrowheadControl m_leader_arrowhead_control;
     NumericStepper m_leader_size_up_down;
+    int m_arrow_block_index1 = -1;
 
     public ArrowPanel() : base(true)
     {
@@ -35,9 +36,15 @@ namespace Commands.UI.AnnotationStyles
       m_arrow_block_dropdown1.SelectedIndexBinding.BindDataContext<StyleViewModel>(m => m.ArrowBlockListSelectedIndex1, DualBindingMode.TwoWay);
       // The two trailing false arguments keep the dropdown disabled while no data context is set.
       m_arrow_block_dropdown1.BindDataContext(c => c.Enabled, (StyleViewModel m) => m.ArrowBlockList1Enabled, DualBindingMode.TwoWay, false, false);
-      // A selection in the first block list is copied to the second, so picking a block for
-      // arrowhead 1 also sets arrowhead 2. Changing list 2 does not change list 1.
-      m_arrow_block_dropdown1.SelectedIndexChanged += (sender, args) => m_arrow_block_dropdown2.SelectedIndex = m_arrow_block_dropdown1.SelectedIndex;
+      // A selection made by the user in the first block list is copied to the second while both
+      // lists showed the same block, so picking a block for arrowhead 1 also sets arrowhead 2.
+      // Changing list 2 does not change list 1.
+      m_arrow_block_dropdown1.SelectedIndexChanged += (sender, args) =>
+      {
+        if (m_arrow_block_dropdown1.HasFocus && m_arrow_block_dropdown2.SelectedIndex == m_arrow_block_index1)
+          m_arrow_block_dropdown2.SelectedIndex = m_arrow_block_dropdown1.SelectedIndex;
+        m_arrow_block_index1 = m_arrow_block_dropdown1.SelectedIndex;
+      };
 
       m_arrowhead_control_1 = new AnnotationArrowheadControl();
       m_arrowhead_control_1.SelectedValueBinding.BindDataContext<StyleViewModel>(m => m.ArrowheadType1, DualBindingMode.TwoWay);
