@@ -12,15 +12,15 @@ namespace Commands.UI.AnnotationStyles
     protected StyleBasePanel(bool disableIfNotSafeToModify)
     {
       // When asked, the panel turns itself off for styles whose view model does not allow panel
-      // edits. It never turns itself back on once disabled.
+      // edits. It turns itself back on when given a style that allows them.
       if (disableIfNotSafeToModify)
       {
         DataContextChanged += (sender, args) =>
         {
           var vm = DataContext as StyleViewModel;
-          if (vm != null && !vm.AllowPanelEdit)
+          if (vm != null)
           {
-            Enabled = false;
+            Enabled = vm.AllowPanelEdit;
           }
         };
       }
