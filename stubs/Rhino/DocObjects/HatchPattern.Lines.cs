@@ -146,6 +146,19 @@ namespace Rhino.DocObjects.Tables
 
     public bool Delete(HatchPattern pattern) => pattern != null && Delete(pattern.Index, true);
 
+    /// <summary>Gives the pattern at the index the name, description, fill and lines of the one passed.</summary>
+    public bool Modify(HatchPattern hatchPattern, int hatchPatternIndex, bool quiet)
+    {
+      if (hatchPattern == null || hatchPatternIndex < 0 || hatchPatternIndex >= Count) return false;
+      var target = this[hatchPatternIndex];
+      target.Name = hatchPattern.Name;
+      target.Description = hatchPattern.Description;
+      target.FillType = hatchPattern.FillType;
+      target.Lines.Clear();
+      target.Lines.AddRange(hatchPattern.Lines);
+      return true;
+    }
+
     public bool Delete(int index, bool quiet)
     {
       if (index < 0 || index >= Count || this[index].IsSystemComponent) return false;

@@ -329,7 +329,7 @@ namespace Commands.UI.DocumentProperties
     };
       var notoallbutton = new Eto.Forms.Button { Text = Localization.LocalizeString("No to All", 1823) };
       notoallbutton.Click += (sender, args) => {
-      btnselection = 0;
+      btnselection = 4;
       dlg.Close();
     };
       var cancelbutton = new Eto.Forms.Button { Text = Localization.LocalizeString("Cancel", 1824) };
@@ -457,6 +457,8 @@ namespace Commands.UI.DocumentProperties
         List<HatchItem> overwritten_hatches = new List<HatchItem>();
         // Set when the user chooses to overwrite all remaining conflicts
         bool overwrite_permanently = false;
+        // Set when the user chooses to skip all remaining conflicts
+        bool skip_permanently = false;
         foreach (HatchImport hatch_import in import.HatchCollection)
         {
           if (hatch_import.Selected)
@@ -468,7 +470,12 @@ namespace Commands.UI.DocumentProperties
             HatchItem hatch_item_in_doc = HatchCollection.FirstOrDefault(c => string.Equals(c.HatchPattern.Name, hatch_import.HatchPattern.Name, StringComparison.InvariantCultureIgnoreCase));
             if (overwrite_permanently == false && (HatchCollection.Any(c => string.Equals(c.HatchPattern.Name, hatch_import.HatchPattern.Name, StringComparison.InvariantCultureIgnoreCase))))
             {
-              yes_to_replace = ImportHatchNameConflictDialog(hatch_item_coming_in, hatch_item_in_doc);
+              yes_to_replace = skip_permanently ? 3 : ImportHatchNameConflictDialog(hatch_item_coming_in, hatch_item_in_doc);
+              if (yes_to_replace==4)
+              {
+                skip_permanently = true;
+                yes_to_replace = 3;
+              }
               if (yes_to_replace==0)
               {
                 // A cancel on any conflict abandons the whole import, including items already
@@ -579,12 +586,16 @@ namespace Commands.UI.DocumentProperties
     {
       foreach (HatchItem item in HatchCollection)
       {
-        // Only patterns whose name is not in the document are added, so imported replacements that
-        // keep an existing name are not written by this loop.
+        // Patterns whose name is not in the document are added. Imported replacements that keep an
+        // existing name overwrite the document pattern of that name.
         HatchPattern hatch = Document.HatchPatterns.FindName(item.HatchPattern.Name);
         if (hatch == null)
         {
           Document.HatchPatterns.Add(item.HatchPattern);
+        }
+        else if (hatch.Id != item.HatchPattern.Id)
+        {
+          Document.HatchPatterns.Modify(item.HatchPattern, hatch.Index, true);
         }
       }
       AddDefaultHatchesToHatchTable();
