@@ -93,7 +93,7 @@ namespace Commands.UI.DocumentProperties
       int endAt = Convert.ToInt16(clipBounds.Width - borderWidth);
       int minSegmentWidth = Convert.ToInt16(1 * pixel_size);
       var pattern = ltPrev.Linetype;
-      int yPos = (int)(clipBounds.Height / 2);
+      int yPos = (int)(clipBounds.Y + clipBounds.Height / 2);
 
       // Create list of segments with space included
       int count = pattern.SegmentCount;
