@@ -263,9 +263,9 @@ namespace Commands.UI.DocumentProperties
       // the same on high-DPI screens.
       var offset = Convert.ToInt16(leftOffset * scale);
       var penWidth = Convert.ToInt16(1 * scale);
-      // Drawing stops at this x-position, which is relative to the clip bounds and does not
-      // include clipRect.X.
-      var width = Convert.ToInt16(clipRect.Width - offset);
+      // Drawing stops at this x-position, which is the right edge of the clip bounds less the
+      // offset.
+      var width = Convert.ToInt16(clipRect.X + clipRect.Width - offset);
       var scaleVal = 6f * g.PixelsPerPoint;
       var baseLinePos = (int)clipRect.Height / 2;
       var iterations = 0;
