@@ -407,9 +407,8 @@ namespace Commands.UI.DocumentProperties
       set
       {
         SetProperty(value, ref m_selected_index);
-        // Index 0 is skipped here, so selecting the first row, which is ByLayer when it is
-        // present, leaves the current item and cached pattern unchanged.
-        if (SelectedIndex > 0)
+        // Any valid row, including the first, updates the current item and cached pattern.
+        if (SelectedIndex >= 0)
         {
           SetProperty(LineTypeCollection[value], ref m_current_line_type_item);
           SetProperty(LineTypeCollection[value].Pattern, ref m_pattern);
@@ -671,7 +670,7 @@ namespace Commands.UI.DocumentProperties
     public bool EditDocLinetype(LineTypeItem lt)
     {
       string new_pattern = GetPatternInMm(lt);
-      bool pattern_changed = (new_pattern != lt.OriginalPattern);
+      bool pattern_changed = !string.IsNullOrEmpty(new_pattern) && (new_pattern != lt.OriginalPattern);
       bool name_changed = (lt.Name != lt.LineType.Name);
 
       // Nothing changed.
@@ -930,9 +929,6 @@ namespace Commands.UI.DocumentProperties
           // unchanged for that step.
           if (result != ShowMessageResult.Yes)
             return;
-
-          ObjectsToResetLinetype = new List<RhinoObject>();
-          ObjectsToResetLinetype.AddRange(objects_using_linetype);
         }
 
         List<Layer> layers_using_linetype = Document.Layers.Where(c => c.LinetypeIndex == lti.LineTypeIndex).ToList();
@@ -962,8 +958,16 @@ namespace Commands.UI.DocumentProperties
           if (result != ShowMessageResult.Yes)
             return;
 
-          LayersToResetLinetype = new List<Layer>();
+          if (LayersToResetLinetype == null)
+            LayersToResetLinetype = new List<Layer>();
           LayersToResetLinetype.AddRange(layers_using_linetype);
+        }
+
+        if (objects_using_linetype.Any())
+        {
+          if (ObjectsToResetLinetype == null)
+            ObjectsToResetLinetype = new List<RhinoObject>();
+          ObjectsToResetLinetype.AddRange(objects_using_linetype);
         }
 
         DeletedItems.Add(lti);
@@ -1176,6 +1180,7 @@ namespace Commands.UI.DocumentProperties
 
           ro.CommitChanges();
         }
+        ObjectsToResetLinetype.Clear();
         Document.Views.Redraw();
       }
     }
@@ -1188,6 +1193,7 @@ namespace Commands.UI.DocumentProperties
         {
           tempLayer.LinetypeIndex = -1;
         }
+        LayersToResetLinetype.Clear();
         Document.Views.Redraw();
       }
     }
