@@ -87,6 +87,15 @@ namespace Commands.UI
           e.Display.DrawCurve(DrawCurve, Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
         }
 
+        if (DrawSegments != null)
+        {
+          foreach (var segment in DrawSegments)
+          {
+            if (segment.GetLength() > 0)
+              e.Display.DrawCurve(segment, Rhino.ApplicationSettings.AppearanceSettings.FeedbackColor);
+          }
+        }
+
         if (DrawBreps != null)
         {
           foreach (var brep in DrawBreps)
