@@ -87,12 +87,20 @@ namespace Commands.UI
 
         // The name and SelectedVersion are read when the click fires, so the install uses
         // whichever version the dropdown holds at that moment.
-        await client.Install(pkg_info.Name, pkg_info.SelectedVersion, progress_handler);
+        try
+        {
+          await client.Install(pkg_info.Name, pkg_info.SelectedVersion, progress_handler);
+        }
+        catch (Exception ex)
+        {
+          Progresslabel.Text = ex.Message;
+          return;
+        }
 
-        // Parent is read only after the install finishes, so the panel must still be attached to a
-        // parent by then; if that parent's DataContext is not a PackageManagerViewModel, the
+        // Parent is read only after the install finishes; if the panel is no longer attached to a
+        // parent by then, or that parent's DataContext is not a PackageManagerViewModel, the
         // install stays done but no restart is flagged.
-        var parent = Parent.DataContext as ViewModels.PackageManagerViewModel;
+        var parent = Parent?.DataContext as ViewModels.PackageManagerViewModel;
         if (parent is null) return;
         // A new package version is only picked up after the application restarts, so both the
         // plug-in-wide flag and the view model flag are set for the UI to show it.
