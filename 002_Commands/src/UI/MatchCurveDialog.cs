@@ -176,7 +176,7 @@ namespace Commands.UI
             if (vm != null)
             {
                 m_merge_check.Enabled =
-                    vm.Continuous == NurbsCurve.NurbsCurveEndConditionType.Curvature;
+                    vm.Continuous == NurbsCurve.NurbsCurveEndConditionType.Position;
             }
         }
 
