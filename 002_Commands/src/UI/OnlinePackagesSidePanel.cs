@@ -88,7 +88,15 @@ namespace Commands.UI
 
                 // The install uses the version the dropdown selected through the two-way
                 // DropDownIndex binding. The restart flags below wait until this await completes.
-                await yakClient.Install(packageInfo.Name, packageInfo.SelectedVersion, progress_handler);
+                try
+                {
+                    await yakClient.Install(packageInfo.Name, packageInfo.SelectedVersion, progress_handler);
+                }
+                catch (Exception ex)
+                {
+                    Application.Instance.Invoke(() => Progresslabel.Text = ex.Message);
+                    return;
+                }
 
                 // The restart flags are set only when the grandparent's DataContext is a
                 // PackageManagerViewModel. If the panel is hosted elsewhere, the install still
