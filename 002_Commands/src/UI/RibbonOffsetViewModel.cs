@@ -230,7 +230,7 @@ namespace Commands.UI
 
       // Refit
       if (RefitCurve)
-        OffsetCurve = OffsetCurve.Fit(3, RefitValue, Document.ModelAngleToleranceDegrees);
+        OffsetCurve = OffsetCurve.Fit(3, RefitValue, Document.ModelAngleToleranceRadians);
 
       if (OffsetCurve == null)
       {
