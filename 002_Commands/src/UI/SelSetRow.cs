@@ -212,6 +212,8 @@ namespace Commands.UI
         /// </summary>
         void DeleteSelectionSet()
         {
+            if (NamedSelectionSets.Grid.SelectedRow < 0)
+                return;
             NamedSelectionSets.SelectionSetCollection.RemoveAt(NamedSelectionSets.Grid.SelectedRow);
         }
 
@@ -220,6 +222,8 @@ namespace Commands.UI
         /// </summary>
         NamedSelectionSetItem GetSelectionSetItem()
         {
+            if (NamedSelectionSets.Grid.SelectedRow < 0)
+                return null;
             var row = NamedSelectionSets.SelectionSetCollection[NamedSelectionSets.Grid.SelectedRow];
             return row;
         }
