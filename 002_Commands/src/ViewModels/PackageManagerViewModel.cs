@@ -304,10 +304,13 @@ namespace Commands.ViewModels
 
                 // The collection is replaced, so the filter has to be applied again to the new
                 // instance.
-                OnlinePackagesFilterCollection = packages;
-                RefreshOnlinePackageFilters();
-                OnlinePackagesRefreshed = true;
-                RaisePropertyChanged(nameof(OnlinePackagesRefreshed));
+                Application.Instance.Invoke(() =>
+                {
+                    OnlinePackagesFilterCollection = packages;
+                    RefreshOnlinePackageFilters();
+                    OnlinePackagesRefreshed = true;
+                    RaisePropertyChanged(nameof(OnlinePackagesRefreshed));
+                });
             }
             catch (Exception)
             {
@@ -402,7 +405,7 @@ namespace Commands.ViewModels
             {
                 texture = Icon.FromResource("Commands.Resources.3dm_file.ico");
             }
-            else if (description.ToLower().Contains("grasshop"))
+            else if (description != null && description.ToLower().Contains("grasshop"))
             {
                 texture = Icon.FromResource("Commands.Resources.gha32.png", executable);
             }
