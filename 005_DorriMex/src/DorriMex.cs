@@ -62,7 +62,7 @@ namespace DorriMex
             {
                 if (null!=subkey)
                 {
-                    string disable = (string)subkey.GetValue("DisableInternetAccess");
+                    string disable = Convert.ToString(subkey.GetValue("DisableInternetAccess"));
                     if (!string.IsNullOrEmpty(disable))
                     {
                         switch(disable.ToLowerInvariant()[0])
@@ -83,7 +83,7 @@ namespace DorriMex
                 if (null == subkey)
                     return true;
 
-                string disable = (string)subkey.GetValue("Enabled");
+                string disable = Convert.ToString(subkey.GetValue("Enabled"));
                 if (string.IsNullOrEmpty(disable))
                     return true;
 
