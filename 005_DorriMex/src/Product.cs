@@ -93,7 +93,7 @@ namespace DorriMex
                         productStatus.InstallerPath = installerPath;
 
                         // Check to make sure the FileVersion on the installed binary doesn't match the AvailableVersion and that the binary *should* be updated:
-                        if (InstalledVersion < description.Version || description.Rollback)
+                        if (InstalledVersion < description.Version || (description.Rollback && InstalledVersion != description.Version))
                         {
                             // Check to make sure we actually downloaded an installer as well
                             string exePath = Path.Combine(DownloadDirectory, description.Version.ToString(), Path.GetFileName(description.DownloadUrl));
