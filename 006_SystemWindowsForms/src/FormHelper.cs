@@ -57,6 +57,7 @@ namespace System.Windows.Forms {
             case FormBorderStyle.None:
                 ws = NSWindowStyle.Borderless;
                 break;
+            case FormBorderStyle.FixedSingle:
             case FormBorderStyle.Fixed3D:
             case FormBorderStyle.FixedDialog:
             case FormBorderStyle.FixedToolWindow:
