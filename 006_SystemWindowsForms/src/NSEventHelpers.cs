@@ -11,7 +11,7 @@ namespace System.Windows.Forms
 		/// <summary>
 		/// Converts the NSEvent to a <see cref="MouseEventArgs"/> instance according to the view and mouse buttons pressed
 		/// </summary>
-		public static MouseEventArgs ToMouseEventArgs (this NSEvent theEvent, NSView view, MouseButtons buttons)
+		public static MouseEventArgs ToMouseEventArgs (this NSEvent theEvent, NSView view, MouseButtons buttons = MouseButtons.None)
 		{
 			// Cocoa puts the origin at the bottom left unless the view is flipped, so Y is
 			// mirrored to the forms top-left origin: height 100, y 30 gives 70.
