@@ -74,7 +74,18 @@ namespace TelteRa.Network
       );
 
       // Start throws HttpListenerException if a prefix cannot be bound.
-      listener.Start();
+      try
+      {
+        listener.Start();
+      }
+      catch
+      {
+        // Lets the watchdog loop end, since the listener never started.
+        listeningStarted = true;
+        derivedCancelTokenSource.Cancel();
+        listener.Close();
+        throw;
+      }
       listeningStarted = true;
 
       try
@@ -101,9 +112,9 @@ namespace TelteRa.Network
     /// </summary>
     public bool CanBindToPrefix(string prefix)
     {
+      var listener = new HttpListener();
       try
       {
-        var listener = new HttpListener();
         listener.Prefixes.Add(prefix);
         listener.Start();
         listener.Stop();
@@ -111,6 +122,7 @@ namespace TelteRa.Network
       }
       catch (HttpListenerException)
       {
+        listener.Close();
         return false;
       }
     }
