@@ -57,6 +57,7 @@ namespace TelteRa.RhinoAccounts
                 {
                     string folderPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
                     folderPath = Path.Combine(folderPath, "TelteRa");
+                    Directory.CreateDirectory(folderPath);
                     return Path.Combine(folderPath, "ra_cache.txt");
                 }
             }
