@@ -178,7 +178,8 @@ namespace TelteRa.RhinoAccounts
       return await InternalRhinoAccountsManager.UpdateOpenIDConnectTokenAsync((OpenIDConnectToken)currentToken,
         (OAuth2Token)oauth2Token,
         secretKey,
-        cancellationToken);
+        cancellationToken)
+        .ConfigureAwait(false);
     }
   }
 }
