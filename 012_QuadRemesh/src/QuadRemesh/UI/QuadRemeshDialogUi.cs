@@ -16,8 +16,6 @@ namespace QuadRemesh.UI
   {
     public readonly QuadRemesherViewModel Vm;
 
-    private bool m_default_button_mouse_down;
-
     public QuadRemeshDialogUi(
       Rhino.RhinoDoc doc,
       Rhino.PersistentSettings settings)
@@ -36,14 +34,12 @@ namespace QuadRemesh.UI
 
       Content = CreateMainTable();
 
-      // Closing fires on every close path, so a mouse-down on the default button is the only
-      // signal that tells OK apart from Cancel or the window close box. The flag is set and never
-      // cleared, so once it is set, a later close will not count as a cancel.
-      DefaultButton.MouseDown += (sender, args) => m_default_button_mouse_down=true;
+      // Closing fires on every close path, so the dialog Result is what tells OK apart from
+      // Cancel or the window close box.
       Closing += (sender, args) => {
-        // The view model is told the dialog was cancelled only when the default button was never
-        // pressed.
-        if (!m_default_button_mouse_down) {
+        // The view model is told the dialog was cancelled only when the dialog was not confirmed
+        // with the default button.
+        if (Result != Rhino.Commands.Result.Success) {
           Vm?.DialogCancelled();
         }
       };
