@@ -749,6 +749,17 @@ namespace QuadRemesh.UI
 
                     var waitResult = getCancel.Wait(task, Document);
 
+                    // Guide curves go back to their own space on every path, so later runs use
+                    // them in place.
+                    if (bbox.IsValid)
+                    {
+                        TranslateGuideCurves(Point3d.Subtract(bbox.Center, Point3d.Origin));
+                    }
+                    if (xForm.TryGetInverse(out var curveXFormInv))
+                    {
+                        TransformGuideCurves(curveXFormInv);
+                    }
+
                     if (HostUtils.RunningOnWindows)
                     {
                         StatusBar.HideProgressMeter();
@@ -785,19 +796,17 @@ namespace QuadRemesh.UI
                     }
 
                     // Undo the placement in reverse order: first the centring move, then the
-                    // inverse of the plane transform. The input mesh and the curves are moved too,
-                    // so refitting and later runs see them in place.
+                    // inverse of the plane transform. The input mesh is moved too, so refitting
+                    // sees it in place.
                     if (bbox.IsValid)
                     {
                         var movebackVector = Point3d.Subtract(bbox.Center, Point3d.Origin);
                         outputMesh.Translate(movebackVector);
                         mesh.Translate(movebackVector);
-                        TranslateGuideCurves(movebackVector);
                         if (xForm.TryGetInverse(out var xForminv))
                         {
                             mesh.Transform(xForminv);
                             outputMesh.Transform(xForminv);
-                            TransformGuideCurves(xForminv);
                         }
                     }
 
