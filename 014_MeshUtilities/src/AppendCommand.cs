@@ -484,7 +484,7 @@ namespace MeshUtilities
                   // Okay, we need to undo what we've done and
                   // go all crazy to create an ngon on this
                   // mesh.
-                  MyAppendMesh.Vertices.Count = thisAddedPointsCount;
+                  MyAppendMesh.Vertices.Count = addedPoints[thisAddedPointsCount]._vi;
 
                   Polyline poly = new Polyline();
 
