@@ -1666,6 +1666,8 @@ namespace MeshUtilities
         if(!BevellingSucceeded)
           throw new InvalidOperationException("BevelTopVertices can't be called if bevelling failed");
         HashSet<int> mesh2TopVert = new HashSet<int>();
+        if(_modifiedFaces == null)
+          return mesh2TopVert;
         // Face indices are listed four times, so a triangle's repeated last vertex is just added
         // again to the set.
         foreach(var mfi in _modifiedFaces)
@@ -1768,11 +1770,14 @@ namespace MeshUtilities
           double wa = WeldAngleDeg / 180.0 * Math.PI;
           int original = _bevelledMesh.Faces.Count;
 
-          MeshUnwelder u = new MeshUnwelder(_bevelledMesh, _modifiedFaces.Keys, wa);
-          u.Execute();
+          if(_modifiedFaces != null)
+          {
+            MeshUnwelder u = new MeshUnwelder(_bevelledMesh, _modifiedFaces.Keys, wa);
+            u.Execute();
+          }
 
           // (re-)weld using welder, only if bevelling is successful up to this point
-          if(original == _bevelledMesh.Faces.Count) // could not be unwelded, do not weld either
+          if(_modifiedFaces != null && original == _bevelledMesh.Faces.Count) // could not be unwelded, do not weld either
           {
             MeshWelder w = new MeshWelder(_bevelledMesh, _modifiedFaces.Keys, wa);
             w.Execute();
