@@ -569,11 +569,11 @@ namespace MeshUtilities
                   topVertexId = topVertexIds[0];
                 }
               }
-              // The -1 start value can never be below -1, so this branch cannot run.
-              if (meshVertexId < -1 && topVertexId >= 0)
+              // No associated mesh vertex was found, but an associated top vertex was.
+              if (meshVertexId < 0 && topVertexId >= 0)
               {
-                // generate point around topVertexId
-                meshVertexId = Utilities.AddNewMeshVertex(_meshIn, meshOut, faceId, Utilities.TopVertexPoint(_meshIn, topVertexId));
+                // a mesh vertex of topVertexId; like the other corners, the loop below maps it into meshOut
+                meshVertexId = _meshIn.TopologyVertices.MeshVertexIndices(topVertexId)[0];
               }
               if (meshVertexId >= 0)
               {
