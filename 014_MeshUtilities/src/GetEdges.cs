@@ -55,7 +55,8 @@ namespace MeshUtilities
       if (OnlyManifold || OnlyNaked)
       {
         IGeometry sphDoc = Geometry.FromObject(rhObject);
-        if (null != sphDoc && sphDoc.TopologyEdges.IsValidEdgeId(componentIndex.Index))
+        if (null != sphDoc && Geometry.EdgeComponentIndexTypeFilters.Contains(componentIndex.ComponentIndexType) &&
+          sphDoc.TopologyEdges.IsValidEdgeId(componentIndex.Index))
         {
           // With OnlyManifold, edges with more than two faces are rejected. With OnlyNaked, only
           // edges with exactly one face are kept.
