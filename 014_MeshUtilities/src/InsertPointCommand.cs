@@ -324,7 +324,7 @@ namespace MeshUtilities
           {
             ConvexPlanarPolygon polyA = new ConvexPlanarPolygon(mesh, normal, subPolyVis[0]);
             ConvexPlanarPolygon polyB = new ConvexPlanarPolygon(mesh, normal, subPolyVis[1]);
-            if (polyA._isValid && polyB._isValid && bestSubPolygonVertexAngle < Math.Min(polyA._vertexAngleMin, polyB._vertexAngleMin))
+            if (polyA._isValid && polyB._isValid && polyA._isConvex && polyB._isConvex && bestSubPolygonVertexAngle < Math.Min(polyA._vertexAngleMin, polyB._vertexAngleMin))
             {
               bestSubPolygonVertexAngle = Math.Min(polyA._vertexAngleMin, polyB._vertexAngleMin);
               bestSubVIs = subPolyVis;
@@ -966,6 +966,7 @@ namespace MeshUtilities
     internal class ConvexPlanarPolygon : PlanarPolygon
     {
       public bool _isValid;
+      public bool _isConvex = true;
       public string _error;
 
       public double[] _vertexAngles;
@@ -992,16 +993,14 @@ namespace MeshUtilities
             return;
           }
 
-          Line l = new Line(pt0, pt1);
+          // Vertices are stored as floats, so a straight corner, such as a wire point on an edge,
+          // lies off the line through its neighbours by their rounding; only a clearer bend is tested.
+          Line l = new Line(pt0, pt2);
           Point3d ptClosest = l.ClosestPoint(pt1, false);
-          if (ptClosest .DistanceTo(pt1) > 0.0000000002328306436538696289)
+          if (ptClosest.DistanceTo(pt1) > 1e-6 * (1.0 + _plane.Origin.DistanceTo(Point3d.Origin) + pt0.DistanceTo(pt2)))
           {
-            if (Utilities.Normal(pt0, pt1, ptClosest) * _plane.Normal < 0.0)
-            {
-              _error = "Convex planar polygon constructor: polygon not convex";
-              _isValid = false;
-              return;
-            }
+            if (Utilities.Normal(pt0, pt1, pt2) * Vector3d.ZAxis < 0.0)
+              _isConvex = false;
           }
         }
 
