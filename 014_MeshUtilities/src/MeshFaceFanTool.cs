@@ -81,6 +81,8 @@ namespace MeshUtilities
                 throw new Exception("WithoutLastFace called on single face MeshFaceFanTool");
             }
 
+            Process();
+
             // Cache this in case it get's modified when generating returned MeshFaceFanTool and it is flipped afterwards if needed.
             int lastFaceId = _edgeFaceMap[_outerEdgeIds.Last()];
 
