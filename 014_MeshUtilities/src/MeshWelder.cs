@@ -213,13 +213,15 @@ namespace MeshUtilities
 
       // Rebuild vertex normals for all welded vertices and their adjacent faces.
       var dirtyVIs = new List<int>();
-      // A vertex is dirty when it was merged into another one. Its face entries now reference the
-      // survivor, so the normals around it change.
+      // A vertex is dirty when it was merged into another one, and so is the survivor it was
+      // merged into. Face entries now reference the survivor, so the normals around it change.
       for (int i = 0; i < _mesh.Vertices.Count; ++i)
       {
         if (i != vMap[i])
         {
           dirtyVIs.Add(i);
+          if (!dirtyVIs.Contains(vMap[i]))
+            dirtyVIs.Add(vMap[i]);
         }
       }
 
