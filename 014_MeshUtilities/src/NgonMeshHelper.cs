@@ -53,10 +53,10 @@ namespace MeshUtilities
                             uint[] ngonTopVertices = _mesh.Ngons[ngonIndices[0]].BoundaryVertexIndexList();
                             // Each consecutive pair of ngon boundary mesh vertices is mapped to
                             // topology vertices, and the edge joining them is recorded.
-                            for (int j = 0; j < ngonTopVertices.Length - 1; j++)
+                            for (int j = 0; j < ngonTopVertices.Length; j++)
                             {
                                 int iTop1 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonTopVertices[j]);
-                                int iTop2 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonTopVertices[j + 1]);
+                                int iTop2 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonTopVertices[(j + 1) % ngonTopVertices.Length]);
                                 int iEdge = _mesh.TopologyEdges.GetEdgeIndex(iTop1, iTop2);
                                 _boundaryEdges.Add(iEdge);
                             }
