@@ -125,21 +125,22 @@ namespace MeshUtilities
                 {
                   groupTool.AddConnection(fi, otherFaceIndices[0]);
                 }
-                else if (groupA != null)
+                else if (groupB == null)
                 {
                   if (ngonEdgeTool.FaceCanBeAddedToNgon(otherFaceIndices[0], groupA))
                     groupTool.AddConnection(fi, otherFaceIndices[0]);
                 }
-                else if (groupB != null)
+                else if (groupA == null)
                 {
                   if (ngonEdgeTool.FaceCanBeAddedToNgon(fi, groupB))
                     groupTool.AddConnection(fi, otherFaceIndices[0]);
                 }
                 else
                 {
-                  // Both groups exist only if groupA and groupB are both non-null, and earlier
-                  // branches already catch groupA non-null.
-                  if (ngonEdgeTool.NgonsCanBeCombined(groupA, groupB))
+                  // Both groups exist only if groupA and groupB are both non-null; earlier
+                  // branches handle the cases where either one is null. Faces already in one group
+                  // are connected already.
+                  if (groupA != groupB && ngonEdgeTool.NgonsCanBeCombined(groupA, groupB))
                     groupTool.AddConnection(fi, otherFaceIndices[0]);
                 }
 
