@@ -127,13 +127,13 @@ namespace MeshUtilities
           }
         }
 
-        // Meshes that produced no thickened result are already counted as failures; invalid or
+        // Meshes missing from the result are already counted as failures; null, invalid or
         // unreplaceable meshes are added below.
         int failCount = references.Count - thickenedMeshes.Count;
         foreach (KeyValuePair<Guid, Mesh> pair in thickenedMeshes)
         {
           string rhinoObjectLogEntry;
-          if (!pair.Value.IsValidWithLog(out rhinoObjectLogEntry))
+          if (null == pair.Value || !pair.Value.IsValidWithLog(out rhinoObjectLogEntry))
           {
             failCount++;
           }
