@@ -900,6 +900,18 @@ namespace MeshUtilities
               for (int x = 0; x < xCells; x++)
                 for (int y = 0; y < yCells - 1; y++)
                   AddGridFace(xCells, yCells, x, y, innerVertices, true);
+              var middle = (xCells - 2) / 2;
+              var top = new int[xCells + 1];
+              for (int x = 0; x <= xCells; x++)
+                top[x] = GridVertex(new QuadGridVertex(xCells, yCells, x, yCells - 1), innerVertices, true);
+              for (int x = 0; x < xCells; x++)
+              {
+                var apex = x <= middle ? _vi[3] : _vi[2];
+                CheckFaceVertices(top[x], top[x + 1], apex);
+                _newMesh.Faces.AddFace(top[x], top[x + 1], apex);
+              }
+              CheckFaceVertices(top[middle + 1], _vi[2], _vi[3]);
+              _newMesh.Faces.AddFace(top[middle + 1], _vi[2], _vi[3]);
               return true;
             }
             Rotate();
