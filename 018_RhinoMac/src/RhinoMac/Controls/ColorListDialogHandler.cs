@@ -102,7 +102,7 @@ namespace RhinoMac.Controls
         Control.Mode = NSColorPanelMode.ColorList;
         // Finds the popup listing this name in the panel's view tree. Sending its action switches
         // the panel as if the user had picked the list.
-        var popup = GetChild(Control.ContentView, ColorList.Name);
+        var popup = GetChild(Control.ContentView, ColorList.Name ?? string.Empty);
         if (popup != null)
         {
           popup.SelectItem(ColorList.Name ?? string.Empty);
