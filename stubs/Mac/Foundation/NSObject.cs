@@ -37,6 +37,7 @@ namespace Foundation
     public NSObject(IntPtr handle) { Handle = handle; }
 
     public IntPtr Handle { get; }
+    public IntPtr SuperHandle => Handle;
     protected bool IsDirectBinding { get; set; } = true;
     public Class Class => new Class(ClassName);
     protected virtual string ClassName => GetType().Name;

@@ -102,6 +102,8 @@ namespace RhinoMac.Runtime
 					throw new InvalidOperationException (
 						"Incorrect dealloc of NSAsyncDispatcher when it has not yet been applied. " +
 						GetMethodInfo ());
+
+				void_objc_msgSendSuper (SuperHandle, Selector.GetHandle ("dealloc"));
 			}
 		}
 
