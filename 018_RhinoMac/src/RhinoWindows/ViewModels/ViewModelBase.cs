@@ -56,7 +56,7 @@ namespace RhinoWindows.ViewModels
 
     public Rhino.Commands.Result ShowDialog(string windowClassName)
     {
-      CreateWindowAndAttach(windowClassName);
+      Window = RhinoMac.Window.FromNib(windowClassName, this);
       Window.ShowDialog();
       Result rc = CommandResult;
       return rc;
