@@ -271,10 +271,9 @@ namespace IOComponents
         return;
       }
       
-      // "Never" still schedules a solution, but with int.MaxValue milliseconds, so it does not
-      // fire within a session.
+      // "Never" schedules no solution, so a file change does not update the component.
       if (DelayOnSourceChange == TimeSpan.MaxValue)
-        doc.ScheduleSolution(int.MaxValue, ScheduleCallback);
+        return;
       else
         doc.ScheduleSolution((int) DelayOnSourceChange.TotalMilliseconds, ScheduleCallback);
     }
