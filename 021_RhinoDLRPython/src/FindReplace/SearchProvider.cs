@@ -274,6 +274,7 @@ namespace FindReplace
         {
           // Going down, skip past the current match so the same text is not found again.
           m_found_start += m_found_length;
+          if (m_found_start > stackText.Length) { m_found_start = stackText.Length; }
         }
         else
         {
