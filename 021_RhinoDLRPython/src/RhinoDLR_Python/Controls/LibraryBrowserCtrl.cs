@@ -341,6 +341,8 @@ namespace RhinoDLR_Python.Controls
 
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+                return;
             Package module = e.Result as Package;
             if (module == null)
                 return;
