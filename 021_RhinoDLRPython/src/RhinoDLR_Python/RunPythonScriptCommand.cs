@@ -121,7 +121,7 @@ namespace RhinoDLR_Python
         // Text without a newline is treated as a script name. A dotted name walks down folders:
         // with "a.b.c", "a" and then "b" are taken as subfolders while they exist, then "c.py" is
         // looked for. The first search path with a match wins.
-        if (m_codeToExecute.IndexOf('\n') == -1)
+        if (m_codeToExecute.IndexOf('\n') == -1 && m_codeToExecute.IndexOfAny(Path.GetInvalidPathChars()) == -1)
         {
           string filename_to_test_for = m_codeToExecute;
           if (!filename_to_test_for.EndsWith(".py", StringComparison.InvariantCultureIgnoreCase))
