@@ -591,12 +591,18 @@ namespace RhinoDLR_Python
 
     void OnFileSave(object sender, EventArgs e)
     {
-      ScriptEditor.Model.Documents.SaveDocument(Documents.ActiveDocument.Id, false);
+      ScriptEditor.Model.ScriptDocument activeDoc = Documents.ActiveDocument;
+      if (activeDoc == null)
+        return;
+      ScriptEditor.Model.Documents.SaveDocument(activeDoc.Id, false);
     }
 
     void OnFileSaveAs(object sender, EventArgs e)
     {
-      ScriptEditor.Model.Documents.SaveDocument(Documents.ActiveDocument.Id, true);
+      ScriptEditor.Model.ScriptDocument activeDoc = Documents.ActiveDocument;
+      if (activeDoc == null)
+        return;
+      ScriptEditor.Model.Documents.SaveDocument(activeDoc.Id, true);
     }
 
     void OnFileSaveAll(object sender, EventArgs e)
