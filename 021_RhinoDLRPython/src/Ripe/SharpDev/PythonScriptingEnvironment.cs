@@ -93,6 +93,7 @@ class PythonFoldingStrategy : IFoldingStrategy
                                 // A closed inner block's last line becomes its parent's end line,
                                 // so the parent fold covers the nested block.
                                 stack.Peek().end_line = info.end_line;
+                                stack.Peek().end_column = info.end_column;
                             }
                         }
 
