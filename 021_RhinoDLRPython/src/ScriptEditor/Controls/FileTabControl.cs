@@ -569,7 +569,7 @@ namespace ScriptEditor.Controls
 
       if (m_tabs != null)
       {
-        Point pt = new Point(iXOnClient, this.Top + this.Height / 2);
+        Point pt = new Point(iXOnClient, this.ClientRectangle.Y + this.ClientSize.Height / 2);
 
         foreach (TabItem item in m_tabs)
         {
