@@ -553,7 +553,7 @@ namespace ScriptEditor.Controls
 
                     if (v.Rank == 1) // If it's a single dimension array.
                     {
-                        for (int x = 0; x < v.Length; x++)
+                        for (int x = v.GetLowerBound(0); x <= v.GetUpperBound(0); x++)
                         {
                             object i = v.GetValue(x);
                             // Each element becomes a child node named like "arr(3)" with the
@@ -726,10 +726,10 @@ namespace ScriptEditor.Controls
                     m_Bound = new int[m_Rank];
                     for (int x = 0; x < m_Rank; x++)
                     {
-                        // Indices start at 0 and run to GetUpperBound, so arrays with non-zero
-                        // lower bounds are not walked from their real start.
+                        // Indices start at GetLowerBound and run to GetUpperBound, so arrays with
+                        // non-zero lower bounds are walked from their real start.
                         m_Bound[x] = source.GetUpperBound(x);
-                        m_Index[x] = 0;
+                        m_Index[x] = source.GetLowerBound(x);
                     }
                 }
 
@@ -743,7 +743,7 @@ namespace ScriptEditor.Controls
                 private IncrementEvent Increment(int dimension)
                 {
                     // Odometer-style carry: the first dimension varies fastest, and when it passes
-                    // its upper bound it resets to 0 and the next dimension advances. For a [2,3]
+                    // its upper bound it resets to its lower bound and the next dimension advances. For a [2,3]
                     // array the order is (0, 0), (1, 0), (0, 1), (1, 1), (0, 2), (1, 2).
                     m_Index[dimension]++;
                     if (m_Index[dimension] > m_Bound[dimension])
@@ -755,7 +755,7 @@ namespace ScriptEditor.Controls
                         }
 
                         // Advance the next underlying dimension
-                        m_Index[dimension] = 0;
+                        m_Index[dimension] = m_Array.GetLowerBound(dimension);
                         return Increment(dimension + 1);
                     }
 
