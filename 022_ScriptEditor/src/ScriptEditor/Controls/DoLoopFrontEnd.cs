@@ -43,13 +43,13 @@ namespace ScriptEditor.Controls
       //  into the front-end.
       // -------------------------------------------------------
 
+      // -----------------------
+      // Copy class data to
+      // local storage
+      // -----------------------
+      DoLoopSnippet lSnippet = this.m_Snippet;
       try
       {
-        // -----------------------
-        // Copy class data to
-        // local storage
-        // -----------------------
-        DoLoopSnippet lSnippet = this.m_Snippet;
         // Setting the controls below fires ChangedEvent. With m_Snippet null,
         // TransposeFrontEndData throws and its catch swallows it. This keeps half-loaded control
         // values from overwriting snippet fields not yet copied.
@@ -62,8 +62,8 @@ namespace ScriptEditor.Controls
         chkCountIterations.Checked = lSnippet.m_IterationCounter;
         chkEnableFailSafe.Checked = lSnippet.m_EnableFailSafe;
         // The value must lie between the control's Minimum of 1 and its Maximum, or the setter
-        // throws.
-        numFailSafeThreshold.Value = Convert.ToDecimal(lSnippet.m_FailSafeThreshold);
+        // throws, so a smaller threshold is shown as the Minimum.
+        numFailSafeThreshold.Value = Math.Max(numFailSafeThreshold.Minimum, Convert.ToDecimal(lSnippet.m_FailSafeThreshold));
         txtIterationVariable.Text = lSnippet.m_VariableName;
 
         // -----------------------
@@ -74,6 +74,7 @@ namespace ScriptEditor.Controls
       }
       catch
       {
+        m_Snippet = lSnippet;
       }
     }
     public override void TransposeFrontEndData()
@@ -92,7 +93,7 @@ namespace ScriptEditor.Controls
         // -----------------------
         m_Snippet.m_IterationCounter = chkCountIterations.Checked;
         m_Snippet.m_EnableFailSafe = chkEnableFailSafe.Checked;
-        m_Snippet.m_FailSafeThreshold = Convert.ToInt32(numFailSafeThreshold.Value);
+        m_Snippet.m_FailSafeThreshold = Convert.ToInt32(Math.Min(numFailSafeThreshold.Value, int.MaxValue));
         m_Snippet.m_VariableName = txtIterationVariable.Text;
 
         // -----------------------
