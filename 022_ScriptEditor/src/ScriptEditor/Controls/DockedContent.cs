@@ -192,6 +192,11 @@ namespace ScriptEditor.Controls
 
     private void MouseDownEvent(object sender, MouseEventArgs e)
     {
+      if ((this.Dock == DockStyle.Right || this.Dock == DockStyle.Top || this.Dock == DockStyle.Bottom) && recFoldGrip.Contains(e.Location))
+      {
+        this.Closed = !this.m_folded;
+        return;
+      }
       // Only presses inside the right-hand padding strip are handled. Everything else is ignored.
       if (e.X < this.Width - this.Padding.Right)
       {
@@ -258,9 +263,12 @@ namespace ScriptEditor.Controls
 
     private void MouseUpEvent(object sender, MouseEventArgs e)
     {
-      m_dragging = false;
       // Dragging down to the minimum width counts as folded.
-      m_folded = (this.Width == this.Padding.Right);
+      if (m_dragging)
+      {
+        m_folded = (this.Width == this.Padding.Right);
+      }
+      m_dragging = false;
       this.Refresh();
     }
 
