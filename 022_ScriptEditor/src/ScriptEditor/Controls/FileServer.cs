@@ -164,9 +164,9 @@ namespace ScriptEditor.Controls
 
       Guid cmd = typeof(Commands.CmdRunActiveScript).GUID;
 
-      // A single-entry stack counts as clean only when that entry is not CmdRunActiveScript
+      // A single-entry stack counts as clean only when that entry is CmdRunActiveScript
       // itself.
-      return stack[0] != cmd;
+      return stack[0] == cmd;
     }
 
     // Run current rhinoscript...
@@ -841,8 +841,11 @@ namespace ScriptEditor.Controls
 
     void EditorDragLeaveEvent(object sender, EventArgs e)
     {
+      if (dragdrop_SelStart == int.MinValue) return;
       m_text_editor.Selection.SelectionStart = dragdrop_SelStart;
       m_text_editor.Selection.SelectionLength = dragdrop_SelLength;
+      dragdrop_SelStart = int.MinValue;
+      dragdrop_SelLength = int.MinValue;
     }
 
     // Handle DocumentModifiedStateChange event...
@@ -1234,6 +1237,7 @@ namespace ScriptEditor.Controls
     {
       if (disposing)
       {
+        ScriptEditor.Model.DocumentEvents.OnSetActiveDocument -= DocumentEvents_OnScriptSetActive;
         if (components != null) components.Dispose();
       }
 
