@@ -368,7 +368,7 @@ namespace ScriptEditor.Forms
                 case "Source":
                     SaveFileDialog srcDlg = new SaveFileDialog();
                     srcDlg.Title = "Script Syntax Editor";
-                    srcDlg.FileName = string.Format("{0}_Source.vb", m_Tree.Name);
+                    srcDlg.FileName = string.Format("{0}_Source.vb", m_Tree == null ? "untitled" : m_Tree.Name);
                     srcDlg.Filter = "VB.NET Source Files (*.vb)|*.vb";
                     if (srcDlg.ShowDialog() != DialogResult.OK)
                         return;
@@ -383,7 +383,7 @@ namespace ScriptEditor.Forms
                 case "Build Log":
                     SaveFileDialog logDlg = new SaveFileDialog();
                     logDlg.Title = "Script Syntax Editor";
-                    logDlg.FileName = string.Format("{0}_BuildLog.txt", m_Tree.Name);
+                    logDlg.FileName = string.Format("{0}_BuildLog.txt", m_Tree == null ? "untitled" : m_Tree.Name);
                     logDlg.Filter = "Text Files (*.txt)|*.txt";
                     if (logDlg.ShowDialog() != DialogResult.OK)
                         return;
