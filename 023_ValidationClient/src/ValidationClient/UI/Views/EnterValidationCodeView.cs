@@ -52,6 +52,11 @@ namespace ValidationClient.UI.Views
         new TableLayout(
           // Left / Right border
           new TableRow(
+            // Validation link
+            new TableCell(TableLayout.AutoSized(validateButton))
+              ),
+
+          new TableRow(
             // Label and account textbox
             new TableCell(TableLayout.AutoSized(validatingCodeTextbox))
               ),
