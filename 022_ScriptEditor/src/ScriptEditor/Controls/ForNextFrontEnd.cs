@@ -21,12 +21,12 @@ namespace ScriptEditor.Controls
     #region Base overrides
     public override void TransposeBackEndData()
     {
+      Syntax.Snippets.ForNextSnippet l_Snippet = m_Snippet;
       try
       {
-        Syntax.Snippets.ForNextSnippet l_Snippet = m_Snippet;
         // Each control assignment below raises ChangedEvent, so the snippet is detached until
         // every field is set. If a value is outside a field's Minimum or Maximum, the setter
-        // throws, the catch swallows it and m_Snippet stays null.
+        // throws and the catch gives the snippet back.
         m_Snippet = null;
 
         chkIntegerLoop.Checked = l_Snippet.m_IsInteger;
@@ -40,6 +40,7 @@ namespace ScriptEditor.Controls
       }
       catch (System.Exception)
       {
+        m_Snippet = l_Snippet;
       }
     }
     public override void TransposeFrontEndData()
