@@ -144,6 +144,20 @@ namespace ScriptEditor.Controls
 			DocumentEvents.OnDocumentNameChange += ScriptEvent;
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				DocumentEvents.OnCloseDocument -= ScriptEvent;
+				DocumentEvents.OnDocumentModifiedStateChange -= ScriptEvent;
+				DocumentEvents.OnNewDocument -= ScriptEvent;
+				DocumentEvents.OnOpenDocument -= ScriptEvent;
+				DocumentEvents.OnSetActiveDocument -= ScriptEvent;
+				DocumentEvents.OnDocumentNameChange -= ScriptEvent;
+			}
+			base.Dispose(disposing);
+		}
+
 		private void FileTabControl_HandleCreated(object sender, EventArgs e)
 		{
 			if (this.DesignMode == false)
