@@ -426,8 +426,8 @@ namespace Commands.UI.DocumentProperties
     OptionsDialogPage Page { get; }
 
     /// <summary>
-    /// Returns 1 for Yes, 2 for Yes to All and 3 for No; No to All, Cancel and closing the window
-    /// all return 0, which the import treats as cancel.
+    /// Returns 1 for Yes, 2 for Yes to All, 3 for No and 4 for No to All; Cancel and closing the
+    /// window return 0, which the import treats as cancel.
     /// </summary>
     int ImportLinetypeNameConflictDialog(LineTypeItem newLti, LineTypeItem oldLti)
     {
@@ -494,7 +494,7 @@ namespace Commands.UI.DocumentProperties
       Button btn_no_to_all = new Button { Text = Localization.LocalizeString("No to All", 1849) };
       btn_no_to_all.Click += (sender, args) =>
       {
-        btnselection = 0;
+        btnselection = 4;
         dlg.Close();
       };
       Button btn_cancel = new Button { Text = Localization.LocalizeString("Cancel", 1850) };
@@ -642,7 +642,8 @@ namespace Commands.UI.DocumentProperties
 
     /// <summary>
     /// Returns false for reference linetypes and linetypes with locked names. Existing items are
-    /// left alone and report success; only imported or new items are added to the document.
+    /// left alone and report success; only imported or new items are added to the document, or
+    /// replace the document linetype of their name.
     /// </summary>
     public bool AddDocLinetype(LineTypeItem lt)
     {
@@ -653,6 +654,17 @@ namespace Commands.UI.DocumentProperties
         return true;
 
       UpdateNewLinetypeSegmentsFromUiValues(lt);
+
+      // An imported replacement that keeps an existing name overwrites the document linetype of
+      // that name.
+      var doc_linetype = Document.Linetypes.FindName(lt.LineType.Name);
+      if (doc_linetype != null)
+      {
+        lt.LineTypeIndex = doc_linetype.Index;
+        lt.LineType = doc_linetype;
+        UpdateDocumentLinetypePattern(doc_linetype, lt);
+        return true;
+      }
 
       int cnt = Document.Linetypes.Add(lt.LineType);
       lt.LineTypeIndex = cnt;
@@ -1062,6 +1074,7 @@ namespace Commands.UI.DocumentProperties
         var add_list = new List<LineTypeItem>();
 
         bool add_all = false;
+        bool skip_all = false;
 
         //Get our list of imported linetypes
         foreach (var lt in linetype_import_ui.LineTypeCollection)
@@ -1081,7 +1094,12 @@ namespace Commands.UI.DocumentProperties
           if (!add_all && LineTypeCollection.Any(c => (string.Equals(c.LineType.Name, lt.Linetype.Name, StringComparison.InvariantCultureIgnoreCase))))
           {
 
-            conflict_answer = ImportLinetypeNameConflictDialog(to_add, doc_linetype);
+            conflict_answer = skip_all ? 3 : ImportLinetypeNameConflictDialog(to_add, doc_linetype);
+            if (conflict_answer == 4)
+            {
+              skip_all = true;
+              conflict_answer = 3;
+            }
 
             if (conflict_answer == 0)
             {
