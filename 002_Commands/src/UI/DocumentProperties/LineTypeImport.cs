@@ -90,7 +90,7 @@ namespace Commands.UI.DocumentProperties
       // Scales pattern lengths to pixels. Example: a 2-unit dash at 1 pixel per point becomes 12
       // pixels.
       double yOffset = 6 * graph.PixelsPerPoint;
-      int endAt = Convert.ToInt16(clipBounds.Width - borderWidth);
+      int endAt = Convert.ToInt16(clipBounds.X + clipBounds.Width - borderWidth);
       int minSegmentWidth = Convert.ToInt16(1 * pixel_size);
       var pattern = ltPrev.Linetype;
       int yPos = (int)(clipBounds.Y + clipBounds.Height / 2);

@@ -267,7 +267,7 @@ namespace Commands.UI.DocumentProperties
       // offset.
       var width = Convert.ToInt16(clipRect.X + clipRect.Width - offset);
       var scaleVal = 6f * g.PixelsPerPoint;
-      var baseLinePos = (int)clipRect.Height / 2;
+      var baseLinePos = (int)(clipRect.Y + clipRect.Height / 2);
       var iterations = 0;
 
       // Everything except digits, commas and dots is stripped, so minus signs and letters never
