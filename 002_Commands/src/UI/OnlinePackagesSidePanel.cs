@@ -99,9 +99,9 @@ namespace Commands.UI
                 }
 
                 // The restart flags are set only when the grandparent's DataContext is a
-                // PackageManagerViewModel. If the panel is hosted elsewhere, the install still
-                // runs but no restart is flagged.
-                if (!(Parent.Parent.DataContext is PackageManagerViewModel manager))
+                // PackageManagerViewModel. If the panel is hosted elsewhere, or was detached while
+                // the install ran, the install still runs but no restart is flagged.
+                if (!(Parent?.Parent?.DataContext is PackageManagerViewModel manager))
                     return;
 
                 // Both the plug-in-wide flag and the view model flag are set, so the restart
