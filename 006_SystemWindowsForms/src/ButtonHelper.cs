@@ -186,6 +186,7 @@ namespace System.Windows.Forms
 
 		public override void MouseDragged (NSEvent theEvent)
 		{
+			_isMouseDragging = true;
 			var args = theEvent.ToMouseEventArgs (this, MouseButtons.Left);
 			Host.FireMouseMove (Host, args);
 			if (!args.Handled)

@@ -202,6 +202,7 @@ namespace System.Windows.Forms
         
         public override void MouseDragged (NSEvent theEvent)
         {
+            _isMouseDragging = true;
             var e = theEvent.ToMouseEventArgs (this, MouseButtons.Left);
             Host.FireMouseMove (Host, e);
 

@@ -199,6 +199,7 @@ namespace System.Windows.Forms
 
 		public override void MouseDragged (AppKit.NSEvent theEvent)
 		{
+			_isMouseDragging = true;
 			var eventArgs = theEvent.ToMouseEventArgs (this, MouseButtons.Left);
 			Host.FireMouseMove (Host, eventArgs);
 

@@ -197,6 +197,7 @@ namespace System.Windows.Forms
 
 		public override void MouseDragged (NSEvent theEvent)
 		{
+			_isMouseDragging = true;
 			var me = theEvent.ToMouseEventArgs(this, MouseButtons.Left);
 			Host.FireMouseMove(Host, me);
 			if (!me.Handled)
