@@ -67,7 +67,9 @@ namespace TelteRa.Network
         }
         catch
         {
-          return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TelteRa", "proxy.txt");
+          string folderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TelteRa");
+          Directory.CreateDirectory(folderPath);
+          return Path.Combine(folderPath, "proxy.txt");
         }
       }
     }
