@@ -62,6 +62,8 @@ public class AnnotationTests
     Assert.Equal("see here", leader.LeaderGeometry.PlainText);
     Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5, 5, 0), new Point3d(10, 5, 0) }, leader.LeaderGeometry.Points3D, new PointComparer());
     Assert.Empty(Run("_-Leader 0,0,0 Enter !"));
+    var undone = (LeaderObject)Run("_-Leader 0,0,5 Undo 0,0,0 5,5,0 Enter text").Single();
+    Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(5, 5, 0) }, undone.LeaderGeometry.Points3D, new PointComparer());
     WithDialog(d => TextBoxOf(d.Content).Text = "edited", () => Run($"_SelNone _-RLeaderEdit <{leader.Id}>"));
     Assert.Equal("edited", ((Leader)Doc.Objects.FindId(leader.Id).Geometry).PlainText);
   }
@@ -124,6 +126,8 @@ public class AnnotationTests
     Assert.All(curves, c => Assert.True(((Curve)c.Geometry).IsClosed));
     Assert.Equal(10, curves.Max(c => c.Geometry.GetBoundingBox(true).Max.Y) - curves.Min(c => c.Geometry.GetBoundingBox(true).Min.Y), 0);
     Assert.All(curves, c => Assert.Equal(1, c.Attributes.GroupCount));
+    var again = Run("_-TextObject CreateGeometry=Curves GroupOutput=Yes \"LO\" 0,0,0");
+    Assert.All(again, c => Assert.True(c.Attributes.GetGroupList().Single() >= 0));
     var solids = Run("_-TextObject CreateGeometry=Solids GroupOutput=No \"O\" 0,0,0");
     Assert.All(solids, s => Assert.Equal(ObjectType.Extrusion, s.ObjectType));
   }

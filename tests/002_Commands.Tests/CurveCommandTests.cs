@@ -53,5 +53,10 @@ public class CurveCommandTests
     Assert.Equal(new Point3d(0, 0, 0), matched.PointAtStart);
     Assert.Equal("Index: 1", RhinoApp.CommandPrompt);
     Assert.Equal(new Point3d(20, 2, 0), ((Curve)Doc.Objects.Find(second).Geometry).PointAtEnd);
+    // A scripted run on other curves leaves nothing of the first run's result on them.
+    var third = Doc.Objects.AddLine(new Line(new Point3d(0, 10, 0), new Point3d(9, 10, 0)));
+    var fourth = Doc.Objects.AddLine(new Line(new Point3d(10, 12, 0), new Point3d(20, 12, 0)));
+    Run($"_-MatchCrv {third}@8,10,0 {fourth}@11,12,0");
+    Assert.Equal(new Point3d(0, 10, 0), ((Curve)Doc.Objects.Find(third).Geometry).PointAtStart);
   }
 }

@@ -80,6 +80,7 @@ public class PageTests
   [Fact]
   public void LinetypesPageAddsALinetypeWithTheTypedPatternOnApply()
   {
+    CommandsTests.Doc.Linetypes.Add(new Rhino.DocObjects.Linetype { Name = "Linked", IsReference = true });
     var page = DocumentPage("Linetypes");
     Find<Button>(page.PageControl, b => b.Text == "Add").PerformClick();
     Find<TextBox>(page.PageControl).Text = "2, 1";

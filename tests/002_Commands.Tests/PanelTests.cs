@@ -77,6 +77,10 @@ public class PanelTests
     Assert.Equal(new[] { a.Id, b.Id }, CommandsTests.Doc.Objects.GetSelectedObjects(false, false).Select(o => o.Id));
     buttons[2].PerformClick();
     Assert.Single(sets);
+    grid.UnselectAll();
+    buttons[1].PerformClick();
+    buttons[2].PerformClick();
+    Assert.Single(sets);
   }
 
   [Fact]

@@ -20,5 +20,13 @@ public class SilhouetteTests
     Assert.Equal(4, curves.Count(c => c.PointAtStart.X >= 20 && c.PointAtEnd.X >= 20));
     Assert.All(Doc.Objects.Where(o => curves.Contains(o.Geometry)), o => Assert.Equal(2, o.IsSelected(false)));
     Assert.Equal(8, curves.Sum(c => c.GetLength()) / 10, 6);
+    // A roof of two faces: its ridge is an internal crease.
+    var roof = new Mesh();
+    roof.Vertices.Add(0, 0, 0); roof.Vertices.Add(10, 0, 0); roof.Vertices.Add(10, 5, 3);
+    roof.Vertices.Add(0, 5, 3); roof.Vertices.Add(0, 10, 0); roof.Vertices.Add(10, 10, 0);
+    roof.Faces.AddFace(0, 1, 2, 3); roof.Faces.AddFace(3, 2, 5, 4);
+    var edges = Run($"_-Silhouette InternalEdges=Yes {Doc.Objects.AddMesh(roof)} Enter").Select(o => (Curve)o.Geometry).ToList();
+    Assert.Equal(7, edges.Count);
+    Assert.Single(edges, c => c.PointAtStart.Z == 3 && c.PointAtEnd.Z == 3);
   }
 }

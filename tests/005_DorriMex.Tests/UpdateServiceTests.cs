@@ -118,12 +118,15 @@ public class UpdateServiceTests
     var same = Product("02", "2.0");
     var newer = Product("03", "3.0");
     var back = Product("04", "3.0");
+    var rolledBack = Product("04", "2.0");
     Publish(same, "2.0", "same-2.0.pkg");
     Publish(newer, "2.0", "newer-2.0.pkg");
     Publish(back, "2.0", "back-2.0.pkg", rollback: true);
     foreach (var p in new[] { same, newer, back })
       Register(p);
     Assert.Equal(new Version(2, 0), WaitFor(back, s => s.IsUpdateAvailable).AvailableVersion);
+    Register(rolledBack);
+    Assert.False(WaitFor(rolledBack, s => s.DownloadingVersion != null).IsUpdateAvailable);
     foreach (var p in new[] { same, newer })
     {
       var status = WaitFor(p, s => s.DownloadingVersion != null);
@@ -240,9 +243,12 @@ public class UpdateServiceTests
   {
     using (var key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa"))
     {
-      key.SetValue("DisableInternetAccess", "Yes");
-      try { Assert.False(new global::DorriMex.DorriMex().StartService()); }
-      finally { key.DeleteValue("DisableInternetAccess"); }
+      foreach (object disable in new object[] { "Yes", 1 })
+      {
+        key.SetValue("DisableInternetAccess", disable);
+        try { Assert.False(new global::DorriMex.DorriMex().StartService()); }
+        finally { key.DeleteValue("DisableInternetAccess"); }
+      }
     }
   }
 }

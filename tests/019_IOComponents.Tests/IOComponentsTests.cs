@@ -99,6 +99,13 @@ public class IOComponentsTests
     RhinoApp.RunScript($"_-SolveComponent Output 1 Destination \"{file}\" Enter 8", false);
     WaitFor(() => input.Params.Output.Count == 1 && Output(input, 0).SequenceEqual(new[] { "8" }));
     Assert.Equal(new[] { "8" }, Output(input, 0));
+
+    // Set to Never: a change of the file does not solve the input, not even with the next solution.
+    ((DataInputComponent)input).DelayOnSourceChange = TimeSpan.MaxValue;
+    RhinoApp.RunScript($"_-SolveComponent Output 1 Destination \"{file}\" Enter 9", false);
+    Thread.Sleep(1000);
+    ComponentHostPlugIn.Document.NewSolution(false);
+    Assert.Equal(new[] { "8" }, Output(input, 0));
   }
 
   [Fact]

@@ -159,6 +159,14 @@ public class ScriptEditorTests
         "  arrCrvs = Rhino.GetObjects(\"Select an object\", 4, True, True, True)", "  If IsNull(arrCrvs) Then",
         "    '<Add exit code>", "  End If",
         "End Sub", ""), doc.m_source.Text);
+
+      // A loaded value outside a control's range still leaves the panel editing its snippet.
+      var loop = new DoLoopSnippet { m_FailSafeThreshold = 0 };
+      Find<TextBox>(loop.SnippetFrontend(), "txtIterationVariable").Text = "n";
+      Assert.StartsWith("n = 0\r\nDo", loop.VBSSource);
+      var count = new ForNextSnippet { m_EndValue = 2e10 };
+      Find<TextBox>(count.SnippetFrontend(), "txtIterationVariable").Text = "k";
+      Assert.StartsWith("For k = 0 To", count.VBSSource);
     });
   }
 
@@ -303,6 +311,12 @@ public class ScriptEditorTests
       var keys = list.tvwVariableList.ImageList.Images.Keys;
       Assert.Equal("GlobalVariable.png", keys[list.tvwVariableList.Nodes[0].ImageIndex]);
       Assert.Equal("LocalVariable.png", keys[list.tvwVariableList.Nodes[1].ImageIndex]);
+
+      var row = Array.CreateInstance(typeof(object), new[] { 2 }, new[] { 1 });
+      var grid = Array.CreateInstance(typeof(object), new[] { 2, 2 }, new[] { 1, 1 });
+      list.RegisterLocals(new List<string> { "r", "m" }, new List<object> { row, grid });
+      Assert.Equal(new[] { "r(1)", "r(2)" }, list.tvwVariableList.Nodes[2].Nodes.Cast<TreeNode>().Select(n => n.Text));
+      Assert.Equal(new[] { "m(1, 1)", "m(2, 1)", "m(1, 2)", "m(2, 2)" }, list.tvwVariableList.Nodes[3].Nodes.Cast<TreeNode>().Select(n => n.Text));
     });
   }
 }
