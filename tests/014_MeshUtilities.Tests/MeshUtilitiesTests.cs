@@ -154,6 +154,13 @@ public class MeshUtilitiesTests
       Assert.All(Enumerable.Range(0, m.Faces.Count), fi => Assert.Equal(z, Normal(m, fi).Z, 6));
       Doc.Objects.Delete(Doc.Objects.Single(), true);
     }
+
+    // An n-gon after an undone face and a new one keeps the faces before it.
+    Run($"_-Append PolygonType=Triangle 5,0,0 6,0,0 5,1,0 7,0,0 8,0,0 7,1,0 Undo 5,3,0 6,3,0 5,4,0 PolygonType=Ngon {ccw} Enter Enter");
+    var kept = OnlyMesh();
+    Assert.True(kept.IsValid);
+    Assert.Equal(2 + 3, kept.Faces.Count);
+    Assert.True(Has(kept, 5, 4, 0) && Has(kept, 3, 1, 0) && !Has(kept, 8, 0, 0));
   }
 
   [Fact]
@@ -300,6 +307,12 @@ public class MeshUtilitiesTests
       Assert.Equal(middle.Z > 0, Has(m, 0, middle.Y, middle.Z) && Has(m, 2, middle.Y, middle.Z));
       Doc.Objects.Delete(id, true);
     }
+
+    // A naked edge has no second face to bevel into: the grid is left as it was.
+    var grid = AddGrid(2, 2);
+    Run($"_-Bevel {Edge(grid, 0, 0, 1, 0)} Enter OffsetMode=Absolute 0.5");
+    Assert.Equal(9, MeshOf(grid).Vertices.Count);
+    Assert.Equal(4, MeshOf(grid).Faces.Count);
   }
 
   [Fact]
@@ -354,6 +367,22 @@ public class MeshUtilitiesTests
     Run($"_-DissolveEdge {Edge(finId, 0, 0, 1, 0)} Enter");
     Assert.Equal(3, MeshOf(finId).Faces.Count);
     Assert.Equal(8, MeshOf(finId).Vertices.Count);
+
+    // Unwelded quads round a vertex with five edges, dissolved along y = 0: the quad below the line
+    // that touches neither edge stays a quad, its corner at the origin moved to (0,2).
+    var fan = new Mesh();
+    var rim = new[] { (2, 0), (2, 2), (0, 2), (-2, 2), (-2, 0), (-2, -2), (-1, -2), (0, -3), (1, -2), (2, -2) };
+    for (var k = 0; k < 10; k += 2)
+    {
+      var b = fan.Vertices.Count;
+      foreach (var (x, y) in new[] { (0, 0), rim[k], rim[k + 1], rim[(k + 2) % 10] }) fan.Vertices.Add(x, y, 0);
+      fan.Faces.AddFace(b, b + 1, b + 2, b + 3);
+    }
+    var fanId = Doc.Objects.AddMesh(fan);
+    Run($"_-DissolveEdge {Edge(fanId, 0, 0, 2, 0)} {Edge(fanId, 0, 0, -2, 0)} Enter");
+    m = MeshOf(fanId);
+    Assert.Equal(3, m.Faces.Count);
+    Assert.Contains(m.Faces, f => f.IsQuad && new[] { (0, 2), (-1, -2), (0, -3), (1, -2) }.All(c => Corners(f).Any(v => m.Vertices[v].X == c.Item1 && m.Vertices[v].Y == c.Item2)));
   }
 
   [Fact]
@@ -395,6 +424,29 @@ public class MeshUtilitiesTests
     Assert.Equal(20, m.Vertices.Count);
     Assert.True(Enumerable.Range(0, 4).All(y => Has(m, 1.5, y, 0)));
     Assert.All(Enumerable.Range(0, m.TopologyEdges.Count), e => Assert.InRange(m.TopologyEdges.GetConnectedFaces(e).Length, 1, 2));
+
+    // The same wire across the grid turned by 30 degrees: every face it crosses is still split in two.
+    var (cos, sin) = (Math.Cos(Math.PI / 6), Math.Sin(Math.PI / 6));
+    var turned = AddGrid(3, 3);
+    var tm = MeshOf(turned).DuplicateMesh();
+    for (var i = 0; i < tm.Vertices.Count; i++) tm.Vertices[i] = new Point3f((float)(cos * tm.Vertices[i].X - sin * tm.Vertices[i].Y), (float)(sin * tm.Vertices[i].X + cos * tm.Vertices[i].Y), 0);
+    Doc.Objects.Replace(turned, tm);
+    Run($"_-InsertPoint {turned} 1.299,0.75,0 -0.201,3.348,0 Enter");
+    Assert.Equal(12, MeshOf(turned).Faces.Count);
+
+    // A dart-shaped face the wire does not reach is kept as it is.
+    var dart = AddGrid(3, 3);
+    var dm = MeshOf(dart).DuplicateMesh();
+    dm.Vertices[5] = new Point3f(1.8f, 1.8f, 0);
+    Doc.Objects.Replace(dart, dm);
+    Run($"_-InsertPoint {dart} 2.5,0,0 2.5,3,0 Enter");
+    Assert.Equal(12, MeshOf(dart).Faces.Count);
+
+    // A wire cutting a corner off an arrowhead leaves a piece with a reflex corner: no face of it is turned over.
+    var arrow = AddFace(new Point3d(0, 0, 0), new Point3d(4, 2, 0), new Point3d(0, 4, 0), new Point3d(2, 2, 0));
+    Run($"_-InsertPoint {arrow} 1,3.5,0 1,3,0 Enter");
+    m = MeshOf(arrow);
+    Assert.All(Enumerable.Range(0, m.Faces.Count), fi => Assert.True(Normal(m, fi).Z > 0));
   }
 
   [Fact]
