@@ -34,7 +34,7 @@ namespace Commands.Commands
         public GetCurvePoint(RhinoDoc Doc, DimensionStyle dimstyle, int degree, ref List<Point3d> pts)
         {
             var arrowtype = dimstyle.LeaderArrowType;
-            var arrowblockief = dimstyle.LeaderArrowBlockId;
+            var arrowblockid = dimstyle.LeaderArrowBlockId;
             doc = Doc;
             m_dimstyle = dimstyle;
 
@@ -55,7 +55,7 @@ namespace Commands.Commands
                 m_nc.Knots.CreateUniformKnots(1.0);
             }
 
-            m_arrowhead = new Arrowhead(arrowtype, arrowblockief);
+            m_arrowhead = new Arrowhead(arrowtype, arrowblockid);
         }
 
         private void UpdateCurve(Point3d point)

@@ -228,8 +228,8 @@ namespace Commands.Commands
                 {
                     // The number of handles equals the continuity enum value, counted from the
                     // matched end.
-                    int numSurfaces = (int)model.Continuous;
-                    for (int i = 0; i < numSurfaces; i++)
+                    int numHandles = (int)model.Continuous;
+                    for (int i = 0; i < numHandles; i++)
                     {
                         int j = i;
                         // When matching the curve's end, the index counts back from the last

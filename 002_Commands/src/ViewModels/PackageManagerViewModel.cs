@@ -232,7 +232,7 @@ namespace Commands.ViewModels
                     if (versions.Result != null)
                     {
                         // do any rtypes have a non-prerelease version
-                        var hasour = versions.Result.Any(c => !c.Prerelease);
+                        var hasReleaseVersion = versions.Result.Any(c => !c.Prerelease);
                         icon = GetTempIcon(item.Name, versions.Result.FirstOrDefault()?.Description);
 
                         var package = new PackageInformation
@@ -245,7 +245,7 @@ namespace Commands.ViewModels
                             Versions = versions.Result.Select(v => v.Number).ToList(),
                             YakVersion = new FilterCollection<Yak.Version>(versions.Result),
                             UpdatedAt = versions.Result.FirstOrDefault()?.CreatedAt.ToString("s", System.Globalization.CultureInfo.InvariantCulture),
-                            HasAReleaseVersion = hasour
+                            HasAReleaseVersion = hasReleaseVersion
                         };
 
                         // get versions and pre-release notes

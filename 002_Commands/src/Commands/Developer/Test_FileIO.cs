@@ -21,9 +21,8 @@ namespace Commands.Commands.Developer
     }
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      // This is the Z axis despite the name; crossing it with the line direction gives an in-plane
-      // perpendicular for the Y axis.
-      var x_axis = Vector3d.ZAxis;
+      // Crossing the Z axis with the line direction gives an in-plane perpendicular for the Y axis.
+      var z_axis = Vector3d.ZAxis;
 
       Point3d pnt1 = new Point3d(1, 1, 0);
       Point3d pnt2 = new Point3d(110, 120, 0);
@@ -40,7 +39,7 @@ namespace Commands.Commands.Developer
       // The X axis follows the line direction, so with Aligned set the dimension measures along
       // the line rather than horizontally. Z cross X gives the Y axis of a right-handed plane.
       Vector3d xAxis = pnt2 - pnt1;
-      Vector3d yAxis = Vector3d.CrossProduct(x_axis, xAxis);
+      Vector3d yAxis = Vector3d.CrossProduct(z_axis, xAxis);
       // Both axes are normalized after the cross product so the plane gets unit axes.
       xAxis.Unitize();
       yAxis.Unitize();

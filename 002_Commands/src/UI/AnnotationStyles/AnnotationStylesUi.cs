@@ -133,7 +133,7 @@ namespace Commands.UI.AnnotationStyles
       public HostPanel(bool disableIfNotSafeToModify) : base(disableIfNotSafeToModify) { }
     }
 
-    internal delegate int IsAnnotationStylePageDelegate(IntPtr rhinoPagePointer, Guid runannotationStyleIdtimeId);
+    internal delegate int IsAnnotationStylePageDelegate(IntPtr rhinoPagePointer, Guid annotationStyleId);
 
     /// <summary>
     /// Kept in a static field so the delegate stays alive as long as unmanaged code may call
@@ -142,7 +142,7 @@ namespace Commands.UI.AnnotationStyles
     internal static IsAnnotationStylePageDelegate g_is_annotation_style_page =
       new IsAnnotationStylePageDelegate(IsAnnotationStylePageHook);
 
-    static int IsAnnotationStylePageHook(IntPtr rhinoPagePointer, Guid annotationStyleIdtimeId)
+    static int IsAnnotationStylePageHook(IntPtr rhinoPagePointer, Guid annotationStyleId)
     {
       var rhino_page = RhinoPageInterop.StackedDialogPageFromUnmanagedPointer(rhinoPagePointer);
       // On macOS the styles are shown inside the parent page, so the hook selects the matching
@@ -153,14 +153,14 @@ namespace Commands.UI.AnnotationStyles
         if (null == page)
           return 0;
 
-        page.MacPropertiesForStyleId(annotationStyleIdtimeId);
+        page.MacPropertiesForStyleId(annotationStyleId);
         return 1;
       }
 
       // On Windows the page matches only when its view model id equals the requested id; an empty
       // id never matches.
       var id = (rhino_page as StyleOptionsDialogPage)?.DataContext is StyleViewModel model ? model.Id : Guid.Empty;
-      if (id == Guid.Empty || id != annotationStyleIdtimeId)
+      if (id == Guid.Empty || id != annotationStyleId)
         return 0;
 
       return 1;

@@ -89,7 +89,7 @@ namespace Commands.UI.DocumentProperties
       int borderWidth = Convert.ToInt16(4 * pixel_size);
       // Scales pattern lengths to pixels. Example: a 2-unit dash at 1 pixel per point becomes 12
       // pixels.
-      double yOffset = 6 * graph.PixelsPerPoint;
+      double pixelsPerUnit = 6 * graph.PixelsPerPoint;
       int endAt = Convert.ToInt16(clipBounds.X + clipBounds.Width - borderWidth);
       int minSegmentWidth = Convert.ToInt16(1 * pixel_size);
       var pattern = ltPrev.Linetype;
@@ -126,7 +126,7 @@ namespace Commands.UI.DocumentProperties
         for (int i = 0; tnStep < endAt && i < dashesCount; i++) // Drawing function
         {
           if (tnStep >= endAt) break;
-          double step1 = yOffset * dashes[i];
+          double step1 = pixelsPerUnit * dashes[i];
           // A zero-length segment still advances by one pixel, so the loop always makes progress.
           if (dashes[i] == 0) // If distance is 0 it means continue drawing
             step1 = 1;

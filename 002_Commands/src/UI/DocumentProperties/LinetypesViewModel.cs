@@ -450,7 +450,7 @@ namespace Commands.UI.DocumentProperties
       message_holder_layout.Items.Add(message_layout);
       message_holder_layout.Padding = new Padding(6, 4, 0, 6);
 
-      var linewehachiten_master_layout = new StackLayout
+      var linetype_master_layout = new StackLayout
       {
         Orientation = Orientation.Vertical,
         HorizontalContentAlignment = HorizontalAlignment.Center,
@@ -467,10 +467,10 @@ namespace Commands.UI.DocumentProperties
       DrawLineType newLineTypeDrawable = new DrawLineType(newLti) { Size = panel_sz };
       newpanel.Content = newLineTypeDrawable;
 
-      linewehachiten_master_layout.Items.Add(str_existing_linetype + " " + oldLti.Name);
-      linewehachiten_master_layout.Items.Add(new StackLayoutItem { Control = oldpanel });
-      linewehachiten_master_layout.Items.Add(str_new_linetype + " " + newLti.Name);
-      linewehachiten_master_layout.Items.Add(new StackLayoutItem { Control = newpanel });
+      linetype_master_layout.Items.Add(str_existing_linetype + " " + oldLti.Name);
+      linetype_master_layout.Items.Add(new StackLayoutItem { Control = oldpanel });
+      linetype_master_layout.Items.Add(str_new_linetype + " " + newLti.Name);
+      linetype_master_layout.Items.Add(new StackLayoutItem { Control = newpanel });
 
       int btnselection = 0;
       Button btn_yes = new Button { Text = Localization.LocalizeString("Yes", 1846) };
@@ -511,15 +511,15 @@ namespace Commands.UI.DocumentProperties
       msgbuttons_masterlayout.Items.Add(btn_no_to_all);
       msgbuttons_masterlayout.Items.Add(btn_cancel);
 
-      linewehachiten_master_layout.Items.Add(msgbuttons_masterlayout);
+      linetype_master_layout.Items.Add(msgbuttons_masterlayout);
 
-      StackLayout di_shi_master_layout = new StackLayout { Orientation = Orientation.Vertical };
-      di_shi_master_layout.Items.Add(message_holder_layout);
-      di_shi_master_layout.Items.Add(linewehachiten_master_layout);
-      di_shi_master_layout.Spacing = 4;
+      StackLayout dialog_master_layout = new StackLayout { Orientation = Orientation.Vertical };
+      dialog_master_layout.Items.Add(message_holder_layout);
+      dialog_master_layout.Items.Add(linetype_master_layout);
+      dialog_master_layout.Spacing = 4;
 
-      di_shi_master_layout.Padding = new Padding(4, 4);
-      dlg.Content = di_shi_master_layout;
+      dialog_master_layout.Padding = new Padding(4, 4);
+      dlg.Content = dialog_master_layout;
 
       dlg.ShowModal(ParentWindow);
 
