@@ -577,9 +577,8 @@ namespace Commands.Commands.Make2DCommand
             {
               var bboxTemp1 = helper.Make2DBoundingBox();
               deltaBottom = bboxTemp1.Diagonal;
-              var tempX = deltaBottom.Y;
               var deltaPageUnits = deltaBottom.Length / 5;  // shift based on 1/5 of the diagonal
-              deltaBottom.X = rightWidth + deltaPageUnits; deltaBottom.Y = tempX + deltaPageUnits; deltaBottom.Z = 0;
+              deltaBottom.X = rightWidth + deltaPageUnits; deltaBottom.Y += deltaPageUnits; deltaBottom.Z = 0;
             }
             helper.Draw2D(new Point2d(deltaBottom.X, 0), Plane.WorldXY, JustificationStyle.LeftJustified, 1, false);
             bboxRight.Draw2D(new Point2d(0, deltaBottom.Y), Plane.WorldXY, JustificationStyle.LeftJustified, 1, false);

@@ -29,9 +29,7 @@ namespace Commands.UI.DocumentProperties
             {
               // Commas are removed because the pattern text uses commas as separators; the result
               // is also trimmed. Null or empty input is stored unchanged.
-              string temp1 =value.Replace(",", "");
-              string temp2 = temp1.Trim();
-              m_name = temp2;
+              m_name = value.Replace(",", "").Trim();
             }
             else
               m_name = value; 
@@ -93,7 +91,7 @@ namespace Commands.UI.DocumentProperties
           int right = System.Convert.ToInt16(bounds.Width - left); //right offset
           // With 1.0 pixels per point this is 6 pixels per unit, so a 12.7 segment becomes about
           // 76 pixels wide.
-          double pixelsampple = 6 * graphics.PixelsPerPoint; //should scale with resolution
+          double pixelsPerUnit = 6 * graphics.PixelsPerPoint; //should scale with resolution
           int middle = (int)bounds.Height/2;
           int i;
           //Split Pattern
@@ -106,7 +104,7 @@ namespace Commands.UI.DocumentProperties
           if (length <= 1)
           {
             //DRAW LINE!
-            graphics.DrawLine(new Pen(color, (int)logicalPixelSize), new Eto.Drawing.PointF((float)start, (float)middle), new Eto.Drawing.PointF((float)right, (float)middle));          
+            graphics.DrawLine(new Pen(color, (int)logicalPixelSize), new Eto.Drawing.PointF(start, middle), new Eto.Drawing.PointF(right, middle));          
           }
           else
           {
@@ -122,7 +120,7 @@ namespace Commands.UI.DocumentProperties
                 if (success)
                 {
                   item = item * scale;
-                  double twidth = (double)pixelsampple * item;
+                  double twidth = pixelsPerUnit * item;
 
               //Eliminate division by zero
               if (Math.Abs(item) <= 0)
@@ -141,7 +139,7 @@ namespace Commands.UI.DocumentProperties
               if (j % 2 == 0)
               {
                 //DRAW LINE!
-                graphics.DrawLine(new Pen(color, (int)logicalPixelSize), new Eto.Drawing.PointF((float)start, (float)middle), new Eto.Drawing.PointF((float)(start + width), (float)middle));
+                graphics.DrawLine(new Pen(color, (int)logicalPixelSize), new Eto.Drawing.PointF(start, middle), new Eto.Drawing.PointF((float)(start + width), middle));
               }
               start = start + width;
             }
@@ -220,7 +218,7 @@ namespace Commands.UI.DocumentProperties
         // The pattern column fills the grid width left over after the name column, minus 20
         // pixels, e.g. a 500 pixel grid with a 100 pixel name column gives 380.
         m_gv.SizeChanged += (sender, e) =>
-            m_gv.Columns.Last().Width = (int) Convert.ToInt16(m_gv.Width - (int)m_gv.Columns[0].Width - 20);
+            m_gv.Columns.Last().Width = Convert.ToInt16(m_gv.Width - m_gv.Columns[0].Width - 20);
         
         // SelectedRow has no direct binding, so a delegate binding ties it to SelectedRowsChanged
         // to keep it in sync both ways.
