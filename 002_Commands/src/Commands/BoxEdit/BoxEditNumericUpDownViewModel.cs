@@ -15,7 +15,7 @@ namespace Commands.Commands.BoxEdit
     /// Sentinel marking "no absolute value"; it lies outside the float range, so Set handles it in
     /// its own branch.
     /// </summary>
-    const double UnsetValue = -1.23432101234321e+308;
+    const double UnsetValue = Rhino.RhinoMath.UnsetValue;
     public BoxEditNumericUpDownViewModel(BoxEditViewModel parent)
     {
       m_parent = parent;

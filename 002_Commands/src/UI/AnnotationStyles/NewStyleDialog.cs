@@ -62,7 +62,7 @@ namespace Commands.UI.AnnotationStyles
           if (Result != Rhino.Commands.Result.Success)
             return; // no error if user canceled the dialog
 
-          // don't allow an unnamed style - see RH-46156
+          // don't allow an unnamed style
           var name = StylesViewModel.Name?.Trim();
           if (string.IsNullOrWhiteSpace(name))
           {
@@ -72,7 +72,7 @@ namespace Commands.UI.AnnotationStyles
             return;
           }
 
-          // don't allow a style with the same name - see RH-46156
+          // don't allow a style with the same name
           if (!StylesViewModel.StylesViewModel.ContainsStyleNamed(name)) return;
           ErrorMessage(Localization.LocalizeString("Annotation style name is already in use.", 1089));
           args.Cancel = true;
