@@ -116,12 +116,12 @@ namespace RhinoSplash
     /// <param name="stream">The stream to serialize the object to.</param>
     public static void Serialize(System.Collections.IDictionary dictionary, Stream stream)
     {
-      SerializableDictionaryStringInt serode = new SerializableDictionaryStringInt();
+      SerializableDictionaryStringInt serializable = new SerializableDictionaryStringInt();
       if (dictionary != null)
         foreach (System.Collections.DictionaryEntry entry in dictionary)
-          serode[(string)entry.Key] = (int)entry.Value;
+          serializable[(string)entry.Key] = (int)entry.Value;
       XmlSerializer serializer = new XmlSerializer(typeof(SerializableDictionaryStringInt));
-      serializer.Serialize(stream, serode);
+      serializer.Serialize(stream, serializable);
     }
 
     /// <summary>

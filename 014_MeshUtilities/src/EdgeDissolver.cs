@@ -292,18 +292,18 @@ namespace MeshUtilities
       
 
       // These colour attributes are built but never used by the remaining code of this method.
-      ObjectAttributes attribution1 = new ObjectAttributes();
-      attribution1.ColorSource = ObjectColorSource.ColorFromObject;
-      attribution1.ObjectColor = System.Drawing.Color.FromArgb(0, 255, 0); // green
-      ObjectAttributes attribution2 = new ObjectAttributes();
-      attribution2.ColorSource = ObjectColorSource.ColorFromObject;
-      attribution2.ObjectColor = System.Drawing.Color.FromArgb(255, 0, 0); // red
-      ObjectAttributes attribution3 = new ObjectAttributes();
-      attribution3.ColorSource = ObjectColorSource.ColorFromObject;
-      attribution3.ObjectColor = System.Drawing.Color.Orange; // orange
-      ObjectAttributes attribution4 = new ObjectAttributes();
-      attribution4.ColorSource = ObjectColorSource.ColorFromObject;
-      attribution4.ObjectColor = System.Drawing.Color.Blue;
+      ObjectAttributes attributes1 = new ObjectAttributes();
+      attributes1.ColorSource = ObjectColorSource.ColorFromObject;
+      attributes1.ObjectColor = System.Drawing.Color.FromArgb(0, 255, 0); // green
+      ObjectAttributes attributes2 = new ObjectAttributes();
+      attributes2.ColorSource = ObjectColorSource.ColorFromObject;
+      attributes2.ObjectColor = System.Drawing.Color.FromArgb(255, 0, 0); // red
+      ObjectAttributes attributes3 = new ObjectAttributes();
+      attributes3.ColorSource = ObjectColorSource.ColorFromObject;
+      attributes3.ObjectColor = System.Drawing.Color.Orange; // orange
+      ObjectAttributes attributes4 = new ObjectAttributes();
+      attributes4.ColorSource = ObjectColorSource.ColorFromObject;
+      attributes4.ObjectColor = System.Drawing.Color.Blue;
 
       //set associations for dissolving edges
       foreach (EdgeTag dissolvingEdgeTag in edgeTags.Values.Where(t => t.IsDissolving))

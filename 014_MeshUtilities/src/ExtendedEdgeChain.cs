@@ -95,7 +95,6 @@ namespace MeshUtilities
         /// </summary>
         public bool SameOrientations(ExtendedEdgeChain other)
         {
-            var normalses = new List<Vector3d>[] { Normals, other.Normals };
             var points = new Point3d[] { StartPoint, EndPoint };
             var otherPoints = new Point3d[] { other.StartPoint, other.EndPoint };
             var vector = points[1] - points[0];
@@ -244,11 +243,11 @@ namespace MeshUtilities
         /// </summary>
         internal void Flip()
         {
-            var flippedEdgeEntries = _entries;
+            var originalEntries = _entries;
             _entries = new List<EdgeChainEntry>();
-            for (int i = flippedEdgeEntries.Count - 1; i >= 0; i--)
+            for (int i = originalEntries.Count - 1; i >= 0; i--)
             {
-                var edgeToAdd = flippedEdgeEntries[i].Duplicate();
+                var edgeToAdd = originalEntries[i].Duplicate();
                 edgeToAdd.Flip();
                 if (_entries.Count > 0)
                 {

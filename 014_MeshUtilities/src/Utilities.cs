@@ -128,7 +128,7 @@ namespace MeshUtilities
         // edge throws.
         if (mesh.Faces[faceIndex].IsQuad)
         {
-          var eis = mesh.TopologyEdges.GetEdgesForFace((int)faceIndex);
+          var eis = mesh.TopologyEdges.GetEdgesForFace(faceIndex);
           if (eis.Length == 4)
           {
             if (eis[0] == edgeIndex) return eis[2];
@@ -2925,11 +2925,11 @@ namespace MeshUtilities
 
       internal static bool RetopoSnap(IGeometry mesh, IEnumerable<int> tvis, List<GeometryBase> snapTargets, double retopoOffset, out string error)
       {
-        var layoweredVTVIS = new HashSet<int>();
+        var snappedTvis = new HashSet<int>();
         foreach (var tvi in tvis)
         {
           // Each topology vertex is moved once, even if it is listed more than once.
-          if (layoweredVTVIS.Contains(tvi)) continue;
+          if (snappedTvis.Contains(tvi)) continue;
           var point = TopVertexPoint(mesh, tvi);
           Point3d cpt;
           Vector3d nrm;
@@ -2940,9 +2940,9 @@ namespace MeshUtilities
             var pt = cpt + (retopoOffset * nrm);
             mesh.TopologyVertices.SetLocation(tvi, pt);
           }
-          layoweredVTVIS.Add(tvi);
+          snappedTvis.Add(tvi);
         }
-        RebuildNeighborhoodNormals(mesh, layoweredVTVIS);
+        RebuildNeighborhoodNormals(mesh, snappedTvis);
         error = null;
         return true;
       }

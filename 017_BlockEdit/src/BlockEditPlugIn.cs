@@ -153,10 +153,10 @@ namespace BlockEdit
       // Load bitmap from embedded resource
       try
       {
-        using (var sbmliblib = typeof(EditItem).Assembly.GetManifestResourceStream(resourceName))
+        using (var stream = typeof(EditItem).Assembly.GetManifestResourceStream(resourceName))
         {
-          if (sbmliblib == null) return null;
-          return new Bitmap(sbmliblib);
+          if (stream == null) return null;
+          return new Bitmap(stream);
         }
       }
       catch (Exception)
