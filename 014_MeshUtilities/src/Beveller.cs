@@ -55,7 +55,7 @@ namespace MeshUtilities
         // Maps t in [0,1] onto the line so that t = 0.5 lands on the foot of the corner point, not
         // on the line's midpoint. Example: with lcMidT = 0.3, t = 0.25 gives 0.15 and t = 0.75
         // gives 0.3 + 0.25 * 0.7 / 0.5 = 0.65.
-        double lct = (t <= 0.5) ? (double)2 * t * lcMidT : (double)lcMidT + (t - 0.5) * (1.0 - lcMidT) / 0.5;
+        double lct = (t <= 0.5) ? 2 * t * lcMidT : lcMidT + (t - 0.5) * (1.0 - lcMidT) / 0.5;
         var lcP = lc.PointAtNormalizedLength(lct);
         NurbsCurve nc = (new BezierCurve(new List<Point3d>() { _pt0, _ptMid, _pt1 })).ToNurbsCurve();
         double ncMidT;
@@ -64,7 +64,7 @@ namespace MeshUtilities
         ncMidT = nc.Domain.NormalizedParameterAt(ncMidT);
         // Same piecewise remap on the quadratic Bezier, so t = 0.5 on both curves sits nearest the
         // corner point and the blend below mixes matching points.
-        double nct = (t <= 0.5) ? (double)2 * t * ncMidT : (double)ncMidT + (t - 0.5) * (1.0 - ncMidT) / 0.5;
+        double nct = (t <= 0.5) ? 2 * t * ncMidT : ncMidT + (t - 0.5) * (1.0 - ncMidT) / 0.5;
         var ncP = nc.PointAtNormalizedLength(nct);
         // Smoothness blends the straight chord (0) with the quadratic Bezier (1). A value of 0.5
         // gives the midpoint of the two sampled points.

@@ -723,7 +723,7 @@ namespace MeshUtilities
           for (int j = 0; j < Math.Min(32, diags.Count); ++j)
           {
             if (diags[j].LeftFaceIndices.Contains(fi))
-              ngonSideData[fi] |= (uint)bitVal;
+              ngonSideData[fi] |= bitVal;
             bitVal *= 2;
           }
         }

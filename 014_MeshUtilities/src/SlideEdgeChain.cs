@@ -91,7 +91,6 @@ namespace MeshUtilities
         for (int cfi = 0; cfi < connectedFaceIndices.Length; cfi++)
         {
           int faceIndex = connectedFaceIndices[cfi];
-          IFace mf = Mesh.Faces[faceIndex];
           Point3d fc = Mesh.Faces.GetFaceCenter(faceIndex);
           Vector3d fn = Utilities.FaceNormal(Mesh, faceIndex, true);
 

@@ -146,7 +146,6 @@ namespace MeshUtilities
         edgeConnectedInd[entry.EdgeIndex] = true;
       }
 
-      EdgeChainEntry firstEntry = chain._entries.FirstOrDefault();
       // Repeats passes until one connects nothing, so edges reachable only through later-added
       // edges still get joined. Edges never connected stay in the source chain.
       while(chain._entries.Count > 0)

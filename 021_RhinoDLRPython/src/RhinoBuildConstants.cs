@@ -17,7 +17,7 @@ internal static class RhinoBuildConstants
   public static readonly Guid LICENSE_GUID_PREV_VERSION = LICENSE_GUID_V6_COMMERCIAL;
   #region build info
 
-  // RH-52752 Set these values from the build engine
+  // Set these values from the build engine
   public const string VERSION_STRING = "7.0.19009.12085";
   public const string MAJOR_MINOR_VERSION_STRING = "7.0";
   public const string MAJOR_VERSION_STRING = "7";

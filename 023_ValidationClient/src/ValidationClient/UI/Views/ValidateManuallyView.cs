@@ -18,7 +18,7 @@ namespace ValidationClient.UI.Views
       var controlHt = SystemFonts.Default().Size;
 
       // Make success monospace to minimize "oh the O's look like 0's"
-      var monospacedFont = new Font("Consolassta,monospace", controlHt, FontStyle.Bold);
+      var monospacedFont = new Font("Consolas,monospace", controlHt, FontStyle.Bold);
 
       var licenseCodeLabel = new Label
       {
