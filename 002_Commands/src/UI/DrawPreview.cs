@@ -199,8 +199,8 @@ namespace Commands.UI
       // factor is applied here again.
       if (!PortraitOrientation)
       {
-        convert_size.Height = (float)PaperSize.Width;
-        convert_size.Width = (float)PaperSize.Height;
+        convert_size.Height = PaperSize.Width;
+        convert_size.Width = PaperSize.Height;
         if (PaperUnits == Rhino.UnitSystem.Inches)
         {
           convert_size.Height = (float)(PaperSize.Width * 25.4);

@@ -46,9 +46,7 @@ namespace Commands.UI.DocumentProperties
       var props = settings?.AddChild("DocumentProperties");
       var ss = props?.AddChild("Options");
       // A stored value overrides the default in either direction.
-      var useEtoHatchPage = ss?.GetBool(entry, useEtoDefault) ?? useEtoDefault;
-
-      return useEtoHatchPage;
+      return ss?.GetBool(entry, useEtoDefault) ?? useEtoDefault;
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ namespace Commands.UI.DocumentProperties
         // The preview column takes whatever width the first two columns and a 10 pixel margin
         // leave. Example: 450 - (20 + 100) - 10 = 320.
         gv.Columns.Last().Width =
-          (int)Convert.ToInt16(gv.Width - (gv.Columns[0].Width + gv.Columns[1].Width) - 10);
+          Convert.ToInt16(gv.Width - (gv.Columns[0].Width + gv.Columns[1].Width) - 10);
       };
       var descLayout = new StackLayout { Orientation = Orientation.Vertical, Spacing = 10, HorizontalContentAlignment = HorizontalAlignment.Stretch, VerticalContentAlignment = VerticalAlignment.Stretch  };
       descLayout.Items.Add(new Label {Text = Localization.LocalizeString("Select hatch patterns to import", 1812)});

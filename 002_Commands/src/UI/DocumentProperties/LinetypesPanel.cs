@@ -281,7 +281,7 @@ namespace Commands.UI.DocumentProperties
       // instead.
       if (arrayLength <= 1)
       {
-        g.DrawLine(new Pen(foreColor, (int)scale), new PointF(pos, (float)baseLinePos), new PointF(width, (float)baseLinePos));
+        g.DrawLine(new Pen(foreColor, (int)scale), new PointF(pos, baseLinePos), new PointF(width, baseLinePos));
         return;
       }
 
