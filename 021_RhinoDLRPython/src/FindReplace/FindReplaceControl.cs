@@ -287,13 +287,12 @@ namespace FindReplace
 
     private void multiline_CheckedChanged(object sender, EventArgs e)
     {
-        bool flag = this.multiline.Checked;
         Form form = this.TopLevelControl as Form;
         // Nothing changes unless the control sits in a Form. The 40-pixel grow and shrink must
         // stay paired, or each toggle drifts the form height.
         if (form != null)
         {
-            if (flag)
+            if (this.multiline.Checked)
             {
                 form.Height += 40;
                 this.findText.Multiline = this.replaceText.Multiline = true;

@@ -428,25 +428,25 @@ namespace FindReplace
       return count;
     }
 
-    private int DetermineHighlightsAndCountText(string stackText, string hayText, StringComparison comp, SearchDirection dir, Color color, bool mark = true)
+    private int DetermineHighlightsAndCountText(string stackText, string pattern, StringComparison comp, SearchDirection dir, Color color, bool mark = true)
     {
-      var hayLength = hayText.Length;
+      var patternLength = pattern.Length;
       var count = 0;
 
       if (dir == SearchDirection.Down)
       {
         var end = 0;
 
-        while ((end = stackText.IndexOf(hayText, end, comp)) != -1)
+        while ((end = stackText.IndexOf(pattern, end, comp)) != -1)
         {
           if (mark)
           {
-            this.ActionMark(Target, end, hayLength, color);
+            this.ActionMark(Target, end, patternLength, color);
           }
           
           // Next search starts after this match, so matches never overlap: "aaa" with "aa" counts
           // 1.
-          end += hayLength;
+          end += patternLength;
           ++count;
         }
       }
@@ -455,11 +455,11 @@ namespace FindReplace
         // Searching backward, the start index is the last character checked.
         var end = stackText.Length; //< RTL: = start
 
-        while ((end = stackText.LastIndexOf(hayText, end, comp)) != -1)
+        while ((end = stackText.LastIndexOf(pattern, end, comp)) != -1)
         {
           if (mark)
           {
-            this.ActionMark(Target, end, hayLength, color);
+            this.ActionMark(Target, end, patternLength, color);
           }
 
           // Steps back one character, so overlapping matches are counted: "aaa" with "aa" counts

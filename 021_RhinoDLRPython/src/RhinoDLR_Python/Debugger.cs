@@ -66,7 +66,7 @@ namespace RhinoDLR_Python
 
       bool break_here = false;
 
-      String filename = (String)(frame.f_code.co_filename);
+      String filename = frame.f_code.co_filename;
       int lNumber = (int)(frame.f_lineno);
 
       if (m_result == StepResult.Continue || m_result == StepResult.NotDebugging)
@@ -81,8 +81,8 @@ namespace RhinoDLR_Python
           if(Guid.Empty==script_id && (filename==ScriptDocument.TempScriptPath))
           {
             // Special case for selected portion of inline script
-            ScriptDocument tempScriptId = Documents.DocumentFromId(m_scriptIdAtStart);
-            if (tempScriptId != null && tempScriptId.Id == m_scriptIdAtStart)
+            ScriptDocument startDocument = Documents.DocumentFromId(m_scriptIdAtStart);
+            if (startDocument != null && startDocument.Id == m_scriptIdAtStart)
             {
               script_id = m_scriptIdAtStart;
             }
@@ -92,13 +92,13 @@ namespace RhinoDLR_Python
           
           if (doc != null)
           {
-            int[] offsets = doc.GetBreakPointLines();
-            if (offsets != null)
+            int[] breakpointLines = doc.GetBreakPointLines();
+            if (breakpointLines != null)
             {
               
-              for (int i = 0; i < offsets.Length; i++)
+              for (int i = 0; i < breakpointLines.Length; i++)
               {                
-                if (offsets[i] == lNumber){
+                if (breakpointLines[i] == lNumber){
                   break_here = true;
                   break;
                 }

@@ -226,55 +226,55 @@ namespace RhinoDLR_Python
     /// </summary>
     void LoadIcons()
     {
-      int x = ScaleInt(24);
-      int i = ScaleInt(16);
-      this.m_btnNewFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.New.ico", x);
-      this.m_btnOpenFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Open.ico", x);
-      this.m_btnSaveFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Save.ico", x);
-      this.m_btnSaveFileAs.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAs.ico", x);
-      this.m_btnSaveAllFiles.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAll.ico", x);
-      this.m_btnRunScript.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Debug.ico", x);
-      this.m_btnToggleBreakPoint.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Breakpoint.ico", x);
-      this.m_btnStepInto.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepIn.ico", x);
-      this.m_btnStepOver.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOver.ico", x);
-      this.m_btnStepOut.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOut.ico", x);
-      this.m_btnStopDebug.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Stop.ico", x);
-      this.btnFind.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Find.ico", x);
-      this.m_btnHelp.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Help.ico", x);
-      this.btnFindNext.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindNext.ico", x);
-      this.btnFindPrevious.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindPrevious.ico", x);
-      this.runScriptToolStripMenuItem1.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StartWithoutDebug.ico", x);
-      this.m_ClearAllToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.ClearAllBreakpoints.ico", x);
-      this.newToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.New.ico", i);
-      this.openToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Open.ico", i);
-      this.saveToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Save.ico", i);
-      this.saveAsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAs.ico", i);
-      this.saveAllToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAll.ico", i);
-      this.printToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Print.ico", i);
-      this.m_menu_item_undo.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Undo.ico", i);
-      this.m_menu_item_redo.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Redo.ico", i);
-      this.CutToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Cut.ico", i);
-      this.toolStripMenuItem1.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Copy.ico", i);
-      this.PasteToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Paste.ico", i);
-      this.DeleteToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Delete.ico", i);
-      this.FindToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Find.ico", i);
-      this.FindNextToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindNext.ico", i);
-      this.FindPreviousToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindPrevious.ico", i);
-      this.m_mnuStartDebugging.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Debug.ico", i);
-      this.startWithoutDebuggingToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StartWithoutDebug.ico", i);
-      this.m_mnuStepInto.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepIn.ico", i);
-      this.m_mnuStepOver.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOver.ico", i);
-      this.m_mnuStepOut.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOut.ico", i);
-      this.toggleBreakpointToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Breakpoint.ico", i);
-      this.clearAllBreakpointsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.ClearAllBreakpoints.ico", i);
-      this.m_mnuStopDebug.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Stop.ico", i);
-      this.pathsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Options.ico", i);
-      this.m_mnuResetScriptEngine.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Reset.ico", i);
-      this.python_help_contents_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Help.ico", i);
-      this.python_help_basics_menu_item.Image   = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", i);
-      this.python_help_online_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", i);
-      this.python_help_samples_menu_item.Image  = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", i);
-      this.python_help_discourse_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Discourse.ico", i);
+      int toolbarIconSize = ScaleInt(24);
+      int menuIconSize = ScaleInt(16);
+      this.m_btnNewFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.New.ico", toolbarIconSize);
+      this.m_btnOpenFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Open.ico", toolbarIconSize);
+      this.m_btnSaveFile.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Save.ico", toolbarIconSize);
+      this.m_btnSaveFileAs.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAs.ico", toolbarIconSize);
+      this.m_btnSaveAllFiles.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAll.ico", toolbarIconSize);
+      this.m_btnRunScript.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Debug.ico", toolbarIconSize);
+      this.m_btnToggleBreakPoint.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Breakpoint.ico", toolbarIconSize);
+      this.m_btnStepInto.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepIn.ico", toolbarIconSize);
+      this.m_btnStepOver.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOver.ico", toolbarIconSize);
+      this.m_btnStepOut.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOut.ico", toolbarIconSize);
+      this.m_btnStopDebug.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Stop.ico", toolbarIconSize);
+      this.btnFind.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Find.ico", toolbarIconSize);
+      this.m_btnHelp.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Help.ico", toolbarIconSize);
+      this.btnFindNext.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindNext.ico", toolbarIconSize);
+      this.btnFindPrevious.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindPrevious.ico", toolbarIconSize);
+      this.runScriptToolStripMenuItem1.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StartWithoutDebug.ico", toolbarIconSize);
+      this.m_ClearAllToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.ClearAllBreakpoints.ico", toolbarIconSize);
+      this.newToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.New.ico", menuIconSize);
+      this.openToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Open.ico", menuIconSize);
+      this.saveToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Save.ico", menuIconSize);
+      this.saveAsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAs.ico", menuIconSize);
+      this.saveAllToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.SaveAll.ico", menuIconSize);
+      this.printToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Print.ico", menuIconSize);
+      this.m_menu_item_undo.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Undo.ico", menuIconSize);
+      this.m_menu_item_redo.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Redo.ico", menuIconSize);
+      this.CutToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Cut.ico", menuIconSize);
+      this.toolStripMenuItem1.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Copy.ico", menuIconSize);
+      this.PasteToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Paste.ico", menuIconSize);
+      this.DeleteToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Delete.ico", menuIconSize);
+      this.FindToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Find.ico", menuIconSize);
+      this.FindNextToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindNext.ico", menuIconSize);
+      this.FindPreviousToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.FindPrevious.ico", menuIconSize);
+      this.m_mnuStartDebugging.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Debug.ico", menuIconSize);
+      this.startWithoutDebuggingToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StartWithoutDebug.ico", menuIconSize);
+      this.m_mnuStepInto.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepIn.ico", menuIconSize);
+      this.m_mnuStepOver.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOver.ico", menuIconSize);
+      this.m_mnuStepOut.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.StepOut.ico", menuIconSize);
+      this.toggleBreakpointToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Breakpoint.ico", menuIconSize);
+      this.clearAllBreakpointsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.ClearAllBreakpoints.ico", menuIconSize);
+      this.m_mnuStopDebug.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Stop.ico", menuIconSize);
+      this.pathsToolStripMenuItem.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Options.ico", menuIconSize);
+      this.m_mnuResetScriptEngine.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Reset.ico", menuIconSize);
+      this.python_help_contents_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Help.ico", menuIconSize);
+      this.python_help_basics_menu_item.Image   = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", menuIconSize);
+      this.python_help_online_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", menuIconSize);
+      this.python_help_samples_menu_item.Image  = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Web.ico", menuIconSize);
+      this.python_help_discourse_menu_item.Image = Rhino.UI.DrawingUtilities.LoadBitmapWithScaleDown("RhinoDLR_Python.Resources.Discourse.ico", menuIconSize);
     }
 
     /// <summary>
@@ -348,7 +348,7 @@ namespace RhinoDLR_Python
           // made active.
           for (int i = (mru_list.Count < max_file_count ? mru_list.Count : max_file_count) - 1; i >= 0; i--)
           {
-            Guid id = ScriptEditor.Model.Documents.OpenDocument(mru_list[i].FullName, i ==0);
+            ScriptEditor.Model.Documents.OpenDocument(mru_list[i].FullName, i ==0);
           }
         }
         else
@@ -566,13 +566,13 @@ namespace RhinoDLR_Python
       {
         ScriptEditor.Model.Documents.NewDocument(FileNewForm.ShowFileNewDialog);
       }
-      catch (Exception exc2)
+      catch (Exception ex)
       {
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
-        sb.AppendLine("Exception Occured " + exc2.Message);
-        sb.AppendLine(exc2.StackTrace);
+        sb.AppendLine("Exception Occured " + ex.Message);
+        sb.AppendLine(ex.StackTrace);
         System.Windows.Forms.MessageBox.Show(sb.ToString(), "Exception Occured");
-        Rhino.Runtime.HostUtils.ExceptionReport(exc2);
+        Rhino.Runtime.HostUtils.ExceptionReport(ex);
       }
     }
 
@@ -627,12 +627,12 @@ namespace RhinoDLR_Python
     void ExecuteActiveScript(object sender, bool enableDebugging)
     {
       ScriptEditor.Model.ScriptDocument activeDoc = Documents.ActiveDocument;
-      string str = null;
+      string code = null;
       if (activeDoc != null)
       {
-        str = activeDoc.SourceCode;
+        code = activeDoc.SourceCode;
       }
-      if (string.IsNullOrEmpty(str))
+      if (string.IsNullOrEmpty(code))
       {
         Rhino.UI.Dialogs.ShowMessage("No script to run", "Run Python Script");
       }
@@ -645,7 +645,7 @@ namespace RhinoDLR_Python
         Documents.SaveAll(true);
 
         string code_def;
-        bool code_is_def = DynamicCommand.IsCodeDefinition(str, out code_def);
+        bool code_is_def = DynamicCommand.IsCodeDefinition(code, out code_def);
         // A script that defines a command gets "RunCommand(True)" appended to its temp copy, so
         // running it also invokes that command.
         bool should_be_reloaded = (code_is_def && !string.IsNullOrEmpty(code_def));
@@ -659,7 +659,7 @@ namespace RhinoDLR_Python
           try
           {
             StreamWriter stream_writer = File.CreateText(path);
-            stream_writer.Write(str);
+            stream_writer.Write(code);
             if (should_be_reloaded)
             {
               stream_writer.WriteLine();
@@ -683,23 +683,23 @@ namespace RhinoDLR_Python
         WindowState = FormWindowState.Minimized;
         // Debugging is turned on only if some open document has a breakpoint. Without one, even
         // Start Debugging runs with Debugging=Off.
-        bool flag = enableDebugging;
-        if (flag)
+        bool debugging = enableDebugging;
+        if (debugging)
         {
-          flag = false;
+          debugging = false;
           List<ScriptDocument> openDocuments = Documents.OpenDocuments;
           for (int i = 0; i < openDocuments.Count; i++)
           {
             int[] breakPointLines = openDocuments[i].GetBreakPointLines();
             if ((breakPointLines != null) && (breakPointLines.Length != 0))
             {
-              flag = true;
+              debugging = true;
               break;
             }
           }
         }
         string command = "-_EditPythonScript Debugging=On \n(\n" + path + "\n)\n";
-        if (!flag)
+        if (!debugging)
         {
           command = "-_EditPythonScript Debugging=Off \n(\n" + path + "\n)\n";
         }
@@ -778,35 +778,35 @@ namespace RhinoDLR_Python
     {
       EditorTabPage tabPage = this.m_script_tab_control.SelectedTab;
       if (tabPage != null)
-        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Cut((object)null, (EventArgs)null);
+        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Cut(null, null);
     }
 
     void OnEditCopy(object sender, EventArgs e)
     {
       EditorTabPage tabPage = this.m_script_tab_control.SelectedTab;
       if (tabPage != null)
-        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Copy((object)null, (EventArgs)null);
+        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Copy(null, null);
     }
 
     void OnEditPaste(object sender, EventArgs e)
     {
       EditorTabPage tabPage = this.m_script_tab_control.SelectedTab;
       if (tabPage != null)
-        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Paste((object)null, (EventArgs)null);
+        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Paste(null, null);
     }
 
     void OnEditDelete(object sender, EventArgs e)
     {
       EditorTabPage tabPage = this.m_script_tab_control.SelectedTab;
       if (tabPage != null)
-        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Delete((object)null, (EventArgs)null);
+        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.Delete(null, null);
     }
 
     void OnEditSelectAll(object sender, EventArgs e)
     {
       EditorTabPage tabPage = this.m_script_tab_control.SelectedTab;
       if (tabPage != null)
-        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.SelectAll((object)null, (EventArgs)null);
+        tabPage.ActiveTextAreaControl.TextArea.ClipboardHandler.SelectAll(null, null);
     }
 
     void OnEditSelectNone(object sender, EventArgs e)
@@ -1443,9 +1443,9 @@ namespace RhinoDLR_Python
       // The engine cannot be shut down while a script is paused inside DebugBreakpoint.
       if (m_bInBreakPoint)
       {
-        string m = Rhino.UI.LOC.STR("Engine can not be reset while debugging");
-        string c = Rhino.UI.LOC.STR("Reset Engine");
-        Rhino.UI.Dialogs.ShowMessage(m, c);
+        string message = Rhino.UI.LOC.STR("Engine can not be reset while debugging");
+        string caption = Rhino.UI.LOC.STR("Reset Engine");
+        Rhino.UI.Dialogs.ShowMessage(message, caption);
       }
       else
       {
@@ -1533,7 +1533,7 @@ namespace RhinoDLR_Python
       // Walks f_back from the paused frame outward, so the innermost call is listed first.
       for (TraceBackFrame f = frame; f != null; f = f.f_back)
       {
-        string s = (string)f.f_code.co_filename;
+        string s = f.f_code.co_filename;
         int line = (int)f.f_lineno;
         CallstackItem item = new CallstackItem(s, line);
         this.m_listCallStack.Items.Add(item);
@@ -1805,7 +1805,7 @@ namespace RhinoDLR_Python
           {
             list[i].IsFolded = !list[i].IsFolded;
           }
-          tabpage.Document.FoldingManager.UpdateFoldings((string)null, (object)null);
+          tabpage.Document.FoldingManager.UpdateFoldings(null, null);
         }
         tabpage.ActiveTextAreaControl.Refresh();
         tabpage.Focus();
@@ -1824,7 +1824,7 @@ namespace RhinoDLR_Python
           {
             list[i].IsFolded = true;
           }
-          tabpage.Document.FoldingManager.UpdateFoldings((string)null, (object)null);
+          tabpage.Document.FoldingManager.UpdateFoldings(null, null);
         }
         tabpage.ActiveTextAreaControl.Refresh();
         tabpage.Focus();

@@ -170,8 +170,8 @@ namespace RhinoDLR_Python.Controls
             };
 
             // Assemblies get the DotNet icon, nested helper packages get MethodSet, and other
-            // top-level packages get Python (0).
-            int index = 0;
+            // top-level packages get Python.
+            int index = (int)IconType.Python;
             if (module is DotNetModule)
                 index = (int)IconType.DotNet;
             else

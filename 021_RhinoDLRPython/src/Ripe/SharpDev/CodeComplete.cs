@@ -353,8 +353,7 @@ namespace Ripe.SharpDev
 
       List<string> symbols;
       List<int> symbol_image_indices;
-      var b = Intellisense.Evaluate(import_statements.ToString(), expression, out symbols, out symbol_image_indices);
-      if (!b)
+      if (!Intellisense.Evaluate(import_statements.ToString(), expression, out symbols, out symbol_image_indices))
         return null;
       // Results are used only when each symbol has a matching image index.
       if (symbols.Count > 0 && symbols.Count == symbol_image_indices.Count)

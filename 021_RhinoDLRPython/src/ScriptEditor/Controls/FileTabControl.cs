@@ -519,9 +519,9 @@ namespace ScriptEditor.Controls
     private Color MutateColour(Color col, double factor)
     {
       //multiply out the colour
-      int r = System.Convert.ToInt32((double)col.R * factor);
-      int g = System.Convert.ToInt32((double)col.G * factor);
-      int b = System.Convert.ToInt32((double)col.B * factor);
+      int r = System.Convert.ToInt32(col.R * factor);
+      int g = System.Convert.ToInt32(col.G * factor);
+      int b = System.Convert.ToInt32(col.B * factor);
 
       //clamp the values
       r = Rhino.RhinoMath.Clamp(r, 0, 255);
@@ -538,12 +538,12 @@ namespace ScriptEditor.Controls
       GraphicsPath gp = new GraphicsPath();
 
       // These cones on either side of tab make drawing the small curves at the ends much easier
-      gp.AddLine(rec.Left - rec.Height + CORNER_DIAMETER + 3, rec.Bottom, rec.Left + CORNER_DIAMETER, rec.Top);  //Left
-      gp.AddLine(rec.Left + CORNER_DIAMETER, rec.Top, rec.Right - 3, rec.Top);  //across the top right
+      gp.AddLine(rec.Left - rec.Height + CORNER_DIAMETER + CORNER_RADIUS, rec.Bottom, rec.Left + CORNER_DIAMETER, rec.Top);  //Left
+      gp.AddLine(rec.Left + CORNER_DIAMETER, rec.Top, rec.Right - CORNER_RADIUS, rec.Top);  //across the top right
       // This is a quarter arc from 270 to 360 degrees, which rounds the top-right corner inside a
       // CORNER_DIAMETER square.
       gp.AddArc(rec.Right - CORNER_DIAMETER, rec.Y, CORNER_DIAMETER, CORNER_DIAMETER, 270, 90);      //Top right curve
-      gp.AddLine(rec.Right, rec.Y + 3, rec.Right, rec.Bottom); //down to bottom right
+      gp.AddLine(rec.Right, rec.Y + CORNER_RADIUS, rec.Right, rec.Bottom); //down to bottom right
 
       return gp;
     }

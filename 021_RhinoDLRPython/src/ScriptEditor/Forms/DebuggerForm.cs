@@ -48,7 +48,7 @@ namespace ScriptEditor.Forms
 		// called (perhaps) from other threads
 		public static StepResult ShowDebugDialog(TraceBackFrame frame, string path, int line)
 		{
-			bool new_tb_set = false;
+			bool form_reused = false;
 
 			// A closed form is disposed, so a new one is built and placed at the bounds saved when
 			// the last one closed.
@@ -64,7 +64,7 @@ namespace ScriptEditor.Forms
 			}
 			else
 			{
-				new_tb_set = true;
+				form_reused = true;
 			}
 
 			m_dbg_form.LoadSource(path, line);
@@ -73,7 +73,7 @@ namespace ScriptEditor.Forms
 			m_frame = frame;
 
 			// A reused form only needs showing again; a new one is shown owned by the main window.
-			if (new_tb_set)
+			if (form_reused)
 				m_dbg_form.Visible = true;
 			else
 				m_dbg_form.Show(Win32Wrapper.MainWindow);
