@@ -555,11 +555,11 @@ namespace ScriptEditor.Controls
                     {
                         for (int x = v.GetLowerBound(0); x <= v.GetUpperBound(0); x++)
                         {
-                            object i = v.GetValue(x);
+                            object element = v.GetValue(x);
                             // Each element becomes a child node named like "arr(3)" with the
                             // parent's scope. Elements that are themselves arrays recurse through
                             // the same constructor.
-                            ValueNode n = new ValueNode($"{Name}({x})", i, Scope);
+                            ValueNode n = new ValueNode($"{Name}({x})", element, Scope);
                             Nodes.Add(n);
                         }
                     }
@@ -572,8 +572,8 @@ namespace ScriptEditor.Controls
                         // given an index beyond the bound.
                         do
                         {
-                            object i = acc.CurrentObject;
-                            ValueNode n = new ValueNode($"{Name}({acc.IndexList})", i, Scope);
+                            object element = acc.CurrentObject;
+                            ValueNode n = new ValueNode($"{Name}({acc.IndexList})", element, Scope);
                             Nodes.Add(n);
                         } while (acc.Increment() != MultiDimensionalArrayAccessor.IncrementEvent.Failure);
                     }

@@ -312,7 +312,7 @@ namespace ScriptEditor.Controls
             // The grip is centred along the edge. Example: with height 312 and grip height 40, the
             // top is 156 - 20 = 136.
             recFoldGrip = new Rectangle(this.ClientRectangle.Right - Properties.Resources.Dock_Grip.Width - 2,
-                                    System.Convert.ToInt32((this.Height / 2) - (Properties.Resources.Dock_Grip.Height / 2)),
+                                    (this.Height / 2) - (Properties.Resources.Dock_Grip.Height / 2),
                                     Properties.Resources.Dock_Grip.Width,
                                     Properties.Resources.Dock_Grip.Height);
             e.Graphics.DrawImage(Properties.Resources.Dock_Grip, recFoldGrip);
@@ -323,7 +323,7 @@ namespace ScriptEditor.Controls
         case DockStyle.Right:
           {
             recFoldGrip = new Rectangle(this.ClientRectangle.Left + 2,
-                                    System.Convert.ToInt32((this.Height / 2) - (Properties.Resources.Dock_Grip.Height / 2)),
+                                    (this.Height / 2) - (Properties.Resources.Dock_Grip.Height / 2),
                                     Properties.Resources.Dock_Grip.Width,
                                     Properties.Resources.Dock_Grip.Height);
             e.Graphics.DrawImage(Properties.Resources.Dock_Grip, recFoldGrip);
@@ -334,7 +334,7 @@ namespace ScriptEditor.Controls
           }
         case DockStyle.Bottom:
           {
-            recFoldGrip = new Rectangle(System.Convert.ToInt32((this.Width / 2) - (Properties.Resources.Dock_Grip2.Width / 2)),
+            recFoldGrip = new Rectangle((this.Width / 2) - (Properties.Resources.Dock_Grip2.Width / 2),
                                     this.ClientRectangle.Top + 2,
                                     Properties.Resources.Dock_Grip2.Width,
                                     Properties.Resources.Dock_Grip2.Height);
@@ -345,7 +345,7 @@ namespace ScriptEditor.Controls
           }
         case DockStyle.Top:
           {
-            recFoldGrip = new Rectangle(System.Convert.ToInt32((this.Width / 2) - (Properties.Resources.Dock_Grip2.Width / 2)),
+            recFoldGrip = new Rectangle((this.Width / 2) - (Properties.Resources.Dock_Grip2.Width / 2),
                                     this.ClientRectangle.Bottom - Properties.Resources.Dock_Grip2.Height - 2,
                                     Properties.Resources.Dock_Grip2.Width,
                                     Properties.Resources.Dock_Grip2.Height);

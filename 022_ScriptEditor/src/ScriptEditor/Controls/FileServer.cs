@@ -589,8 +589,7 @@ namespace ScriptEditor.Controls
         if (source_text.IndexOf(result) == -1) return result;
       }
 
-      Guid g = Guid.NewGuid();
-      return iPrefix + "_" + g;
+      return iPrefix + "_" + Guid.NewGuid();
     }
 
     public void DisplayFindDialog()

@@ -365,9 +365,9 @@ namespace ScriptEditor.Controls
 			if (tab == null || tab.m_tab_rectangle.IsEmpty == true)
 				return;
 
-			int pixels1 = MainWindow.ScaleInt(2);
-			int pixels2 = MainWindow.ScaleInt(3);
-			int pixels3 = MainWindow.ScaleInt(5);
+			int inflate = MainWindow.ScaleInt(2);
+			int textTop = MainWindow.ScaleInt(3);
+			int textLeft = MainWindow.ScaleInt(5);
 
 			Rectangle tabRect = tab.m_tab_rectangle;
 
@@ -376,7 +376,7 @@ namespace ScriptEditor.Controls
 			Brush textBrush = new SolidBrush(this.ForeColor);
 
 			Rectangle drawRect = tabRect;
-			drawRect.Inflate(pixels1, pixels1);
+			drawRect.Inflate(inflate, inflate);
 
 			//Brightness factor
 			double topFactor = 1.0;
@@ -394,7 +394,7 @@ namespace ScriptEditor.Controls
 				bottomFactor = 0.7;
 			}
 
-			// The gradient uses the rectangle inflated by pixels1, so the fill fully covers the
+			// The gradient uses the inflated rectangle, so the fill fully covers the
 			// slanted path edges.
 			Brush backgroundBrush = new LinearGradientBrush(drawRect, MutateColor(BackColor, topFactor), MutateColor(BackColor, bottomFactor), LinearGradientMode.Vertical);
 			GraphicsPath path = TabEdge(tabRect);
@@ -403,7 +403,7 @@ namespace ScriptEditor.Controls
 			g.FillPath(backgroundBrush, path);
 			g.DrawPath(tabBorderHigher, pathHighlight);
 			g.DrawPath(tabBorderInner, path);
-			g.DrawString(tab.m_Tag, this.Font, textBrush, tabRect.X + pixels3, tabRect.Y + pixels2);
+			g.DrawString(tab.m_Tag, this.Font, textBrush, tabRect.X + textLeft, tabRect.Y + textTop);
 
 			//Close
 			if (tab.m_close_rectangle.Contains(mouseClientPosition))
@@ -429,11 +429,6 @@ namespace ScriptEditor.Controls
 				return;
 
 			Rectangle stageRect = m_new_stage;
-			Rectangle drawStage = stageRect;
-
-			int pixels = 1;
-			if (this.DesignMode == false)
-				pixels = Dpi.ScaleInt(1);
 
 			// Centres the bitmap in the button: the offset is half the button size minus half the
 			// bitmap size, added to the button's Left and Top.
@@ -448,8 +443,6 @@ namespace ScriptEditor.Controls
 
 			Pen inner = new Pen(MutateColor(BackColor, 0.5));
 			Pen higer = new Pen(Color.FromArgb(180, Color.White));
-			SolidBrush textBrush = new SolidBrush(this.ForeColor);
-
 			double topFactor = 1.5;
 			double bottomFactor = 1.0;
 
@@ -459,7 +452,7 @@ namespace ScriptEditor.Controls
 				bottomFactor = 0.7;
 			}
 			
-			var background = new LinearGradientBrush(drawStage, MutateColor(BackColor, topFactor), MutateColor(BackColor, bottomFactor), LinearGradientMode.Vertical);
+			var background = new LinearGradientBrush(stageRect, MutateColor(BackColor, topFactor), MutateColor(BackColor, bottomFactor), LinearGradientMode.Vertical);
 			GraphicsPath path = TabEdge(stageRect);
 			GraphicsPath highlight = TabHighlight(stageRect);
 
@@ -469,7 +462,6 @@ namespace ScriptEditor.Controls
 			g.DrawImage(m_new_file_bitmap, centerX, centerY, m_new_file_bitmap.Width, m_new_file_bitmap.Height);
 
 			background.Dispose();
-			textBrush.Dispose();
 			inner.Dispose();
 		}
 		
@@ -571,10 +563,10 @@ namespace ScriptEditor.Controls
 			if (m_tabs == null || m_tabs.Count == 0)
 				ComputeFileTabRectangles(this.CreateGraphics());
 			Point pt = new Point(iXOnClient, ClientSize.Height / 2);
-			foreach (TabItem i in m_tabs)
+			foreach (TabItem tab in m_tabs)
 			{
-				if (i.m_tab_rectangle.Contains(pt))
-					return i;
+				if (tab.m_tab_rectangle.Contains(pt))
+					return tab;
 			}
 			return null;
 		}

@@ -201,12 +201,12 @@ namespace ScriptEditor.Controls
                 path.AddArc(m_RingWidth, m_RingWidth, Width - 2 * m_RingWidth - 1, Height - 2 * m_RingWidth - 1, Convert.ToSingle(0.02 * m_Progress * 360), -Convert.ToSingle(0.02 * m_Progress * 360));
                 path.AddArc(0, 0, Width - 1, Height - 1, 0, Convert.ToSingle(0.02 * m_Progress * 360));
             } else if (m_Progress > 50) {
-                // Above 50 the band shrinks by the same rule, e.g. 75 gives tmp 25 and a
+                // Above 50 the band shrinks by the same rule, e.g. 75 gives remaining 25 and a
                 // 180-degree band ending at angle 0. The ring therefore fills over 1..50 and
                 // empties over 51..99.
-                int tmp = 100 - m_Progress;
-                path.AddArc(m_RingWidth, m_RingWidth, Width - 2 * m_RingWidth - 1, Height - 2 * m_RingWidth - 1, 0, -Convert.ToSingle(0.02 * tmp * 360));
-                path.AddArc(0, 0, Width - 1, Height - 1, -Convert.ToSingle(0.02 * tmp * 360), Convert.ToSingle(0.02 * tmp * 360));
+                int remaining = 100 - m_Progress;
+                path.AddArc(m_RingWidth, m_RingWidth, Width - 2 * m_RingWidth - 1, Height - 2 * m_RingWidth - 1, 0, -Convert.ToSingle(0.02 * remaining * 360));
+                path.AddArc(0, 0, Width - 1, Height - 1, -Convert.ToSingle(0.02 * remaining * 360), Convert.ToSingle(0.02 * remaining * 360));
             } else {
                 skipCloseFigure = true;
             }
