@@ -46,9 +46,7 @@ namespace BlockEdit
 
     protected override LoadReturnCode OnLoad(ref string errorMessage)
     {
-      var returnCode = base.OnLoad(ref errorMessage);
-
-      return returnCode;
+      return base.OnLoad(ref errorMessage);
     }
 
     protected override bool ShouldCallWriteDocument(FileWriteOptions options)
@@ -118,12 +116,12 @@ namespace BlockEdit
         {
           // This records whether an editor already existed for the document before Editor.Get
           // makes one.
-          var tempEditor = Editor.TryGet(doc);
+          var existingEditor = Editor.TryGet(doc);
           var bee = Editor.Get(doc.RuntimeSerialNumber);
           rc = (null != bee) && bee.Collection.ReadDocument(doc, archive, options);
           // When the archive is read outside open mode, an editor created just for this read is
           // removed so no stray session is left behind.
-          if (!options.OpenMode && tempEditor == null)
+          if (!options.OpenMode && existingEditor == null)
           {
             Editor.RemoveEditor(doc.RuntimeSerialNumber);
           }

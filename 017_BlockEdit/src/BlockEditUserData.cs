@@ -105,27 +105,27 @@ namespace BlockEdit
 
       // Existing data is reused and overwritten, so an object never carries two BlockEdit records.
       var existing = Get(rhinoObject);
-      var temp = existing ?? new BlockEditUserData();
+      var data = existing ?? new BlockEditUserData();
 
-      temp.SelectedIRef = selectedIRef;
+      data.SelectedIRef = selectedIRef;
       // A selected instance reference is never marked locked, temporary or removed, whatever the
       // arguments say.
-      temp.LockedObject = !selectedIRef & lockedObject;
-      temp.TempObject = !selectedIRef & tempObject;
-      temp.ItemWasRemoved = !selectedIRef & itemWasRemoved;
+      data.LockedObject = !selectedIRef & lockedObject;
+      data.TempObject = !selectedIRef & tempObject;
+      data.ItemWasRemoved = !selectedIRef & itemWasRemoved;
       // The lock and hidden state are taken from the object at the time of attaching, so this must
       // run before the edit changes them.
-      temp.WasLocked = rhinoObject.IsLocked;
-      temp.WasHidden = rhinoObject.IsHidden;
-      temp.InstanceRefId = instanceRefId;
+      data.WasLocked = rhinoObject.IsLocked;
+      data.WasHidden = rhinoObject.IsHidden;
+      data.InstanceRefId = instanceRefId;
 
-      if (temp.Attach(rhinoObject))
+      if (data.Attach(rhinoObject))
         return true;
 
       // Only data created here is disposed on failure. Data that was already attached stays owned
       // by the object.
-      if (!ReferenceEquals(temp, existing))
-        temp.Dispose();
+      if (!ReferenceEquals(data, existing))
+        data.Dispose();
 
       return false;
     }

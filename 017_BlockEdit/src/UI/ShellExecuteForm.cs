@@ -72,7 +72,7 @@ namespace BlockEdit.UI
       InitializeComponent();
       RhinoDoc.BeginOpenDocument += OnBeginOpenDocument;
       Shown += OnFormShown;
-      Closed += (e, ag) =>
+      Closed += (sender, args) =>
       {
         RhinoDoc.BeginOpenDocument -= OnBeginOpenDocument;
         RhinoDoc.EndOpenDocument -= OnEndOpenDocument;
@@ -91,7 +91,7 @@ namespace BlockEdit.UI
       // Fallback close after 10 seconds if neither Open nor the BeginOpenDocument handler has
       // recorded a document.
       m_file_open_timer = new UITimer {Interval = 10.0};
-      m_file_open_timer.Elapsed += (aj, ag) =>
+      m_file_open_timer.Elapsed += (s, args) =>
       {
         KillTimer();
         if (m_edit_doc_id == 0)
@@ -118,7 +118,7 @@ namespace BlockEdit.UI
       KillTimer();
       // UITimer.Interval is in seconds, so CloseDialog(1) closes after one second.
       m_file_open_timer = new UITimer {Interval = delayInSeconds};
-      m_file_open_timer.Elapsed += (e, ag) =>
+      m_file_open_timer.Elapsed += (sender, args) =>
       {
         KillTimer();
         CloseDialog();

@@ -86,7 +86,7 @@ namespace IOComponents
           writer.SetPath(IoRelativePathKey, SourceFile,
             writer.ArchiveLocation);
         }
-        catch (Exception e)
+        catch (Exception)
         {
           RhinoApp.WriteLine(
             $"Data Input component with invalid source file: {SourceFile}");
@@ -424,8 +424,7 @@ namespace IOComponents
     public IGH_Param CreateParameter(
       GH_ParameterSide side, int index)
     {
-      var param = new Param_GenericObject { NickName = string.Empty };
-      return param;
+      return new Param_GenericObject { NickName = string.Empty };
     }
 
     public bool DestroyParameter(

@@ -77,7 +77,7 @@ namespace IOComponents
             writer.ArchiveLocation);
         }
       }
-      catch (Exception e)
+      catch (Exception)
       {
         RhinoApp.WriteLine(
           $"Data Output destination is not a valid file path: {Destination}");
@@ -182,10 +182,10 @@ namespace IOComponents
 
       for (var i = 0; i < Params.Input.Count; i++)
       {
-        var hint = Params.Input[i];
-        var data = hint.VolatileData;
+        var param = Params.Input[i];
+        var data = param.VolatileData;
 
-        if (string.IsNullOrEmpty(hint.NickName))
+        if (string.IsNullOrEmpty(param.NickName))
         {
           AddRuntimeMessage(GH_RuntimeMessageLevel.Warning,
             @"Parameters without a name will not be included.");
@@ -196,7 +196,7 @@ namespace IOComponents
         // gaps. For example, inputs 0 and 2 named and input 1 unnamed gives blocks 0 and 2 with
         // Count 3.
         var block = file.CreateChunk("Block", i);
-        block.SetString("Name", hint.NickName);
+        block.SetString("Name", param.NickName);
         block.SetBoolean("Empty", data.IsEmpty);
 
         // Empty inputs keep their Name/Empty block but get no Data chunk.
@@ -208,7 +208,7 @@ namespace IOComponents
         if (!tree.Write(block.CreateChunk("Data")))
         {
           AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
-            string.Format(@"There was a problem writing the {0} data.", hint.NickName));
+            string.Format(@"There was a problem writing the {0} data.", param.NickName));
         }
       }
 
@@ -245,8 +245,7 @@ namespace IOComponents
     {
       // The empty nickname is a marker that VariableParameterMaintenance replaces with a unique
       // letter.
-      var param = new Param_GenericObject {NickName = string.Empty};
-      return param;
+      return new Param_GenericObject {NickName = string.Empty};
     }
 
     public bool DestroyParameter(

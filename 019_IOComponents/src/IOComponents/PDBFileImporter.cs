@@ -103,10 +103,10 @@ namespace IOComponents
       DA.SetDataList(1, model_lines);
 
       // Display geometry
-      foreach (var pt in model.Atoms.Values)
+      foreach (var atom in model.Atoms.Values)
       {
         // Colours are picked by atomic number; any element not listed below is shown in HotPink.
-        var element = pt.ElementNumber;
+        var element = atom.ElementNumber;
 
         var col = Color.Black; //Default to Carbon color
         switch (element)
@@ -159,7 +159,7 @@ namespace IOComponents
           default: col = Color.HotPink; break;
 
         }
-        m_displayCloud.Add(pt.Coordinate, col);
+        m_displayCloud.Add(atom.Coordinate, col);
       }
     }
 
