@@ -396,7 +396,7 @@ namespace MeshUtilities
             {
               List<int> newMeshTopologyVertices = null;
 
-              int mysInitialAddedPointsCount = addedPoints.Count;
+              int initialAddedPointsCount = addedPoints.Count;
 
               // Three points always give a triangle, whatever the polygon type, since an n-gon
               // finished by right-click with three points lands here.
@@ -535,9 +535,9 @@ namespace MeshUtilities
                   Vector3d cross = Vector3d.CrossProduct(firstEdgeVector, lastEdgeVector);
                   MeshFace firstNewMeshFace = tempPatchMesh.Faces[0];
                   Vector3d firstNewMeshFaceComputed = 
-                    (Vector3d)(tempPatchMesh.Vertices[firstNewMeshFace.B] - 
+                    (tempPatchMesh.Vertices[firstNewMeshFace.B] - 
                     tempPatchMesh.Vertices[firstNewMeshFace.A]);
-                  lastEdgeVector = (Vector3d)(tempPatchMesh.Vertices[firstNewMeshFace.C] - 
+                  lastEdgeVector = (tempPatchMesh.Vertices[firstNewMeshFace.C] - 
                     tempPatchMesh.Vertices[firstNewMeshFace.A]);
                   Vector3d firstNewMeshFaceCrossNormalDir = 
                     Vector3d.CrossProduct(firstNewMeshFaceComputed, lastEdgeVector);
@@ -669,7 +669,7 @@ namespace MeshUtilities
 
                 // Tags every point added for this polygon with its face or ngon index; Undo later
                 // removes trailing points sharing that index.
-                for (int i = mysInitialAddedPointsCount; i < addedPoints.Count; i++)
+                for (int i = initialAddedPointsCount; i < addedPoints.Count; i++)
                 {
                   if (isNgon)
                   {
@@ -936,7 +936,7 @@ namespace MeshUtilities
             if (addedPoint._input._normal.IsValid)
             {
               Vector3d existingNormal = addedPoint._input._normal;
-              Vector3d proposedNormal = (Vector3d)Utilities.FaceNormal(MyAppendMesh, addedPoint._fi >= 0 ? addedPoint._fi : (int)MyAppendMesh.Ngons[addedPoint._ngi].FaceIndexList()[0], true);
+              Vector3d proposedNormal = Utilities.FaceNormal(MyAppendMesh, addedPoint._fi >= 0 ? addedPoint._fi : (int)MyAppendMesh.Ngons[addedPoint._ngi].FaceIndexList()[0], true);
               if ((existingNormal * proposedNormal) < 0.0)
               {
                 MyAppendMesh.Flip(true, true, true);

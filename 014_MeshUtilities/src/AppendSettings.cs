@@ -566,7 +566,6 @@ namespace MeshUtilities
           }
         } else {
           var pointOnObject = PointOnObject();
-          Point3d pt = Point();
           // When Rhino gives no object snap, the view ray is intersected with the retopo objects
           // instead, and the hit becomes the previewed point.
           if (pointOnObject == null) {

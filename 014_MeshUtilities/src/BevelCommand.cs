@@ -529,20 +529,20 @@ namespace MeshUtilities
                     // document, or that have no geometry, are skipped.
                     if(RetopoSettings.Instance.RetopoSnapEnabled && topVertices.TryGetValue(keyValuePair.Key, out vids))
                     {
-                        List<GeometryBase> tmp = new List<GeometryBase>();
+                        List<GeometryBase> snapObjects = new List<GeometryBase>();
                         foreach(var id in RetopoSettings.Instance.RetopoObjectIds)
                         {
                             var rh_obj = doc.Objects.FindId(id);
                             if (rh_obj == null) continue;
                             var geom = rh_obj.Geometry;
                             if (geom == null) continue;
-                            tmp.Add(geom);
+                            snapObjects.Add(geom);
                         }
                         var offset = RetopoSettings.Instance.RetopoOffset;
                         string message;
                         // A failed pull returns at once. Objects replaced earlier in this loop
                         // keep their bevel.
-                        if (!Utilities.RetopoSnap(keyValuePair.Value, vids, tmp, offset, out message))
+                        if (!Utilities.RetopoSnap(keyValuePair.Value, vids, snapObjects, offset, out message))
                         {
                             RhinoApp.WriteLine("Auto pull failed: {0}", message);
                             return Result.Failure;

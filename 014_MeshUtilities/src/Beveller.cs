@@ -935,13 +935,13 @@ namespace MeshUtilities
         // edge. The crease slides along the existing mesh edge.
         if(_bevelEdges.Count == 1)
         {
-          var e0 = ClosestBevelEdge(faceIndex, out int e1i);
-          var le0 = e0.IdealCrease(e1i, BevelVertex.VertexIndex);
+          var e0 = ClosestBevelEdge(faceIndex, out int adjacentFaceIndex);
+          var le0 = e0.IdealCrease(adjacentFaceIndex, BevelVertex.VertexIndex);
 
           int stripEdgeIndex;
-          if(!BevelVertex.FindStripEdge(e0.EdgeIndex, e1i, 5.0, 170, out stripEdgeIndex))
+          if(!BevelVertex.FindStripEdge(e0.EdgeIndex, adjacentFaceIndex, 5.0, 170, out stripEdgeIndex))
           {
-            stripEdgeIndex = Utilities.OtherConnectedEdgeIndex(SourceMesh, BevelVertex.VertexIndex, e1i, e0.EdgeIndex);
+            stripEdgeIndex = Utilities.OtherConnectedEdgeIndex(SourceMesh, BevelVertex.VertexIndex, adjacentFaceIndex, e0.EdgeIndex);
           }
           var le1 = Utilities.OrientedEdgeLine(SourceMesh, stripEdgeIndex, BevelVertex.VertexIndex);
 
@@ -1863,7 +1863,7 @@ namespace MeshUtilities
             int[] data = _addedFaceRoots[i]._data;
             if(data != null && data.Length == 3) // index correction
             {
-              int side = data[2];
+              int segment = data[2];
               int[] faceStrip;
               if(!bevelEdges.TryGetValue(comp.Index, out faceStrip))
               {
@@ -1873,7 +1873,7 @@ namespace MeshUtilities
                 Utilities.Fill(faceStrip, -1);
                 bevelEdges.Add(comp.Index, faceStrip);
               }
-              faceStrip[side] = fi;
+              faceStrip[segment] = fi;
             }
           }
         }

@@ -55,7 +55,7 @@ namespace MeshUtilities
         RhinoApp.WriteLine(strLog);
         bridger = null;
       }
-      bool force = ModelAidSettings.Osnap;
+      bool originalOsnap = ModelAidSettings.Osnap;
       // Osnap is forced on with Point snapping so the user can drop the bridge end onto another
       // edge; both settings are restored in the finally block.
       ModelAidSettings.Osnap = true;  // turn on osnap so use can easily move bridge edge to other edge
@@ -235,7 +235,7 @@ namespace MeshUtilities
       finally
       {
         // Restores the user's osnap state even when the command returns early or throws.
-        ModelAidSettings.Osnap = force;
+        ModelAidSettings.Osnap = originalOsnap;
         ModelAidSettings.OsnapModes = originalModes;
       }
       return Rhino.Commands.Result.Success;

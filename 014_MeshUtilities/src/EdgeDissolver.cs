@@ -56,7 +56,7 @@ namespace MeshUtilities
     private Point3d OffsetFaceCenter(int fid, double offset)
     {
       Point3d fc = _meshIn.Faces.GetFaceCenter(fid);
-      Vector3d n = (Vector3d) Utilities.FaceNormal(_meshIn, fid, true);
+      Vector3d n = Utilities.FaceNormal(_meshIn, fid, true);
       Point3d rc = fc + n * offset;
       return rc;
     }
@@ -259,8 +259,8 @@ namespace MeshUtilities
               {
                 // edgeTag is connecting to vertex with several dissolving edge, but it is not dissolving
                 // check if connected faces will fade
-                bool hasNonFaceEdges = false;
-                bool hasFaceEdges = false;
+                bool hasNonFadableFace = false;
+                bool hasFadableFace = false;
                 foreach (int fid in _meshIn.TopologyEdges.GetConnectedFaces(edgeTag.Id))
                 {
                   FaceTag ft;
@@ -268,19 +268,19 @@ namespace MeshUtilities
                   {
                     if (ft.IsFadable)
                     {
-                      hasFaceEdges = true;
+                      hasFadableFace = true;
                     }
                     else
                     {
-                      hasNonFaceEdges = true;
+                      hasNonFadableFace = true;
                     }
                   }
                   else
                   {
-                    hasNonFaceEdges = true;
+                    hasNonFadableFace = true;
                   }
                 }
-                if (hasFaceEdges && !hasNonFaceEdges)
+                if (hasFadableFace && !hasNonFadableFace)
                 {
                   edgeTag.SetFadable();
                 }
@@ -290,20 +290,6 @@ namespace MeshUtilities
         }
       }
       
-
-      // These colour attributes are built but never used by the remaining code of this method.
-      ObjectAttributes attributes1 = new ObjectAttributes();
-      attributes1.ColorSource = ObjectColorSource.ColorFromObject;
-      attributes1.ObjectColor = System.Drawing.Color.FromArgb(0, 255, 0); // green
-      ObjectAttributes attributes2 = new ObjectAttributes();
-      attributes2.ColorSource = ObjectColorSource.ColorFromObject;
-      attributes2.ObjectColor = System.Drawing.Color.FromArgb(255, 0, 0); // red
-      ObjectAttributes attributes3 = new ObjectAttributes();
-      attributes3.ColorSource = ObjectColorSource.ColorFromObject;
-      attributes3.ObjectColor = System.Drawing.Color.Orange; // orange
-      ObjectAttributes attributes4 = new ObjectAttributes();
-      attributes4.ColorSource = ObjectColorSource.ColorFromObject;
-      attributes4.ObjectColor = System.Drawing.Color.Blue;
 
       //set associations for dissolving edges
       foreach (EdgeTag dissolvingEdgeTag in edgeTags.Values.Where(t => t.IsDissolving))
@@ -823,7 +809,6 @@ namespace MeshUtilities
             Mesh pipeSideMesh = Mesh.CreateFromClosedPolyline(polygon);
             if (null != pipeSideMesh)
             {
-              List<int> newFaceIds = new List<int>();
               foreach (MeshFace meshFace in pipeSideMesh.Faces)
               {
                 MeshFace faceInMap = new MeshFace(vertexIds[meshFace.A], vertexIds[meshFace.B], vertexIds[meshFace.C], vertexIds[meshFace.D]);
@@ -834,7 +819,7 @@ namespace MeshUtilities
                   int fvidOut = AddMeshVertex(meshOut, fvidIn, vertexMapInToOut);
                   faceOutMap[fv] = fvidOut;
                 }
-                newFaceIds.Add(meshOut.Faces.AddFace(faceOutMap));
+                meshOut.Faces.AddFace(faceOutMap);
               }
             }
           }
@@ -859,34 +844,34 @@ namespace MeshUtilities
       for (int i = 0; i < surfaceFaceIdGroup.Count; i++)
       {
         List<int> faceIdGroup = surfaceFaceIdGroup[i];
-        Dictionary<int, int> edgeToFaceId = new Dictionary<int, int>();
-        Dictionary<int, int> edgeToOneOfTopVerticesId = new Dictionary<int, int>();
+        Dictionary<int, int> edgeFaceCounts = new Dictionary<int, int>();
+        Dictionary<int, int> edgeToOneOfFaceIds = new Dictionary<int, int>();
         foreach (int faceId in faceIdGroup)
         {
           foreach (int edgeId in _meshIn.TopologyEdges.GetEdgesForFace(faceId))
           {
-            if (!edgeToFaceId.ContainsKey(edgeId))
+            if (!edgeFaceCounts.ContainsKey(edgeId))
             {
-              edgeToFaceId.Add(edgeId, 0);
+              edgeFaceCounts.Add(edgeId, 0);
             }
             // An edge counted once lies on the outline of the group; an edge counted twice is
             // inside it.
-            edgeToFaceId[edgeId]++;
-            if (!edgeToOneOfTopVerticesId.ContainsKey(edgeId))
+            edgeFaceCounts[edgeId]++;
+            if (!edgeToOneOfFaceIds.ContainsKey(edgeId))
             {
-              edgeToOneOfTopVerticesId.Add(edgeId, faceId);
+              edgeToOneOfFaceIds.Add(edgeId, faceId);
             }
           }
         }
         Dictionary<int, int> topVertexIdToOneOfVertices = new Dictionary<int, int>();
         EdgeChainCollection ecc = new EdgeChainCollection(new MeshGeometry(_meshIn));
-        foreach (KeyValuePair<int, int> edgeCountPair in edgeToFaceId)
+        foreach (KeyValuePair<int, int> edgeCountPair in edgeFaceCounts)
         {
           if (edgeCountPair.Value == 1)
           {
             int edgeId = edgeCountPair.Key;
             ecc.AddEdge(edgeId);
-            int faceId = edgeToOneOfTopVerticesId[edgeId];
+            int faceId = edgeToOneOfFaceIds[edgeId];
             foreach (int tvid in _meshIn.TopologyEdges.GetTopologyVertices(edgeId))
             {
               if (!topVertexIdToOneOfVertices.ContainsKey(tvid))
@@ -921,7 +906,7 @@ namespace MeshUtilities
 
           if (null != pipeSideMesh)
           {
-            bool flipped = !Utilities.IsFaceOrientedAlongEdgeFromTopVertex(new MeshGeometry(_meshIn), edgeToOneOfTopVerticesId[ecc[0].Entries[0].EdgeIndex], ecc[0].Entries[0].StartVertexIndex, ecc[0].Entries[0].EdgeIndex);
+            bool flipped = !Utilities.IsFaceOrientedAlongEdgeFromTopVertex(new MeshGeometry(_meshIn), edgeToOneOfFaceIds[ecc[0].Entries[0].EdgeIndex], ecc[0].Entries[0].StartVertexIndex, ecc[0].Entries[0].EdgeIndex);
             List<int> newFaceIds = new List<int>();
             foreach (MeshFace meshFace in pipeSideMesh.Faces)
             {

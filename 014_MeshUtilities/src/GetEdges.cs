@@ -54,17 +54,17 @@ namespace MeshUtilities
       }
       if (OnlyManifold || OnlyNaked)
       {
-        IGeometry sphDoc = Geometry.FromObject(rhObject);
-        if (null != sphDoc && Geometry.EdgeComponentIndexTypeFilters.Contains(componentIndex.ComponentIndexType) &&
-          sphDoc.TopologyEdges.IsValidEdgeId(componentIndex.Index))
+        IGeometry objectGeometry = Geometry.FromObject(rhObject);
+        if (null != objectGeometry && Geometry.EdgeComponentIndexTypeFilters.Contains(componentIndex.ComponentIndexType) &&
+          objectGeometry.TopologyEdges.IsValidEdgeId(componentIndex.Index))
         {
           // With OnlyManifold, edges with more than two faces are rejected. With OnlyNaked, only
           // edges with exactly one face are kept.
-          if (OnlyManifold && sphDoc.TopologyEdges.GetConnectedFaces(componentIndex.Index).Length > 2)
+          if (OnlyManifold && objectGeometry.TopologyEdges.GetConnectedFaces(componentIndex.Index).Length > 2)
           {
             return false;
           }
-          if (OnlyNaked && sphDoc.TopologyEdges.GetConnectedFaces(componentIndex.Index).Length != 1)
+          if (OnlyNaked && objectGeometry.TopologyEdges.GetConnectedFaces(componentIndex.Index).Length != 1)
           {
             return false;
           }

@@ -142,7 +142,6 @@ namespace MeshUtilities
       foreach (ObjRef objRef in Objects())
       {
         if (null == objRef) { continue; }
-        Guid objectId = objRef.ObjectId;
         if (Guid.Empty == objRef.ObjectId) { continue; }
 
         if (Geometry.EdgeComponentIndexTypeFilters.Contains(objRef.GeometryComponentIndex.ComponentIndexType))

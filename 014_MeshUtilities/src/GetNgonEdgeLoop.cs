@@ -200,7 +200,6 @@ namespace MeshUtilities
       {
         _processedObjRefs.Add(objRef);
         if (null == objRef) { continue; }
-        Guid objectId = objRef.ObjectId;
         if (Guid.Empty == objRef.ObjectId) { continue; }
 
         if (Geometry.EdgeComponentIndexTypeFilters.Contains(objRef.GeometryComponentIndex.ComponentIndexType))
@@ -253,12 +252,12 @@ namespace MeshUtilities
     {
       get
       {
-        List<NgonEdgeLoop> edgeRings = new List<NgonEdgeLoop>();
+        List<NgonEdgeLoop> edgeLoops = new List<NgonEdgeLoop>();
         foreach (KeyValuePair<Guid, MeshNgonEdgeLoopSelection> pair in Selections)
         {
-          edgeRings.AddRange(pair.Value.EdgeLoops);
+          edgeLoops.AddRange(pair.Value.EdgeLoops);
         }
-        return edgeRings;
+        return edgeLoops;
       }
     }
 

@@ -328,29 +328,29 @@ namespace MeshUtilities
         }
       }
 
-      var command = InsertEdgeCommandSettings.Instance.FormationType;
+      var formationType = InsertEdgeCommandSettings.Instance.FormationType;
       using (var getEdgeFormation = new GetEdgeFormation(doc, ""))
       {
         getEdgeFormation.EnablePreSelect(false, true);
         getEdgeFormation.DeselectAllBeforePostSelect = true;
         getEdgeFormation.EnableUnselectObjectsOnExit(false);
 
-        OptionToggle ringLoopToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.LoopRange, "Ring", "Loop");
+        OptionToggle ringLoopToggle = new OptionToggle(formationType == EEdgeFormationType.LoopFull || formationType == EEdgeFormationType.LoopRange, "Ring", "Loop");
         getEdgeFormation.AddOptionToggle("Type", ref ringLoopToggle);
-        OptionToggle fullRangeToggle = new OptionToggle(command == EEdgeFormationType.LoopFull || command == EEdgeFormationType.RingFull, "Range", "Full");
+        OptionToggle fullRangeToggle = new OptionToggle(formationType == EEdgeFormationType.LoopFull || formationType == EEdgeFormationType.RingFull, "Range", "Full");
         getEdgeFormation.AddOptionToggle("Mode", ref fullRangeToggle);
 
         while (true)
         {
-          getEdgeFormation.Type = command;
+          getEdgeFormation.Type = formationType;
           doc.Views.Redraw();
-          if (command == EEdgeFormationType.LoopFull)
+          if (formationType == EEdgeFormationType.LoopFull)
             getEdgeFormation.SetCommandPrompt("Select edge from loop");
-          else if (command == EEdgeFormationType.LoopRange)
+          else if (formationType == EEdgeFormationType.LoopRange)
             getEdgeFormation.SetCommandPrompt("Select edges from both ends in loop range");
-          else if (command == EEdgeFormationType.RingFull)
+          else if (formationType == EEdgeFormationType.RingFull)
             getEdgeFormation.SetCommandPrompt("Select edge from ring");
-          else if (command == EEdgeFormationType.RingRange)
+          else if (formationType == EEdgeFormationType.RingRange)
             getEdgeFormation.SetCommandPrompt("Select edges from both ends in ring range");
           else
             return Result.Failure;
@@ -366,10 +366,10 @@ namespace MeshUtilities
           if (result == GetResult.Option)
           {
             if (ringLoopToggle.CurrentValue)
-              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.LoopFull : EEdgeFormationType.LoopRange);
+              formationType = (fullRangeToggle.CurrentValue ? EEdgeFormationType.LoopFull : EEdgeFormationType.LoopRange);
             else
-              command = (fullRangeToggle.CurrentValue ? EEdgeFormationType.RingFull : EEdgeFormationType.RingRange);
-            InsertEdgeCommandSettings.Instance.FormationType = command;
+              formationType = (fullRangeToggle.CurrentValue ? EEdgeFormationType.RingFull : EEdgeFormationType.RingRange);
+            InsertEdgeCommandSettings.Instance.FormationType = formationType;
             continue;
           }
 
@@ -425,7 +425,6 @@ namespace MeshUtilities
       {
         foreach( int selectedEdgeIndex in edgeFormation.EdgeIndices)
         {
-          var objref = new ObjRef(rhinoObject.Id);
           rhinoObject.SelectSubObject(new ComponentIndex(ComponentIndexType.MeshTopologyEdge, selectedEdgeIndex), true, true);
         }
       }
@@ -449,17 +448,17 @@ namespace MeshUtilities
           getMeshEdgePoint.Constrain(mesh, false);
         }
         getMeshEdgePoint.AcceptNumber(true, true);
-        int index = -1;
-        int index2 = -1;
-        int index3 = -1;
+        int autoPullIndex = -1;
+        int autoPullOffsetIndex = -1;
+        int autoPullObjectsIndex = -1;
         int bothSidesIndex = -1;
         int proportionalIndex = -1;
         GetResult res = GetResult.Option;
         while (res == GetResult.Option)
         {
-          index = -1;
-          index2 = -1;
-          index3 = -1;
+          autoPullIndex = -1;
+          autoPullOffsetIndex = -1;
+          autoPullObjectsIndex = -1;
           getMeshEdgePoint.ClearCommandOptions();
 
           bothSidesIndex = -1;
@@ -468,27 +467,27 @@ namespace MeshUtilities
 
           proportionalIndex = getMeshEdgePoint.AddOptionToggle("OffsetMode", ref proportionalToggle);
 
-          index = getMeshEdgePoint.AddOptionToggle("AutoPull", ref retopoSnapToggle);
+          autoPullIndex = getMeshEdgePoint.AddOptionToggle("AutoPull", ref retopoSnapToggle);
 
           if(retopoSnapToggle.CurrentValue)
           {
-            index2 = getMeshEdgePoint.AddOptionDouble("AutoPullOffset", ref retopoSnapOffset);
+            autoPullOffsetIndex = getMeshEdgePoint.AddOptionDouble("AutoPullOffset", ref retopoSnapOffset);
 
-            index3 = getMeshEdgePoint.AddOption("AutoPullObjects");
+            autoPullObjectsIndex = getMeshEdgePoint.AddOption("AutoPullObjects");
           }
 
           getMeshEdgePoint.BothSides = bothSidesToggle.CurrentValue;
           getMeshEdgePoint.ProportionalOffset = proportionalToggle.CurrentValue;
           res = getMeshEdgePoint.Get();
-          if (res == GetResult.Option && index == getMeshEdgePoint.Option().Index)
+          if (res == GetResult.Option && autoPullIndex == getMeshEdgePoint.Option().Index)
           {
             RetopoSettings.Instance.RetopoSnapEnabled = retopoSnapToggle.CurrentValue;
           }
-          else if (res == GetResult.Option && index2 == getMeshEdgePoint.Option().Index)
+          else if (res == GetResult.Option && autoPullOffsetIndex == getMeshEdgePoint.Option().Index)
           {
             RetopoSettings.Instance.RetopoOffset = retopoSnapOffset.CurrentValue;
           }
-          else if (res == GetResult.Option && index3 == getMeshEdgePoint.Option().Index)
+          else if (res == GetResult.Option && autoPullObjectsIndex == getMeshEdgePoint.Option().Index)
           {
             RetopoSettings.SelectRetopoObjects(doc, mode, false, true);
           }

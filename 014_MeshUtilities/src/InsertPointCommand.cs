@@ -101,7 +101,6 @@ namespace MeshUtilities
           GetResult rc = gp.Get();
           if (rc == GetResult.Point)
           {
-            Point3d pt = gp.ClosestPoint;
             if (!gp.ClosestPoint.IsValid)
               throw new Exception("Invalid point picked");
             if (gp.Points.Count == 0) // first point
@@ -737,9 +736,9 @@ namespace MeshUtilities
         int[] connectedFaces = meshOut.TopologyEdges.GetConnectedFaces(i);
         if (connectedFaces.Length == 2)
         {
-          int ngonIndexOfFace0 = faceMap[connectedFaces[0]];
-          int ngonIndexOfFace1 = faceMap[connectedFaces[1]];
-          if (ngonIndexOfFace0 == ngonIndexOfFace1)
+          int sourceFaceIndex0 = faceMap[connectedFaces[0]];
+          int sourceFaceIndex1 = faceMap[connectedFaces[1]];
+          if (sourceFaceIndex0 == sourceFaceIndex1)
           {
             // if faces are from the same ngon, add boundaryedge to list
             uint face0Sides = ngonSideData[connectedFaces[0]];
@@ -760,7 +759,7 @@ namespace MeshUtilities
             // For faces from different source faces, find the old edge between them. If both its
             // end vertices are consecutive wire points (indices differing by one), the path ran
             // along that edge, so it becomes a forced boundary.
-            int ei = Utilities.ConnectingEdge(meshIn, ngonIndexOfFace0, ngonIndexOfFace1);
+            int ei = Utilities.ConnectingEdge(meshIn, sourceFaceIndex0, sourceFaceIndex1);
             if (ei >= 0 && ei < meshIn.TopologyEdges.Count)
             {
               IndexPair topVertexIndexPair = meshIn.TopologyEdges.GetTopologyVertices(ei);
@@ -824,17 +823,17 @@ namespace MeshUtilities
           return Result.Failure;
 
         NgonTool ngonTool = new NgonTool(meshOut);
-        string error, error2;
+        string error, warning;
 
-        if (!ngonTool.DoNgons(meshIn, faceMap, forcedNgonBoundaryEdges, out error, out error2))
+        if (!ngonTool.DoNgons(meshIn, faceMap, forcedNgonBoundaryEdges, out error, out warning))
         {
           RhinoApp.WriteLine(error);
           return Result.Failure;
         }
         else
         {
-          if (error2 != null)
-            RhinoApp.WriteLine(error2);
+          if (warning != null)
+            RhinoApp.WriteLine(warning);
         }
 
         string outstr;
@@ -986,7 +985,7 @@ namespace MeshUtilities
 
           // Consecutive projected points closer than 2^-32 mark the polygon invalid, and the
           // object is not thrown.
-          if (pt0.DistanceTo(pt1) < 0.0000000002328306436538696289)
+          if (pt0.DistanceTo(pt1) < RhinoMath.ZeroTolerance)
           {
             _error = "Convex planar polygon constructor: polygon degenerate";
             _isValid = false;

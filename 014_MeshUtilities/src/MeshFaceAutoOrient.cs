@@ -99,7 +99,7 @@ namespace MeshUtilities
             while (true)
             {
                 // Stays true only when this pass orients no face, which is the stop condition.
-                bool anySuccess = true;
+                bool noneOriented = true;
                 List<int> notDone = new List<int>();
 
                 foreach (int fi in _facesToOrient)
@@ -114,12 +114,12 @@ namespace MeshUtilities
                         }
                         else
                         {
-                            anySuccess = false;
+                            noneOriented = false;
                         }
                     }
                 }
 
-                if (anySuccess)
+                if (noneOriented)
                 {
                     break;
                 }

@@ -52,9 +52,9 @@ namespace MeshUtilities
         {
           // All four corners are read. For a triangle the fourth index repeats the third, so
           // marking it again does no harm.
-          for (int foo = 0; foo < 4; ++foo)
+          for (int i = 0; i < 4; ++i)
           {
-            _vertexProtected[_mesh.Faces[fi][foo]] = true;
+            _vertexProtected[_mesh.Faces[fi][i]] = true;
           }
         }
       }
@@ -181,9 +181,9 @@ namespace MeshUtilities
 
       // We have to also apply the weldings to ngons too...
 
-      for (int fi = 0; fi < _mesh.Ngons.Count; ++fi)
+      for (int ngonIndex = 0; ngonIndex < _mesh.Ngons.Count; ++ngonIndex)
       {
-        var ngon = _mesh.Ngons[fi];
+        var ngon = _mesh.Ngons[ngonIndex];
 
         bool ngonChanged = false;
         var newVertexIndexList = new List<int>();
@@ -207,7 +207,7 @@ namespace MeshUtilities
             faceIndices.Add((int)oldFaceIndex);
           }
           ngon.Set(newVertexIndexList, faceIndices);
-          _mesh.Ngons.SetNgon(fi, ngon);
+          _mesh.Ngons.SetNgon(ngonIndex, ngon);
         }
       }
 
@@ -258,12 +258,12 @@ namespace MeshUtilities
         Utilities.Fill(_faceNgonMap, -1);
         for (int ngonIndex = 0; ngonIndex < _mesh.Ngons.Count; ++ngonIndex)
         {
-          foreach (var faceIndexBoc in _mesh.Ngons[ngonIndex].FaceIndexList())
+          foreach (var faceIndex in _mesh.Ngons[ngonIndex].FaceIndexList())
           {
-            if (_faceNgonMap[(int)faceIndexBoc] == -1)
-              _faceNgonMap[(int)faceIndexBoc] = ngonIndex;
+            if (_faceNgonMap[(int)faceIndex] == -1)
+              _faceNgonMap[(int)faceIndex] = ngonIndex;
             else
-              _faceNgonMap[(int)faceIndexBoc] = -2; // denoting a multiply connected face
+              _faceNgonMap[(int)faceIndex] = -2; // denoting a multiply connected face
           }
         }
       }

@@ -138,7 +138,7 @@ namespace MeshUtilities
     {
       if (viewport.IsParallelProjection)
       {
-        Vector3d faceNormal = (Vector3d)Utilities.FaceNormal(mesh, fi, true);
+        Vector3d faceNormal = Utilities.FaceNormal(mesh, fi, true);
         // A face counts as front only when its normal opposes the view direction; a face edge-on
         // to the view (product 0) counts as back.
         if (viewport.CameraDirection * faceNormal >= 0)
@@ -151,7 +151,7 @@ namespace MeshUtilities
 
       if (viewport.IsPerspectiveProjection)
       {
-        Vector3d faceNormal = (Vector3d)Utilities.FaceNormal(mesh, fi, true);
+        Vector3d faceNormal = Utilities.FaceNormal(mesh, fi, true);
         // In perspective the view direction is taken per face, from the camera to the face centre.
         if ((mesh.Faces.GetFaceCenter(fi) - viewport.CameraLocation) * faceNormal >= 0)
         {

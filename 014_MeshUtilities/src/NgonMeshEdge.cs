@@ -733,13 +733,13 @@ namespace MeshUtilities
                 ngonMeshEdge._topVertexIndices.Add(startTopVertexIndex);
                 ngonMeshEdge._topVertexIndices.Add(Utilities.OtherTopVertexIndex(mesh, edgeIndex, startTopVertexIndex));
 
-                var aList = FollowNgonBoundary(ngonMeshHelper, edgeIndex, startTopVertexIndex,
+                var backwardEdgeIndices = FollowNgonBoundary(ngonMeshHelper, edgeIndex, startTopVertexIndex,
                     edgeIndex, cornerAngleTolDeg);
 
                 // Each backward edge is prepended together with its far vertex. Take seed e0
                 // (v0–v1), and suppose the walk returns e3 (v0–v3) and then e2 (v3–v2). The edges
                 // become [e2,e3,e0] and the vertices [v2,v3,v0,v1].
-                foreach (int prevEdgeIndex in aList)
+                foreach (int prevEdgeIndex in backwardEdgeIndices)
                 {
                     ngonMeshEdge._edgeIndices.Insert(0, prevEdgeIndex);
                     ngonMeshEdge._topVertexIndices.Insert(0,

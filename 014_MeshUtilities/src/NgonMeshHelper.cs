@@ -50,13 +50,13 @@ namespace MeshUtilities
                             _boundaryEdges.Add(i);
                         else if (!ngonsAdded[ngonIndices[0]])
                         {
-                            uint[] ngonTopVertices = _mesh.Ngons[ngonIndices[0]].BoundaryVertexIndexList();
+                            uint[] ngonVertices = _mesh.Ngons[ngonIndices[0]].BoundaryVertexIndexList();
                             // Each consecutive pair of ngon boundary mesh vertices is mapped to
                             // topology vertices, and the edge joining them is recorded.
-                            for (int j = 0; j < ngonTopVertices.Length; j++)
+                            for (int j = 0; j < ngonVertices.Length; j++)
                             {
-                                int iTop1 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonTopVertices[j]);
-                                int iTop2 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonTopVertices[(j + 1) % ngonTopVertices.Length]);
+                                int iTop1 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonVertices[j]);
+                                int iTop2 = _mesh.TopologyVertices.TopologyVertexIndex((int)ngonVertices[(j + 1) % ngonVertices.Length]);
                                 int iEdge = _mesh.TopologyEdges.GetEdgeIndex(iTop1, iTop2);
                                 _boundaryEdges.Add(iEdge);
                             }

@@ -81,8 +81,8 @@ namespace MeshUtilities
         int fi = associatedFaceIndex[entry.EdgeIndex];
         // Each boundary vertex is taken as a mesh vertex index from a face touching that edge,
         // which MeshNgon.Create needs.
-        int ci = Utilities.VertexIndex(_mesh, fi, entry.StartVertexIndex);
-        boundaryVertices.Add(ci);
+        int vi = Utilities.VertexIndex(_mesh, fi, entry.StartVertexIndex);
+        boundaryVertices.Add(vi);
       }
 
       ngon = MeshNgon.Create(boundaryVertices, fis);

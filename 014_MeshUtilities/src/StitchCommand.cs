@@ -395,16 +395,16 @@ namespace MeshUtilities
         return Result.Cancel;
 
       // 1. Get selection
-      MeshSubObjectSelection stuff1, stuff2;
+      MeshSubObjectSelection firstSet, secondSet;
       bool average;
-      Result result = GetSelection(doc, mode, out stuff1, out stuff2, out average);
+      Result result = GetSelection(doc, mode, out firstSet, out secondSet, out average);
       if (result != Result.Success)
         return result;
 
       Guid firstObjId;
       ComponentIndexType firstType;
       List<int> firstIndices;
-      if (!stuff1.ToIndexList(out firstObjId, out firstType, out firstIndices))
+      if (!firstSet.ToIndexList(out firstObjId, out firstType, out firstIndices))
       {
         throw new Exception("Invalid 1. selection");
       }
@@ -412,7 +412,7 @@ namespace MeshUtilities
       Guid secondObjId;
       ComponentIndexType secondType;
       List<int> secondIndices;
-      if (!stuff2.ToIndexList(out secondObjId, out secondType, out secondIndices))
+      if (!secondSet.ToIndexList(out secondObjId, out secondType, out secondIndices))
       {
         throw new Exception("Invalid 2. selection");
       }
@@ -471,12 +471,12 @@ namespace MeshUtilities
                 List<EdgeChain> edgeChains;
                 List<Guid> objIds;
                 bool verifyResult;
-                stuff1.ToSortedEdgeChains(doc, out edgeChains, out objIds, out verifyResult);
+                firstSet.ToSortedEdgeChains(doc, out edgeChains, out objIds, out verifyResult);
                 if (edgeChains.Count != 1 || objIds.Count != 1 || !verifyResult)
                   throw new Exception("Invalid first chain selection");
                 ExtendedEdgeChain eec1 = new ExtendedEdgeChain(edgeChains[0], new MeshGeometry(mesh1), firstObjId);
 
-                stuff2.ToSortedEdgeChains(doc, out edgeChains, out objIds, out verifyResult);
+                secondSet.ToSortedEdgeChains(doc, out edgeChains, out objIds, out verifyResult);
                 if (edgeChains.Count != 1 || objIds.Count != 1 || !verifyResult)
                   throw new Exception("Invalid second chain selection");
                 ExtendedEdgeChain eec2 = new ExtendedEdgeChain(edgeChains[0], new MeshGeometry(mesh2), secondObjId);

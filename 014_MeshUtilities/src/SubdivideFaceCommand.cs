@@ -46,15 +46,6 @@ namespace MeshUtilities
         return Result.Cancel;
       }
 
-      HashSet<Guid> retopoObjectIds = new HashSet<Guid>();
-      foreach (Guid id in selection.ObjectComponenIndices.Keys)
-      {
-        if (id != Guid.Empty)
-        {
-          retopoObjectIds.Add(id);
-        }
-      }
-
       var retopoComponentIndices = new Dictionary<Guid, List<int>>();
       foreach (var ki in selection.ObjectComponenIndices)
       {

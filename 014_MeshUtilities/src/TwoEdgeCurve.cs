@@ -15,9 +15,9 @@ namespace MeshUtilities
     int _tviM;
     int _tvi1;
 
-    Point3d _vi0;
-    Point3d _viM;
-    Point3d _vi1;
+    Point3d _pt0;
+    Point3d _ptM;
+    Point3d _pt1;
 
     bool _proportional;
 
@@ -32,9 +32,9 @@ namespace MeshUtilities
       _tvi0 = Utilities.OtherTopVertexIndex(_mesh, _ei0, _tviM);
       _tvi1 = Utilities.OtherTopVertexIndex(_mesh, _ei1, _tviM);
 
-      _vi0 = Utilities.TopVertexPoint(_mesh, _tvi0);
-      _viM = Utilities.TopVertexPoint(_mesh, _tviM);
-      _vi1 = Utilities.TopVertexPoint(_mesh, _tvi1);
+      _pt0 = Utilities.TopVertexPoint(_mesh, _tvi0);
+      _ptM = Utilities.TopVertexPoint(_mesh, _tviM);
+      _pt1 = Utilities.TopVertexPoint(_mesh, _tvi1);
     }
 
     public Point3d Evaluate(double parameter, double smoothness)
@@ -51,7 +51,7 @@ namespace MeshUtilities
       {
         // Here the parameter is a distance from the shared vertex, scaled by the length of the
         // edge on that side; for example, -2 on an edge of length 4 gives t = 0.25.
-        double distToRef = _viM.DistanceTo(parameter <= 0 ? _vi0 : _vi1);
+        double distToRef = _ptM.DistanceTo(parameter <= 0 ? _pt0 : _pt1);
         if (distToRef > 0)
           t = 0.5 * (1.0 + parameter / distToRef);
       }
@@ -62,9 +62,9 @@ namespace MeshUtilities
         t = 0;
 
       // The polyline has two segments with domain 0 to 2, so t is doubled.
-      Point3d pl = (new PolylineCurve(new Point3d[] { _vi0, _viM, _vi1 })).PointAt( (t*2));
+      Point3d pl = (new PolylineCurve(new Point3d[] { _pt0, _ptM, _pt1 })).PointAt( (t*2));
       
-      NurbsCurve cv = BezierCurve.CreateLoftedBezier(new List<Point3d>() { _vi0, _viM, _vi1 }).ToNurbsCurve();
+      NurbsCurve cv = BezierCurve.CreateLoftedBezier(new List<Point3d>() { _pt0, _ptM, _pt1 }).ToNurbsCurve();
       double cpar;
       if(!cv.ClosestPoint(pl, out cpar) )
         throw new InvalidOperationException("Something wrong with the smooth 2 edge curve");

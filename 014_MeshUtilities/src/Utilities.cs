@@ -1981,9 +1981,9 @@ namespace MeshUtilities
           }
         }
 
-        string rm, ro;
+        string error, warning;
         var ngonTool = new NgonTool(resultMesh);
-        ngonTool.DoNgons(mesh, new List<int>(sourceFaceMap), weldableEis, out rm, out ro);
+        ngonTool.DoNgons(mesh, new List<int>(sourceFaceMap), weldableEis, out error, out warning);
 
         return success;
       }
@@ -2080,9 +2080,9 @@ namespace MeshUtilities
           }
         }
 
-        string rm, ro;
+        string error, warning;
         var ngonTool = new NgonTool(resultMesh);
-        ngonTool.DoNgons(mesh, new List<int>(sourceFaceMap), weldableEis, out rm, out ro);
+        ngonTool.DoNgons(mesh, new List<int>(sourceFaceMap), weldableEis, out error, out warning);
 
         return success;
       }
@@ -2541,9 +2541,9 @@ namespace MeshUtilities
 
 
         var trashIndices = new List<int>();
-        for (var mvi = 0; mvi < mesh.Faces.Count; mvi++)
+        for (var fi = 0; fi < mesh.Faces.Count; fi++)
         {
-          var face = mesh.Faces[mvi];
+          var face = mesh.Faces[fi];
           // Only faces touching a moved vertex can have become degenerate, so only those are
           // checked.
           if (vertexTargets.ContainsKey(face[0]) || vertexTargets.ContainsKey(face[1]) || vertexTargets.ContainsKey(face[2]) || vertexTargets.ContainsKey(face[3]))
@@ -2551,8 +2551,8 @@ namespace MeshUtilities
             bool trash;
             if (FixFace(mesh, ref face, out trash))
             {
-              if (trash) trashIndices.Add(mvi);
-              else mesh.Faces.SetFace(mvi, face);
+              if (trash) trashIndices.Add(fi);
+              else mesh.Faces.SetFace(fi, face);
             }
           }
         }
@@ -2571,11 +2571,11 @@ namespace MeshUtilities
           {
             // The weld set is built from face indices around each moved vertex, after the
             // deletions, so deleted faces never enter it.
-            var vis = mesh.Vertices.GetVertexFaces(vt.Key);
-            if (null != vis)
-              foreach (var vix in vis)
-                if (!weldIndices.Contains(vix))
-                  weldIndices.Add(vix);
+            var fis = mesh.Vertices.GetVertexFaces(vt.Key);
+            if (null != fis)
+              foreach (var fi in fis)
+                if (!weldIndices.Contains(fi))
+                  weldIndices.Add(fi);
           }
           var meshWelder = new MeshWelder(mesh, weldIndices, weldAngleTolRad);
           meshWelder.Execute();
@@ -2632,7 +2632,7 @@ namespace MeshUtilities
 
         for (int fi = 0; fi < source.Faces.Count; fi++)
         {
-          var newVertexId = target.Faces.Count;
+          var newFaceId = target.Faces.Count;
           // Faces are added as A to D; the repeated C/D of a triangle is kept as it is.
           var x = sourceVertexMap[source.Faces[fi].A];
           var y = sourceVertexMap[source.Faces[fi].B];
@@ -2642,7 +2642,7 @@ namespace MeshUtilities
 
           // Face normals follow the same all-or-nothing rule as the vertex attributes above.
           if (haveFaceNormals) target.FaceNormals.AddFaceNormal(source.FaceNormals[fi]);
-          sourceFaceMap[fi] = newVertexId;
+          sourceFaceMap[fi] = newFaceId;
         }
 
         // Ngons are carried over by remapping their face and vertex indices through the append
@@ -2720,12 +2720,12 @@ namespace MeshUtilities
               TopVertexMap[stvi] = i;
             }
           }
-          var ITVM = new int[target.TopologyVertices.Count];
-          Fill(ITVM, -1);
+          var inverseTopVertexMap = new int[target.TopologyVertices.Count];
+          Fill(inverseTopVertexMap, -1);
           for (int i = 0; i < source.TopologyVertices.Count; i++)
           {
             var tvi = TopVertexMap[i];
-            if (tvi != -1) ITVM[tvi] = i;
+            if (tvi != -1) inverseTopVertexMap[tvi] = i;
           }
           Fill(EdgeMap, -1);
           for (int ei = 0; ei < target.TopologyEdges.Count; ei++)
@@ -2733,7 +2733,7 @@ namespace MeshUtilities
             var tvis = target.TopologyEdges.GetTopologyVertices(ei);
             // Maps target topology vertices back to source ones; an edge whose ends both map is
             // looked up in the source.
-            var oldTvis = new IndexPair{I=ITVM[tvis.I], J=ITVM[tvis.J]};
+            var oldTvis = new IndexPair{I=inverseTopVertexMap[tvis.I], J=inverseTopVertexMap[tvis.J]};
             if (oldTvis.I == -1 || oldTvis.J == -1) continue; // Connection does not currently exist
             var oldEdgeIndex = source.TopologyEdges.GetEdgeIndex(oldTvis.I, oldTvis.J);
             if (oldEdgeIndex != -1) EdgeMap[oldEdgeIndex] = ei;

@@ -271,9 +271,9 @@ namespace MeshUtilities
         // Grid vertex indices are mapped to topology vertices so callers can find the strip's
         // vertices in topology terms.
         _bridgeMesh.AddQuadGrid(vertices, out bridgeVis);
-        foreach (var ei in bridgeVis)
+        foreach (var vi in bridgeVis)
         {
-          var tvi = _bridgeMesh.TopologyVertices.TopologyVertexIndex(ei);
+          var tvi = _bridgeMesh.TopologyVertices.TopologyVertexIndex(vi);
           _bridgeTopVis.Add(tvi);
         }
         _bridgeMesh.RebuildNormals();

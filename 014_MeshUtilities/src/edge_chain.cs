@@ -139,13 +139,6 @@ namespace MeshUtilities
     }
     public void Append(EdgeChain chain)
     {
-      // Dictionary to keep track of which edges have been connected
-      Dictionary<int, bool> edgeConnectedInd = new Dictionary<int, bool>();
-      foreach (var entry in _entries)
-      {
-        edgeConnectedInd[entry.EdgeIndex] = true;
-      }
-
       // Repeats passes until one connects nothing, so edges reachable only through later-added
       // edges still get joined. Edges never connected stay in the source chain.
       while(chain._entries.Count > 0)
@@ -157,7 +150,6 @@ namespace MeshUtilities
           EdgeChainEntry entry = chain._entries[j];
           if (Connect(entry.EdgeIndex, entry.StartVertexIndex, entry.EndVertexIndex))
           {
-            edgeConnectedInd[entry.EdgeIndex] = true;
             // After the removal the next element shifts into slot j and is skipped this pass; the
             // outer loop picks it up later.
             chain._entries.RemoveAt(j);
