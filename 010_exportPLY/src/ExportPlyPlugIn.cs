@@ -35,12 +35,12 @@ namespace export_PLY
 
     protected override WriteFileResult WriteFile(string filename, int index, RhinoDoc doc, FileWriteOptions options)
     {
-      var bInCommand = !options.SuppressDialogBoxes;
+      var bShowDialog = !options.SuppressDialogBoxes;
 
       // The first argument shows the dialog unless the host suppresses dialog boxes, in which case
       // the command-line prompt runs instead. Passing false as the last argument means the stored
       // "do not show" choice is honoured here.
-      var result = Ui(IntPtr.Zero, bInCommand, false);
+      var result = Ui(IntPtr.Zero, bShowDialog, false);
 
       // A cancel is reported separately so the host can tell it apart from a failed write.
       if (Result.Cancel == result)

@@ -143,8 +143,6 @@ namespace QuadRemeshComponents
 
         public override bool Read(GH_IReader reader)
         {
-            var current = Value;
-
             var isNull = reader.GetBoolean("null");
             if (isNull)
             {

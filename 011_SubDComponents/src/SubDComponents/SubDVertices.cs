@@ -39,16 +39,16 @@ namespace SubDComponents
             var Id = new GH_String[N];
 
             int i = 0;
-            var children = S.Vertices.First;
+            var vertex = S.Vertices.First;
 
-            while (children != null)
+            while (vertex != null)
             {
                 // The point is the control-net location of the vertex, not its position on the
                 // limit surface.
-                Point[i] = new GH_Point(children.ControlNetPoint);
-                Id[i] = new GH_String(children.Id.ToString());
+                Point[i] = new GH_Point(vertex.ControlNetPoint);
+                Id[i] = new GH_String(vertex.Id.ToString());
 
-                children = children.Next;
+                vertex = vertex.Next;
                 i++;
             }
 

@@ -1230,7 +1230,7 @@ namespace QuadRemesh.UI
         /// </summary>
         private void UpdateSubDOption()
         {
-            var valid = false;
+            var rebuildPreview = false;
             if (!Preview) { return; }
             if (m_display_conduits == null || !m_display_conduits.Any()) { return; }
 
@@ -1261,7 +1261,7 @@ namespace QuadRemesh.UI
                     {
                         // A conduit without a mesh cannot be converted, so the preview is
                         // regenerated after the loop.
-                        valid = true;
+                        rebuildPreview = true;
                         break;
                     }
 
@@ -1269,7 +1269,7 @@ namespace QuadRemesh.UI
                 }
             }
 
-            if (valid) { PreviewClick(); }
+            if (rebuildPreview) { PreviewClick(); }
 
             Document.Views.Redraw();
         }
