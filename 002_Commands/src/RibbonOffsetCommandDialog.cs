@@ -67,8 +67,8 @@ namespace Commands
         // DoNotRebuild, RebuildCurve and RefitCurve is checked at a time.
         notChangeRadio.BindDataContext((RadioButton r) => r.Checked, (RibbonOffsetViewModel vm) => vm.DoNotRebuild, DualBindingMode.TwoWay);
 
-        var rebuildRadius = new Eto.Forms.RadioButton(notChangeRadio) {Text = Rhino.UI.LOC.STR("Rebuild offset curve with")};
-        rebuildRadius.BindDataContext((RadioButton r) => r.Checked, (RibbonOffsetViewModel vm) => vm.RebuildCurve, DualBindingMode.TwoWay);
+        var rebuildRadio = new Eto.Forms.RadioButton(notChangeRadio) {Text = Rhino.UI.LOC.STR("Rebuild offset curve with")};
+        rebuildRadio.BindDataContext((RadioButton r) => r.Checked, (RibbonOffsetViewModel vm) => vm.RebuildCurve, DualBindingMode.TwoWay);
         
         // The control point count cannot drop below 5, and DecimalPlaces 0 keeps it whole.
         var rebuildCurveControlPoints = new Eto.Forms.NumericStepper {MinValue = 5d, DecimalPlaces = 0, Increment = 1, Value = 5};
@@ -136,7 +136,7 @@ namespace Commands
           Padding = new Padding(4, 8, 0, 0)
         };
         offsetCurveTable.Rows.Add(new TableRow(new TableCell(notChangeRadio)));
-        offsetCurveTable.Rows.Add(new TableRow(new TableCell(rebuildRadius), new TableCell(rebuildCurveControlPoints), new TableCell(new Label {Text = Rhino.UI.LOC.STR("control points")})));
+        offsetCurveTable.Rows.Add(new TableRow(new TableCell(rebuildRadio), new TableCell(rebuildCurveControlPoints), new TableCell(new Label {Text = Rhino.UI.LOC.STR("control points")})));
         offsetCurveTable.Rows.Add(new TableRow(new TableCell(refitCurveRadio), new TableCell(refitCurveTolerance)));
 
         var ribbonSurfaceTable = new Eto.Forms.TableLayout

@@ -32,7 +32,7 @@ public class MeshCommandTests
     // Solid on both sides: a shell at -1 closed to one at +1 by a wall along the 8 naked edges.
     var solid = (Mesh)Run($"_-OffsetMesh {id} Enter 1 Solid=Yes BothSides=Yes DeleteInput=Yes Enter").Single().Geometry;
     Assert.Equal(16, solid.Faces.Count);
-    Assert.Equal(new[] { -1.0, 1.0 }, solid.Vertices.Select(v => Math.Round((double)v.Z, 6)).Distinct().OrderBy(z => z));
+    Assert.Equal(new[] { -1.0, 1.0 }, solid.Vertices.Select(v => Math.Round(v.Z, 6)).Distinct().OrderBy(z => z));
     Assert.Null(Doc.Objects.FindId(id));
 
     // A zero distance makes nothing and fails.

@@ -349,11 +349,11 @@ namespace Commands.Commands
                     dDot = 1.0;
                   else if (dDot < -1.0)
                     dDot = -1.0;
-                  double degrees = Math.Acos(dDot);
+                  double radians = Math.Acos(dDot);
                   if (bGreaterThan)
-                    GreaterThanAngleDegrees = RhinoMath.ToDegrees(degrees);
+                    GreaterThanAngleDegrees = RhinoMath.ToDegrees(radians);
                   else
-                    LessThanAngleDegrees = RhinoMath.ToDegrees(degrees);
+                    LessThanAngleDegrees = RhinoMath.ToDegrees(radians);
                 }
                 break;
               }

@@ -37,17 +37,10 @@ namespace Commands.Commands
             // Get_NC Loop
             while (GetResult.Cancel != gr && GetResult.Nothing != gr)
             {
-                // prepare arrow info
-                var blockid = Guid.Empty;
-                var arrowtype = doc.DimStyles.Current.LeaderArrowType;
-                if (DimensionStyle.ArrowType.UserBlock == arrowtype)
-                    blockid = doc.DimStyles.Current.LeaderArrowBlockId;
-
                 // Prepare GetCurvePoint
                 GetCurvePoint gp = new GetCurvePoint(doc, doc.DimStyles.Current, DimensionStyle.LeaderCurveStyle.Polyline == curvestyle ? 1 : 2, ref pts); // m_nc changes throughout
 
                 gp.DynamicDrawColor = doc.Layers.CurrentLayer.Color;
-                var col = gp.DynamicDrawColor;
 
                 // The first point cannot be undone or skipped, since nothing exists yet to finish.
                 if (pts.Count == 0)

@@ -38,7 +38,6 @@ namespace Commands.Commands
           var rh7usid = new Guid("{ 0x34ffb674, 0xc504, 0x49d9, { 0x9f, 0xcd, 0x99, 0xcc, 0x81, 0x1d, 0xcd, 0xa2 } }");
 
           var pluginid = new Guid("{ 0x3610bf83, 0x47d,  0x4f7f, { 0x93, 0xfd, 0x16, 0x3e, 0xa3, 0x5, 0xb4, 0x93  } }");
-          var open_panels = Panels.GetOpenPanelIds();
 
           // The panel is opened in the dock bar of the first of these panels that has one; without
           // any, it opens in its default place.

@@ -73,7 +73,7 @@ namespace Commands.Commands
         Title = Rhino.UI.Localization.LocalizeString("Edit Text", 81),
         MinimumSize = HostUtils.RunningOnOSX ? new Eto.Drawing.Size(397, 500) : new Eto.Drawing.Size(327, 400),
         Resizable = true,
-        Content = (Eto.Forms.Control) rtextPanel
+        Content = rtextPanel
       };
       commandDialog.AbortButton.Text = Rhino.UI.Localization.LocalizeString("Close", 82);
       commandDialog.HelpButtonClick += (sender, args) => RhinoHelp.Show("commands/text.htm");

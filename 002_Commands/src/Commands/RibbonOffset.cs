@@ -97,7 +97,7 @@ namespace Commands.Commands
             gp.Get();
             if (gp.Result() != GetResult.Point) return Result.Cancel;
 
-            var eventData = gp.Point();
+            var offsetSideLocation = gp.Point();
             var eventView = gp.View();
             // Stop drawing
             gp.SetCommandPrompt(string.Empty);
@@ -109,7 +109,7 @@ namespace Commands.Commands
             // Get view's construction plane if point is not retrieved from planar curve
             if (!constrain_success)
                 constrain_plane = eventView.ActiveViewport.ConstructionPlane();
-            var dlg = new RibbonOffsetCommandDialog(doc, curve, Settings, eventData, constrain_plane.Normal);
+            var dlg = new RibbonOffsetCommandDialog(doc, curve, Settings, offsetSideLocation, constrain_plane.Normal);
 
             if (!(dlg.DataContext is RibbonOffsetViewModel viewModel)) return Result.Cancel;
 

@@ -108,15 +108,15 @@ namespace Commands.Commands
     {
       int height = model.PixelHeight;
       string face = model.FontFace;
-      string str1 = null;
-      string str2 = model.Text2;
+      string displayText = null;
+      string secondaryText = model.Text2;
 
       var gs = new GetString();
       GetResult result = GetResult.Cancel;
       int which = 0;
-      // Enter with no primary text ends the loop with str1 still null, which returns Nothing
+      // Enter with no primary text ends the loop with displayText still null, which returns Nothing
       // below.
-      while (result != GetResult.Nothing && str1==null)
+      while (result != GetResult.Nothing && displayText==null)
       {
         gs.ClearCommandOptions();
         gs.AcceptNothing(true);
@@ -133,11 +133,11 @@ namespace Commands.Commands
           case GetResult.String:
             if (which == 0)
             {
-              str1 = gs.StringResult();
+              displayText = gs.StringResult();
             }
             else
             {
-              str2 = gs.StringResult();
+              secondaryText = gs.StringResult();
             }
             break;
           case GetResult.Option:
@@ -164,11 +164,11 @@ namespace Commands.Commands
             break;
         }
       }
-      if (str1 == null)
+      if (displayText == null)
         return Result.Nothing;
 
-      model.Text = str1;
-      model.Text2 = str2;
+      model.Text = displayText;
+      model.Text2 = secondaryText;
       model.FontFace = face;
       model.PixelHeight = height;
       return Result.Success;

@@ -58,13 +58,13 @@ namespace Commands.Commands
       // unchecked, and both steppers keep their default enabled state until a radio is picked.
       switch (startingSelectionMethod)
       {
-        case 0:
+        case (int)SelectionCriteria.Distance:
           m_distance_radio.Checked = true;
           break;
-        case 1:
+        case (int)SelectionCriteria.Angle:
           m_angle_radio.Checked = true;
           break;
-        case 2:
+        case (int)SelectionCriteria.Both:
           m_both_radio.Checked = true;
           break;
       }

@@ -109,7 +109,7 @@ namespace Commands.UI
                 CommandsPlugIn.PackageManagerApplicationRestartRequired = true;
                 manager.GlobalRestartRequired = true;
             };
-            var mono_font = Rhino.UI.Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.Small).ToEto();
+            var bold_font = Rhino.UI.Fonts.GetUiFont(Rhino.UI.Fonts.Style.Bold, Rhino.UI.Fonts.Size.Small).ToEto();
             //Layout
             var content = new TableLayout
             {
@@ -122,20 +122,20 @@ namespace Commands.UI
                             Spacing = new Size(5,5),
                             Rows = {
                                 //name
-                                new TableRow(new TableCell(){ Control = new Label() { Text = Localization.LocalizeString("Name:", 1493) , Font = mono_font } },new TableCell(){ Control = nameLabel, ScaleWidth = true }),
-                                new TableRow(new TableCell(){ Control = new Label() { Text = Localization.LocalizeString("Author:", 1498) , Font = mono_font } },new TableCell(){ Control =  authorLabel, ScaleWidth = true }),
-                                new TableRow(new TableCell(){ Control = new Label() {Text = Localization.LocalizeString("Installed: ", 1495), Font = mono_font } },new TableCell() { Control = new TableLayout(new TableRow(
+                                new TableRow(new TableCell(){ Control = new Label() { Text = Localization.LocalizeString("Name:", 1493) , Font = bold_font } },new TableCell(){ Control = nameLabel, ScaleWidth = true }),
+                                new TableRow(new TableCell(){ Control = new Label() { Text = Localization.LocalizeString("Author:", 1498) , Font = bold_font } },new TableCell(){ Control =  authorLabel, ScaleWidth = true }),
+                                new TableRow(new TableCell(){ Control = new Label() {Text = Localization.LocalizeString("Installed: ", 1495), Font = bold_font } },new TableCell() { Control = new TableLayout(new TableRow(
                                     new TableCell(){ Control = installedVersionLabel,ScaleWidth = false},
                                     new TableCell(){ Control = updateAvailableLabel,ScaleWidth = false}
                                     )) }),
-                                new TableRow(new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Version:", 1494) , Font = mono_font } },
+                                new TableRow(new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Version:", 1494) , Font = bold_font } },
                                     TableLayout.AutoSized(versionDropDown)),
                                 new TableRow(
-                                new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Updated: ", 1751), Font = mono_font } },
+                                new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Updated: ", 1751), Font = bold_font } },
                                 updatedLabel
                                 ),
                                 new TableRow(
-                                    new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Url: ", 1752), Font = mono_font }, ScaleWidth = false },
+                                    new TableCell(){ Control = new Label {Text = Localization.LocalizeString("Url: ", 1752), Font = bold_font }, ScaleWidth = false },
                                     new TableCell(){ Control = urlButton, ScaleWidth = false}
                                     )
                             }
@@ -148,7 +148,7 @@ namespace Commands.UI
                            Padding =5,
                            Spacing = new Eto.Drawing.Size(5,5),
                            Rows ={
-                               new Label(){ Text = "Description:", Font = mono_font },
+                               new Label(){ Text = "Description:", Font = bold_font },
                                new TableRow(new TableCell(){Control = descriptionTextArea}){ScaleHeight = true}
                            }
                        }

@@ -942,8 +942,8 @@ namespace Commands.UI
       var id = plug.Id;
       // The loop bound is the count of the filtered view, so rows hidden by the current filter are
       // not searched.
-      var first = m_plugins.Count;
-      for (var i = 0; i < first; i++)
+      var count = m_plugins.Count;
+      for (var i = 0; i < count; i++)
       {
         if (id != m_plugins[i].Id)
           continue;

@@ -22,11 +22,11 @@ namespace Commands.UI
             var plusButton = new Button { Text = "+", Width = 24 };
             plusButton.Click += (sender, args) => { AddSelectionSet(); };
 
-            var recordButton = new Button { Text = ">", Width = 24 };
-            // Record, delete and rename follow the item's Enabled flag, so they stay inactive on
+            var playButton = new Button { Text = ">", Width = 24 };
+            // Play, delete and rename follow the item's Enabled flag, so they stay inactive on
             // an item whose Enabled is false until a set is created there.
-            recordButton.BindDataContext(c => c.Enabled, (NamedSelectionSetItem m) => m.Enabled, DualBindingMode.OneWay);
-            recordButton.Click += (sender, args) => { PlaySelectionSet(); };
+            playButton.BindDataContext(c => c.Enabled, (NamedSelectionSetItem m) => m.Enabled, DualBindingMode.OneWay);
+            playButton.Click += (sender, args) => { PlaySelectionSet(); };
 
             var deleteButton = new Button { Text = "X", Width = 24 };
             deleteButton.BindDataContext(c => c.Enabled, (NamedSelectionSetItem m) => m.Enabled, DualBindingMode.OneWay);
@@ -42,7 +42,7 @@ namespace Commands.UI
             Spacing = new Size(4, 6);
             Rows.Add(new TableRow(
               new TableCell(plusButton),
-              new TableCell(recordButton),
+              new TableCell(playButton),
               new TableCell(deleteButton),
               new TableCell(count),
               new TableCell(name, true)));

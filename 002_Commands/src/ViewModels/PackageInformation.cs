@@ -19,8 +19,7 @@ namespace Commands.ViewModels
             get
             {
 
-                string blurb = YakVersion.FirstOrDefault()?.Authors ?? string.Empty;
-                return blurb;
+                return YakVersion.FirstOrDefault()?.Authors ?? string.Empty;
             }
         }
 

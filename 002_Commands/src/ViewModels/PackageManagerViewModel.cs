@@ -274,8 +274,7 @@ namespace Commands.ViewModels
                             try
                             {
                                 var result = await yak.Version.GetIconAsStream(package.Name, package.IconVersionNumber);
-                                var s = result;
-                                var img = System.Drawing.Image.FromStream(s);
+                                var img = System.Drawing.Image.FromStream(result);
                                 var bitmap = new System.Drawing.Bitmap(img).ToEto();
                                 package.Icon = new Icon(1.0f, bitmap);
                             }
@@ -289,15 +288,15 @@ namespace Commands.ViewModels
                     }
                 }
 
-                var ppp = yak.List();
+                var installedPackages = yak.List();
                 // This marks which online packages are installed. It compares by exact name only.
-                foreach (var a in ppp)
+                foreach (var installed in installedPackages)
                 {
-                    foreach (var av in packages)
+                    foreach (var onlinePackage in packages)
                     {
-                        if (a.Name == av.Name)
+                        if (installed.Name == onlinePackage.Name)
                         {
-                            av.InstalledVersion = a.Version;
+                            onlinePackage.InstalledVersion = installed.Version;
                         }
                     }
                 }

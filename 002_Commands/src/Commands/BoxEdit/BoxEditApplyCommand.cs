@@ -50,7 +50,7 @@ namespace Commands.Commands.BoxEdit
     {
       // Objects created during the transform get serial numbers from this value upward, which lets
       // new copies be found afterwards.
-      uint next_runtime_serial_number = (uint)0;
+      uint next_runtime_serial_number = 0;
       if (BCopy && BSelectCopy)
         next_runtime_serial_number = RhinoObject.NextRuntimeSerialNumber;
 

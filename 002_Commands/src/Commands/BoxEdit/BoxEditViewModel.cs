@@ -287,9 +287,9 @@ namespace Commands.Commands.BoxEdit
     /// </summary>
     void SetDoubleProperty(string property, double value, double defaultValue)
     {
-      var inLocalMode = GetSetting(property, defaultValue);
+      var storedValue = GetSetting(property, defaultValue);
       SaveSetting(property, value);
-      if (inLocalMode != value)
+      if (storedValue != value)
       {
         CommandsPlugIn.Instance.Settings.AddChild("BoxEdit").SetDouble(property ?? "", value);
         RaisePropertyChanged(property);
@@ -581,10 +581,10 @@ namespace Commands.Commands.BoxEdit
     {
       var allowDraw = m_allow_draw;
       AllowDraw = false;
-      var inLocalMode = GetSetting(property, 0);
+      var storedValue = GetSetting(property, 0);
       SaveSetting(property, value);
 
-      var bDelta = inLocalMode != value;
+      var bDelta = storedValue != value;
       if (bDelta)
       {
         CommandsPlugIn.Instance.Settings.AddChild("BoxEdit").SetInteger(property ?? "", value);
@@ -687,9 +687,9 @@ namespace Commands.Commands.BoxEdit
     {
       var allowDraw = m_allow_draw;
       AllowDraw = false;
-      var inLocalMode = GetSetting(property, false);
+      var storedValue = GetSetting(property, false);
       SaveSetting(property, value);
-      if (inLocalMode != value)
+      if (storedValue != value)
       {
         CommandsPlugIn.Instance.Settings.AddChild("BoxEdit").SetBool(property ?? "", value);
         RaisePropertyChanged(property);
@@ -1191,11 +1191,11 @@ namespace Commands.Commands.BoxEdit
         tightBbox.Max = Point3d.Origin;
       }
 
-      var cPlaneToWorld = Transform.Identity;
+      var worldToCPlane = Transform.Identity;
       // ChangeBasis(WorldXY, plane) gives world-to-plane coordinates. The box is therefore
       // axis-aligned to the CPlane, not to the world.
       if (bUseCPlane)
-        cPlaneToWorld = Transform.ChangeBasis(Plane.WorldXY, m_plane);
+        worldToCPlane = Transform.ChangeBasis(Plane.WorldXY, m_plane);
 
       foreach (var rhObject in objects)
       {
@@ -1204,11 +1204,11 @@ namespace Commands.Commands.BoxEdit
 
         if (bGrowBox)
         {
-          tightBbox.Union(rhObject.Geometry.GetBoundingBox(cPlaneToWorld));
+          tightBbox.Union(rhObject.Geometry.GetBoundingBox(worldToCPlane));
         }
         else
         {
-          tightBbox = rhObject.Geometry.GetBoundingBox(cPlaneToWorld);
+          tightBbox = rhObject.Geometry.GetBoundingBox(worldToCPlane);
           // After the first object sets the box, later ones are unioned. The return value is true
           // only when at least one non-null object contributed.
           bGrowBox = true;
@@ -1856,16 +1856,16 @@ namespace Commands.Commands.BoxEdit
 
         if (1 == CPlaneMode)
         {
-          var transformU4 = Transform.ChangeBasis(Plane.WorldXY, CPlane);
-          origin.Transform(transformU4);
+          var worldToCPlane = Transform.ChangeBasis(Plane.WorldXY, CPlane);
+          origin.Transform(worldToCPlane);
         }
 
         var p = new Point3d(hasX_value ? (origin.X + tx) : tx, hasY_value ? (origin.Y + ty) : ty, hasZ_value ? (origin.Z + tz) : tz);
 
         if (1 == CPlaneMode)
         {
-          var transformU5 = Transform.ChangeBasis(CPlane, Plane.WorldXY);
-          p.Transform(transformU5);
+          var cPlaneToWorld = Transform.ChangeBasis(CPlane, Plane.WorldXY);
+          p.Transform(cPlaneToWorld);
         }
 
         // Example: with pivot (1,2,3), relative X of 5 and absolute Y of 0, the target is (6,0,·)
@@ -1879,8 +1879,8 @@ namespace Commands.Commands.BoxEdit
 
         if (1 == CPlaneMode)
         {
-          var transformU6 = Transform.ChangeBasis(CPlane, Plane.WorldXY);
-          p.Transform(transformU6);
+          var cPlaneToWorld = Transform.ChangeBasis(CPlane, Plane.WorldXY);
+          p.Transform(cPlaneToWorld);
         }
 
         delta = p - points[8];
@@ -2322,7 +2322,7 @@ namespace Commands.Commands.BoxEdit
           // PivotMode 1 is gumball and 2 is block insertion point. A gumball pivot forces global
           // mode, and a block pivot forces local mode. In both cases the user cannot change the
           // mode.
-          if (1 == PivotMode)
+          if ((int)EPivotMode.MdGumball == PivotMode)
           {
             if (UseGumBallPivot(out gumBallPivot))
             {
@@ -2330,7 +2330,7 @@ namespace Commands.Commands.BoxEdit
               EnableLocal = false;
             }
           }
-          else if (2 == PivotMode)
+          else if ((int)EPivotMode.MdBlockInsertionPoint == PivotMode)
           {
             LocalMode = true;
             EnableLocal = false;

@@ -24,12 +24,10 @@ namespace Commands.Commands.Developer
         return go.CommandResult();
 
       var obj = go.Object(0);
-      var rhObj = obj.Object();
       var meshFaceIndex = obj.GeometryComponentIndex.Index;
-      var meshId = (Guid)obj.ObjectId;
+      var meshId = obj.ObjectId;
       var mesh = obj.Mesh();
       var verts = mesh.Vertices;
-      var faces = mesh.Faces;
       var face = mesh.Faces[meshFaceIndex];
       if (face.IsTriangle)
       {

@@ -42,9 +42,9 @@ namespace Commands.Commands.Developer
       protected override void OnDraw(DrawEventArgs e)
       {
         // Outline the mesh bounds in a 2-pixel box, then let the base class draw the mesh itself.
-        var bmin = this.Geometry.GetBoundingBox(true);
-        if (bmin.IsValid)
-          e.Display.DrawBox(bmin, _color, 2);
+        var bbox = this.Geometry.GetBoundingBox(true);
+        if (bbox.IsValid)
+          e.Display.DrawBox(bbox, _color, 2);
         base.OnDraw(e);
       }
     }

@@ -59,8 +59,8 @@ namespace Commands.Commands.Developer
         Rhino.DocObjects.TextObject text_object = obj as Rhino.DocObjects.TextObject;
         if (text_object != null)
         {
-          var xx = text_object.TextGeometry;
-          var text = xx.RichText;
+          var text_entity = text_object.TextGeometry;
+          var text = text_entity.RichText;
           int index = 0; 
           while (true)
           {

@@ -107,12 +107,11 @@ namespace Commands.Commands.Developer
 
       gof.SetCommandPrompt("Rtf Font Apply Mode");
 
-      var apndx_start_val = gof.AddOptionEnumList(nameof(Rhino.UI.ViewModels.AnnotationViewModel.RtfFontApplyMode), Rhino.UI.ViewModels.AnnotationViewModel.RtfFontApplyMode);
+      gof.AddOptionEnumList(nameof(Rhino.UI.ViewModels.AnnotationViewModel.RtfFontApplyMode), Rhino.UI.ViewModels.AnnotationViewModel.RtfFontApplyMode);
 
-      GetResult getres;
       // Each chosen option updates the shared mode at once; the loop ends on Enter, Escape or any
       // other non-option result.
-      while ((getres = gof.Get()) == GetResult.Option)
+      while (gof.Get() == GetResult.Option)
       {
         var op = gof.Option();
         if (op != null)

@@ -37,19 +37,19 @@ namespace Commands.Commands.Make2DCommand
         protected override Result RunCommand(RhinoDoc doc, RunMode mode)
         {
             // Select objects to convert
-            var rc = new GetObject();
-            rc.SetCommandPrompt(Localization.LocalizeString("Select objects to draw elevation for", g_assembly, 98));
-            rc.GeometryFilter = ObjectType.Point | ObjectType.PointSet | ObjectType.Curve | ObjectType.Surface | ObjectType.PolysrfFilter | ObjectType.Mesh | ObjectType.Annotation | ObjectType.InstanceReference | ObjectType.TextDot;
-            rc.GroupSelect = true;
+            var go = new GetObject();
+            go.SetCommandPrompt(Localization.LocalizeString("Select objects to draw elevation for", g_assembly, 98));
+            go.GeometryFilter = ObjectType.Point | ObjectType.PointSet | ObjectType.Curve | ObjectType.Surface | ObjectType.PolysrfFilter | ObjectType.Mesh | ObjectType.Annotation | ObjectType.InstanceReference | ObjectType.TextDot;
+            go.GroupSelect = true;
             // Asks for at least one object with no upper limit; objects in groups are picked
             // together.
-            rc.GetMultiple(1, 0);
-            if (rc.CommandResult() != Result.Success)
-                return rc.CommandResult();
-            var objrefs = rc.Objects();
+            go.GetMultiple(1, 0);
+            if (go.CommandResult() != Result.Success)
+                return go.CommandResult();
+            var objrefs = go.Objects();
 
             // Get needed info for HLR
-            var view = rc.View();
+            var view = go.View();
             if (view == null)
                 return Rhino.Commands.Result.Failure;
             // ViewportInfo is a copy of the viewport taken at selection time. Only its Id is used,
@@ -93,7 +93,7 @@ namespace Commands.Commands.Make2DCommand
 
             // The view is read again after the point prompts, because the user may have picked in
             // a different view.
-            view = rc.View();
+            view = go.View();
             if (view == null)
                 return Rhino.Commands.Result.Failure;
             var zdir = pz - origin;
@@ -148,14 +148,14 @@ namespace Commands.Commands.Make2DCommand
             // The active view goes first in the list; the other views keep their enumeration
             // order. Views with no active viewport are skipped.
             var view_list = new List<RhinoView>();
-            foreach(var view_id in doc.Views.GetViewList(true, true))
+            foreach(var open_view in doc.Views.GetViewList(true, true))
             {
-                if(view_id.ActiveViewport != null)
+                if(open_view.ActiveViewport != null)
                 {
-                    if(view_id.Equals(activeView))
-                        view_list.Insert(0, view_id);
+                    if(open_view.Equals(activeView))
+                        view_list.Insert(0, open_view);
                     else
-                        view_list.Add(view_id);
+                        view_list.Add(open_view);
                 }
             }
 

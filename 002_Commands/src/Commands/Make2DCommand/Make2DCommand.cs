@@ -114,7 +114,6 @@ namespace Commands.Commands.Make2DCommand
             originalRect.Add(nearPlane[0]);
           }
         }
-        var view_index = whichView.ActiveViewport.ViewportType;
         // Without registration, the current rectangle is stored in the slot for the camera
         // direction: top, front, side, or perspective. Parallel views along any other direction
         // store nothing here.
@@ -552,16 +551,16 @@ namespace Commands.Commands.Make2DCommand
             }
             // A separate helper measures the right view's extents independently, because its width
             // is needed before helper draws the top view.
-            var bboxRight = new Make2DHelper(doc, objrefs, planes, makeModel, originalRect, isParallel);
+            var rightHelper = new Make2DHelper(doc, objrefs, planes, makeModel, originalRect, isParallel);
             var infoRight = Make2DHelper.GetPlanView(YZ_Plane, BBox);
             var rightViewport = GetParallelViewport(doc, infoRight.CameraDirection, Localization.LocalizeString("Right", 1819), BBox);
             if (rightViewport != null)
             {
               infoRight = rightViewport;
             }
-            if (!bboxRight.ComputeHld(infoRight, Localization.LocalizeString("Right view ", g_assembly, 767)))
+            if (!rightHelper.ComputeHld(infoRight, Localization.LocalizeString("Right view ", g_assembly, 767)))
               return Rhino.Commands.Result.Cancel;
-            var annotationBBox = bboxRight.Make2DBoundingBox();
+            var annotationBBox = rightHelper.Make2DBoundingBox();
             var rectBox = annotationBBox.Diagonal;
             var rightWidth = rectBox.X;
             var infoTop = Make2DHelper.GetPlanView(XY_Plane, BBox);
@@ -581,7 +580,7 @@ namespace Commands.Commands.Make2DCommand
               deltaBottom.X = rightWidth + deltaPageUnits; deltaBottom.Y += deltaPageUnits; deltaBottom.Z = 0;
             }
             helper.Draw2D(new Point2d(deltaBottom.X, 0), Plane.WorldXY, JustificationStyle.LeftJustified, 1, false);
-            bboxRight.Draw2D(new Point2d(0, deltaBottom.Y), Plane.WorldXY, JustificationStyle.LeftJustified, 1, false);
+            rightHelper.Draw2D(new Point2d(0, deltaBottom.Y), Plane.WorldXY, JustificationStyle.LeftJustified, 1, false);
             var infoFront = Make2DHelper.GetPlanView(XZ_Plane, BBox);
             var frontViewport = GetParallelViewport(doc, infoFront.CameraDirection, Localization.LocalizeString("Front", 1854), BBox);
             // if it exists, use existing camera

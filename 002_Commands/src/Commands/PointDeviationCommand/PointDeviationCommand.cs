@@ -36,8 +36,8 @@ namespace Commands.Commands.PointDeviationCommand
           var pointcloud = obj.PointCloud();
           if (null != pointcloud)
           {
-            var points = pointcloud.Count;
-            for (var i = 0; i < points; i++)
+            var pointCount = pointcloud.Count;
+            for (var i = 0; i < pointCount; i++)
             {
               data.InputPoints.Add(pointcloud[i].Location);
             }

@@ -223,7 +223,7 @@ namespace Commands.UI.AnnotationStyles
       {
         panel.DataContext = ViewModel;
         if (PageControl is HostPanel pc)
-          pc.Content = panel as Control;
+          pc.Content = panel;
 
         return true;
       }
@@ -333,9 +333,9 @@ namespace Commands.UI.AnnotationStyles
           // The preview grows to at least the height of the name and scale panel. Its width is
           // that height divided by PreviewHeightScale, so the preview keeps that ratio.
           var corrected_height_in_points = Math.Max(preview_height_in_points, name_and_scale_panel.Height);
-          var corrected_height_in_pixels = corrected_height_in_points / StyleViewModel.PreviewHeightScale;
+          var corrected_width = corrected_height_in_points / StyleViewModel.PreviewHeightScale;
 
-          var corrected_size = new Size((int)corrected_height_in_pixels, (int)corrected_height_in_points);
+          var corrected_size = new Size((int)corrected_width, (int)corrected_height_in_points);
 
           if (preview_panel.Size == corrected_size)
             return;

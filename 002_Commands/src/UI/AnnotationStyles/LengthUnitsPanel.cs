@@ -64,14 +64,14 @@ namespace Commands.UI.AnnotationStyles
       // The key is the display name and the text is the localized description. The selected key
       // binding stores the display name, so the view model value must match one of the
       // DimensionLengthDisplayName entries.
-      var m_lin_units_list = new DropDown()
+      var lin_units_list = new DropDown()
       {
         ItemKeyBinding = Binding.Delegate<DimensionLengthDisplayInfo, string>(lu => lu.DimensionLengthDisplayName),
         ItemTextBinding = Binding.Delegate<DimensionLengthDisplayInfo, string>(lu => lu.LocalizedDescription),
       };
-      m_lin_units_list.BindDataContext((DropDown c) => c.DataStore, (StyleViewModel m) => m.DimensionLengthDisplayInfos);
-      m_lin_units_list.SelectedKeyBinding.BindDataContext((StyleViewModel m) => m.PrimaryDimensionLengthDisplay);
-      var lin_units_row = new TableRow(m_lin_units_label, m_lin_units_list, null);
+      lin_units_list.BindDataContext((DropDown c) => c.DataStore, (StyleViewModel m) => m.DimensionLengthDisplayInfos);
+      lin_units_list.SelectedKeyBinding.BindDataContext((StyleViewModel m) => m.PrimaryDimensionLengthDisplay);
+      var lin_units_row = new TableRow(m_lin_units_label, lin_units_list, null);
 
       var lin_factor_label = NewEditControlLabel(Localization.LocalizeString("Length factor:", 1503));
       // Five decimal places, steps of 0.1, and no negative values. There is no upper limit set.
@@ -137,17 +137,17 @@ namespace Commands.UI.AnnotationStyles
       // out when the checkbox is cleared.
       m_alt_lin_units_label = NewEditControlLabel(Localization.LocalizeString("Units - formats:", 1016));
       m_alt_lin_units_label.BindDataContext((Label c) => c.Enabled, (StyleViewModel m) => m.AltUnitsDisplay);
-      var m_alt_lin_units_list = new DropDown()
+      var alt_lin_units_list = new DropDown()
       {
         ItemKeyBinding = Binding.Delegate<DimensionLengthDisplayInfo, string>(lu => lu.DimensionLengthDisplayName),
         ItemTextBinding = Binding.Delegate<DimensionLengthDisplayInfo, string>(lu => lu.LocalizedDescription),
       };
       // The primary and alternate dropdowns share one list of display infos but bind their
       // selection to separate view model properties.
-      m_alt_lin_units_list.BindDataContext((DropDown c) => c.DataStore, (StyleViewModel m) => m.DimensionLengthDisplayInfos);
-      m_alt_lin_units_list.SelectedKeyBinding.BindDataContext((StyleViewModel m) => m.AltDimensionLengthDisplay);
-      m_alt_lin_units_list.BindDataContext((DropDown c) => c.Enabled, (StyleViewModel m) => m.AltUnitsDisplay);
-      var alt_lin_units_row = new TableRow(m_alt_lin_units_label, m_alt_lin_units_list, null);
+      alt_lin_units_list.BindDataContext((DropDown c) => c.DataStore, (StyleViewModel m) => m.DimensionLengthDisplayInfos);
+      alt_lin_units_list.SelectedKeyBinding.BindDataContext((StyleViewModel m) => m.AltDimensionLengthDisplay);
+      alt_lin_units_list.BindDataContext((DropDown c) => c.Enabled, (StyleViewModel m) => m.AltUnitsDisplay);
+      var alt_lin_units_row = new TableRow(m_alt_lin_units_label, alt_lin_units_list, null);
 
       var alt_lin_factor_label = NewEditControlLabel(Localization.LocalizeString("Length factor:", 1504));
       alt_lin_factor_label.BindDataContext((Label c) => c.Enabled, (StyleViewModel m) => m.AltUnitsDisplay);

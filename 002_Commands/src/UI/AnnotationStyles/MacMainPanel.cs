@@ -94,21 +94,21 @@ namespace Commands.UI.AnnotationStyles
                 return;
             }
 
-            var currently_context_is_current = stylePanel.StyleViewModel;
+            var previous_style = stylePanel.StyleViewModel;
             // Writes pending edits back only when the view model asks for updates on selection
             // change and the old style was modified.
-            if (StylesViewModel.UpdateOnSelectionChange && currently_context_is_current != null)
+            if (StylesViewModel.UpdateOnSelectionChange && previous_style != null)
             {
-                if (currently_context_is_current.Modified)
+                if (previous_style.Modified)
                 {
-                    currently_context_is_current.UpdateStyleTable();
+                    previous_style.UpdateStyleTable();
                 }
             }
-            if (currently_context_is_current != null)
+            if (previous_style != null)
             {
                 // Raised around the DataContext swap so the old style can tell a context change
                 // from a user edit, then lowered again.
-                currently_context_is_current.DataContextIsChaning = true;
+                previous_style.DataContextIsChaning = true;
             }
 
             var selected = styles.SelectedItems.Count == 1 ?
@@ -122,9 +122,9 @@ namespace Commands.UI.AnnotationStyles
             }
             stylePanel.DataContext = selected;
 
-            if (currently_context_is_current != null)
+            if (previous_style != null)
             {
-                currently_context_is_current.DataContextIsChaning = false;
+                previous_style.DataContextIsChaning = false;
             }
 
             if (selected == null)

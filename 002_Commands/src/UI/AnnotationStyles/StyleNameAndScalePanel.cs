@@ -16,7 +16,7 @@ namespace Commands.UI.AnnotationStyles
     {
       // The helper's result is cast to Label. If the helper ever returns a different type,
       // styleNameLabel becomes null and the row shows an empty cell.
-      var styleNameLabel = NewEditControlLabel(Localization.LocalizeString("Style name:", this, 1046)) as Label;
+      var styleNameLabel = NewEditControlLabel(Localization.LocalizeString("Style name:", this, 1046));
       var styleNameTextBox = new TextBox();
       styleNameTextBox.TextBinding.BindDataContext((StyleViewModel m) => m.Name);
 

@@ -370,7 +370,7 @@ namespace Commands.UI.AnnotationStyles
 				ErrorMessage(Localization.LocalizeString("You can not delete the only annotation style", this, 1100), Localization.LocalizeString("Delete Error", 1101));
 				return;
 			}
-			var unused_styles = new List<StyleViewModel>();
+			var referenced_styles = new List<StyleViewModel>();
 			var styles_to_delete = new List<StyleViewModel>();
 			var already_deleted_styles = new List<StyleViewModel>();
 			foreach (var item in SelectedItems)
@@ -385,7 +385,7 @@ namespace Commands.UI.AnnotationStyles
 				}
 				else if (DimensionsHaveThisStyle(style))
 				{
-					unused_styles.Add(item);
+					referenced_styles.Add(item);
 				}
 				else
 				{
@@ -403,9 +403,9 @@ namespace Commands.UI.AnnotationStyles
 				AnnotationStyles.Remove(deleted);
 				styles_deleted.Add(deleted);
 			}
-			if (unused_styles.Count > 0 || styles_to_delete.Count>0)
+			if (referenced_styles.Count > 0 || styles_to_delete.Count>0)
 			{
-				if (ConfirmDeleteDialog.Show(EtoParentWindow, unused_styles, styles_to_delete, out var confirmed_deletes))
+				if (ConfirmDeleteDialog.Show(EtoParentWindow, referenced_styles, styles_to_delete, out var confirmed_deletes))
 				{
 					foreach (var d in confirmed_deletes)
 					{

@@ -292,11 +292,11 @@ namespace Commands.UI.DocumentProperties
       //The dialog box will pop up very soon and we want it to pop up on the correct monitor
       //So parent the window to the Document properties window
       var dlg = new Eto.Forms.Dialog { Padding = new Padding(2, 2), Title = Localization.LocalizeString("Import Hatch Patterns", 1814) };
-      string text1 = Localization.LocalizeString("Document Hatch Pattern", 1815);
-      string text2 = Localization.LocalizeString("Imported Hatch Pattern", 1816);
-      string text3 = Localization.LocalizeString("A hatch pattern named " + oldHatch.Name + " already exists.\nDo you want to replace it with a new definition?", 1858);
+      string documentPatternLabel = Localization.LocalizeString("Document Hatch Pattern", 1815);
+      string importedPatternLabel = Localization.LocalizeString("Imported Hatch Pattern", 1816);
+      string replacePrompt = Localization.LocalizeString("A hatch pattern named " + oldHatch.Name + " already exists.\nDo you want to replace it with a new definition?", 1858);
       // Build the prompt line (long text & wrapped)
-      var prompt = new StackLayout { Orientation = Orientation.Vertical, Items = { new Label { Text = text3 } } };
+      var prompt = new StackLayout { Orientation = Orientation.Vertical, Items = { new Label { Text = replacePrompt } } };
       var textstack = new StackLayout { Orientation = Orientation.Vertical, Items = { prompt }, HorizontalContentAlignment = HorizontalAlignment.Left, Padding = new Padding(6, 4, 0, 6) };
       var stack = new StackLayout { Orientation = Orientation.Vertical, HorizontalContentAlignment = HorizontalAlignment.Center, Spacing = 4, Padding = new Padding(4, 4, 4, 0) };
       // Visualization of preexisting and incoming hatch pattern
@@ -307,9 +307,9 @@ namespace Commands.UI.DocumentProperties
       var panel_2d2 = new Eto.Forms.Panel { Size = size};
       var hatch2 = new DrawHatchPattern(newHatch.HatchPattern) { Size = size };
       panel_2d2.Content = hatch2;
-      stack.Items.Add(text1 + " " + oldHatch.Name);
+      stack.Items.Add(documentPatternLabel + " " + oldHatch.Name);
       stack.Items.Add(panel_2d_1);
-      stack.Items.Add(text2 + " " + newHatch.Name);
+      stack.Items.Add(importedPatternLabel + " " + newHatch.Name);
       stack.Items.Add(panel_2d2);
       int btnselection = 0;
       var yesbutton = new Eto.Forms.Button { Text = Localization.LocalizeString("Yes", 1820) };
@@ -541,24 +541,24 @@ namespace Commands.UI.DocumentProperties
 
     private void RenameButtonCommand()
     {
-      string str = Localization.LocalizeString("Rename", 1831);
+      string title = Localization.LocalizeString("Rename", 1831);
       string name = HatchCollection[SelectedRow].Name;
-      bool flag;
-      string str2;
+      bool accepted;
+      string newName;
       // Returns false when the user cancels the edit box.
-      flag = Dialogs.ShowEditBox(str, string.Empty, name, false, out str2);
-      if (!flag)
+      accepted = Dialogs.ShowEditBox(title, string.Empty, name, false, out newName);
+      if (!accepted)
       {
         return;
       }
-      if (str2 == name)
+      if (newName == name)
       {
         return;
       }
       HatchPattern hatchPattern = HatchCollection[SelectedRow].HatchPattern;
       // The item's pattern name changes at once, before the document entry is found by Id.
-      HatchCollection[SelectedRow].Name = str2;
-      HatchCollection[SelectedRow].HatchPattern.Name = str2;
+      HatchCollection[SelectedRow].Name = newName;
+      HatchCollection[SelectedRow].HatchPattern.Name = newName;
       if (!(hatchPattern == null))
       {
         for (int i = 0; i < Document.HatchPatterns.Count; i++)
@@ -566,7 +566,7 @@ namespace Commands.UI.DocumentProperties
           // Matches by Id rather than index, then swaps in the document's pattern instance.
           if (!(Document.HatchPatterns[i].Id != hatchPattern.Id))
           {
-            Document.HatchPatterns[i].Name = str2;
+            Document.HatchPatterns[i].Name = newName;
             HatchCollection[SelectedRow].HatchPattern = Document.HatchPatterns[i];
             return;
           }

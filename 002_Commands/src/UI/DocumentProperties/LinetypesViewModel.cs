@@ -602,14 +602,14 @@ namespace Commands.UI.DocumentProperties
     /// </summary>
     LineTypeItem CreateLineTypeItem(Linetype lt, bool import)
     {
-      int num = lt.SegmentCount;
+      int segment_count = lt.SegmentCount;
       string pattern = string.Empty;
 
-      for (int i = 0; i < num; i++)
+      for (int i = 0; i < segment_count; i++)
       {
         double segment;
-        bool bGap;
-        lt.GetSegment(i, out segment, out bGap);
+        bool bSolid;
+        lt.GetSegment(i, out segment, out bSolid);
 
         pattern += string.Format("{0:F2}, ", segment);
       }
@@ -691,15 +691,15 @@ namespace Commands.UI.DocumentProperties
         return false;
       }
 
-      var doc = Document.Linetypes[lt.LineTypeIndex];
+      var doc_linetype = Document.Linetypes[lt.LineTypeIndex];
 
       if (lt.Name != lt.LineType.Name)
       {
-        doc.Name = lt.Name;
-        doc.CommitChanges();
+        doc_linetype.Name = lt.Name;
+        doc_linetype.CommitChanges();
       }
 
-      UpdateDocumentLinetypePattern(doc, lt);
+      UpdateDocumentLinetypePattern(doc_linetype, lt);
       // Resetting to millimetres rewrites every item's pattern text, not only this one.
       PatternUseMm = true;
 
@@ -1056,8 +1056,8 @@ namespace Commands.UI.DocumentProperties
 
           string title = rhino + " " + RhinoApp.Version.Major + " " + linetypes_str;
 
-          string a = Localization.LocalizeString("No linetypes found in", 1804);
-          Dialogs.ShowMessage(a + "\n\r" + dlg.FileName, title, ShowMessageButton.OK, ShowMessageIcon.Exclamation);
+          string no_linetypes_message = Localization.LocalizeString("No linetypes found in", 1804);
+          Dialogs.ShowMessage(no_linetypes_message + "\n\r" + dlg.FileName, title, ShowMessageButton.OK, ShowMessageIcon.Exclamation);
           return;
         }
 
