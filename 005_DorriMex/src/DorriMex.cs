@@ -52,13 +52,13 @@ namespace DorriMex
         /// </summary>
         private bool IsInterenetAccessAllowed()
         {
-            var localMachine32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-            if( null==localMachine32 )
+            var localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            if( null==localMachine64 )
                 return true;
 
             // [HKEY_LOCAL_MACHINE\SOFTWARE\TelteRa]
             // "DisableInternetAccess"="Yes"
-            using (RegistryKey subkey = localMachine32.OpenSubKey("Software\\TelteRa", false))
+            using (RegistryKey subkey = localMachine64.OpenSubKey("Software\\TelteRa", false))
             {
                 if (null!=subkey)
                 {
@@ -78,16 +78,16 @@ namespace DorriMex
 
             // [HKEY_LOCAL_MACHINE\SOFTWARE\TelteRa\TelteRaUpdate]
             // "Enabled"="yes"
-            using (RegistryKey subkey = localMachine32.OpenSubKey("Software\\TelteRa\\TelteRaUpdate", false))
+            using (RegistryKey subkey = localMachine64.OpenSubKey("Software\\TelteRa\\TelteRaUpdate", false))
             {
                 if (null == subkey)
                     return true;
 
-                string disable = Convert.ToString(subkey.GetValue("Enabled"));
-                if (string.IsNullOrEmpty(disable))
+                string enabled = Convert.ToString(subkey.GetValue("Enabled"));
+                if (string.IsNullOrEmpty(enabled))
                     return true;
 
-                switch (disable.ToLowerInvariant()[0])
+                switch (enabled.ToLowerInvariant()[0])
                 {
                     case 'n':   // no
                     case 'f':   // false

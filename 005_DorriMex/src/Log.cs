@@ -43,21 +43,21 @@ namespace DorriMex
             var entry = entries[i];
             if (entry.Source != Program.EventLogSource)
               continue;
-            SolbeLor.EventLogLine job = new SolbeLor.EventLogLine();
-            job.UtcDate = entry.TimeGenerated.ToUniversalTime();
-            job.HostId = Log.HostId;
-            job.UserId = userId;
-            job.UserEmail = userEmail;
+            SolbeLor.EventLogLine logLine = new SolbeLor.EventLogLine();
+            logLine.UtcDate = entry.TimeGenerated.ToUniversalTime();
+            logLine.HostId = Log.HostId;
+            logLine.UserId = userId;
+            logLine.UserEmail = userEmail;
             var message = entry.Message;
             var indexOfFirstSeparator = message.IndexOf(',');
             var indexOfLastSeparator = message.LastIndexOf(',');
             SolbeLor.LogLevel logLevel = 0;
             // An unparsable level leaves logLevel at 0.
             Enum.TryParse<SolbeLor.LogLevel>(message.Substring(0, indexOfFirstSeparator), out logLevel);
-            job.LogLevel = logLevel;
-            job.ServiceVersion = Version.Parse(message.Substring(indexOfLastSeparator + 1));
-            job.Message = message.Substring(indexOfFirstSeparator + 1, indexOfLastSeparator - indexOfFirstSeparator - 1);
-            collection.Add(job);
+            logLine.LogLevel = logLevel;
+            logLine.ServiceVersion = Version.Parse(message.Substring(indexOfLastSeparator + 1));
+            logLine.Message = message.Substring(indexOfFirstSeparator + 1, indexOfLastSeparator - indexOfFirstSeparator - 1);
+            collection.Add(logLine);
           }
         }
       }
@@ -195,7 +195,7 @@ namespace DorriMex
           if (entry.Source != Program.EventLogSource)
             continue;
           // Debug entries are Information with DebugEventId; any other type or id is written.
-          if (includeDebugMessages || entry.EntryType != EventLogEntryType.Information || entry.InstanceId != (long)DebugEventId)
+          if (includeDebugMessages || entry.EntryType != EventLogEntryType.Information || entry.InstanceId != DebugEventId)
             // Skip debug messages
             file.WriteLine(string.Format("{0},{1},{2},{3},{4}",
                           EscapeCsvField(entry.TimeGenerated.ToUniversalTime().ToString("s")), // Timestamp
@@ -279,9 +279,9 @@ namespace DorriMex
       // Null or whitespace-only fields are returned unchanged, so null reaches string.Format as an
       // empty field.
       if (string.IsNullOrWhiteSpace(field)) return field;
-      var fieldToBeEscaped = "\r\n,".ToCharArray();
+      var charsToEscape = "\r\n,".ToCharArray();
       bool escape = false;
-      foreach (var c in fieldToBeEscaped)
+      foreach (var c in charsToEscape)
       {
         if (field.Contains(c))
         {

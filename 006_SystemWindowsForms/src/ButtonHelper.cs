@@ -73,7 +73,7 @@ namespace System.Windows.Forms
 
 		public override void DrawRect (CGRect dirtyRect)
 		{
-			var handled = true;
+			var continueDrawing = true;
 			// Mirrors the dirty rect to a top-left origin: bounds height 100, y 10, height 20
 			// gives y 70.
 			if (!IsFlipped) {
@@ -88,9 +88,9 @@ namespace System.Windows.Forms
 				Host.Draw (ea);
 				// The native button still draws itself unless the host marked the paint as
 				// handled.
-				handled = !ea.Handled;
+				continueDrawing = !ea.Handled;
 			}
-			if (handled)
+			if (continueDrawing)
 				base.DrawRect (dirtyRect);
 		}
 		

@@ -1687,13 +1687,13 @@ namespace Import_SVG
       Polyline polyline = null;
       if (null != attribs.Numbers)
       {
-        int num_points = attribs.Numbers.Length;
-        Math.DivRem(num_points, 2, out var remainder);
+        int num_values = attribs.Numbers.Length;
+        Math.DivRem(num_values, 2, out var remainder);
         if (0 != remainder)
           return null;
 
-        polyline = new Polyline(num_points / 2);
-        for (int i = 0; i < num_points; i += 2)
+        polyline = new Polyline(num_values / 2);
+        for (int i = 0; i < num_values; i += 2)
         {
           polyline.Add(attribs.Numbers[i], -attribs.Numbers[i + 1], 0);
         }
@@ -1761,7 +1761,7 @@ namespace Import_SVG
     /// </summary>
     private ObjectAttributes CreateObjectAttributes(SvgAttributes attribs)
     {
-      var list = new ObjectAttributes
+      var attributes = new ObjectAttributes
       {
         Name = attribs.Id,
         ColorSource = ObjectColorSource.ColorFromObject,
@@ -1772,25 +1772,25 @@ namespace Import_SVG
       if (m_options.DebugObjectNaming)
       {
         // make up a name
-        list.Name = String.Format("DisplayOrder_{0}", list.DisplayOrder);
+        attributes.Name = String.Format("DisplayOrder_{0}", attributes.DisplayOrder);
       }
 
       if (attribs.FillColorIsSet)
       {
-        list.ObjectColor = attribs.FillColor;
+        attributes.ObjectColor = attribs.FillColor;
       }
       else if (attribs.StrokeColorIsSet)
       {
-        list.ObjectColor = attribs.StrokeColor;
+        attributes.ObjectColor = attribs.StrokeColor;
       }
 
-      var material = new Material {DiffuseColor = list.ObjectColor};
+      var material = new Material {DiffuseColor = attributes.ObjectColor};
       if (1.0 != attribs.Opacity)
       {
         material.Transparency = 1 - attribs.Opacity;
       }
       Rhino.Render.RenderMaterial.CreateImportedMaterial(material, m_rhino_doc, false);
-      list.MaterialIndex = m_rhino_doc.Materials.Add(material);
+      attributes.MaterialIndex = m_rhino_doc.Materials.Add(material);
 
       if (m_options.RetainGrouping || m_options.GroupCurveObjectPaths)
       {
@@ -1800,14 +1800,14 @@ namespace Import_SVG
           // ones.
           for (int i = attribs.GroupIndexes.Length - 1; 0 <= i; i--)
           {
-            list.AddToGroup(attribs.GroupIndexes[i]);
+            attributes.AddToGroup(attribs.GroupIndexes[i]);
           }
         }
       }
 
-      list.LayerIndex = m_rhino_doc.Layers.CurrentLayerIndex;
+      attributes.LayerIndex = m_rhino_doc.Layers.CurrentLayerIndex;
 
-      return list;
+      return attributes;
     }
 
     private bool ConvertStringToNumber(string str, out double d)
@@ -2081,13 +2081,13 @@ namespace Import_SVG
       if (null != attribs.Numbers)
       {
         // Make sure we have an even number of values
-        int num_points = attribs.Numbers.Length;
-        Math.DivRem(num_points, 2, out var remainder);
+        int num_values = attribs.Numbers.Length;
+        Math.DivRem(num_values, 2, out var remainder);
         if (0 != remainder)
           return null;
 
-        polyline = new Polyline(num_points / 2);
-        for (int i = 0; i < num_points; i += 2)
+        polyline = new Polyline(num_values / 2);
+        for (int i = 0; i < num_values; i += 2)
         {
           polyline.Add(attribs.Numbers[i], -attribs.Numbers[i + 1], 0);
         }

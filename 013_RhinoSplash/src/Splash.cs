@@ -213,14 +213,14 @@ namespace RhinoSplash
 
       // Uses the current UI culture, falling back to parent cultures and loading the set if
       // needed.
-      var r = rm.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
+      var resourceSet = rm.GetResourceSet(CultureInfo.CurrentUICulture, true, true);
 
       string candidate_key = null;
       int candidate_key_size = 0;
 
       string lower_name = name.ToLowerInvariant();
 
-      foreach (System.Collections.DictionaryEntry entry in r)
+      foreach (System.Collections.DictionaryEntry entry in resourceSet)
       {
         string key = (string)entry.Key;
 
@@ -387,35 +387,35 @@ namespace RhinoSplash
         return;
       }
 
-      double o = Opacity;
+      double opacity = Opacity;
 
       // A fade-in past 0.9 opacity drops it as well.
-      if (m_fading_in && o > 0.9)
+      if (m_fading_in && opacity > 0.9)
         TopMost = false;
 
       // Calculate the change in opacity over the duration
       double timer_iterations_in_the_fade = (m_fading_in ? FADEIN_DURATION : FADEOUT_DURATION) / m_fade_timer.Interval;
       double valueToAddFromOpacityPerTimerFire = m_fading_in ? 1 / timer_iterations_in_the_fade : -1 / timer_iterations_in_the_fade;
 
-      o += valueToAddFromOpacityPerTimerFire;
-      if (o <= 0)
-        o = 0;
-      if (o >= 1)
-        o = 1;
+      opacity += valueToAddFromOpacityPerTimerFire;
+      if (opacity <= 0)
+        opacity = 0;
+      if (opacity >= 1)
+        opacity = 1;
 
-      Opacity = o;
+      Opacity = opacity;
 
       // Thresholds instead of exact 0 and 1 absorb rounding from repeated addition. Reaching zero
       // hides the view. Reaching full opacity ends the fade-in and shows the usage-statistics
       // dialog, owned by this form, only while HasBeenShown is false.
-      if (o < 0.0001)
+      if (opacity < 0.0001)
       {
         Program.DebugTrace("Opacity of 0 reached");
         m_fade_timer.Stop();
         SplashController.HideView();
       }
 
-      if (o > 0.9999)
+      if (opacity > 0.9999)
       {
         m_fade_timer.Stop();
 

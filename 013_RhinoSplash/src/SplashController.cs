@@ -86,12 +86,12 @@ namespace RhinoSplash
 
     public static string GetFileOnCommandLine()
     {
-      var a2 = Environment.GetCommandLineArgs();
+      var args = Environment.GetCommandLineArgs();
       // Index 0 is the executable; the first argument not starting with "/" or "-" that names an
       // existing file wins.
-      for (int i = 1; i < a2.Length; i++)
+      for (int i = 1; i < args.Length; i++)
       {
-        string arg = a2[i];
+        string arg = args[i];
         if (!arg.StartsWith("/") && !arg.StartsWith("-") && System.IO.File.Exists(arg))
         {
           return arg;
@@ -127,7 +127,7 @@ namespace RhinoSplash
       try
       {
         Program.DebugTrace("ViewInvoke() calling SplashForm.Invoke()");
-        SplashForm.Invoke((Delegate)invoker);
+        SplashForm.Invoke(invoker);
         Program.DebugTrace("ViewInvoke() Invoke Complete");
 
       }

@@ -110,19 +110,19 @@ namespace RhinoSplash
 
       g.FillRectangle(new SolidBrush(Color.Red), dest_bounds);
 
-      var dest_rect = new RectangleF(
+      var src_rect = new RectangleF(
         (src.Width - scaled_size.Width) / 2,
         (src.Height - scaled_size.Height) / 2,
         scaled_size.Width,
         scaled_size.Height);
 
-      var source_rect = new RectangleF(
+      var dest_rect = new RectangleF(
         0,
         0,
         dest.Width,
         dest.Height);
 
-      g.DrawImage(src, source_rect, dest_rect, GraphicsUnit.Pixel);
+      g.DrawImage(src, dest_rect, src_rect, GraphicsUnit.Pixel);
 
       g.DrawRectangle(
         new Pen(

@@ -46,11 +46,11 @@ namespace SolbeLor
       this.UserName = System.Environment.UserName;
 
       // Translate any empty domains / local machines into names.
-      var name_part1 = System.Environment.UserDomainName;
+      var domainName = System.Environment.UserDomainName;
       // With a domain, ComputerName becomes "DOMAIN\MACHINE"; otherwise only the machine name.
-      if (!string.IsNullOrWhiteSpace(name_part1))
+      if (!string.IsNullOrWhiteSpace(domainName))
       {
-        this.ComputerName = name_part1 + "\\" + System.Environment.MachineName;
+        this.ComputerName = domainName + "\\" + System.Environment.MachineName;
       }
       else
       {

@@ -29,8 +29,7 @@ namespace SolbeLor
       try
       {
         m_binding = CreateBinding();
-        string baddr = GetServicePath(m_host_name) + "pipe";
-        m_endpoint = new EndpointAddress(baddr);
+        m_endpoint = new EndpointAddress(GetServicePath(m_host_name) + "pipe");
         m_factory = new ChannelFactory<IClientService>(m_binding, m_endpoint);
         // CreateChannel does not connect; an unreachable updater only shows up on the first call.
         m_channel = m_factory.CreateChannel();

@@ -228,8 +228,6 @@ namespace ExportPDF
       if (null == m_graphics || string.IsNullOrWhiteSpace(text))
         return;
 
-      float height_pixels = heightPoints;
-
       System.Drawing.FontStyle net_style = System.Drawing.FontStyle.Regular;
       if (onfont.Bold)
         net_style |= System.Drawing.FontStyle.Bold;
@@ -240,7 +238,7 @@ namespace ExportPDF
       if (onfont.Underlined)
         net_style |= System.Drawing.FontStyle.Underline;
 
-      PdfUnicodeTrueTypeFont pdfFont = _fonts.GetFont(onfont.LogfontName, height_pixels, net_style);
+      PdfUnicodeTrueTypeFont pdfFont = _fonts.GetFont(onfont.LogfontName, heightPoints, net_style);
 
       PdfBrush pdfBrush = new PdfBrush(ToPdfColor(textColor));
 

@@ -394,9 +394,9 @@ namespace TelteRa.Network
         return false;
       }
 
-      var proxyuri = new Uri(Uri);
+      var requestUri = new Uri(Uri);
 
-      if (proxy.GetProxy(proxyuri) == proxyuri)
+      if (proxy.GetProxy(requestUri) == requestUri)
       {
         return false;
       }

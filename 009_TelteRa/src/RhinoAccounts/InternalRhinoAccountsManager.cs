@@ -215,12 +215,12 @@ namespace TelteRa.RhinoAccounts
         static Assembly _GetCallingAssembly(SecretKey secretKey)
         {
             MethodBase action;
-            SecretKey s;
+            SecretKey currentKey;
 
             lock (_actionLock)
             {
                 action = _action;
-                s = _secretKey;
+                currentKey = _secretKey;
             }
 
             if (action == null)
@@ -230,7 +230,7 @@ namespace TelteRa.RhinoAccounts
 
             // Comparing against the key captured under the lock means a stale key from an earlier
             // protected call fails here even if a new section has since started with its own key.
-            if (!s.Equals(secretKey))
+            if (!currentKey.Equals(secretKey))
             {
                 throw new InvalidOperationException("The secret key passed is incorrect. You must pass the secret key passed to your protected code in " + nameof(InternalRhinoAccountsManager) + "." + nameof(InternalRhinoAccountsManager.ExecuteProtectedCodeAsync));
             }
@@ -584,13 +584,13 @@ namespace TelteRa.RhinoAccounts
                                 await response.Content.ReadAsStringAsync().ConfigureAwait(false));
 
                             OpenIDConnectToken token = null;
-                            OAuth2Token tkn21 = null;
+                            OAuth2Token oauth2Token = null;
 
                             if (responseData.ContainsKey("id_token"))
                                 token = new OpenIDConnectToken(responseData["id_token"].ToString(), null);
 
                             if (responseData.ContainsKey("access_token"))
-                                tkn21 = new OAuth2Token(responseData["access_token"].ToString(), int.Parse(responseData["expires_in"].ToString()), responseData["scope"].ToString());
+                                oauth2Token = new OAuth2Token(responseData["access_token"].ToString(), int.Parse(responseData["expires_in"].ToString()), responseData["scope"].ToString());
 
                             var entries = await _ReadCachedEntriesFromDiskAsync(_StoragePath).ConfigureAwait(false);
                             var sub = entries.FirstOrDefault()?.OpenIDConnectToken?.Sub;
@@ -616,18 +616,18 @@ namespace TelteRa.RhinoAccounts
                                 }
                             }
 
-                            var tkn = new CacheEntry() { ClientId = clientId, OAuth2Token = tkn21, OpenIDConnectToken = token };
+                            var newEntry = new CacheEntry() { ClientId = clientId, OAuth2Token = oauth2Token, OpenIDConnectToken = token };
 
-                            tkn.SetAssembly(callingAssembly);
+                            newEntry.SetAssembly(callingAssembly);
 
-                            entries.Add(tkn);
+                            entries.Add(newEntry);
 
                             await _WriteCachedEntriesToDiskAsync(_StoragePath, entries).ConfigureAwait(false);
 
                             // The process comes to the front again because the user was last in
                             // the browser.
                             Rhino.UI.Runtime.PlatformServiceProvider.Service.BringCurrentProcessToForeground();
-                            return Tuple.Create(token, tkn21);
+                            return Tuple.Create(token, oauth2Token);
                         }
                     }
                     catch (HttpRequestException e)
@@ -678,8 +678,8 @@ namespace TelteRa.RhinoAccounts
                 string calculatedHash = Convert.ToBase64String(mySHA256.ComputeHash(Encoding.UTF8.GetBytes(oauth2Token.RawToken)).Take(16).ToArray()).Replace('+', '-').Replace('/', '_').TrimEnd('=');
                 // Padding is stripped from both sides so a padded at_hash from the server still
                 // compares equal.
-                string ntok = currentToken.AtHash?.TrimEnd('=');
-                if (calculatedHash != ntok)
+                string atHash = currentToken.AtHash?.TrimEnd('=');
+                if (calculatedHash != atHash)
                 {
                     throw new RhinoAccountsAuthTokenMismatchException(LOC.STR("The OAuth2 token passed cannoot be used to update the OpenID Connect token passed; the at_hash property does not match."));
                 }
@@ -689,11 +689,11 @@ namespace TelteRa.RhinoAccounts
             {
                 using (HttpClient httpClient = TelteRa.Network.Proxy.CreateHttpClient())
                 {
-                    HttpRequestMessage post = new HttpRequestMessage(HttpMethod.Get, RhinoAccountsUserInfoEndpoint);
-                    post.Headers.Authorization = new AuthenticationHeaderValue("Bearer", oauth2Token.RawToken);
-                    post.Headers.AcceptLanguage.Add(_AcceptLanguageHeader());
+                    HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, RhinoAccountsUserInfoEndpoint);
+                    request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", oauth2Token.RawToken);
+                    request.Headers.AcceptLanguage.Add(_AcceptLanguageHeader());
 
-                    HttpResponseMessage response = await httpClient.SendAsync(post, cancellationToken).ConfigureAwait(false);
+                    HttpResponseMessage response = await httpClient.SendAsync(request, cancellationToken).ConfigureAwait(false);
 
                     if (!response.IsSuccessStatusCode)
                         throw CreateRhinoAccountsServerException(await response.Content.ReadAsStringAsync().ConfigureAwait(false));

@@ -46,13 +46,13 @@ namespace Import_DST
             get { return m_dy; }
         }
 
-        double A()
+        double Angle()
         {
             // Returns the angle in degrees, in the range -180 to 180; for (0, 1) it is 90.
             return Math.Atan2(m_dy, m_dx) * (180.0 / Math.PI);
         }
 
-        double L()
+        double Length()
         {
             // length
             return Math.Sqrt(m_dx * m_dx + m_dy * m_dy);

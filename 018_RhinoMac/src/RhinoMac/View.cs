@@ -89,9 +89,9 @@ namespace RhinoMac
       }
 
       //Convert the System.Drawing.Image to an NSImage
-      var mimage = ToNSImage(image);
+      var nsImage = ToNSImage(image);
 
-      var pController = UnsafeNativeMethods.RUI_CreateView(nib, plugInId, title, identifier, mimage.Handle, nativeWindowHandle);
+      var pController = UnsafeNativeMethods.RUI_CreateView(nib, plugInId, title, identifier, nsImage.Handle, nativeWindowHandle);
       if (pController == IntPtr.Zero)
         return null;
 
@@ -111,11 +111,11 @@ namespace RhinoMac
 
       // Goes through a temporary file. The bytes are read fully into memory, so the file can be
       // deleted before NSImage reads the stream. A failed delete is reported, not thrown.
-      var sbmp = Path.GetTempFileName();
-      image.Save(sbmp);
-      using (var ms = new MemoryStream(File.ReadAllBytes(sbmp), false))
+      var tempPath = Path.GetTempFileName();
+      image.Save(tempPath);
+      using (var ms = new MemoryStream(File.ReadAllBytes(tempPath), false))
       {
-        try { File.Delete(sbmp); }
+        try { File.Delete(tempPath); }
         catch (Exception ex) { HostUtils.ExceptionReport(ex); }
         ms.Seek(0, SeekOrigin.Begin);
         return NSImage.FromStream(ms);

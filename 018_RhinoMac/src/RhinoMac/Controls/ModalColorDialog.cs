@@ -58,13 +58,13 @@ namespace RhinoMac.Controls
       bool success = false;
       var assembly = GetType().Assembly;
       var okButton = new Button { Text = LOC.STR("Accept", assembly) };
-      okButton.Click += (s1, s2) =>
+      okButton.Click += (sender, e) =>
       {
         success = true;
         Control.Close();
       };
       var cancelButton = new Button { Text = LOC.STR("Cancel", assembly) };
-      cancelButton.Click += (s2, e2) =>
+      cancelButton.Click += (sender, e) =>
       {
         success = false;
         Control.Close();

@@ -105,7 +105,7 @@ namespace RhinoMac.Runtime
       {
         // Rhino's semi-modal loop is tied to the document serial number and the parent window.
         // AppKit's modal state is stopped once it returns.
-        IntPtr parent_window = (IntPtr)NativeWindow.Handle;
+        IntPtr parent_window = NativeWindow.Handle;
         UnsafeNativeMethods.RUI_ShowSemiModalMessageLoop(DocumentSerialNumber, parent_window);
 
         NSApplication.SharedApplication.StopModal();

@@ -728,10 +728,7 @@ namespace RhinoMac.Runtime
 
     public string GetPlistValue(SettingValue settingValue)
     {
-      string plistKey;
-      PersistentSettings settings;
-      PlugInSettings plugInSettings;
-      plistKey = PlistKeyFromSettingValue(settingValue, out settings, out plugInSettings);
+      var plistKey = PlistKeyFromSettingValue(settingValue, out _, out _);
       if (!string.IsNullOrEmpty(plistKey))
       {
         return GetPlistValueHelper(plistKey, settingValue.Name, settingValue, null);

@@ -123,7 +123,7 @@ namespace RhinoMac.Runtime
       Eto.Forms.Panel panel = controlObject as Panel;
       if (panel != null)
       {
-        size = new SizeF(panel.MinimumSize.Width, (float)panel.MinimumSize.Height);
+        size = new SizeF(panel.MinimumSize.Width, panel.MinimumSize.Height);
         return true;
       }
 

@@ -25,9 +25,9 @@ namespace RhinoWindows.ViewModels
         handler(this, new PropertyChangedEventArgs(propertyName)); 
         if (!string.IsNullOrEmpty(propertyName) && char.IsUpper(propertyName[0]))
         {
-          string propertyChangeCapitalized = propertyName.Substring(0, 1);
-          string propertyChangeLower = propertyName.Substring(1);
-          propertyName = propertyChangeCapitalized.ToLower() + propertyChangeLower;
+          string firstLetter = propertyName.Substring(0, 1);
+          string restOfName = propertyName.Substring(1);
+          propertyName = firstLetter.ToLower() + restOfName;
           // we need to raise also lowercase to hit the databinding, seems to be a problem in Eto
           handler(this, new PropertyChangedEventArgs(propertyName));
         }

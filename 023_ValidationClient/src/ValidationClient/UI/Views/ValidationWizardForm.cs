@@ -103,7 +103,7 @@ namespace ValidationClient.UI.Views
 				Rows =
 				{
 					new TableRow(
-						helpContent, null, // work-around issue Eto github #1743
+						helpContent, null, // work-around for an Eto layout problem
 						new TableLayout(backButton, defaultButton),
 						new TableLayout(nextButton, defaultButton)
 						)
