@@ -119,20 +119,24 @@ namespace Commands.Commands
         if (Math.Abs(va.Length) < RhinoMath.ZeroTolerance || Math.Abs(vb.Length) < RhinoMath.ZeroTolerance)
           continue;
 
-        // Rounding can push the normalized dot product slightly beyond ±1, and Acos would then
-        // return NaN. For example, 1.0000001 is clamped to 1, giving 0°.
-        double dDot = va * vb / (va.Length * vb.Length);
-        if (dDot > 1.0)
-          dDot = 1.0;
-        else if (dDot < -1.0)
-          dDot = -1.0;
-
-        double radians = Math.Acos(dDot);
-        double degrees = RhinoMath.ToDegrees(radians);
+        double degrees = RhinoMath.ToDegrees(NormalAngle(va, vb));
         // Both bounds are inclusive. If GreaterThan exceeds LessThan, no edge matches.
         if (GreaterThanAngleDegrees <= degrees && degrees <= LessThanAngleDegrees)
           m_index_array.Add(i);
       }
+    }
+
+    // Angle in radians between two face normals. Rounding can push the normalized dot product
+    // slightly beyond ±1, and Acos would then return NaN. For example, 1.0000001 is clamped to 1,
+    // giving 0°.
+    private static double NormalAngle(Vector3f va, Vector3f vb)
+    {
+      double dDot = va * vb / (va.Length * vb.Length);
+      if (dDot > 1.0)
+        dDot = 1.0;
+      else if (dDot < -1.0)
+        dDot = -1.0;
+      return Math.Acos(dDot);
     }
 
     private void MakeUnweldedEdgeList()
@@ -342,14 +346,7 @@ namespace Commands.Commands
                 Vector3f vb = mesh.FaceNormals[faces[1]];
                 if (Vector3f.Unset != va && Vector3f.Unset != vb)
                 {
-                  // As in the break-angle scan, this value is clamped before Acos, so
-                  // rounding cannot produce NaN for nearly parallel normals.
-                  double dDot = va * vb / (va.Length * vb.Length);
-                  if (dDot > 1.0)
-                    dDot = 1.0;
-                  else if (dDot < -1.0)
-                    dDot = -1.0;
-                  double radians = Math.Acos(dDot);
+                  double radians = NormalAngle(va, vb);
                   if (bGreaterThan)
                     GreaterThanAngleDegrees = RhinoMath.ToDegrees(radians);
                   else
