@@ -30,7 +30,7 @@ namespace Commands.UI
             m_text = text;
             m_dimension_style = dimensionStyle;
             var text_plane = new Plane(plane);
-            var viewport = View().ActiveViewport;
+            var viewport = doc.Views.ActiveView.ActiveViewport;
             double dimscale = AnnotationBase.GetDimensionScale(doc, dimensionStyle, viewport);
             m_base_text_xform = m_text.GetTextTransform(dimscale, m_dimension_style);
             // Used for drawing until the mouse first moves.

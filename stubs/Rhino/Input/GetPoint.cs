@@ -90,7 +90,9 @@ namespace Rhino.Input.Custom
     public Point3d Point() => m_point;
     ObjRef m_point_on_object;
     public ObjRef PointOnObject() => m_point_on_object;
-    public RhinoView View() => RhinoView.Top;
+    RhinoView m_view;
+    /// <summary>The view the pointer is in: none before Get.</summary>
+    public RhinoView View() => m_view;
 
     protected virtual void OnMouseMove(GetPointMouseEventArgs e) { MouseMove?.Invoke(this, e); }
     protected virtual void OnDynamicDraw(GetPointDrawEventArgs e) { DynamicDraw?.Invoke(this, e); }
@@ -99,6 +101,7 @@ namespace Rhino.Input.Custom
 
     public GetResult Get(bool onMouseUp)
     {
+      m_view = RhinoView.Top;
       // The host draws the getter's preview as soon as the pointer is over a view, before anything is picked.
       OnDynamicDraw(new GetPointDrawEventArgs(this, View().ActiveViewport, m_point));
       return WithDefaultNumber(() => GetInput(word =>
