@@ -715,10 +715,12 @@ namespace Import_SVG
       var circle = new Circle(new Rhino.Geometry.Point3d(attribs.Cx, -attribs.Cy, 0), attribs.R);
       if (circle.IsValid)
       {
+        // The curve is transformed, not the circle, so a stretch or skew gives an ellipse.
+        var curve = circle.ToNurbsCurve();
         if (attribs.Xform.IsValid && !attribs.Xform.IsIdentity)
-          circle.Transform(attribs.Xform);
+          curve.Transform(attribs.Xform);
 
-        var curves = new List<Curve>() { circle.ToNurbsCurve() };
+        var curves = new List<Curve>() { curve };
         return CreateObjectList(curves, attribs);
       }
       return null;

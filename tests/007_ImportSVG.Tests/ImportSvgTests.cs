@@ -36,8 +36,9 @@ public class ImportSvgTests
       "<rect x=\"20\" y=\"0\" width=\"10\" height=\"5\"/>" +
       "<circle cx=\"50\" cy=\"10\" r=\"5\"/>" +
       "<g id=\"grp\"><line x1=\"0\" y1=\"20\" x2=\"10\" y2=\"20\"/><ellipse cx=\"30\" cy=\"20\" rx=\"4\" ry=\"2\"/></g>" +
-      "<g transform=\"scale(2)\"><rect x=\"10\" y=\"10\" width=\"2\" height=\"2\"/><use xlink:href=\"#sq\" x=\"10\" y=\"10\"/></g>", "ObjectType=Curves");
-    Assert.Equal(7, objects.Length);
+      "<g transform=\"scale(2)\"><rect x=\"10\" y=\"10\" width=\"2\" height=\"2\"/><use xlink:href=\"#sq\" x=\"10\" y=\"10\"/></g>" +
+      "<circle cx=\"10\" cy=\"10\" r=\"5\" transform=\"scale(2,1)\"/>", "ObjectType=Curves");
+    Assert.Equal(8, objects.Length);
 
     var path = (PolyCurve)objects[0].Geometry;
     Assert.True(path.IsClosed);
@@ -59,6 +60,10 @@ public class ImportSvgTests
     placed.Transform(use.InstanceXform);
     Assert.Equal(new BoundingBox(new Point3d(20, -24, 0), new Point3d(24, -20, 0)), objects[5].Geometry.GetBoundingBox(true));
     Assert.Equal(objects[5].Geometry.GetBoundingBox(true), placed.GetBoundingBox(true));
+
+    // A circle stretched by its transform comes in as the ellipse it is.
+    var stretched = objects[7].Geometry.GetBoundingBox(true);
+    Assert.True(stretched.Min.EpsilonEquals(new Point3d(10, -15, 0), 1e-9) && stretched.Max.EpsilonEquals(new Point3d(30, -5, 0), 1e-9));
   }
 
   [Fact]

@@ -37,10 +37,14 @@ namespace Rhino.Geometry
 
     public bool IsValid => Radius > 0 && RhinoMath.IsValidDouble(Radius) && Plane.IsValid;
 
-    /// <summary>The centre and axes move with the transform; the radius follows the x axis.</summary>
+    /// <summary>The centre and axes move with the transform; one that stretches or skews the circle is refused.</summary>
     public bool Transform(Transform xform)
     {
       var rim = xform * Plane.PointAt(Radius, 0);
+      var centre = xform * Plane.Origin;
+      var side = xform * Plane.PointAt(0, Radius);
+      if (Math.Abs(centre.DistanceTo(rim) - centre.DistanceTo(side)) > RhinoMath.SqrtEpsilon * Radius || Math.Abs((rim - centre) * (side - centre)) > RhinoMath.SqrtEpsilon * Radius * Radius)
+        return false;
       if (!Plane.Transform(xform)) return false;
       Radius = Plane.Origin.DistanceTo(rim);
       return IsValid;
