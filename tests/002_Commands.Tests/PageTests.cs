@@ -39,18 +39,25 @@ public class PageTests
   }
 
   [Fact]
-  public void AnnotationStylesPageAddsANewStyleOnApply()
+  public void AnnotationStylesPageAddsANewStyleOnApplyAndNotBefore()
   {
+    var styles = CommandsTests.Doc.DimStyles;
     var page = DocumentPage("Annotation Styles");
     WithModal(w =>
     {
       Find<TextBox>(w).Text = "Plans";
       ((Dialog<Rhino.Commands.Result>)w).DefaultButton.PerformClick();
     }, () => Find<Button>(page.PageControl, b => b.Text == "New...").PerformClick());
-    Assert.Null(CommandsTests.Doc.DimStyles.FindName("Plans"));
+    Assert.Null(styles.FindName("Plans"));
     Assert.Contains(page.Children, c => c.EnglishPageTitle == "Plans");
+    // Not yet applied, the new style cannot be made current from the command line.
+    var current = styles.Current.Name;
+    RhinoApp.CommandLineInput = new System.IO.StringReader("CurrentStyle Plans\n\n");
+    try { Assert.Equal(Rhino.Commands.Result.Success, page.RunScript(CommandsTests.Doc, Rhino.Commands.RunMode.Scripted)); }
+    finally { RhinoApp.CommandLineInput = null; }
+    Assert.Equal(current, styles.Current.Name);
     page.OnApply();
-    Assert.NotNull(CommandsTests.Doc.DimStyles.FindName("Plans"));
+    Assert.NotNull(styles.FindName("Plans"));
   }
 
   [Fact]

@@ -127,11 +127,12 @@ namespace Commands.UI.AnnotationStyles
 				return rc;
 			}
 
-			// An already current style is skipped, so no SetCurrent call is made for it.
+			// An already current style is skipped, so no SetCurrent call is made for it. A new
+			// style not yet applied to the document cannot be made current.
 			if (null != result_style && !result_style.IsCurrentStyle)
 			{
 				var style = doc.DimStyles.FindId(result_style.Id);
-				if (!doc.DimStyles.SetCurrent(style.Index, false))
+				if (null == style || !doc.DimStyles.SetCurrent(style.Index, false))
 				{
 					rc = Result.Failure;
 				}
@@ -521,10 +522,13 @@ namespace Commands.UI.AnnotationStyles
 			var arrows = InstanceDefinitionCollection;
 			var current_id = doc.DimStyles.CurrentId;
 			// Child styles and deleted styles are left out. Existing view models are reused by Id,
-			// so selection and edit state survive a rebuild.
+			// so selection and edit state survive a rebuild; those of styles deleted meanwhile are
+			// dropped, and new styles not yet applied stay.
 			var ordered_styles = doc.DimStyles
 				.Where(item => !item.IsChild && !item.IsDeleted)
 				.OrderBy(item => item.Name);
+			foreach (var stale in AnnotationStyles.Where(vm => !vm.IsNewStyle && ordered_styles.All(item => item.Id != vm.Id)).ToList())
+				AnnotationStyles.Remove(stale);
 			foreach( var style in ordered_styles)
 			{
 				var style_vm = FindOrAddAnnotationStyle(style);
