@@ -26,6 +26,11 @@ public class ViewCaptureTests
       Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg, image.RawFormat);
       Assert.Equal(new Size(400, 300), image.Size);
     }
+
+    // Under a pixel wide, nothing is captured, and nothing is said to be saved.
+    var none = TempFile("none.png");
+    Assert.DoesNotContain("Image successfully saved", Printed($"_-ViewCaptureToFile Unit=Pixels Scale=1 Width=0.4 Height=300 {none}"));
+    Assert.False(File.Exists(none));
   }
 
   [Fact]

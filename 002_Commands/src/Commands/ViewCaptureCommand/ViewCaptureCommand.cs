@@ -185,10 +185,11 @@ namespace Commands.Commands.ViewCaptureCommand
 
       };
 
-      // If CaptureToBitmap returns null, nothing is written, yet the success message still prints
-      // and settings are still saved.
+      // If CaptureToBitmap returns null, nothing is written, and the settings are not saved.
       var bitmap = captureSettings.CaptureToBitmap(all_views[model.ViewIndex]);
       UnsafeNativeMethods.RHC_RegisterAutosaveForTiledCapture(false);
+      if (bitmap == null)
+        return Result.Failure;
       try
       {
         var format = GetImageFormat(fileName);
