@@ -161,11 +161,7 @@ namespace ScriptEditor.Controls
       // draw variable name
       RectangleF rectf = new RectangleF(e.Bounds.Left + left_marker, e.Bounds.Top,
         m_rect_column_name.Right - e.Bounds.Left - left_marker, e.Bounds.Height);
-      // A selected row skips its name text; the value and type are still drawn.
-      if ((e.State & TreeNodeStates.Selected) == 0)
-      {
-        e.Graphics.DrawString(n.Text, font, TextBrush, rectf, frmt);
-      }
+      e.Graphics.DrawString(n.Text, font, TextBrush, rectf, frmt);
 
       // draw data value
       rectf = new RectangleF(m_rect_column_data.Left + left_marker, e.Bounds.Top,
