@@ -17,7 +17,7 @@ namespace Rhino.UI
 
 public static partial class UnsafeNativeMethods
 {
-  public enum PlotWidtConstruction { Empty = 0, Width = 1 }
+  public enum PlotWidtConstruction { Empty = 0, Width = 1, WidthAndType = 2 }
 
   static readonly double[] g_iso_widths = { 0.13, 0.18, 0.25, 0.35, 0.5, 0.7, 1.0, 1.4, 2.0 };
   const double Hairline = 1e-4;
@@ -40,11 +40,11 @@ public static partial class UnsafeNativeMethods
     width < 0 ? Rhino.UI.RhinoPlotWidthType.NoPrint : width == 0 ? Rhino.UI.RhinoPlotWidthType.Default :
     width <= Hairline ? Rhino.UI.RhinoPlotWidthType.Hairline : Rhino.UI.RhinoPlotWidthType.Width;
 
-  /// <summary>An empty width keeps the type given; a width construction takes its type from the width.</summary>
+  /// <summary>An empty width keeps the type given; a width construction takes its type from the width; width and type keep both.</summary>
   public static void CRhinoPlotWidth_Construct(PlotWidtConstruction arg, ref Rhino.UI.RhinoPlotWidthType type, ref double width, IntPtr text)
   {
     if (arg == PlotWidtConstruction.Width) type = CRhinoPlotWidth_TypeFromWidth(width);
-    else width = 0;
+    else if (arg == PlotWidtConstruction.Empty) width = 0;
     StringWrapper.SetStringOnPointer(text, PlotWidthText(type, width));
   }
 

@@ -36,8 +36,7 @@ namespace Commands.Internal
     //     Type
     public PlotWidth(double width, RhinoPlotWidthType type)
     {
-      // This passes the Empty construction mode with an explicit width and type.
-      Construct(UnsafeNativeMethods.PlotWidtConstruction.Empty, width, type);
+      Construct(UnsafeNativeMethods.PlotWidtConstruction.WidthAndType, width, type);
     }
 
 
