@@ -657,6 +657,7 @@ namespace TelteRa.Network
                           // A rejected socket cannot be reconnected with new proxy settings, so a
                           // new one is built and the handlers are reattached.
                           _websocket = new WebSocketSharp.WebSocket(url, protocols);
+                          _websocket.SslConfiguration.EnabledSslProtocols = _websocket.SslConfiguration.EnabledSslProtocols | SslProtocols.Tls12;
                           _websocket.SetProxy(proxyUri.ToString(), credentials.UserName, credentials.Password);
                           retryCount--;
                           retryLoop();
@@ -682,6 +683,7 @@ namespace TelteRa.Network
                                 if (credentials != null)
                                 {
                                   _websocket = new WebSocketSharp.WebSocket(url, protocols);
+                                  _websocket.SslConfiguration.EnabledSslProtocols = _websocket.SslConfiguration.EnabledSslProtocols | SslProtocols.Tls12;
                                   _websocket.SetProxy(proxyUri.ToString(), credentials.UserName, credentials.Password);
                                   retryCount--;
                                   retryLoop();
