@@ -26,8 +26,8 @@ namespace MeshUtilities
     }
 
     /// <summary>
-    /// Every other object in the document is a target, not the stored retopo selection, and a new
-    /// list is made on each read.
+    /// The stored retopo selection, or every other object in the document when none is stored, as
+    /// the snap in AppendSettings picks its targets; a new list is made on each read.
     /// </summary>
     public List<RhinoObject> RetopoObjects
     {
@@ -36,7 +36,8 @@ namespace MeshUtilities
         List<RhinoObject> retopoObjects = new List<RhinoObject>();
         foreach (RhinoObject targetRhinoObject in this.AccessingObject.Document.Objects)
         {
-          if (targetRhinoObject.Id != this.AccessingObject.Id) // exclude the object we are currently editing
+          if (targetRhinoObject.Id != this.AccessingObject.Id // exclude the object we are currently editing
+              && (RetopoSettings.Instance.RetopoObjectIds.Count == 0 || RetopoSettings.Instance.RetopoObjectIds.Contains(targetRhinoObject.Id)))
             retopoObjects.Add(targetRhinoObject);
         }
         return retopoObjects;
