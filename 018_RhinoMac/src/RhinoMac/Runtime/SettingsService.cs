@@ -957,7 +957,7 @@ namespace RhinoMac.Runtime
         var stringArray = new string[array.Count];
         for (nuint i = 0, count = array.Count; i < count; i++)
         {
-          stringArray[(uint)i] = array.GetItem<NSString>(i).ToString();
+          stringArray[(uint)i] = array.GetItem<NSString>(i)?.ToString() ?? string.Empty;
         }
         persistentSettings.SetStringList(settingsKey, stringArray);
       }
