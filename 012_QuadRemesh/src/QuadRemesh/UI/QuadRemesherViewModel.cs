@@ -669,7 +669,7 @@ namespace QuadRemesh.UI
         /// <summary>
         /// Remeshes one object. With preview true, the result is stored in a display conduit and
         /// null is returned. Otherwise the result is returned, or a SubD is added to the document
-        /// and null is returned. Any exception returns null.
+        /// and null is returned. Any exception is reported and returns null.
         /// </summary>
         private async Task<Mesh> CreateQuadMesh(RhinoObject ro, bool preview)
         {
@@ -893,8 +893,13 @@ namespace QuadRemesh.UI
 
 
             }
-            catch
+            catch (Exception ex)
             {
+                if (HostUtils.RunningOnWindows)
+                {
+                    StatusBar.HideProgressMeter();
+                }
+                RhinoApp.WriteLine(ex.Message);
                 return null;
             }
 
