@@ -195,7 +195,7 @@ namespace Commands.Commands.ViewCaptureCommand
         var format = GetImageFormat(fileName);
         // Without transparency, any bitmap whose pixel format ranks above 24bpp RGB is redrawn
         // onto a 24bpp RGB bitmap, so the saved file has no alpha channel.
-        if (!model.Transparent && bitmap != null && bitmap.PixelFormat > System.Drawing.Imaging.PixelFormat.Format24bppRgb)
+        if (!model.Transparent && bitmap.PixelFormat > System.Drawing.Imaging.PixelFormat.Format24bppRgb)
         {
           using (System.Drawing.Bitmap newbit = new System.Drawing.Bitmap(bitmap.Width, bitmap.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
           {
@@ -212,7 +212,7 @@ namespace Commands.Commands.ViewCaptureCommand
             }
           }
         }
-        else if (bitmap != null)
+        else
           bitmap.Save(fileName, format);
       }
       catch
